@@ -1,0 +1,35 @@
+using Belrino.Mahjong;
+
+namespace Belrino.LNS
+{
+    /// <summary>
+    /// Used on WebGL, where every operation does nothing; only the base class still reacts to the
+    /// setting.
+    /// </summary>
+    public class LocalNotificationServiceWebGL : LocalNotificationServiceBase
+    {
+        public LocalNotificationServiceWebGL(UserDataBehaviour userData) : base(userData)
+        {
+        }
+
+        public override void Schedule(LocalNotification ln)
+        {
+        }
+
+        public override void Cancel(LocalNotification ln)
+        {
+        }
+
+        public override void CancelAll()
+        {
+        }
+
+        public override void ClearAll()
+        {
+        }
+
+        public override void ClearBadgeNumber()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Belrino.Mahjong
+{
+	/// <summary>
+	/// Adds no data; the type itself marks the outcome.
+	/// </summary>
+	public class DeselectTileResult : TileResult
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using Mahjong.FTUE;
+using UnityEngine;
+
+namespace Belrino.Mahjong
+{
+	/// <summary>
+	/// Carries no fields of its own.
+	/// </summary>
+	public class PopupAvatarsData : PopupBase.PopupDataBase
+	{
+	}
+}

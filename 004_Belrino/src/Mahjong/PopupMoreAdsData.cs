@@ -1,0 +1,10 @@
+namespace Belrino.Mahjong
+{
+    public class PopupMoreAdsData : PopupBase.PopupDataBase
+    {
+        /// <summary>
+        /// Ad manager the more-ads popup works with.
+        /// </summary>
+        public FreeGoldAdManager adManager;
+    }
+}

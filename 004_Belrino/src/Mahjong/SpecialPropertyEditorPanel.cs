@@ -1,0 +1,15 @@
+using Belrino.Extension;
+using Belrino.Utility;
+using UnityEngine;
+using UnityEngine.Assertions;
+
+namespace Belrino.Mahjong
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class SpecialPropertyEditorPanel : MonoBehaviour
+	{
+
+	}
+}

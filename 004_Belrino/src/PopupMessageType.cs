@@ -1,0 +1,7 @@
+public enum PopupMessageType
+{
+    /// <summary>
+    /// Error is 0, so an unset PopupMessageType reads as Error.
+    /// </summary>
+    Error, Notice
+}
