@@ -381,7 +381,7 @@ namespace Belrino
 
         public GoogleBackButtonState OnGoogleBackButtonPressed()
         {
-            return isShowingAd ? GoogleBackButtonState.Consumed : GoogleBackButtonState.NotConsumed;
+            return isShowingAd ? GoogleBackButtonState.Claimed : GoogleBackButtonState.Dismissed;
         }
 
         #endregion

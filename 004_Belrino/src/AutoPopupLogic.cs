@@ -63,10 +63,10 @@ namespace Belrino
 			{
                 if (popup.cooldownLevels != 0)
                 {
-					// Stores the absolute level at which the popup may show again, e.g. max
-					// progress index 9 with cooldownLevels 5 stores 14.
+					// Stores the one-based level at which the popup may show again, e.g. max
+					// progress index 9 (level 10) with cooldownLevels 5 stores 15.
 					PlayerPrefs.SetInt(popup.CooldownLevelsIdentifier, 
-                        this.gameConfig.Worlds.GetAbsoluteLevelIndex(this.userData.Progress.Max) + popup.cooldownLevels);
+                        this.gameConfig.Worlds.GetAbsoluteLevelIndex(this.userData.Progress.Max) + 1 + popup.cooldownLevels);
                 }
 
 				if (popup.cooldownMinutes != 0)
@@ -105,7 +105,7 @@ namespace Belrino
 			{
 				// Each group yields at most one popup, so the result has one entry per group that
 				// matched.
-				var popup = this.FindPopupInGroup(g, parameters as GameStateParameters);
+				var popup = this.FindPopupInGroup(g, parameters);
 				if (popup != null) popups.Add(popup);
 			}
 
@@ -170,7 +170,7 @@ namespace Belrino
 			// Only the highest priority survives; one popup is picked at random from that tier,
 			// and weight is not used.
 			var resultGroup = popups.GroupBy(p => p.priority).OrderByDescending(p => p.Key).FirstOrDefault();
-			return resultGroup == null || !resultGroup.Any () ? null : resultGroup.ToList().RandomElement();
+			return resultGroup == null || !resultGroup.Any () ? null : resultGroup.ToList().Random();
 		}
 
 		private void Start()

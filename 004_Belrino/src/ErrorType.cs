@@ -25,5 +25,8 @@ public enum ErrorType
     CameraPermissionMissing, //Occurs when the app has not been granted permissions to use the camera
     WriteExternalStoragePermissionMissing,  //Occurs when the app has not been granted permissions to write files
     NativePUUsed,  //occurs when the native PU is being used and cancels the app's functionality
-    TimeMismatch     //occurs when the server time is not matching server time
+    TimeMismatch,    //occurs when the server time is not matching server time
+    NoShow,          //Popup is not shown and no error is shown either
+    OfferExpired,    //Occurs when the offer of a popup has run out
+    PackageNotReady  //Occurs when the shop's packages are not loaded yet
 }

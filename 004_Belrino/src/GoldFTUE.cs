@@ -1,3 +1,4 @@
+using Belrino;
 using Belrino.Mahjong;
 using UnityEngine;
 

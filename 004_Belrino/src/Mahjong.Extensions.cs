@@ -59,6 +59,15 @@ namespace Belrino {
             list.LimitedFifoPush(sizeLimit, new[] {t});
         }
 
+        /// <summary>
+        /// Adds every entry of source; a key already present throws, as Dictionary.Add does.
+        /// </summary>
+        public static void AddAllKVPFrom<TKey, TValue>(this IDictionary<TKey, TValue> dict, IDictionary<TKey, TValue> source) {
+            foreach (var kvp in source) {
+                dict.Add(kvp.Key, kvp.Value);
+            }
+        }
+
         public static T TakeAndRemove<T>(this List<T> list, int index) {
             var item = list.ElementAt(index);
             list.RemoveAt(index);
@@ -203,7 +212,7 @@ namespace Belrino {
         }
 
         /// Clamps the value per component between min and max. "Mathf.Clamp2(value,min,max)"
-        public static Vector2 Clamp(Vector2 value, Vector2 min, Vector2 max)
+        public static Vector2 Clamp(this Vector2 value, Vector2 min, Vector2 max)
         {
             var clamped = Vector2.zero;
             for (var i = 0; i < 2; i++)

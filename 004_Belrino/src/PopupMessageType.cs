@@ -3,5 +3,5 @@ public enum PopupMessageType
     /// <summary>
     /// Error is 0, so an unset PopupMessageType reads as Error.
     /// </summary>
-    Error, Notice
+    Error, Notice, Info
 }

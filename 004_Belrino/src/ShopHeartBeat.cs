@@ -1,4 +1,5 @@
 using UnityEngine;
+using CommandLibrary;
 using UnityEngine.Assertions;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CommandLibrary;
 using System;
 
 public class ShopRay : MonoBehaviour

@@ -13,14 +13,30 @@ namespace Belrino.Extension
         /// </summary>
         static System.Random Rand = new System.Random();
 
-        public static bool IsNullOrEmpty_NewImplementation<T>(this ICollection<T> collection)
+        public static bool IsNullOrEmpty<T>(this ICollection<T> collection)
         {
-            return collection == null || collection.IsEmpty_NewImplementation();
+            return collection == null || collection.IsEmpty();
         }
 
-        public static bool IsEmpty_NewImplementation<T>(this ICollection<T> collection)
+        public static bool IsEmpty<T>(this ICollection<T> collection)
         {
             return collection.Count == 0;
+        }
+
+        public static bool IsNullOrEmpty(this string text)
+        {
+            return string.IsNullOrEmpty(text);
+        }
+
+        /// <summary>
+        /// Runs the action on every element, in order.
+        /// </summary>
+        public static void Foreach<T>(this IEnumerable<T> enumerable, Action<T> action)
+        {
+            foreach (var element in enumerable)
+            {
+                action(element);
+            }
         }
 
         /// <summary>
@@ -29,7 +45,7 @@ namespace Belrino.Extension
         /// </summary>
         public static T TakeRandom<T>(this IList<T> list, System.Random random)
         {
-            Assert.IsFalse(list.IsNullOrEmpty_NewImplementation(), "list.IsNullOrEmpty_NewImplementation()");
+            Assert.IsFalse(list.IsNullOrEmpty(), "list.IsNullOrEmpty()");
 
             T item = list.Random(random);
             list.Remove(item);
@@ -43,7 +59,7 @@ namespace Belrino.Extension
 
         public static T Random<T>(this IList<T> list, System.Random random)
         {
-            Assert.IsTrue(list != null, "list.IsNullOrEmpty_NewImplementation()");
+            Assert.IsTrue(list != null, "list.IsNullOrEmpty()");
             // The upper bound of Next is exclusive, giving an index from 0 to Count-1. An empty
             // list fails on the index.
             return list[random.Next(0, list.Count)];

@@ -387,8 +387,8 @@ namespace Belrino.Mahjong
                     {
                         if (response.FunctionError.Equals("Unhandled"))
                         {
-                            // timed out logged as a server error
-                            var identifier = results.ToJson().Contains("timed out") ? Logger.LogCode.ServerErrorLog : Logger.LogCode.AWSLambdaUnhandledError;
+                            // a time-out is logged under its own code
+                            var identifier = results.ToJson().Contains("timed out") ? Logger.LogCode.AWSTimedOutError : Logger.LogCode.AWSLambdaUnhandledError;
                             Logger.Log(identifier, "Error in function " + function, results.ToJson());
                         }
                         else

@@ -1,3 +1,4 @@
+using CommandLibrary;
 using UnityEngine;
 
 namespace Belrino.Mahjong

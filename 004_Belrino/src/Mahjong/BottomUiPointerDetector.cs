@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Assertions.Comparers;
 
-using UI;
 
 namespace Belrino.Mahjong {
 	public class BottomUiPointerDetector : BaseUiPointerDetector {

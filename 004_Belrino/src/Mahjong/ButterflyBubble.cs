@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Belrino.Networking.Models;
 
 namespace Belrino.Mahjong {
 	/// <summary>

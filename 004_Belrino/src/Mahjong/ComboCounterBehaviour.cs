@@ -308,7 +308,8 @@ namespace Belrino.Mahjong
 			}
 			else if (comboFactor == sizeLimits[sizeLimits.Length - 1])
 			{
-				StopCoroutine(shakeRoutine);
+				if (shakeRoutine != null)
+					StopCoroutine(shakeRoutine);
 				shakeRoutine = StartCoroutine(Shake(0.015f));
 			}
 		}

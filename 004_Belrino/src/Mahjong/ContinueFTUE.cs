@@ -29,11 +29,11 @@ namespace Belrino.Mahjong
         private string continueText {
             get {
                 switch(ftueData.type) {
-                    case SharedCoreLibrary.SpecialType.Shuffle:
+                    case SpecialType.Shuffle:
                         return ScriptLocalization.Get("ftue_continue_shuffle");
-                    case SharedCoreLibrary.SpecialType.Bomb:
+                    case SpecialType.Bomb:
                         return ScriptLocalization.Get("ftue_continue_bomb");
-                    case SharedCoreLibrary.SpecialType.Time:
+                    case SpecialType.Time:
                         return ScriptLocalization.Get("ftue_continue_time");
                     default:
                         return "";

@@ -1,10 +1,6 @@
 using System.Reflection;
 
-using Belrino.Framework.AWS;
-using Belrino.Framework.AWS.CognitoLambda;
-using Belrino.Framework.AWS.CognitoLambda.SimpleNotificationService;
 using Belrino.Mahjong.AnalyticsDataDispatching;
-using Belrino.Mahjong.EditorGameParameters;
 
 using UnityEngine;
 using UnityEngine.Assertions;

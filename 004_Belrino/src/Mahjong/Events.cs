@@ -494,7 +494,9 @@ namespace Belrino.Mahjong
 		Challange1,
 		Challange2,
 		Challange3,
-        SimpleBox
+        SimpleBox,
+		BarnOfDreams,
+		DailyComeback
 	}
 
 	public enum RewardedAdLaodingState
@@ -737,7 +739,8 @@ namespace Belrino.Mahjong
 		Lose,
 		AbortNoMoves,
 		Win,
-		None
+		None,
+		Quit
 	}
 
 	public enum FTUEType

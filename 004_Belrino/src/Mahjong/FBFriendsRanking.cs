@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AWSCognitoLambda;
 using CommandLibrary;
 using I2.Loc;
 using LitJson;

@@ -33,9 +33,9 @@ namespace Belrino.Mahjong {
 				if (ftueDict == null) {
 					Init();
 				}
-				return powerUpTimeFTUEIndex;
+				return profileFTUEIndex;
 			}
-			private set { powerUpTimeFTUEIndex = value; }
+			private set { profileFTUEIndex = value; }
 		}
 
 		/// <summary>
@@ -107,6 +107,10 @@ namespace Belrino.Mahjong {
 
 				if (type == typeof(PowerUpTimeFTUE)) {
 					PowerUpTimeFTUEIndex = tuple.wLIndex;
+				}
+
+				if (type == typeof(ProfileFTUE)) {
+					ProfileFTUEIndex = tuple.wLIndex;
 				}
 
 				if (type == typeof(HighlightBoostFTUE)) {

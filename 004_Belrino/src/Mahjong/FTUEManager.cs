@@ -28,6 +28,8 @@ namespace Belrino.Mahjong
 		[SerializeField]
 		Text gameBlocker;
 
+		public Text GameBlocker { get { return gameBlocker; } }
+
 		public SpriteRenderer FtueRenderHighlightPrefab { get { return ftueRenderHighlightPrefab; } }
 
 		[SerializeField]

@@ -1,4 +1,3 @@
-using Belrino.Utils;
 using UnityEngine;
 
 namespace Belrino.Mahjong

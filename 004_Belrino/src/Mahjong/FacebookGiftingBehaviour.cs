@@ -157,7 +157,7 @@ namespace Belrino.Mahjong
 
         private void GiftingErrorCallback(ErrorType errorType)
         {
-            if (errorType != ErrorType.NoError)
+            if (errorType != ErrorType.None)
             {
                 PopupManager.ShowErrorPU(errorType);
             }

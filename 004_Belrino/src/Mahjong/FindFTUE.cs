@@ -37,7 +37,7 @@ namespace Belrino.Mahjong
 			{
 				case 0:
 					// Any bundle type other than LevelStar gets the souvenir text.
-					string tag = ftueData.type == React.BundleAsset.BundleType.LevelStar ? StarTag : SouvenierTag;
+					string tag = ftueData.type == FindFTUEData.FindType.Star ? StarTag : SouvenierTag;
 					FTUEPUData welcomePuData = new FTUEPUData
 					{
 						anchor = transform,

@@ -8,7 +8,7 @@ namespace Belrino.Mahjong
     {
         private static AudioController AudioController { get { return AudioController.Instance; } }
 
-        public float GlobaleVolumeModifier { get; set; }
+        public float GlobaleVolumeModifier { get; set; } = 1;
 
         private ParticleSystem FireworkParticleSystem
         {

@@ -1,4 +1,3 @@
-using Mahjong.FTUE;
 using UnityEngine;
 
 namespace Belrino.Mahjong

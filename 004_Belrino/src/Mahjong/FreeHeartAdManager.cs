@@ -2,7 +2,6 @@ using System;
 
 namespace Belrino.Mahjong
 {
-    using AdsSkipping;
     using I2.Loc;
     using TMPro;
     using UnityEngine;

@@ -273,7 +273,7 @@ namespace Belrino.Mahjong
         {
             Assert.IsTrue(result != null, "result != null");
             // A missing key means no replacement file this time, and the cached data stays in use.
-            if (result[lambdaTag] == null) return;
+            if (!result.ContainsKey(lambdaTag) || result[lambdaTag] == null) return;
 
             var link = new S3LinkObject(result[lambdaTag].ToString());
 
@@ -309,7 +309,7 @@ namespace Belrino.Mahjong
 
             // A missing key passes null, which leaves BaseConfiguration to decide whether the old
             // content is kept.
-            configuration.UpdateContent(result[key] != null ? result[key].ToJson() : null);
+            configuration.UpdateContent(result.ContainsKey(key) && result[key] != null ? result[key].ToJson() : null);
         }
 
         private void HandleValidatableData(ValidatableData validatableData)

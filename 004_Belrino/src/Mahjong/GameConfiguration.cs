@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 using Belrino.Extension;
-using Belrino.Milestone;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Random = UnityEngine.Random;
@@ -35,7 +34,7 @@ namespace Belrino.Mahjong
             
             public LevelRetryInformation GetLevelRetryInformation(LevelData level)
             {
-                if (levelRetryInformation.IsNullOrEmpty_NewImplementation())
+                if (levelRetryInformation.IsNullOrEmpty())
                 {
                     return new LevelRetryInformation();
                 }

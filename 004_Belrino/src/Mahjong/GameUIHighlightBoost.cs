@@ -3,7 +3,6 @@ using UnityEngine.Assertions;
 using Opencoding.Commandline;
 using UnityEngine.UI;
 using TMPro;
-using MH.Services;
 
 namespace Belrino.Mahjong
 {

@@ -154,7 +154,7 @@ namespace Belrino.Mahjong
             {
                 UserData.Consumables.UpdateVirtualGoods(gift.goods, false);
                 UserData.Progress.UpdateVirtualGoods(gift.goods);
-                if (effectData.trackingType != TrackingType.No_TrackingType)
+                if (effectData.trackingType != GoodAquiredTracking.Silent)
                 {
                     // Holds the currency animation whenever gold was granted, without clearing a
                     // hold set elsewhere.

@@ -8,7 +8,7 @@ namespace Belrino.Mahjong
     public class GoogleBackButtonManager : MonoBehaviour
     {
         /// <summary>
-        /// Listener types are tried in this array order, and the first one that answers Used
+        /// Listener types are tried in this array order, and the first one that answers Claimed
         /// handles the press.
         /// </summary>
         [SerializeField, Header("Order determines priority: Top to Bottom")]
@@ -50,7 +50,7 @@ namespace Belrino.Mahjong
                 foreach (var listener in listeners)
                 {
                     if (listenerDict[listener] != null &&
-                        listenerDict[listener].OnGoogleBackButtonPressed() == BackButtonPressedResponse.Used)
+                        listenerDict[listener].OnGoogleBackButtonPressed() == GoogleBackButtonState.Claimed)
                     {
                         DataFramework.Instance.AnalyticsDataDispatcher.FireUITouched(new AnalyticsUserInputData
                         {

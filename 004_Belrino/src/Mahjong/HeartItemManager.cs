@@ -4,7 +4,6 @@ using Facebook.Unity;
 using I2.Loc;
 using UnityEngine;
 using Belrino.Extension;
-using Logic;
 using UnityEngine.Assertions;
 using Product = UnityEngine.Purchasing.Product;
 
@@ -119,7 +118,7 @@ namespace Belrino.Mahjong
 						// Any result other than Success or InsufficentQuantity is silently
 						// ignored.
 						var result = VGHandler.BuyProduct(GetHeartRefillProduct(), GoodAquiredTracking.Silent);
-						if (result == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Success)
+						if (result == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Successful)
 						{
 							UserData.Consumables.RefillHearts();
 						}
@@ -227,7 +226,7 @@ namespace Belrino.Mahjong
 										() =>
 										{
 											VirtualGoodsHandler.ConsumeVirtualGoodResponseType result = VGHandler.BuyProduct(product, GoodAquiredTracking.Silent);
-											if (result == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Success)
+											if (result == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Successful)
 											{
 												UserData.Consumables.RefillHearts();
 											}

@@ -1,15 +1,14 @@
 using UnityEngine;
 using System;
 using Belrino.Extension;
-using GameConfiguration.UI.ShopPopup;
+using static Belrino.Mahjong.GameConfiguration.UI.ShopPopup;
 using UnityEngine.Purchasing;
 using System.Collections.Generic;
 using I2.Loc;
 
-using GameConfiguration;
-using Belrino.Storage;
+using static Belrino.Mahjong.GameConfiguration;
 
-using Product = GameConfiguration.UI.ShopPopup.Product;
+using Product = Belrino.Mahjong.GameConfiguration.UI.ShopPopup.Product;
 
 namespace Belrino.Mahjong
 {
@@ -45,7 +44,7 @@ namespace Belrino.Mahjong
 
         public Action OnFinished { get; set; }
 
-        private void HandlePurchaseSuccess(Product product, GameConfiguration.Product.Goods goods)
+        private void HandlePurchaseSuccess(UnityEngine.Purchasing.Product product, GameConfiguration.Product.Goods goods)
         {
             // A first purchase can change the store's layout (the non-payer pack and note), so
             // listeners are told to recompute height.
@@ -78,7 +77,7 @@ namespace Belrino.Mahjong
             });
         }
 
-        private void HandlePurchaseFail(Product product)
+        private void HandlePurchaseFail(UnityEngine.Purchasing.Product product)
         {
             var saleResultData = new SaleResultData
             {

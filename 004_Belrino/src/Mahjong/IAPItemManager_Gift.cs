@@ -1,17 +1,14 @@
 using UnityEngine;
 using System;
 using Belrino.Extension;
-using GameConfiguration.UI.ShopPopup;
+using static Belrino.Mahjong.GameConfiguration.UI.ShopPopup;
 using UnityEngine.Purchasing;
 using System.Collections.Generic;
 using I2.Loc;
 
-using GameConfiguration;
-using Belrino.Storage;
+using static Belrino.Mahjong.GameConfiguration;
 
-using Product = GameConfiguration.UI.ShopPopup.Product;
-using GameEvent;
-using Hints;
+using Product = Belrino.Mahjong.GameConfiguration.UI.ShopPopup.Product;
 
 namespace Belrino.Mahjong
 {

@@ -1,4 +1,5 @@
 using System;
+using CommandLibrary;
 using I2.Loc;
 using TMPro;
 using UnityEngine;

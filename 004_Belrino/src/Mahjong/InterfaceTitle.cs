@@ -417,7 +417,7 @@ namespace Belrino.Mahjong
 			float dif = 1f - CanvasScalerInitializer.ScaleFactor;
 			if (dif > 0)
 			{
-				safeSpaceAdjuster.offsetMin = new Vector2((transform as RectTransform).offsetMin.x, 44f);
+				safeSpaceAdjuster.offsetMin = new Vector2(safeSpaceAdjuster.offsetMin.x, 44f);
 			}
 		}
 

@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Belrino.Mahjong.Gameplay;
-using Belrino.Mahjong.Gameplay.Pusher;
 using UnityEngine;
 
 namespace Belrino.Mahjong {
@@ -541,7 +539,7 @@ namespace Belrino.Mahjong {
 				// NoConfig.
 				if (diff <= 7)
 				{
-					return HasRankingInformation ? LeaderboardState.FinishedRankingVisible : LeaderboardState.FinishedWithScore;
+					return LeaderboardState.FinishedWithScore;
 				}
 			} 
 

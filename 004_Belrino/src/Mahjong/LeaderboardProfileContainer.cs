@@ -142,7 +142,7 @@ namespace Belrino.Mahjong
                 bgRenderer.sprite = ownBg;
                 starBgRenderer.sprite = ownStarBg;
                 scoreText.fontSharedMaterial = ownTmpMat;
-                profileName.fontSharedMaterial = ownTmpMat;
+                this.profileName.fontSharedMaterial = ownTmpMat;
                 rankText.fontSharedMaterial = ownTmpMat;
             }
         }

@@ -1,6 +1,5 @@
 using CommandLibrary;
 using Spine.Unity;
-using UI;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

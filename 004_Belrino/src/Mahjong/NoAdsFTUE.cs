@@ -1,6 +1,4 @@
-using Mahjong.FTUE;
 using UnityEngine.UI;
-using utils;
 
 namespace Belrino.Mahjong
 {

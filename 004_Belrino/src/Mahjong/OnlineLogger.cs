@@ -92,13 +92,13 @@ namespace Belrino.Mahjong
             // If both "message" and "exception.message" are present, the exception message wins
             // because it is read second.
             var jsonDataText = string.Empty;
-            if (log["message"] != null)
+            if (log.ContainsKey("message") && log["message"] != null)
             {
                 jsonDataText =
                 log["message"].ToJson();
             }
 
-            if (log["exception"] != null && log["exception"]["message"] != null)
+            if (log.ContainsKey("exception") && log["exception"] != null && log["exception"]["message"] != null)
             {
                 jsonDataText =
                 log["exception"]["message"].ToJson();

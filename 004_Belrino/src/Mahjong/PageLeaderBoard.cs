@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belrino.Extension;
-using Belrino.UI.Animation;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Assertions;

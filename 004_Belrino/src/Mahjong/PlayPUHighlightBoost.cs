@@ -3,7 +3,6 @@ using UnityEngine;
 namespace Belrino.Mahjong
 {
     using Belrino.Mahjong.AnalyticsDataDispatching;
-    using Belrino.Mahjong.AnalyticsDataDispatching.AnalyticsData;
 
     /// <summary>
     /// alias PlayPUMoreMatches (?); handling of heavily coupled boost selecting both from main store and the playPU; note: tilehilighting is no turnbased boost (thus: 'more matches')

@@ -90,7 +90,7 @@ namespace Belrino.Mahjong
 					GoodAquiredTracking.Silent, false);
 
 				// Any other response leaves the hearts and the shop untouched.
-				if (response == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Success)
+				if (response == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Successful)
 				{
 					UserData.Consumables.RefillHearts();
 				}

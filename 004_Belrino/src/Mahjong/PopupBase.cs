@@ -123,9 +123,9 @@ namespace Belrino.Mahjong
             PopupBase.Analytics.FirePopupViewed(trackingData, AnalyticsDataDispatching.AnalyticsFireMode.GeneralCache);
         }
 
-        public virtual void ClosePU(bool closeLevel)
+        public virtual void ClosePU(bool playSound = true)
         {
-            PopupManager.ClosePU(closeLevel);
+            PopupManager.ClosePU(playSound);
         }
 
         public virtual void SetButtonsInteractable(bool interactable)

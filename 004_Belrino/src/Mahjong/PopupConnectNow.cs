@@ -4,7 +4,6 @@ using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Belrino.Mahjong.LoadingManagement;
 namespace Belrino.Mahjong
 {
     public class PopupConnectNow : PopupBase

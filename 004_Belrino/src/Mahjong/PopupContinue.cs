@@ -1,6 +1,5 @@
 namespace Belrino.Mahjong
 {
-    using System.MissingExtensions;
     using Belrino.Extension;
     using Belrino.Mahjong.AnalyticsDataDispatching;
     using TMPro;
@@ -365,7 +364,7 @@ namespace Belrino.Mahjong
         {
             if(TryConsumePowerUp())
             {
-                Analytics.FireContinueShown(analyticsData, AnalyticsFireMode.Instant);
+                Analytics.FireContinueUsed(analyticsData, AnalyticsFireMode.Instant);
                 Analytics.FirePowerUpUsed(new AnalyticsPowerUpData() { PowerUpType = currentPowerUp.Type.ToString(), UsedAsContinue = true }, AnalyticsFireMode.Instant);
                 currentPowerUp.UsePowerUp();
                 currentPowerUp.ContinueUseCount++;
@@ -385,7 +384,7 @@ namespace Belrino.Mahjong
             {
                 this.data.gameController.OnContinueAccepted(this.currentPowerUp.Type);
                 this.currentPowerUp.ContinueUseCount++;
-                Analytics.FireContinueShown(analyticsData, AnalyticsFireMode.Instant);
+                Analytics.FireContinueUsed(analyticsData, AnalyticsFireMode.Instant);
                 this.ClosePU(false);
             }
             else

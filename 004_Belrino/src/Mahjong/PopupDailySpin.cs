@@ -3,7 +3,6 @@ namespace Belrino.Mahjong
     using CommandLibrary;
     using System;
     using System.Collections.Generic;
-    using System.TimeMachine;
     using Belrino.Extension;
     using TMPro;
     using UnityEngine;
@@ -138,7 +137,7 @@ namespace Belrino.Mahjong
 
             Assert.IsTrue(winningIndices.Count > 0, "winningIndices.Count > 0");
 
-            int targetIndex = winningIndices.RandomElement();
+            int targetIndex = winningIndices.Random();
             // The wheel turns negatively in z, so slot i comes under the pointer after 360 - 45*i
             // degrees, e.g. index 2 gives 315.
             this.targetAngle = 360 - (targetIndex * 45);
@@ -159,7 +158,7 @@ namespace Belrino.Mahjong
 
         private void UpdateRewards()
         {
-            this.rewardHolder.gameObject.DestroyChildren();
+            this.rewardHolder.gameObject.ClearChildren();
 
             for (int i = 0; i < this.productIds.Count; ++i)
             {
@@ -228,7 +227,7 @@ namespace Belrino.Mahjong
             else if (product.goods.heart.duration.GetTimeSpan().TotalSeconds > 0.0f)
             {
                 reward.Duration = product.goods.heart.duration.GetTimeSpan();
-                reward.IconType = IconType.BoostHighlight;
+                reward.IconType = IconType.UnlimitedHearts;
             }
             else
             {

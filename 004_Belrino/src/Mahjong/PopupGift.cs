@@ -4,7 +4,6 @@ using System.Linq;
 using I2.Loc;
 using JetBrains.Annotations;
 using Belrino.Extension;
-using Belrino.FTUE;
 using Belrino.Mahjong.AnalyticsDataDispatching;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -156,7 +155,7 @@ public class PopupGift : PopupBase
 
 		if (winPU != null)
 		{
-			if (!grantedCollectables.IsEmpty_NewImplementation())
+			if (!grantedCollectables.IsEmpty())
 			{
 				UserData.UploadCollectablesSpecific(winPU.level.WorldLevelIndex.worldIndex,
 					grantedCollectables.ToArray());

@@ -45,7 +45,7 @@ namespace Belrino.Mahjong
 
             // Clears the icon from an earlier result before a new one may be placed under the
             // anchor.
-            goodsIconAnchor.gameObject.DestroyChildren();
+            goodsIconAnchor.gameObject.ClearChildren();
 
             data = (SaleResultData)newData;
 

@@ -378,7 +378,7 @@ namespace Belrino.Mahjong
         private void HandleSocialLogin()
         {
             ThirdPartyLoginTypes socialType = UserDataBehaviour.GetSocialPlatformType();
-            if(socialType == ThirdPartyLoginTypes.none)
+            if(socialType == ThirdPartyLoginTypes.None)
             {
                 return;
             }

@@ -73,7 +73,7 @@ namespace Belrino.Mahjong
 
             // Every failed check returns OfferExpired, including no network or an uninitialized
             // store.
-            var open = offersReady && !offerExpired && productExists && Application.internetReachability != NetworkReachability.NotReachable && IAPHandler.IsInitialized;
+            var open = offersReady && !offerExpired && productExists && Application.internetReachability != NetworkReachability.NotReachable && DataFramework.Instance.IAPHandler.IsInitialized;
             return open ? ErrorType.None : ErrorType.OfferExpired;
         }
 

@@ -1,4 +1,4 @@
-using GameConfiguration;
+using static Belrino.Mahjong.GameConfiguration;
 using I2.Loc;
 using Belrino.Extension;
 using System.Linq;

@@ -1,12 +1,11 @@
 namespace Belrino.Mahjong
 {
-	using Common.UI;
 	using Extension;
-	using GameConfiguration;
+	using JetBrains.Annotations;
+	using static Belrino.Mahjong.GameConfiguration;
 	using UnityEngine;
 	using UnityEngine.Assertions;
 	using UnityEngine.UI;
-	using Window;
 
 	[RequireComponent (typeof (Animator))]
 	public class PopupWin : PopupBase

@@ -12,8 +12,6 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
-using DataFrameworkProgressManager;
-using Belrino.Logging;
 
 namespace Belrino.Mahjong
 {

@@ -10,21 +10,6 @@ using TMPro;
 namespace Belrino.Mahjong
 {
 	/// <summary>
-	/// Flags: several states can hold at once; for example, Depleted together with
-	/// BlockedByCooldown.
-	/// </summary>
-	[Flags]
-	public enum PowerUpState
-	{
-		None = 0,
-		Locked = 1,
-		UsableInLevel = 2,
-		Depleted = 4,
-		BlockedByFTUE = 8,
-		BlockedByCooldown = 16
-	}
-
-	/// <summary>
 	/// Abstract base class for every Powerup. Contains logic everyone shares.
 	/// </summary>
 	public abstract class PowerUpBase : MonoBehaviour
@@ -202,7 +187,7 @@ namespace Belrino.Mahjong
 		{
 			var progressLevel = GameConfig.Worlds.GetAbsoluteLevelIndex(UserData.Progress.Max);
 			var powerUpIntroLevel = GetIntroductionLevel();
-			return progressLevel > powerUpIntroLevel;
+			return progressLevel > powerUpIntroLevel - 1;
 		}
 
 		public virtual void InitContinueMode()

@@ -1,4 +1,4 @@
-using GameConfiguration;
+using static Belrino.Mahjong.GameConfiguration;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

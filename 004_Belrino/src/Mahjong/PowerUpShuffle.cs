@@ -1,6 +1,5 @@
 using System;
 using Belrino.Mahjong.AnalyticsDataDispatching;
-using Belrino.SingletonData;
 using UnityEngine;
 using UnityEngine.Assertions;
 

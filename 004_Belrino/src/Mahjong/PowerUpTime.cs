@@ -2,7 +2,6 @@ using System;
 using I2.Loc;
 using TMPro;
 using Belrino.Mahjong.AnalyticsDataDispatching;
-using Belrino.SingletonData;
 using UnityEngine;
 using UnityEngine.Assertions;
 
@@ -64,7 +63,7 @@ namespace Belrino.Mahjong
             timeText.enabled = State.HasFlag(PowerUpState.UsableInLevel);
             // Seconds are converted to whole minutes with rounding: 90 s becomes 2, 150 s becomes
             // 2 (banker's rounding), and 20 s becomes 0.
-            timeText.text = Mathf.RoundToInt(DataFramework.Instance.GameConfig.GameConfiguration.goods.powerUpTime.powerUpSeconds / 60f) + " " + ScriptLocalization.Get("minute_short");
+            timeText.text = Mathf.RoundToInt((float)DataFramework.Instance.GameConfig.GameConfiguration.goods.powerUpTime.powerUpSeconds / 60f) + " " + ScriptLocalization.Get("minute_short");
         }
 
         /// <summary>
@@ -75,7 +74,7 @@ namespace Belrino.Mahjong
         {
             base.InitContinueMode();
 
-            timeText.text = Mathf.RoundToInt(DataFramework.Instance.GameConfig.GameConfiguration.goods.powerUpTime.powerUpSeconds / 60f) + " " + ScriptLocalization.Get("minute_short");
+            timeText.text = Mathf.RoundToInt((float)DataFramework.Instance.GameConfig.GameConfiguration.goods.powerUpTime.powerUpSeconds / 60f) + " " + ScriptLocalization.Get("minute_short");
         }
 
         public override void UsePowerUp()

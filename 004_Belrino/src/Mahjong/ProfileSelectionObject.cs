@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Belrino.Tinybird;
 using LitJson;
 using TMPro;
 using UnityEngine;
@@ -261,7 +260,7 @@ namespace Belrino.Mahjong
                     break;
             }
 
-            GameConfiguration.Product product = new Belrino.Tinybird.GameConfiguration.Product()
+            GameConfiguration.Product product = new GameConfiguration.Product()
             {
                 id = string.Format("{0}:{1}", data.ContentType, data.ContentValue),
                 price = new GameConfiguration.Product.Price()

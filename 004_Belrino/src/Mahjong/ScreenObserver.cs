@@ -23,12 +23,11 @@ namespace Belrino.Mahjong
 
         public bool IsMenuScreen()
         {
-            // Title is tested twice; menu screens are every screen other than Title, Loading,
-            // GameBoard and FacebookInvitation.
+            // Title is tested twice; menu screens are every screen other than Title, Loading and
+            // GameBoard.
             return this.Current != Screens.Title &&
                 this.Current != Screens.Loading && 
                 this.Current != Screens.GameBoard &&
-                this.Current != Screens.FacebookInvitation &&
                 this.Current != Screens.Title;
         }
 

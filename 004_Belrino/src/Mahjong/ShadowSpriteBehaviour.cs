@@ -56,6 +56,7 @@ namespace Belrino.Mahjong
 			localScale = transform.localScale;
 			defaultLocalScaleY = localScale.y;
 			materialProperties = new MaterialPropertyBlock();
+			color = spriteRenderer.color;
 
 			UIContext.WorldAssetsChanged += ThemeChanged;
 			ThemeChanged(this, EventArgs.Empty);
@@ -71,8 +72,7 @@ namespace Belrino.Mahjong
 
 		private void ThemeChanged(object sender, EventArgs e)
 		{
-			// The base alpha comes from the colour field, which begins as default (clear) until
-			// LateUpdate writes it.
+			// The base alpha is the renderer's colour taken in Start.
 			defaultColorAlpha = color.a;
 			GetComponent<SpriteRenderer>().color = color;
 		}

@@ -24,7 +24,7 @@ namespace Belrino.Mahjong
 			Transform shuffleTransform)
 		{
 			Assert.IsTrue(gameController != null, "gameController != null");
-			Assert.IsFalse(tilesToShuffle.IsNullOrEmpty_NewImplementation(), "tilesToShuffle.IsNullOrEmpty_NewImplementation()");
+			Assert.IsFalse(tilesToShuffle.IsNullOrEmpty(), "tilesToShuffle.IsNullOrEmpty()");
 			Assert.IsTrue(shuffleTransform != null, "shuffleTransform != null");
 
 			this.gameController = gameController;

@@ -1,5 +1,4 @@
 using Belrino.Extension;
-using Belrino.Utility;
 using UnityEngine;
 using UnityEngine.Assertions;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Belrino.Analytics;
 using I2.Loc;
 using UnityEngine.UI;
 namespace Belrino.Mahjong

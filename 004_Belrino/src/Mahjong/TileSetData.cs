@@ -219,7 +219,7 @@ namespace Belrino.Mahjong
 	        // Cast to int assumes the enum's underlying type is int.
 	        var allEnumValues = Enum.GetValues(enumType).Cast<int>().ToList();
 
-            Assert.IsFalse(spriteDefinitions.IsNullOrEmpty_NewImplementation(), "spriteDefinitions.IsNullOrEmpty_NewImplementation()");
+            Assert.IsFalse(spriteDefinitions.IsNullOrEmpty(), "spriteDefinitions.IsNullOrEmpty()");
             Assert.IsTrue(spriteDefinitions.Count == allEnumValues.Count);
 
 	        // Lookups run only for their asserts; the sprites are dropped.

@@ -3,13 +3,13 @@ using System.Linq;
 using CommandLibrary;
 using Opencoding.CommandHandlerSystem;
 
+using Belrino.Mahjong.AnalyticsDataDispatching;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 using TMPro;
 
-using Belrino.Networking.Models;
 
 namespace Belrino.Mahjong {
 	public class TileSetItem : MonoBehaviour {

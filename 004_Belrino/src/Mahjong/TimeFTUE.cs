@@ -49,6 +49,7 @@ namespace Belrino.Mahjong
 
                     break;
                 case 1:
+                    EndPulsing(ftueData.timeGoal);
                     SaveAsPlayed();
                     // Saved before the animation, so the tutorial counts as played even if the
                     // closing is cut short.

@@ -4,13 +4,12 @@ namespace Belrino.Mahjong
 	using System.Collections.Generic;
 	using System.Linq;
 	using Extension;
-	using GameConfiguration;
-	using Logging;
+	using JetBrains.Annotations;
+	using static Belrino.Mahjong.GameConfiguration;
 	using UnityEngine;
 	using UnityEngine.Assertions;
 	using UnityEngine.UI;
-	using Window;
-	using Logger = Logging.Logger;
+	using Logger = Belrino.Logger;
 
 	public class TimedOffersButtonHelper : MonoBehaviour
 	{

@@ -95,7 +95,7 @@ namespace Belrino.Mahjong
 
 			loadingBundleSucceed = true;
 			DataFramework.Instance.ButtonBlockManager.BlockButtons(
-				tag: ButtonTag.None);
+				exclude: ButtonTag.None);
 
 			var queue = new CommandQueue();
 
@@ -176,7 +176,7 @@ namespace Belrino.Mahjong
 
 			// Disable raycasters again
 			DataFramework.Instance.ButtonBlockManager.BlockButtons(
-				tag: ButtonTag.None);
+				exclude: ButtonTag.None);
 
 			yield return downloadAllowed.Value;
 		}

@@ -1,5 +1,4 @@
 using System;
-using SphereData;
 using UnityEngine;
 using UnityEngine.UI;
 using Assert = UnityEngine.Assertions.Assert;

@@ -101,7 +101,7 @@ namespace Belrino.Mahjong
 			var midPosition = new Vector3(transform.position.x,
 				targetPosition.y, targetPosition.z);
 
-			return Commands.MoveAlongBezier(transform, midPosition,
+			yield return Commands.MoveAlongBezier(transform, midPosition,
 				midPosition, targetPosition, FlyDuration, Ease.InSin());
 		}
 
@@ -134,7 +134,7 @@ namespace Belrino.Mahjong
 			// along it, pushed sideways.
 			var midPosition = pos + FlyDuration * delta + firstTwoPoints * perpendicular;
 
-			return Commands.MoveAlongBezier(transform,
+			yield return Commands.MoveAlongBezier(transform,
 				pos + firstTwoPoints * perpendicular, midPosition,
 				targetPosition, FlyDuration, Ease.InSin());
 		}

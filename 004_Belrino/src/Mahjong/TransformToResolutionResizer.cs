@@ -23,7 +23,7 @@ namespace Belrino.Mahjong
 			var xScale = transform.localScale.x;
 			var yScale = transform.localScale.y;
 
-			var screenWidth = ResolutionHelper.GetScreenWidth(yScale);
+			var screenWidth = ResolutionHelper.GetScreenWidth();
 			var scaleFactor = screenWidth / ResolutionHelper.BaseWidth;
 
 			transform.localScale = new Vector3(xScale * scaleFactor, yScale,

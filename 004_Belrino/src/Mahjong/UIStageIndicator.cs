@@ -28,7 +28,7 @@ namespace Belrino.Mahjong
 
         public void SetStageCount(int stageCount)
         {
-            Assert.IsTrue(stageCount >= 0 && stageCount <= stages.Count, "stageCount >= 0 && stageCount <= stages.Count");
+            Assert.IsTrue(stageCount > 0 && stageCount <= stages.Count, "stageCount > 0 && stageCount <= stages.Count");
             this.stageCount = stageCount;
 
             for (int n = 0; n < stages.Count; ++n)
@@ -58,7 +58,7 @@ namespace Belrino.Mahjong
                 indicators[GetIndex(currentStage)].SetActive(false);
             }
 
-            Assert.IsTrue(newStage >= 0 && newStage <= stages.Count, "newStage >= 0 && newStage <= stages.Count");
+            Assert.IsTrue(newStage >= 0 && newStage < stageCount, "newStage >= 0 && newStage < stageCount");
             indicators[GetIndex(newStage)].SetActive(true);
 
             currentStage = newStage;

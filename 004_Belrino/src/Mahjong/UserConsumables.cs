@@ -85,6 +85,17 @@ namespace Belrino.Mahjong
             freeHeartCooldownTimer.Init(GameConfig);
         }
 
+        /// <summary>
+        /// Keeps the timers' stored values current when focus is lost, so a restart replays the
+        /// time away from that moment.
+        /// </summary>
+        public void AddFocusEvent()
+        {
+            unlimitedHeartsTimer.AddFocusEvent(GameConfig);
+            heartTimer.AddFocusEvent(GameConfig);
+            freeHeartCooldownTimer.AddFocusEvent(GameConfig);
+        }
+
         /// Number of hearts: [0, MaxHearts], Use AddHeartGift or other methods to change value
         public int Hearts
         {

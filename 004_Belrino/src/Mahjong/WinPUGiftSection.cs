@@ -17,9 +17,7 @@ using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
 using Belrino.Extension;
-using DataFrameworkProgressManager;
-using static DataFrameworkProgressManager.UserProgress;
-using Belrino.Mahjong.Shop;
+using static Belrino.Mahjong.UserProgress;
 
 namespace Belrino.Mahjong
 {
@@ -131,7 +129,7 @@ namespace Belrino.Mahjong
 			// Paid boxes start after the free one: with one box opened, OpenedCount - 1 = 0 picks
 			// the first extra-gift product.
 			VirtualGoodsHandler.ConsumeVirtualGoodResponseType result = VGHandler.BuyProduct(GetBuyGiftProduct(OpenedCount - 1), GoodAquiredTracking.Silent, false);
-			if (result == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Success) {
+			if (result == VirtualGoodsHandler.ConsumeVirtualGoodResponseType.Successful) {
 				TriggerGift(index);
 			} else {
 				giftBoxes[index].GoldButton.gameObject.SetActive(true);
@@ -217,7 +215,7 @@ namespace Belrino.Mahjong
 
 		public void SyncCollectables(int worldIndex)
 		{
-			if (!grantedCollectables.IsEmpty_NewImplementation()) {
+			if (!grantedCollectables.IsEmpty()) {
 				UserData.UploadCollectablesSpecific(worldIndex, grantedCollectables.ToArray());
 			}
 		}
@@ -257,7 +255,7 @@ namespace Belrino.Mahjong
 
 				queue.Enqueue(Commands.Do(() =>
 				{
-					AudioController.Instance.PlayAudio(SoundEffectType.GiftFallDown, 1 + 0.1f * index, false, 0.6f);
+					AudioController.Instance.PlayAudio(SoundEffectType.GiftFallDown, 1 + 0.1f * index, 0, 0.6f);
 				}));
 
 				queue.Enqueue(Commands.WaitForSeconds(0.2f));

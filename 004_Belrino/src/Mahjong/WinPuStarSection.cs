@@ -1,5 +1,4 @@
 using System;
-using DataFrameworkProgressManager;
 using Belrino.Mahjong.AnalyticsDataDispatching;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -32,8 +32,12 @@ namespace Belrino.Mahjong
                 case 0:                                
                     CreateClickArea(ftueData.worldButton, new Vector2(0, 18f), new Vector2(365, 370f), new Vector2(2, 2f));
 
-                    // The arrow is only created once the popup reports it has finished.
-                    System.Action onFinished = () => CreateArrow(new BaseFTUEElementData() { anchor = ftueData.worldButton.transform, anchorPos = FTUEAnchorPos.LowerLeft });
+                    // The block lifts and the arrow is created once the popup reports it has finished.
+                    System.Action onFinished = () =>
+                    {
+                        Manager.BlockEverything = false;
+                        CreateArrow(new BaseFTUEElementData() { anchor = ftueData.worldButton.transform, anchorPos = FTUEAnchorPos.LowerLeft });
+                    };
 
                     CreatePU(new FTUEPUData() { anchor = transform, offset = new Vector3() { y = -289f }, text = I2.Loc.ScriptLocalization.Get("ftue_newWorld_1"), characterIndex = 0 }, onFinished);
                     break;

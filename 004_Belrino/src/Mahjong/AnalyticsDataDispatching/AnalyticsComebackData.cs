@@ -10,9 +10,6 @@ namespace Belrino.Mahjong.AnalyticsDataDispatching
 
         public bool? WatchedAd { get { return this.GetValueOrDefault<bool?>("watchedAd"); } set { this.DataDict["watchedAd"] = new AnalyticsDataEntry<bool?>(value); } }
 
-		/// <summary>
-		/// Uses the same "watchedAd" key as WatchedAd, so setting either one overwrites the other.
-		/// </summary>
-		public bool? ReachedGift { get { return this.GetValueOrDefault<bool?>("watchedAd"); } set { this.DataDict["watchedAd"] = new AnalyticsDataEntry<bool?>(value); } }
+		public bool? ReachedGift { get { return this.GetValueOrDefault<bool?>("reachedGift"); } set { this.DataDict["reachedGift"] = new AnalyticsDataEntry<bool?>(value); } }
     }
 }

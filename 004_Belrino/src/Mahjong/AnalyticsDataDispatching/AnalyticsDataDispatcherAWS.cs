@@ -1,6 +1,5 @@
 using Amazon.MobileAnalytics.MobileAnalyticsManager;
 using Amazon.Runtime;
-using Mahjong.DataFramework.GameVersion;
 using UnityEngine;
 
 namespace Belrino.Mahjong.AnalyticsDataDispatching
@@ -129,10 +128,8 @@ namespace Belrino.Mahjong.AnalyticsDataDispatching
 
       Analytics.FTUEStepReached += OnFTUEStepReached;
 
-      // Both handlers are attached to TournamentStartedSeen, so one event produces both a
-      // "TournamentStarted" and a "TournamentEnded" record.
       Analytics.TournamentStartedSeen += OnTournamentStartedSeen;
-      Analytics.TournamentStartedSeen += OnTournamentEndedSeen;
+      Analytics.TournamentEndedSeen += OnTournamentEndedSeen;
 
       Analytics.HeartAsked += OnAskedHeart;
       Analytics.HeartSent += OnSendHeart;

@@ -11,7 +11,7 @@ namespace Belrino.Mahjong.AnalyticsDataDispatching
         /// reason and productId are stored even when goods is null, in which case no amounts are
         /// set.
         /// </summary>
-        public AnalyticsItemReceivedData(GameConfiguration.Product.Goods goods, string reason, string productId)
+        public AnalyticsItemReceivedData(GameConfiguration.Product.Goods goods, string reason, string productId = null)
         {
             this.Reason = reason;
             this.ProductId = productId;

@@ -1,4 +1,3 @@
-using Belrino.SingletonData;
 
 namespace Belrino.Mahjong.AnalyticsDataDispatching
 {

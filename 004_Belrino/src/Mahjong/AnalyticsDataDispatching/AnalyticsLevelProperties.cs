@@ -1,4 +1,3 @@
-using Belrino.SingletonData;
 
 namespace Belrino.Mahjong.AnalyticsDataDispatching
 {
@@ -20,13 +19,9 @@ namespace Belrino.Mahjong.AnalyticsDataDispatching
             set { DataDict["levelType"] = new AnalyticsDataEntry<string>(value); }
         }
 
-        /// <summary>
-        /// The getter reads the entry as int? while the setter stores a float?, so the type read
-        /// does not match the type written.
-        /// </summary>
         public float? ThreeStarScore
         {
-            get { return GetValueOrDefault<int?>("threeStarScore"); }
+            get { return GetValueOrDefault<float?>("threeStarScore"); }
             set { DataDict["threeStarScore"] = new AnalyticsDataEntry<float?>(value); }
         }
 

@@ -1,7 +1,3 @@
-using Belrino.Tracking;
-using Belrino.Toys;
-using OpenCodingPayloadEncoding;
-using TinyJSON;
 
 namespace Belrino.Mahjong.AnalyticsDataDispatching
 {

@@ -1,8 +1,3 @@
-using Belrino.Tracking;
-using Belrino.Toys;
-using OpenCodingPayloadEncoding;
-using TinyJSON;
-using Belrino.Abtesting;
 
 namespace Belrino.Mahjong.AnalyticsDataDispatching
 {

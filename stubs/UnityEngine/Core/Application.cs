@@ -1,0 +1,107 @@
+// Stand-in for UnityEngine.Application: paths, version, platform, reachability, OpenURL and the log event, set by the frame driver or a test.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public delegate void LowMemoryCallback();
+
+        public static event LogCallback logMessageReceived;
+        public static event LogCallback logMessageReceivedThreaded;
+        public static event LowMemoryCallback lowMemory;
+        public static event Action quitting;
+
+        /// <summary>The URLs the game asked to open, in order (a test reads them).</summary>
+        public static readonly List<string> OpenedURLs = new List<string>();
+
+        public static string version { get; set; } = "1.0";
+        public static string identifier { get; set; } = "com.example.belrino";
+        public static string productName { get; set; } = "Belrino";
+        public static string companyName { get; set; } = "Belrino";
+        public static string unityVersion { get { return "2018.4.0f1"; } }
+        /// <summary>Off the device the stand-in reports a Linux player unless the player or a test sets another.</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isFocused { get; internal set; } = true;
+        public static bool isMobilePlatform
+        {
+            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
+        }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+
+        public static string dataPath { get; internal set; } = "";
+        public static string streamingAssetsPath { get; internal set; } = "";
+        public static string persistentDataPath { get; internal set; } = "";
+        public static string temporaryCachePath { get; internal set; } = "";
+
+        /// <summary>True once the game called Quit; the player ends the run.</summary>
+        public static bool quitRequested { get; internal set; }
+
+        /// <summary>Back to the defaults (frame driver's Reset).</summary>
+        internal static void Reset(string dataFolder, string persistentData)
+        {
+            version = "1.0";
+            platform = RuntimePlatform.LinuxPlayer;
+            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            systemLanguage = SystemLanguage.English;
+            targetFrameRate = -1;
+            isFocused = true;
+            quitRequested = false;
+            OpenedURLs.Clear();
+            dataPath = dataFolder;
+            streamingAssetsPath = System.IO.Path.Combine(dataFolder, "StreamingAssets");
+            persistentDataPath = persistentData;
+            temporaryCachePath = System.IO.Path.Combine(persistentData, "Cache");
+        }
+
+        public static void Quit() { quitRequested = true; }
+        public static void Quit(int exitCode) { quitRequested = true; }
+
+        public static void OpenURL(string url) { OpenedURLs.Add(url); }
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            var h = logMessageReceived;
+            if (h != null) h(condition, stackTrace, type);
+            var threaded = logMessageReceivedThreaded;
+            if (threaded != null) threaded(condition, stackTrace, type);
+        }
+
+        internal static void RaiseLowMemory()
+        {
+            var h = lowMemory;
+            if (h != null) h();
+        }
+
+        internal static void RaiseQuitting()
+        {
+            var h = quitting;
+            if (h != null) h();
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+    }
+
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+    public enum SystemLanguage
+    {
+        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
+        Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
+        Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25,
+        Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33,
+        Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40,
+        ChineseTraditional = 41, Unknown = 42
+    }
+}

@@ -1,0 +1,306 @@
+// Stand-in for the Unity player itself: the frame driver that the console player and the tests call (world reset, frames, prefab / scene roots, taps).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine.StandIn
+{
+    /// <summary>Plays Unity's part: sets up a world, runs frames, builds prefab and scene roots from their root
+    /// component type, and delivers the device's events (taps, focus, pause, quit).</summary>
+    public static class Engine
+    {
+        const int MaxFillDepth = 8;
+
+        /// <summary>A fresh world: no objects, no scenes, no registered prefabs or scenes, Time at zero, Application
+        /// back to its defaults (version "1.0", LinuxPlayer, reachable by LAN) with its paths set, PlayerPrefs read from
+        /// persistentDataPath/PlayerPrefs.json, Resources read from dataFolder/Resources.</summary>
+        public static void Reset(string dataFolder, string persistentDataPath)
+        {
+            World.Reset();
+            SceneData.Reset();
+            Time.Reset();
+            AssetLoader.Reset(dataFolder);
+            Directory.CreateDirectory(persistentDataPath);
+            Application.Reset(dataFolder, persistentDataPath);
+            PlayerPrefs.Load(persistentDataPath);
+        }
+
+        /// <summary>One frame: queued scene loads, pending Starts, Update, Invokes and coroutines, LateUpdate,
+        /// end-of-frame coroutines, deferred destroys. Time moves by deltaTime (scaled by Time.timeScale).</summary>
+        public static void Step(float deltaTime = 1f / 30f)
+        {
+            Time.frameCount++;
+            Time.unscaledDeltaTime = deltaTime;
+            Time.unscaledTime += deltaTime;
+            Time.realtimeSinceStartup += deltaTime;
+            Time.deltaTime = deltaTime * Time.timeScale;
+            Time.time += Time.deltaTime;
+            World.Frame();
+        }
+
+        /// <summary>Registers the builder of a prefab: Resources.Load(path) builds it once, outside every scene.</summary>
+        public static void RegisterPrefab(string resourcesPath, Func<GameObject> build)
+        {
+            AssetLoader.prefabBuilders[resourcesPath] = build;
+        }
+
+        /// <summary>Registers the builder of a scene: SceneManager.LoadScene / LoadSceneAsync run it, and the objects
+        /// it creates belong to that scene.</summary>
+        public static void RegisterScene(string sceneName, Action build)
+        {
+            SceneData.Register(sceneName, build);
+        }
+
+        /// <summary>Loads the first scene now (Single): its objects get Awake / OnEnable before this returns.</summary>
+        public static void LoadScene(string sceneName)
+        {
+            SceneData.LoadNow(sceneName, LoadSceneMode.Single);
+        }
+
+        #region Roots
+
+        /// <summary>Builds an object holding the component and fills its null serialized references, as a prefab or
+        /// scene would have them: engine components -> a new child with that component; art (Sprite, Material ...)
+        /// -> a blank one; the game's components -> the one already in this root, else a new child filled the same
+        /// way; ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty array / list
+        /// of an abstract game component type -> one filled child per concrete subclass. It wakes once filled.</summary>
+        public static GameObject BuildRoot(Type rootComponent, string name = null)
+        {
+            GameObject go;
+            World.suspend++;
+            try
+            {
+                go = new GameObject(name ?? rootComponent.Name);
+                Component root = go.AddComponent(rootComponent);
+                Fill(root, go, 0);
+            }
+            finally
+            {
+                World.suspend--;
+            }
+            World.Sync(go);
+            return go;
+        }
+
+        static void Fill(object target, GameObject root, int depth)
+        {
+            var holder = target as Component;
+            foreach (var f in Cloner.SerializedFields(target.GetType()))
+            {
+                object value = f.GetValue(target);
+                Type t = f.FieldType;
+                if (typeof(Object).IsAssignableFrom(t))
+                {
+                    if ((Object)value) continue;
+                    Object filled = FillReference(t, f.Name, holder, root, depth);
+                    if ((object)filled != null) f.SetValue(target, filled);
+                }
+                else if (value != null && Cloner.IsSerializableClass(t) && depth < MaxFillDepth && t.Assembly != typeof(Object).Assembly)
+                {
+                    Fill(value, root, depth + 1);
+                }
+                else if (depth < MaxFillDepth && IsEmptyCollection(value))
+                {
+                    FillPolymorphic(target, f, holder, root, depth);
+                }
+            }
+        }
+
+        static bool IsEmptyCollection(object value)
+        {
+            var list = value as System.Collections.IList;
+            return list != null && list.Count == 0;
+        }
+
+        /// <summary>An empty array / list of an abstract game component type gets one filled child per concrete
+        /// subclass, as the scene holds one of each (e.g. the power-ups of the in-level bar).</summary>
+        static void FillPolymorphic(object target, System.Reflection.FieldInfo f, Component holder, GameObject root, int depth)
+        {
+            Type t = f.FieldType;
+            Type element = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (element == null || !element.IsAbstract || !typeof(Component).IsAssignableFrom(element) || element.Assembly == typeof(Object).Assembly) return;
+            var items = new List<Component>();
+            foreach (Type concrete in element.Assembly.GetTypes().Where(x => !x.IsAbstract && element.IsAssignableFrom(x) && !x.ContainsGenericParameters)
+                .OrderBy(x => x.Name, StringComparer.Ordinal))
+            {
+                Component c = root.GetComponentsInChildren(concrete, true).FirstOrDefault(x => x.GetType() == concrete);
+                if ((object)c == null)
+                {
+                    var child = new GameObject(concrete.Name);
+                    child.transform.SetParent((object)holder != null ? holder.transform : root.transform, false);
+                    c = child.AddComponent(concrete);
+                    Fill(c, root, depth + 1);
+                }
+                items.Add(c);
+            }
+            if (t.IsArray)
+            {
+                var array = Array.CreateInstance(element, items.Count);
+                for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                f.SetValue(target, array);
+            }
+            else
+            {
+                var list = (System.Collections.IList)f.GetValue(target);
+                foreach (var c in items) list.Add(c);
+            }
+        }
+
+        static Object FillReference(Type t, string fieldName, Component holder, GameObject root, int depth)
+        {
+            if (t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
+            if (typeof(ScriptableObject).IsAssignableFrom(t))
+            {
+                ScriptableObject asset = AssetLoader.FindScriptableObject(t);
+                if ((object)asset != null) return asset;
+                Type concrete = Concrete(t);
+                return concrete != null ? ScriptableObject.CreateInstance(concrete) : null;
+            }
+            if (AssetLoader.IsPlaceholderType(t)) return AssetLoader.Placeholder(t, fieldName);
+            bool engine = t.Assembly == typeof(Object).Assembly;
+            if (!engine && typeof(Component).IsAssignableFrom(t))
+            {
+                Component existing = root.GetComponentInChildren(t, true);
+                if ((object)existing != null) return existing;
+            }
+            if (depth >= MaxFillDepth) return null;
+            var child = new GameObject(fieldName);
+            child.transform.SetParent((object)holder != null ? holder.transform : root.transform, false);
+            if (t == typeof(GameObject)) return child;
+            if (typeof(Transform).IsAssignableFrom(t)) return child.transform;
+            if (!typeof(Component).IsAssignableFrom(t)) return null;
+            Type type = Concrete(t);
+            if (type == null)
+            {
+                Object.DestroyImmediate(child);
+                return null;
+            }
+            Component c = child.AddComponent(type);
+            if (!engine) Fill(c, root, depth + 1);
+            return c;
+        }
+
+        /// <summary>The type itself, or for an abstract one its first concrete subclass (by name) in the same assembly.</summary>
+        static Type Concrete(Type t)
+        {
+            if (!t.IsAbstract) return t;
+            return t.Assembly.GetTypes().Where(x => !x.IsAbstract && t.IsAssignableFrom(x) && !x.ContainsGenericParameters)
+                .OrderBy(x => x.Name, StringComparer.Ordinal).FirstOrDefault();
+        }
+
+        #endregion
+        #region Device
+
+        /// <summary>The device's touch on the active object of that name (or path "A/B"): pointer down / up / click to
+        /// its handlers (the nearest object up the hierarchy that has them, as Unity's event system does) and
+        /// OnMouseDown / OnMouseUp / OnMouseUpAsButton to its own components. False when no such active object.</summary>
+        public static bool Tap(string objectName)
+        {
+            GameObject target = FindTappable(objectName);
+            if ((object)target == null) return false;
+            var data = new PointerEventData(null) { pointerPress = target };
+            Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            foreach (var c in target._components.ToArray())
+            {
+                var mb = c as MonoBehaviour;
+                if ((object)mb == null || mb._destroyed || !mb.isActiveAndEnabled) continue;
+                World.Send(mb, "OnMouseDown");
+                World.Send(mb, "OnMouseUp");
+                World.Send(mb, "OnMouseUpAsButton");
+            }
+            return true;
+        }
+
+        static GameObject FindTappable(string objectName)
+        {
+            GameObject found = null;
+            bool foundHandles = false;
+            foreach (var go in World.objects)
+            {
+                if (go._destroyed || !go.activeInHierarchy || !NameMatches(go, objectName)) continue;
+                bool handles = go._components.Any(c => c is IEventSystemHandler || c is MonoBehaviour
+                    && (World.FindMessage(c.GetType(), "OnMouseDown", 0) != null || World.FindMessage(c.GetType(), "OnMouseUpAsButton", 0) != null));
+                if (handles || !foundHandles)
+                {
+                    found = go;
+                    foundHandles |= handles;
+                }
+            }
+            return found;
+        }
+
+        static bool NameMatches(GameObject go, string path)
+        {
+            string[] parts = path.Split('/');
+            Transform t = go.transform;
+            for (int i = parts.Length - 1; i >= 0; i--)
+            {
+                if ((object)t == null || t.name != parts[i]) return false;
+                t = t._parent;
+            }
+            return true;
+        }
+
+        static void Execute<T>(GameObject target, Action<T> send) where T : class, IEventSystemHandler
+        {
+            for (Transform t = target.transform; (object)t != null; t = t._parent)
+            {
+                var handlers = t._gameObject._components.OfType<T>()
+                    .Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled).ToArray();
+                if (handlers.Length == 0) continue;
+                foreach (var h in handlers)
+                {
+                    try
+                    {
+                        send(h);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+                return;
+            }
+        }
+
+        /// <summary>The application gains or loses focus: OnApplicationFocus(bool) to every active behaviour.</summary>
+        public static void Focus(bool hasFocus)
+        {
+            Application.isFocused = hasFocus;
+            World.Broadcast("OnApplicationFocus", hasFocus);
+        }
+
+        /// <summary>The application is paused or resumed: OnApplicationPause(bool) to every active behaviour.</summary>
+        public static void Pause(bool paused)
+        {
+            World.Broadcast("OnApplicationPause", paused);
+        }
+
+        /// <summary>The device reports low memory: Application.lowMemory.</summary>
+        public static void LowMemory()
+        {
+            Application.RaiseLowMemory();
+        }
+
+        /// <summary>The application quits: OnApplicationQuit to every active behaviour, then every object goes
+        /// (OnDisable / OnDestroy), then PlayerPrefs are saved.</summary>
+        public static void Quit()
+        {
+            World.Broadcast("OnApplicationQuit");
+            Application.RaiseQuitting();
+            foreach (var go in World.objects.ToArray())
+            {
+                if (!go._destroyed && (object)go.transform._parent == null) Object.DestroyImmediate(go);
+            }
+            PlayerPrefs.Save();
+        }
+
+        #endregion
+    }
+}

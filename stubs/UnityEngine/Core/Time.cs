@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.Time: frame time moved by the frame driver (UnityEngine.StandIn.Engine.Step).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; internal set; }
+        public static float deltaTime { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float realtimeSinceStartup { get; internal set; }
+        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+        public static int frameCount { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        internal static float levelLoadTime;
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+            frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f;
+        }
+    }
+}

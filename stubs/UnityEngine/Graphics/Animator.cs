@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine.Animator / AnimationClip: parameters and the played state kept; no state machine runs, so no transition ever happens.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal int _hash;
+        internal float _time;
+        public int shortNameHash { get { return _hash; } }
+        public float normalizedTime { get { return _time; } }
+        /// <summary>No clip is loaded: states last no time.</summary>
+        public float length { get { return 0f; } }
+    }
+
+    public struct AnimatorTransitionInfo
+    {
+        public bool anyState { get { return false; } }
+    }
+
+    public sealed class AnimationClip : Object { }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+        AnimatorStateInfo _state;
+
+        public float speed { get; set; } = 1f;
+        public bool isInitialized { get { return gameObject != null && gameObject.activeInHierarchy; } }
+
+        /// <summary>A stable hash of a name (FNV-1a), used for states and parameters alike.</summary>
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint hash = 2166136261;
+                foreach (char c in name ?? string.Empty) { hash ^= c; hash *= 16777619; }
+                return (int)hash;
+            }
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            _state = new AnimatorStateInfo { _hash = StringToHash(stateName), _time = normalizedTime };
+        }
+        public void Update(float deltaTime) { }
+        public bool IsInTransition(int layerIndex) { return false; }
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return _state; }
+
+        public void SetTrigger(string name) { _parameters[StringToHash(name)] = true; }
+        public void SetTrigger(int id) { _parameters[id] = true; }
+        public void SetBool(string name, bool value) { _parameters[StringToHash(name)] = value; }
+        public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
+        public int GetInteger(string name) { object v; return _parameters.TryGetValue(StringToHash(name), out v) ? (int)v : 0; }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Belrino.Mahjong;
+using Belrino.Mahjong.Sampling;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Belrino.Tests.Game
+{
+	/// <summary>
+	/// The boards and the tile set shipped in 004_Belrino/Data, read by the engine stand-in's
+	/// Resources loader as the game reads them.
+	/// </summary>
+	[Collection("Engine")]
+	public class LevelDataAssetTests
+	{
+		static string DataFolder()
+		{
+			var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
+			while (!Directory.Exists(Path.Combine(dir.FullName, "004_Belrino")))
+			{
+				dir = dir.Parent;
+			}
+			return Path.Combine(dir.FullName, "004_Belrino", "Data");
+		}
+
+		[Fact]
+		public void ShippedLevelsLoadAndCanBeWon()
+		{
+			var problems = new List<string>();
+			Application.LogCallback onLog = (message, stack, type) =>
+			{
+				if (type != LogType.Log) problems.Add(message);
+			};
+			Application.logMessageReceived += onLog;
+			try
+			{
+				Engine.Reset(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-leveldata"));
+				Resources.Load<TileSetData>("TileSets/TileSetData").CheckAsserts();
+				var levels = Resources.LoadAll<LevelData>("Levels");
+				Assert.Equal(new[] { 1, 2, 3 }, levels.Select(l => l.AbsoluteLevelNumber));
+
+				foreach (var level in levels)
+				{
+					level.CheckAsserts();
+					var model = new GameModel(level, 11, BoostTypes.None);
+					model.Begin();
+					var logic = new NotSoDumpSamplerLogic();
+					for (int move = 0; move < 50 && model.State == GameState.Ongoing; move++)
+					{
+						var select = logic.Select(model);
+						if (select.specialToTake != null)
+						{
+							model.SelectTile(select.specialToTake);
+							continue;
+						}
+						model.SelectTile(select.pairToTake.Item1);
+						model.SelectTile(select.pairToTake.Item2);
+					}
+					Assert.Equal(GameState.Won, model.State);
+				}
+			}
+			finally
+			{
+				Application.logMessageReceived -= onLog;
+			}
+			Assert.Empty(problems);
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Soomla.Traceback;
+using Soomla.Traceback.Integrations;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Belrino.Tests.Services
+{
+    public class SoomlaTracebackTests
+    {
+        /// <summary>The descriptor Soomla finds by reflection, through its private Instance.</summary>
+        private static NativeTracebackIntegration Descriptor(Type type)
+        {
+            var instance = type.GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static);
+            return (NativeTracebackIntegration)instance.GetValue(null);
+        }
+
+        [Theory]
+        [InlineData(typeof(UnityAdsTracebackIntegration), "unityads", "UnityAds", "3.2.5")]
+        [InlineData(typeof(AdColonyTracebackIntegration), "adcolony", "AdColony", "3.2.4")]
+        [InlineData(typeof(AdMobTracebackIntegration), "admob", "AdMob", "2.2.9")]
+        public void DescriptorNamesItsIntegration(Type type, string name, string displayName, string version)
+        {
+            var descriptor = Descriptor(type);
+
+            Assert.Same(descriptor, Descriptor(type));
+            Assert.Equal(name, descriptor.GetIntegrationName());
+            Assert.Equal(displayName, descriptor.GetIntegrationDisplayName());
+            Assert.Equal(version, descriptor.GetIntegrationVersion());
+            Assert.Equal(new[]
+            {
+                "Plugins/iOS/SoomlaTraceback/lib" + displayName + "TracebackIntegration.a",
+                "Plugins/Android/SoomlaTraceback/libs/" + displayName + "TracebackIntegration.jar",
+            }, descriptor.GetDependencies());
+            Assert.NotSame(descriptor.GetDependencies(), descriptor.GetDependencies());
+            Assert.Equal("", descriptor.GetiOSClassName());
+            Assert.Equal("", descriptor.GetAndroidClassName());
+        }
+
+        [Fact]
+        public void InitializeKeepsOneTracebackAcrossScenes()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "belrino-soomla-" + Guid.NewGuid());
+            Engine.Reset(folder, folder);
+
+            SoomlaTraceback.Initialize("appKey", "user");
+            SoomlaTraceback.Initialize("appKey", "user", true);
+
+            var instances = UnityEngine.Object.FindObjectsOfType<SoomlaTraceback>();
+            Assert.Single(instances);
+            Assert.Equal("DontDestroyOnLoad", instances[0].gameObject.scene.name);
+        }
+    }
+}
