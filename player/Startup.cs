@@ -40,11 +40,13 @@ namespace Player
         {
             Missing.Clear();
             Engine.Reset(dataFolder, saveFolder);
+            // The game is built for Android phones; the device stand-in plays one.
+            Application.platform = RuntimePlatform.Android;
             CacheConfiguration(dataFolder);
 
             Prefab("DataFramework", "Belrino.Mahjong.DataFramework");
             Prefab("FTUEManager", "Belrino.Mahjong.FTUEManager");
-            Scene(FirstScene, "Belrino.Mahjong.GameLoadingBehaviour");
+            Scene(FirstScene, "Belrino.Mahjong.AnalyticsNativeEventCatcher", "Belrino.Mahjong.GameLoadingBehaviour");
             Scene("MenuScene", "Belrino.Mahjong.InterfaceTitle");
             Scene("MahjongScene", "Belrino.Mahjong.GameController");
         }
@@ -64,7 +66,11 @@ namespace Player
             string json = File.ReadAllText(path);
             var data = LitJson.JsonMapper.ToObject(json);
             Application.version = (string)data["gameVersion"];
-            PlayerPrefs.SetString("GameConfiguration", json);
+            if (!PlayerPrefs.HasKey("GameConfiguration"))
+            {
+                PlayerPrefs.SetString("GameConfiguration", json);
+                PlayerPrefs.SetString("gameVersion", Application.version);
+            }
         }
 
         static void Prefab(string path, string rootType)
@@ -103,7 +109,7 @@ namespace Player
             object instance = framework.GetProperty("Instance").GetValue(null);
             object observer = instance == null ? null : framework.GetProperty("ScreenObserver").GetValue(instance);
             string screen = observer == null ? "none" : observer.GetType().GetProperty("Current").GetValue(observer).ToString();
-            object manager = popups == null ? null : popups.GetProperty("Instance").GetValue(null);
+            object manager = popups == null ? null : UnityEngine.Object.FindObjectOfType(popups);
             object names = manager == null ? null : popups.GetMethod("GetStackedPopupNames").Invoke(manager, null);
             return names == null ? screen : screen + " [" + names + "]";
         }

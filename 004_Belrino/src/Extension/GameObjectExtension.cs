@@ -29,6 +29,14 @@ namespace Belrino.Extension
         }
 
         /// <summary>
+        /// Object.Destroy called on the object itself: it goes at the end of the frame.
+        /// </summary>
+        public static void Destroy(this GameObject gameObject)
+        {
+            Object.Destroy(gameObject);
+        }
+
+        /// <summary>
         /// Destroys every child; like Object.Destroy, they go at the end of the frame.
         /// </summary>
         public static void ClearChildren(this GameObject gameObject)

@@ -66,12 +66,25 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { OpenedURLs.Add(url); }
 
+        [ThreadStatic] static bool raisingLog;
+
+        /// <summary>A message logged from inside a log handler reaches the console only, not the handlers again,
+        /// as in Unity (no re-entry).</summary>
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            var h = logMessageReceived;
-            if (h != null) h(condition, stackTrace, type);
-            var threaded = logMessageReceivedThreaded;
-            if (threaded != null) threaded(condition, stackTrace, type);
+            if (raisingLog) return;
+            raisingLog = true;
+            try
+            {
+                var h = logMessageReceived;
+                if (h != null) h(condition, stackTrace, type);
+                var threaded = logMessageReceivedThreaded;
+                if (threaded != null) threaded(condition, stackTrace, type);
+            }
+            finally
+            {
+                raisingLog = false;
+            }
         }
 
         internal static void RaiseLowMemory()

@@ -13,6 +13,11 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             Console.Out.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            if (type == LogType.Exception && !string.IsNullOrEmpty(stackTrace))
+            {
+                // As Unity's console, the place the exception came from.
+                Console.Out.WriteLine("  " + stackTrace.TrimStart().Split('\n')[0].Trim());
+            }
             Application.RaiseLog(text, stackTrace ?? "", type);
         }
 

@@ -67,7 +67,8 @@ namespace UnityEngine.StandIn
         /// scene would have them: engine components -> a new child with that component; art (Sprite, Material ...)
         /// -> a blank one; the game's components -> the one already in this root, else a new child filled the same
         /// way; ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty array / list
-        /// of an abstract game component type -> one filled child per concrete subclass. It wakes once filled.</summary>
+        /// of an abstract game component type -> one filled child per concrete subclass. The components that
+        /// RequireComponent adds are filled too. It wakes once filled.</summary>
         public static GameObject BuildRoot(Type rootComponent, string name = null)
         {
             GameObject go;
@@ -75,8 +76,8 @@ namespace UnityEngine.StandIn
             try
             {
                 go = new GameObject(name ?? rootComponent.Name);
-                Component root = go.AddComponent(rootComponent);
-                Fill(root, go, 0);
+                go.AddComponent(rootComponent);
+                FillObject(go, go, 0);
             }
             finally
             {
@@ -84,6 +85,15 @@ namespace UnityEngine.StandIn
             }
             World.Sync(go);
             return go;
+        }
+
+        /// <summary>Fills every game component of the object, the ones its RequireComponents added too.</summary>
+        static void FillObject(GameObject go, GameObject root, int depth)
+        {
+            foreach (var c in go._components.ToArray())
+            {
+                if (c.GetType().Assembly != typeof(Object).Assembly) Fill(c, root, depth);
+            }
         }
 
         static void Fill(object target, GameObject root, int depth)
@@ -133,7 +143,7 @@ namespace UnityEngine.StandIn
                     var child = new GameObject(concrete.Name);
                     child.transform.SetParent((object)holder != null ? holder.transform : root.transform, false);
                     c = child.AddComponent(concrete);
-                    Fill(c, root, depth + 1);
+                    FillObject(child, root, depth + 1);
                 }
                 items.Add(c);
             }
@@ -180,7 +190,7 @@ namespace UnityEngine.StandIn
                 return null;
             }
             Component c = child.AddComponent(type);
-            if (!engine) Fill(c, root, depth + 1);
+            FillObject(child, root, depth + 1);
             return c;
         }
 

@@ -15,26 +15,19 @@ namespace Belrino.Tests.Screens
     /// Popups opening, stacking, closing, the back button and error popups, through PopupManager.
     /// </summary>
     [Collection("Engine")]
-    public class PopupManagerTests : IDisposable
+    public class PopupManagerTests
     {
-        private readonly string saveFolder = Path.Combine(Path.GetTempPath(), "belrino-popups-" + Guid.NewGuid().ToString("N"));
         private readonly PopupManager manager;
 
         public PopupManagerTests()
         {
-            Player.Startup.Setup(DataFolder(), saveFolder);
+            Player.Startup.Setup(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-popups-" + Guid.NewGuid().ToString("N")));
             Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
             Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
             Engine.RegisterPrefab("Popups/YesNo", () => Engine.BuildRoot(typeof(PopupYesNo)));
             Engine.RegisterPrefab("Popups/Message", () => Engine.BuildRoot(typeof(PopupMessage)));
             manager = PopupManager.Instance;
             Engine.Step();
-        }
-
-        public void Dispose()
-        {
-            Engine.Quit();
-            Directory.Delete(saveFolder, true);
         }
 
         [Fact]
@@ -56,10 +49,7 @@ namespace Belrino.Tests.Screens
             Assert.Contains(ScriptLocalization.Get(PopupMessage.ErrorMessages[ErrorType.NoInternetConnection]),
                 message.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
 
-            Input.KeysDown.Add(KeyCode.Escape);
-            Engine.Step();
-            Input.KeysDown.Clear();
-
+            Assert.Equal(GoogleBackButtonState.Claimed, manager.OnGoogleBackButtonPressed());
             Assert.Equal("PopupYesNo", manager.GetStackedPopupNames());
             Assert.False(message.gameObject.activeSelf);
             yesNo.OnOption1();

@@ -1,14 +1,15 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Belrino.Mahjong.AnalyticsDataDispatching;
 using Soomla.Traceback;
 using Soomla.Traceback.Integrations;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Belrino.Tests.Services
 {
+    [Collection("Engine")]
     public class SoomlaTracebackTests
     {
         /// <summary>The descriptor Soomla finds by reflection, through its private Instance.</summary>
@@ -41,17 +42,19 @@ namespace Belrino.Tests.Services
         }
 
         [Fact]
-        public void InitializeKeepsOneTracebackAcrossScenes()
+        public void TheSoomlaDispatcherStartsOneTracebackKeptAcrossScenes()
         {
             string folder = Path.Combine(Path.GetTempPath(), "belrino-soomla-" + Guid.NewGuid());
             Engine.Reset(folder, folder);
 
-            SoomlaTraceback.Initialize("appKey", "user");
-            SoomlaTraceback.Initialize("appKey", "user", true);
+            new AnalyticsDataDispatcherSoomla("us-east-1:player");
+            new AnalyticsDataDispatcherSoomla("us-east-1:player");
 
             var instances = UnityEngine.Object.FindObjectsOfType<SoomlaTraceback>();
             Assert.Single(instances);
             Assert.Equal("DontDestroyOnLoad", instances[0].gameObject.scene.name);
+            Engine.Quit();
+            Directory.Delete(folder, true);
         }
     }
 }
