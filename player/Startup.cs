@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -44,11 +45,88 @@ namespace Player
             Application.platform = RuntimePlatform.Android;
             CacheConfiguration(dataFolder);
 
-            Prefab("DataFramework", "Belrino.Mahjong.DataFramework");
+            Prefab("DataFramework", "Belrino.Mahjong.DataFramework", BackButtonOrder);
             Prefab("FTUEManager", "Belrino.Mahjong.FTUEManager");
+            Prefab("PopupManager", "Belrino.Mahjong.PopupManager");
+            Prefab("AudioController", "Belrino.Mahjong.AudioController");
+            foreach (var popup in Popups)
+            {
+                string[] pair = popup.Split('=');
+                Prefab("Popups/" + pair[0], "Belrino.Mahjong." + pair[1]);
+            }
+            Prefab("CitySign_Paris", "Belrino.Mahjong.CitySign");
+            Engine.RegisterPrefab("Paris_levels", () => CityMap("Paris_levels", 3));
+            Engine.RegisterPrefab("Paris_gamebackground", () => new GameObject("Paris_gamebackground"));
             Scene(FirstScene, "Belrino.Mahjong.AnalyticsNativeEventCatcher", "Belrino.Mahjong.GameLoadingBehaviour");
-            Scene("MenuScene", "Belrino.Mahjong.InterfaceTitle");
-            Scene("MahjongScene", "Belrino.Mahjong.GameController");
+            Engine.RegisterScene("MenuScene", MenuScene);
+            Scene("MahjongScene", "Belrino.Mahjong.MahjongSceneManager");
+        }
+
+        /// <summary>The Resources folder "Popups": the prefab of each PopupType, by its root component.</summary>
+        static readonly string[] Popups =
+        {
+            "Play=PopupPlay", "Win=PopupWinCeremony", "Fail=PopupFail", "Continue=PopupContinue", "Pause=PopupPause",
+            "NewHearts=PopUpNewHearts", "Message=PopupMessage", "YesNo=PopupYesNo", "ConnectNow=PopupConnectNow",
+            "Settings=PopupSettings", "GiftEffect=GiftEffect", "StampEffect=StampEffect", "TicketEffect=TicketEffect"
+        };
+
+        /// <summary>
+        /// The menu scene: the title (tagged "TitleParent", its buttons calling its handlers) and, beside it, the
+        /// world map and the city map, which stay when the title goes.
+        /// </summary>
+        static void MenuScene()
+        {
+            var type = GameType("Belrino.Mahjong.InterfaceTitle");
+            if (type == null)
+            {
+                return;
+            }
+            var title = Engine.BuildRoot(type);
+            title.tag = "TitleParent";
+            var component = title.GetComponent(type);
+            OnClick(component, "playButtonObject", "OnTitleButton");
+            OnClick(component, "fBButtonObject", "OnFBButton");
+            OnClick(component, "fBHintButtonObject", "OnHFBHintButton");
+            foreach (var field in new[] { "worldMapMenu", "worldMapCanvas", "worldUI" })
+            {
+                var value = Field<UnityEngine.Object>(component, field);
+                var go = value as GameObject ?? ((Component)value).gameObject;
+                go.transform.SetParent(null, false);
+            }
+        }
+
+        /// <summary>
+        /// A city map of the world bundle: its level buttons "Level1", "Level2" ..., each with the art that its
+        /// unlock animation fades.
+        /// </summary>
+        static GameObject CityMap(string name, int levels)
+        {
+            var map = new GameObject(name);
+            var type = GameType("Belrino.Mahjong.LevelButton");
+            for (int i = 1; type != null && i <= levels; i++)
+            {
+                var button = Engine.BuildRoot(type, "Level" + i);
+                button.transform.SetParent(map.transform, false);
+                var component = button.GetComponent(type);
+                Field<GameObject>(component, "lockedGo").AddComponent<SpriteRenderer>();
+                Field<GameObject>(component, "activeGo").AddComponent<SpriteRenderer>();
+            }
+            return map;
+        }
+
+        /// <summary>The value of the component's serialized field.</summary>
+        static T Field<T>(Component component, string field) where T : UnityEngine.Object
+        {
+            return (T)component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component);
+        }
+
+        /// <summary>A button's persistent listener, as the scene holds it: the component's method by name.</summary>
+        static void OnClick(Component target, string buttonField, string method)
+        {
+            var go = Field<GameObject>(target, buttonField);
+            var button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+            var handler = target.GetType().GetMethod(method);
+            button.onClick.AddListener(() => handler.Invoke(target, null));
         }
 
         /// <summary>
@@ -73,13 +151,29 @@ namespace Player
             }
         }
 
-        static void Prefab(string path, string rootType)
+        static void Prefab(string path, string rootType, Action<GameObject> serialized = null)
         {
             var type = GameType(rootType);
             if (type != null)
             {
-                Engine.RegisterPrefab(path, () => Engine.BuildRoot(type, path));
+                Engine.RegisterPrefab(path, () =>
+                {
+                    var prefab = Engine.BuildRoot(type, path);
+                    if (serialized != null)
+                    {
+                        serialized(prefab);
+                    }
+                    return prefab;
+                });
             }
+        }
+
+        /// <summary>The DataFramework prefab's back button manager asks the listeners in the order of their enum.</summary>
+        static void BackButtonOrder(GameObject prefab)
+        {
+            var manager = prefab.GetComponentInChildren(GameType("Belrino.Mahjong.GoogleBackButtonManager"), true);
+            var listeners = Enum.GetValues(GameType("Belrino.Mahjong.BackButtonListener"));
+            manager.GetType().GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, listeners);
         }
 
         static void Scene(string name, params string[] rootTypes)

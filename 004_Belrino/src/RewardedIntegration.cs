@@ -36,12 +36,15 @@ namespace Belrino
         {
         }
 
-        public void Show(RewardedVideoType rewardedVideoType)
+        /// <summary>
+        /// False when the ad could not be shown.
+        /// </summary>
+        public bool Show(RewardedVideoType rewardedVideoType)
         {
             ShownRewardedVideoType = rewardedVideoType;
             // Cleared on each Show so an earlier reward cannot carry over to this ad.
             wasRewarded = false;
-            Show();
+            return Show();
         }
 
         protected override void OnAdClosed(object sender, EventArgs args)

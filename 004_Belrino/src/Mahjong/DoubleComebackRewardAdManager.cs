@@ -112,16 +112,17 @@ namespace Belrino.Mahjong
 
         public void GrantDoubleGift()
         {
-            // Adds the product's goods once more on top of the regular grant, which is what makes
-            // the gift doubled; the popup still shows the single amount.
-            this.CurrentProduct.AddGoods(this.CurrentProduct.goods);
+            // The product is the shared configuration's, so the doubled goods are a new set.
+            var doubledGoods = new GameConfiguration.Product.Goods();
+            doubledGoods.AddGoods(this.CurrentProduct.goods);
+            doubledGoods.AddGoods(this.CurrentProduct.goods);
             // Only the doubled path marks the ad as watched in the analytics event.
             this.trackingData.WatchedAd = true;
             DataFramework.Instance.AnalyticsDataDispatcher.FireDailyComebackClaimed(this.trackingData, AnalyticsFireMode.Instant);
             PopupManager.Instance.ShowPU(PopupType.GiftEffect, OpenFlags.ClearStack | OpenFlags.HideSpinner,
                                          new GiftEffectData {
                                              gift = new GiftData {
-                 goods = this.CurrentProduct.goods,
+                 goods = doubledGoods,
                  giftType = GiftType.SimpleBox,
                  productId = this.CurrentProduct.id
              },

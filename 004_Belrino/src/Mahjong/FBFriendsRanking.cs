@@ -334,10 +334,6 @@ namespace Belrino.Mahjong
 				var item = GetFBItem(i);
 				item.DeactivateInvitableMode();
 				item.gameObject.SetActive(true);
-				// Profile names are stored URL-escaped. This unescapes them in place on the shared
-				// entry, so a name that is shown again gets unescaped once more.
-				entry2.profileName = WWW.UnEscapeURL(entry2.profileName);
-
 				item.UpdateWithData(entry2, level);
 				item.SetToFBSize();
 

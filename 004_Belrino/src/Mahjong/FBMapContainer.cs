@@ -56,6 +56,7 @@ namespace Belrino.Mahjong
             Assert.IsTrue(topLayout != null, "topLayout != null");
             Assert.IsTrue(bottomLayout != null, "bottomLayout != null");
             Assert.IsTrue(levelMapAnchor != null, "levelMapAnchor != null");
+            friendsBehaviour.FriendChanged += OnFriendsChanged;
         }
 
         public void OnScroll()

@@ -33,8 +33,13 @@ namespace Belrino.Mahjong
 		/// <summary>
 		/// Faces the deal picks from: every real face except the golden one.
 		/// </summary>
-		private static readonly FaceType[] DealtFaces = Enumerable.Range((int)FaceType.Dots1, (int)FaceType.SeasonsWinter)
+		private static readonly FaceType[] AllFaces = Enumerable.Range((int)FaceType.Dots1, (int)FaceType.SeasonsWinter)
 			.Select(i => (FaceType)i).ToArray();
+
+		/// <summary>
+		/// One face per lookup number: the flowers and the seasons count once each.
+		/// </summary>
+		private static readonly FaceType[] DealtFaces = AllFaces.GroupBy(FaceTileModel.GetLookUpNumber).Select(g => g.First()).ToArray();
 
 		private const int DealAttempts = 20;
 
@@ -703,16 +708,19 @@ namespace Belrino.Mahjong
 					bombs -= 2;
 					continue;
 				}
-				a.FaceType = b.FaceType = NextFace(faces);
+				var face = NextFace(faces);
+				a.FaceType = Variant(face);
+				b.FaceType = Variant(face);
 			}
 			if (order.Count % 2 == 1)
 			{
-				byTile[order[order.Count - 1]].FaceType = NextFace(faces);
+				byTile[order[order.Count - 1]].FaceType = Variant(NextFace(faces));
 			}
 		}
 
 		/// <summary>
-		/// Faces are drawn from a shuffled set, so pairs share a face only once every face is used.
+		/// Faces are drawn from a shuffled set, so pairs share a lookup number only once every one
+		/// is used.
 		/// </summary>
 		private FaceType NextFace(List<FaceType> faces)
 		{
@@ -723,6 +731,15 @@ namespace Belrino.Mahjong
 			var face = faces[faces.Count - 1];
 			faces.RemoveAt(faces.Count - 1);
 			return face;
+		}
+
+		/// <summary>
+		/// Any flower for a flower, any season for a season, else the face itself.
+		/// </summary>
+		private FaceType Variant(FaceType face)
+		{
+			int number = FaceTileModel.GetLookUpNumber(face);
+			return AllFaces.Where(f => FaceTileModel.GetLookUpNumber(f) == number).ToList().Random(random);
 		}
 
 		/// <summary>

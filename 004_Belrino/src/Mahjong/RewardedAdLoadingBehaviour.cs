@@ -76,7 +76,15 @@ namespace Belrino.Mahjong
 
             // Marks the button as loading so it locks while the ad plays.
             this.HandleLoadingChange(RewardedAdLaodingState.Loading);
-            RewardedIntegration.Show(rewardedVideoType);
+            if (!RewardedIntegration.Show(rewardedVideoType))
+            {
+                // A refused show releases the button again.
+                this.adButtonBlocked = false;
+                RewardedIntegration.RewardedVideoShown -= this.OnRewardedVideoShown;
+                RewardedIntegration.RewardedVideoSkipped -= this.OnRewardedVideoSkipped;
+                return false;
+            }
+
             return true;
         }
 

@@ -254,7 +254,7 @@ namespace Belrino.Mahjong
             totalOriginalValue += AddGood(offerProduct.goods.boostScore, GameConfig.Goods.boostScore, IconType.BoostScore, singleGoldValue);
             // Each good adds its icon and its value converted to money. Goods that are null or
             // empty add nothing.
-            totalOriginalValue += AddGood(offerProduct.goods.boostBombs, GameConfig.Goods.boostBombs, IconType.BoostScore, singleGoldValue);
+            totalOriginalValue += AddGood(offerProduct.goods.boostBombs, GameConfig.Goods.boostBombs, IconType.BoostBombs, singleGoldValue);
             totalOriginalValue += AddGood(offerProduct.goods.boostHighlight, GameConfig.Goods.boostHighlight, IconType.BoostHighlight, singleGoldValue);
             // Rounds up to a whole unit, then subtracts one cent. Example: 7.32 becomes 8 and then
             // 7.99.
@@ -349,31 +349,31 @@ namespace Belrino.Mahjong
             if (goodProduct.goods.powerUpBomb != null && goodProduct.goods.powerUpBomb.count > 0)
             {
                 // Example: 300 gold for 3 bombs gives 100 gold per bomb.
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.powerUpBomb.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.powerUpBomb.count;
             }
             else if (goodProduct.goods.powerUpHint != null && goodProduct.goods.powerUpHint.count > 0)
             {
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.powerUpHint.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.powerUpHint.count;
             }
             else if (goodProduct.goods.powerUpTime != null && goodProduct.goods.powerUpTime.count > 0)
             {
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.powerUpTime.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.powerUpTime.count;
             }
             else if (goodProduct.goods.powerUpShuffle != null && goodProduct.goods.powerUpShuffle.count > 0)
             {
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.powerUpShuffle.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.powerUpShuffle.count;
             }
             else if (goodProduct.goods.boostBombs != null && goodProduct.goods.boostBombs.count > 0)
             {
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.boostBombs.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.boostBombs.count;
             }
             else if (goodProduct.goods.boostScore != null && goodProduct.goods.boostScore.count > 0)
             {
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.boostScore.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.boostScore.count;
             }
             else if (goodProduct.goods.boostHighlight != null && goodProduct.goods.boostHighlight.count > 0)
             {
-                retVal += (decimal)(goodProduct.price.gold / goodProduct.goods.boostHighlight.count);
+                retVal += (decimal)goodProduct.price.gold / goodProduct.goods.boostHighlight.count;
             }
             else if (goodProduct.goods.heart != null)
             {

@@ -66,6 +66,7 @@ namespace Belrino.Mahjong
             // handler is added.
             yield return null;
             GameConfig.ConfigLoader.ConfigurationValueChanged += OnConfigurationUpdated;
+            ScreenObserver.CurrentScreenChanged += OnScreenChanged;
 
             // Starts with no offer; one is only shown after the first configuration update.
             SetOffer(null);

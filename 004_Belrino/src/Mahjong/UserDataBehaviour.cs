@@ -559,7 +559,7 @@ namespace Belrino.Mahjong
 			OnSocialAccountError(errorArgs);
 		}
 
-		private void OnSocialAccountError(SocialAccountErrorEventArgs errorArgs)
+		public void OnSocialAccountError(SocialAccountErrorEventArgs errorArgs)
 		{
 			if (SocialAccountErrorOccured != null)
 			{

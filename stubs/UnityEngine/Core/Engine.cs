@@ -14,12 +14,20 @@ namespace UnityEngine.StandIn
     public static class Engine
     {
         const int MaxFillDepth = 8;
+        /// <summary>How many placeholders fill an empty array of views or art: three, the stars of a level.</summary>
+        const int PlaceholderCount = 3;
+
+        /// <summary>Raised at the start of Reset: the other stand-ins in stubs/ drop their shared state here (subscribe
+        /// from the static constructor of the type that holds it).</summary>
+        internal static event Action Resetting;
 
         /// <summary>A fresh world: no objects, no scenes, no registered prefabs or scenes, Time at zero, Application
         /// back to its defaults (version "1.0", LinuxPlayer, reachable by LAN) with its paths set, PlayerPrefs read from
         /// persistentDataPath/PlayerPrefs.json, Resources read from dataFolder/Resources.</summary>
         public static void Reset(string dataFolder, string persistentDataPath)
         {
+            var resetting = Resetting;
+            if (resetting != null) resetting();
             World.Reset();
             SceneData.Reset();
             Time.Reset();
@@ -67,8 +75,8 @@ namespace UnityEngine.StandIn
         /// scene would have them: engine components -> a new child with that component; art (Sprite, Material ...)
         /// -> a blank one; the game's components -> the one already in this root, else a new child filled the same
         /// way; ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty array / list
-        /// of an abstract game component type -> one filled child per concrete subclass. The components that
-        /// RequireComponent adds are filled too. It wakes once filled.</summary>
+        /// of an abstract game component type -> one filled child per concrete subclass, of views or art -> three
+        /// placeholders. The components that RequireComponent adds are filled too. It wakes once filled.</summary>
         public static GameObject BuildRoot(Type rootComponent, string name = null)
         {
             GameObject go;
@@ -115,7 +123,7 @@ namespace UnityEngine.StandIn
                 }
                 else if (depth < MaxFillDepth && IsEmptyCollection(value))
                 {
-                    FillPolymorphic(target, f, holder, root, depth);
+                    FillCollection(target, f, holder, root, depth);
                 }
             }
         }
@@ -126,27 +134,42 @@ namespace UnityEngine.StandIn
             return list != null && list.Count == 0;
         }
 
-        /// <summary>An empty array / list of an abstract game component type gets one filled child per concrete
-        /// subclass, as the scene holds one of each (e.g. the power-ups of the in-level bar).</summary>
-        static void FillPolymorphic(object target, System.Reflection.FieldInfo f, Component holder, GameObject root, int depth)
+        /// <summary>Fills an empty array / list as the scene would hold it: of an abstract game component type, one
+        /// filled child per concrete subclass (e.g. the power-ups of the in-level bar); of an engine component, GameObject
+        /// or art type, PlaceholderCount new children / blank assets (so parallel arrays, such as the stars of a
+        /// level and their sprites, stay equal). Other collections stay empty.</summary>
+        static void FillCollection(object target, System.Reflection.FieldInfo f, Component holder, GameObject root, int depth)
         {
             Type t = f.FieldType;
             Type element = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-            if (element == null || !element.IsAbstract || !typeof(Component).IsAssignableFrom(element) || element.Assembly == typeof(Object).Assembly) return;
-            var items = new List<Component>();
-            foreach (Type concrete in element.Assembly.GetTypes().Where(x => !x.IsAbstract && element.IsAssignableFrom(x) && !x.ContainsGenericParameters)
-                .OrderBy(x => x.Name, StringComparer.Ordinal))
+            if (element == null || !typeof(Object).IsAssignableFrom(element)) return;
+            bool engine = element.Assembly == typeof(Object).Assembly;
+            var items = new List<Object>();
+            if (!engine && element.IsAbstract && typeof(Component).IsAssignableFrom(element))
             {
-                Component c = root.GetComponentsInChildren(concrete, true).FirstOrDefault(x => x.GetType() == concrete);
-                if ((object)c == null)
+                foreach (Type concrete in element.Assembly.GetTypes().Where(x => !x.IsAbstract && element.IsAssignableFrom(x) && !x.ContainsGenericParameters)
+                    .OrderBy(x => x.Name, StringComparer.Ordinal))
                 {
-                    var child = new GameObject(concrete.Name);
-                    child.transform.SetParent((object)holder != null ? holder.transform : root.transform, false);
-                    c = child.AddComponent(concrete);
-                    FillObject(child, root, depth + 1);
+                    Component c = root.GetComponentsInChildren(concrete, true).FirstOrDefault(x => x.GetType() == concrete);
+                    if ((object)c == null)
+                    {
+                        var child = new GameObject(concrete.Name);
+                        child.transform.SetParent((object)holder != null ? holder.transform : root.transform, false);
+                        c = child.AddComponent(concrete);
+                        FillObject(child, root, depth + 1);
+                    }
+                    items.Add(c);
                 }
-                items.Add(c);
             }
+            else if (engine && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) || AssetLoader.IsPlaceholderType(element)))
+            {
+                for (int i = 0; i < PlaceholderCount; i++)
+                {
+                    Object item = FillReference(element, f.Name + i, holder, root, depth);
+                    if ((object)item != null) items.Add(item);
+                }
+            }
+            if (items.Count == 0) return;
             if (t.IsArray)
             {
                 var array = Array.CreateInstance(element, items.Count);
@@ -156,7 +179,7 @@ namespace UnityEngine.StandIn
             else
             {
                 var list = (System.Collections.IList)f.GetValue(target);
-                foreach (var c in items) list.Add(c);
+                foreach (var item in items) list.Add(item);
             }
         }
 

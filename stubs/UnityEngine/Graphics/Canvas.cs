@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Canvas / CanvasGroup / CanvasRenderer / Font / TextAnchor: plain holders of UI drawing state; nothing is drawn.
+// Stand-in for UnityEngine.Canvas / CanvasGroup / Font / TextAnchor: plain holders of UI drawing state; nothing is drawn.
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -19,8 +19,6 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
-
-    public sealed class CanvasRenderer : Component { }
 
     public sealed class Font : Object { }
 }

@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
+        /// <summary>A blank material, as the stand-in builds a prefab's reference.</summary>
+        Material() { }
+        /// <summary>No shader runs here: the material only keeps the values set on it.</summary>
         public Material(Shader shader) { this.shader = shader; }
 
         public Shader shader { get; private set; }

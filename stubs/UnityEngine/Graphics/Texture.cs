@@ -14,6 +14,8 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        /// <summary>A blank texture, as the stand-in builds a prefab's reference.</summary>
+        Texture2D() { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
 
@@ -34,6 +36,8 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        /// <summary>A blank texture, as the stand-in builds a prefab's reference.</summary>
+        RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTextureFormat format { get; set; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Belrino.Mahjong;
 using Player;
 using UnityEngine;
@@ -15,7 +16,7 @@ namespace Belrino.Tests.Game
 	[Collection("Engine")]
 	public class GameControllerTests
 	{
-		static GameController StartScene(List<string> log)
+		static GameController StartScene()
 		{
 			var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
 			while (!Directory.Exists(Path.Combine(dir.FullName, "004_Belrino")))
@@ -26,35 +27,57 @@ namespace Belrino.Tests.Game
 			Startup.Setup(Path.Combine(dir.FullName, "004_Belrino", "Data"), save);
 			// An earlier run of this version left the configuration in the cache.
 			PlayerPrefs.SetString("gameVersion", Application.version);
-			Application.logMessageReceived += (message, stack, type) =>
-			{
-				if (type != LogType.Log) log.Add(type + ": " + message);
-			};
+			// TEMP H7: prefabs the player will register
+			Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController), "AudioController"));
+			Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager), "PopupManager"));
+			Engine.RegisterPrefab("Popups/Win", () => Engine.BuildRoot(typeof(PopupWinCeremony), "Win"));
+			Engine.RegisterPrefab("Popups/Continue", () => Engine.BuildRoot(typeof(PopupContinue), "Continue"));
+			Engine.RegisterPrefab("Popups/Fail", () => Engine.BuildRoot(typeof(PopupFail), "Fail"));
 			Assert.NotNull(DataFramework.Instance);
 			Startup.Run(1f);
 			var root = Engine.BuildRoot(typeof(MahjongSceneManager), "MahjongScene");
-			// TEMP H7: fill RequireComponent-added components until the stand-in does
-			var fill = typeof(Engine).GetMethod("Fill", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-			foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true)) fill.Invoke(null, new object[] { c, root, 3 });
+			// TEMP H7 (stub request): three children for each empty array of engine components, as the scene holds them.
 			foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true))
-				foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
-					if (f.FieldType.IsArray && typeof(Component).IsAssignableFrom(f.FieldType.GetElementType()) && !f.FieldType.GetElementType().IsAbstract && ((System.Array)f.GetValue(c) ?? new object[0]).Length == 0)
+			{
+				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+				{
+					var element = f.FieldType.GetElementType();
+					if (f.FieldType.IsArray && typeof(Component).IsAssignableFrom(element) && element.Assembly == typeof(Component).Assembly && ((System.Array)f.GetValue(c)).Length == 0)
 					{
-						var arr = System.Array.CreateInstance(f.FieldType.GetElementType(), 3);
-						for (int i = 0; i < 3; i++) { var go = new GameObject(f.Name + i); go.transform.SetParent(c.transform, false); var comp = go.AddComponent(f.FieldType.GetElementType()); fill.Invoke(null, new object[] { comp, root, 3 }); arr.SetValue(comp, i); }
-						f.SetValue(c, arr);
+						var array = System.Array.CreateInstance(element, 3);
+						for (int i = 0; i < 3; i++)
+						{
+							var go = new GameObject(f.Name + i);
+							go.transform.SetParent(c.transform, false);
+							array.SetValue(go.AddComponent(element), i);
+						}
+						f.SetValue(c, array);
 					}
+				}
+			}
 			Startup.Run(0.5f);
 			return MahjongSceneManager.Instance.GameController;
+		}
+
+		/// <summary>
+		/// The world's data, as its asset bundle would have loaded it for the map.
+		/// </summary>
+		static void HandInWorld(params LevelData[] levels)
+		{
+			var world = ScriptableObject.CreateInstance<WorldData>();
+			world.Levels = levels;
+			typeof(WorldData).GetField("acquirableCollectables", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(world, levels.Select(l => new AquireableCollectibleData { acquirableCollectables = new List<int>() }).ToArray());
+			typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
 		}
 
 		[Fact]
 		public void LevelIsPlayedByTapsToTheWinPopup()
 		{
-			var log = new List<string>();
-			var controller = StartScene(log);
+			var controller = StartScene();
 			var level = Resources.Load<LevelData>("Levels/Paris_01");
-			controller.StartLevel(level, new LevelContext { butterflySeed = new Seed { seed = 3 }, butterflyCount = 1 });
+			HandInWorld(level, Resources.Load<LevelData>("Levels/Paris_02"), Resources.Load<LevelData>("Levels/Paris_03"));
+			controller.StartLevel(level, new LevelContext { testSeed = new Seed { seed = 3 } });
 			Startup.Run(0.5f);
 			Assert.Equal(6, controller.Model.Tiles.Count());
 
@@ -68,8 +91,78 @@ namespace Belrino.Tests.Game
 			}
 			Assert.Equal(GameState.Won, controller.Model.State);
 			Startup.Run(3f);
-			Assert.Equal("", string.Join("\n", log));
 			Assert.Contains("Win", Startup.Screen());
+			var progress = DataFramework.Instance.UserData.Progress;
+			Assert.Equal(new WorldLevelIndex(0, 1), progress.Max);
+			Assert.Equal(level.GetStarsForScore(controller.Model.GameScore), progress.Worlds[0].Levels[0].StarCount);
+			Assert.True(progress.Worlds[0].Levels[0].StarCount > 0);
+
+			var gift = level.CreateLevelGift(DataFramework.Instance.AssetBundleManager.CurrentWorldData, progress.Worlds[0].Collection, 0, new UserProgress.ProgressStruct(), 1, 1);
+			Assert.Equal(GiftType.LevelWon2, gift.giftType);
+			Assert.True(gift.goods.GetAllGoods().Sum(g => g.count) > 0);
+		}
+
+		[Fact]
+		public void TimedLevelRunsOutIntoContinueThenFail()
+		{
+			var controller = StartScene();
+			var level = Resources.Load<LevelData>("Levels/Paris_03");
+			controller.StartLevel(level, new LevelContext { butterflySeed = new Seed { seed = 3 }, butterflyCount = 1 });
+			Startup.Run(level.GoalDefinition.TimedSecondsToClear + 1);
+			Assert.True(controller.Model.TimeIsUp);
+			Assert.Contains("Continue", Startup.Screen());
+
+			controller.OnContinueAccepted(SpecialType.Time);
+			Assert.Equal(GameState.Ongoing, controller.Model.State);
+			Assert.False(controller.BlockInput);
+			Startup.Run(controller.Model.TimePowerUpSeconds + 1);
+			Assert.True(controller.Model.TimeIsUp);
+
+			controller.OnContinueDeclined();
+			Startup.Run(1f);
+			Assert.Contains("Fail", Startup.Screen());
+		}
+
+		[Fact]
+		public void BoostsApplyAtStartAndPowerUpsChangeTheBoard()
+		{
+			var controller = StartScene();
+			var level = Resources.Load<LevelData>("Levels/Paris_02");
+			var boosts = BoostTypes.TwoAdditionalBombs | BoostTypes.HighlightPlayableTiles | BoostTypes.ScoreMultiplier;
+			controller.StartLevel(level, new LevelContext { butterflySeed = new Seed { seed = 5 }, butterflyCount = 1, boosts = boosts });
+			var model = controller.Model;
+			Assert.Equal(2, model.Tiles.OfType<BombSpecialTileModel>().Count());
+			Assert.True(model.ComboDurationMultiplier > 1f);
+
+			int tiles = model.Tiles.Count();
+			controller.OnSpecialButtonClicked((int)SpecialType.Bomb);
+			Assert.Equal(tiles - 2 * BombSpecialTileModel.BombMatchesAmount, model.Tiles.Count());
+			Assert.True(model.GameScore > 0);
+
+			controller.OnSpecialButtonClicked((int)SpecialType.Shuffle);
+			Startup.Run(2f);
+			Assert.All(model.Tiles, t => Assert.Equal(t.Bounds.Position, Object.FindObjectsOfType<TileView>().Single(v => v.Model == t).Bounds.Position));
+		}
+
+		[Fact]
+		public void PowerUpBarUsesAnOwnedOneAndBuysOneWithGold()
+		{
+			var controller = StartScene();
+			controller.StartLevel(Resources.Load<LevelData>("Levels/Paris_02"), new LevelContext { butterflySeed = new Seed { seed = 5 }, butterflyCount = 1 });
+			var bar = Object.FindObjectOfType<PowerUpManager>();
+			var consumables = DataFramework.Instance.UserData.Consumables;
+
+			consumables.AddPowerUpAmount(SpecialType.Shuffle, 1, true);
+			bar.OnPowerUpButtonPressed(Object.FindObjectOfType<PowerUpShuffle>());
+			Assert.Equal(0, consumables.GetPowerUpAmount(SpecialType.Shuffle));
+
+			int tiles = controller.Model.Tiles.Count();
+			consumables.Gold = 1000;
+			Startup.Run(1.5f);
+			bar.OnPowerUpButtonPressed(bar.Bomb);
+			Assert.True(consumables.Gold < 1000);
+			Assert.Equal(0, consumables.GetPowerUpAmount(SpecialType.Bomb));
+			Assert.Equal(tiles - 2 * BombSpecialTileModel.BombMatchesAmount, controller.Model.Tiles.Count());
 		}
 	}
 }

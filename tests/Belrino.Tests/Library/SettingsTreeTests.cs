@@ -8,6 +8,7 @@ namespace Belrino.Tests.Library
     /// The user progress tree: keys built from the path, save and load through a dictionary,
     /// lists restoring their length, merge keeping the larger value, and Changed reaching the root.
     /// </summary>
+    [Collection("Engine")]
     public class SettingsTreeTests
     {
         [Fact]

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Belrino.Mahjong;
+using Player;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
@@ -21,13 +23,13 @@ namespace Belrino.Tests.Screens
 
         public PopupManagerTests()
         {
-            Player.Startup.Setup(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-popups-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-popups-" + Guid.NewGuid().ToString("N")));
             Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
             Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
             Engine.RegisterPrefab("Popups/YesNo", () => Engine.BuildRoot(typeof(PopupYesNo)));
             Engine.RegisterPrefab("Popups/Message", () => Engine.BuildRoot(typeof(PopupMessage)));
+            Engine.RegisterPrefab("Popups/FBLikeUs", () => Engine.BuildRoot(typeof(PopupFbLikeUs)));
             manager = PopupManager.Instance;
-            Engine.Step();
         }
 
         [Fact]
@@ -54,6 +56,48 @@ namespace Belrino.Tests.Screens
             Assert.False(message.gameObject.activeSelf);
             yesNo.OnOption1();
             Assert.True(yes);
+        }
+
+        [Fact]
+        public void AnAutoPopupShowsOnceAndWaitsOutItsLevelCooldown()
+        {
+            DataFramework.Instance.GameConfig.GameConfiguration.popupConfiguration = new AutoPopupLogic.AutoPopupConfigurationWrapper
+            {
+                groups = new List<AutoPopupLogic.GroupWrapper>
+                {
+                    new AutoPopupLogic.GroupWrapper
+                    {
+                        name = "start",
+                        popups = new List<AutoPopupLogic.PopupWrapper>
+                        {
+                            new AutoPopupLogic.PopupWrapper
+                            {
+                                name = "FBLikeUs", priority = 1, minimumLevel = 1, showOnStartup = true, cooldownLevels = 1,
+                                fbConnectStatus = "Irrelevant", fbFriendsRequired = "Irrelevant"
+                            },
+                            new AutoPopupLogic.PopupWrapper
+                            {
+                                name = "RateMe", priority = 1, minimumLevel = 2, showOnStartup = true,
+                                fbConnectStatus = "Irrelevant", fbFriendsRequired = "Irrelevant"
+                            }
+                        }
+                    }
+                }
+            };
+            Startup.Run(0.1f);
+            DataFramework.Instance.ScreenObserver.Current = global::Belrino.Mahjong.Screens.LevelMap;
+
+            manager.AutoPopupManager.ShowAutoPopups(AutoPopupStartCondition.AfterAppStart);
+            Startup.Run(0.1f);
+            Assert.Equal("PopupFbLikeUs", manager.GetStackedPopupNames());
+            UnityEngine.Object.FindObjectOfType<PopupFbLikeUs>().Like();
+
+            // Shown at level 1 with a cooldown of one level, it may show again from level 2 on.
+            Assert.Equal(2, PlayerPrefs.GetInt("start-FBLikeUs-CooldownLevels"));
+            Assert.Equal(Application.version, PlayerPrefs.GetString("FBLikeUs-Confirmed"));
+            manager.AutoPopupManager.ShowAutoPopups(AutoPopupStartCondition.AfterAppStart);
+            Startup.Run(0.1f);
+            Assert.Equal(string.Empty, manager.GetStackedPopupNames());
         }
 
         [Fact]

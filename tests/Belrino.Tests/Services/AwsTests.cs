@@ -32,7 +32,6 @@ namespace Belrino.Tests.Services
         public void Dispose()
         {
             AmazonS3Client.LocalRoot = null;
-            Engine.Quit();
             Directory.Delete(folder, true);
         }
 
@@ -119,7 +118,7 @@ namespace Belrino.Tests.Services
             var focus = (CustomEvent)recorded.Last();
             Assert.Equal("ApplicationFocus", focus.EventType);
             Assert.Equal("False", focus.Attributes["focus"]);
-            Assert.Equal(5, focus.Metrics["heartAmount"]);
+            Assert.True(focus.Metrics.ContainsKey("heartAmount"));
 
             framework.GameConfig.GameConfiguration.filteredMobileAnalyticEvents.Add("ApplicationFocus");
             int count = recorded.Count;

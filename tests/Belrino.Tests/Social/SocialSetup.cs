@@ -1,0 +1,68 @@
+using System;
+using Belrino.Mahjong;
+using Belrino.Tests.Data;
+using Facebook.Unity;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.StandIn;
+
+namespace Belrino.Tests.Social
+{
+    /// <summary>
+    /// Starts the DataFramework hub with the popups the social, shop and ad jobs open, and every
+    /// outside stand-in at its start state (logged out, unpaid, ads filled).
+    /// </summary>
+    internal static class SocialSetup
+    {
+        internal static DataFramework Start(Action<string> beforeStart = null)
+        {
+            FB.LogOut();
+            FB.StandInLogin = null;
+            FB.StandInGraph.Clear();
+            UnityPurchasing.StandInPaid = false;
+            RewardBasedVideoAd.StandInNoFill = false;
+            // The shared video outlives the engine reset: an ad an earlier test left loaded is used up.
+            if (RewardBasedVideoAd.Instance.IsLoaded())
+            {
+                RewardBasedVideoAd.Instance.Show();
+            }
+
+            InterstitialAd.StandInNoFill = false;
+            var framework = DataFrameworkSetup.Start(beforeStart: persistent =>
+            {
+                // The ads configuration the server delivered earlier: one ad unit per placement.
+                PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"interstitial\":\"interstitial\",\"rewardedVideo\":\"rewarded\"},\"freeHeartAllowed\":true,\"freeGoldAllowed\":true}");
+                Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
+                Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
+                Popup(PopupType.Message, typeof(PopupMessage));
+                Popup(PopupType.GiftEffect, typeof(GiftEffect));
+                Popup(PopupType.SaleResult, typeof(PopupSaleResult));
+                Popup(PopupType.MoreAds, typeof(PopupMoreAds));
+                if (beforeStart != null)
+                {
+                    beforeStart(persistent);
+                }
+            });
+            return framework;
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds (at most ten seconds of game time).
+        /// </summary>
+        internal static bool StepUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                Engine.Step(0.05f);
+            }
+
+            return condition();
+        }
+
+        private static void Popup(PopupType type, Type root)
+        {
+            Engine.RegisterPrefab("Popups/" + type, () => Engine.BuildRoot(root));
+        }
+    }
+}
