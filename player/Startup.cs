@@ -1,6 +1,7 @@
 // The player's set-up: what the Unity project would hold besides the code (data folders, the prefab and
 // scene roots by their names), shared by the console start (Program) and the tests.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -89,9 +90,45 @@ namespace Player
             OnClick(component, "fBHintButtonObject", "OnHFBHintButton");
             foreach (var field in new[] { "worldMapMenu", "worldMapCanvas", "worldUI" })
             {
-                var value = Field<UnityEngine.Object>(component, field);
+                var value = Field(component, field);
                 var go = value as GameObject ?? ((Component)value).gameObject;
                 go.transform.SetParent(null, false);
+            }
+            Layout(title);
+        }
+
+        /// <summary>
+        /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
+        /// move, each souvenir collection its slots, each friends ranking its row prefab.
+        /// </summary>
+        static void Layout(GameObject root)
+        {
+            if (root.scene.IsValid())
+            {
+                var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+                camera.AddComponent<Camera>();
+                camera.transform.SetParent(root.transform, false);
+            }
+            foreach (var ranking in root.GetComponentsInChildren(GameType("Belrino.Mahjong.FBFriendsRanking"), true))
+            {
+                SetField(ranking, "itemPrefab", Engine.BuildRoot(GameType("Belrino.Mahjong.InterfaceFBItem")));
+            }
+            foreach (var transition in root.GetComponentsInChildren(GameType("Belrino.Mahjong.InterfaceTransition"), true))
+            {
+                int count = ((IList)Field(transition, "transforms")).Count;
+                SetField(transition, "moveVectors", new List<Vector2>(new Vector2[count]));
+            }
+            var slot = GameType("Belrino.Mahjong.SouvenirSlot");
+            foreach (var collection in root.GetComponentsInChildren(GameType("Belrino.Mahjong.CollectionContainer"), true))
+            {
+                var slots = Array.CreateInstance(slot, 3);
+                for (int i = 0; i < slots.Length; i++)
+                {
+                    var go = Engine.BuildRoot(slot, "souvenirSlot" + i);
+                    go.transform.SetParent(collection.transform, false);
+                    slots.SetValue(go.GetComponent(slot), i);
+                }
+                SetField(collection, "souvenirSlots", slots);
             }
         }
 
@@ -108,22 +145,27 @@ namespace Player
                 var button = Engine.BuildRoot(type, "Level" + i);
                 button.transform.SetParent(map.transform, false);
                 var component = button.GetComponent(type);
-                Field<GameObject>(component, "lockedGo").AddComponent<SpriteRenderer>();
-                Field<GameObject>(component, "activeGo").AddComponent<SpriteRenderer>();
+                ((GameObject)Field(component, "lockedGo")).AddComponent<SpriteRenderer>();
+                ((GameObject)Field(component, "activeGo")).AddComponent<SpriteRenderer>();
             }
             return map;
         }
 
         /// <summary>The value of the component's serialized field.</summary>
-        static T Field<T>(Component component, string field) where T : UnityEngine.Object
+        static object Field(Component component, string field)
         {
-            return (T)component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component);
+            return component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component);
+        }
+
+        static void SetField(Component component, string field, object value)
+        {
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
         }
 
         /// <summary>A button's persistent listener, as the scene holds it: the component's method by name.</summary>
         static void OnClick(Component target, string buttonField, string method)
         {
-            var go = Field<GameObject>(target, buttonField);
+            var go = (GameObject)Field(target, buttonField);
             var button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
             var handler = target.GetType().GetMethod(method);
             button.onClick.AddListener(() => handler.Invoke(target, null));
@@ -159,6 +201,12 @@ namespace Player
                 Engine.RegisterPrefab(path, () =>
                 {
                     var prefab = Engine.BuildRoot(type, path);
+                    Layout(prefab);
+                    // A prefab holds no object of a scene: the city map it would refer to is not there.
+                    foreach (var map in prefab.GetComponentsInChildren(GameType("Belrino.Mahjong.LevelMapBehaviour"), true))
+                    {
+                        UnityEngine.Object.DestroyImmediate(map.gameObject);
+                    }
                     if (serialized != null)
                     {
                         serialized(prefab);
@@ -173,7 +221,7 @@ namespace Player
         {
             var manager = prefab.GetComponentInChildren(GameType("Belrino.Mahjong.GoogleBackButtonManager"), true);
             var listeners = Enum.GetValues(GameType("Belrino.Mahjong.BackButtonListener"));
-            manager.GetType().GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, listeners);
+            SetField(manager, "listeners", listeners);
         }
 
         static void Scene(string name, params string[] rootTypes)
@@ -185,7 +233,7 @@ namespace Player
                     var type = GameType(rootType);
                     if (type != null)
                     {
-                        Engine.BuildRoot(type);
+                        Layout(Engine.BuildRoot(type));
                     }
                 }
             });

@@ -136,9 +136,12 @@ namespace Belrino.Mahjong
 			return data.IsOverFTUELevel<T>(DataFramework.Instance.UserData.Progress.Max);
 		}
 
+		/// <summary>
+		/// A level-bound tutorial is offered on its level until it has been played.
+		/// </summary>
 		public bool HasLevelBoundFTUE<T>(WorldLevelIndex index) where T : FTUEBase
 		{
-			return data.HasFTUE<T>(index);
+			return data.HasFTUE<T>(index) && !HasPlayedFTUE<T>();
 		}
 
 		public bool HasPlayedFTUE<T>() where T : FTUEBase

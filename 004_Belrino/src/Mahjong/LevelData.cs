@@ -33,8 +33,8 @@ namespace Belrino.Mahjong
 
 		[SerializeField] private int absoluteLevelNumber;
 		[SerializeField] private WorldLevelIndex worldLevelIndex;
-		[SerializeField] private GoalDefinition goalDefinition = new GoalDefinition();
-		[SerializeField] private SeedIntervals seedIntervals = new SeedIntervals();
+		[SerializeField] private GoalDefinition goalDefinition;
+		[SerializeField] private SeedIntervals seedIntervals;
 		[SerializeField] private FeatureFlags features;
 		[SerializeField] private bool isHard;
 		[SerializeField] private bool isHiddenHard;
@@ -48,7 +48,7 @@ namespace Belrino.Mahjong
 		[SerializeField] private float thirdStarScore;
 		[SerializeField] private string hashString;
 		[SerializeField] private string noScoreHashString;
-		[SerializeField] private List<TileData> tiles = new List<TileData>();
+		[SerializeField] private List<TileData> tiles;
 
 		private static GameConfiguration.GameConfigurationWrapper GameConfiguration
 		{
@@ -179,14 +179,15 @@ namespace Belrino.Mahjong
 
 		/// <summary>
 		/// Gift of a won level: the first box (index 0) also carries the souvenirs the gate's hit
-		/// list drops when the win unlocked new progress; later boxes hold goods only.
+		/// list drops when the win moved the progress on or reached the closed gate; later boxes
+		/// hold goods only.
 		/// </summary>
 		public GiftData CreateLevelGift(WorldData world, CollectionSetting collection, int gate,
 			UserProgress.ProgressStruct progress, int absLevel, uint openedCount)
 		{
 			var tiers = GameConfiguration.ui.levelGifts.Where(g => absLevel >= g.minLevel).OrderByDescending(g => g.minLevel);
 			var gift = CreateGift(tiers.FirstOrDefault(), openedCount);
-			if (openedCount == 0 && progress.HasLevelProgress && gate < world.BarrierCollections.Length)
+			if (openedCount == 0 && (progress.HasLevelProgress || progress.ClosedGateReached) && gate < world.BarrierCollections.Length)
 			{
 				var open = world.CollectablesForGateIndex((uint)gate).Where(i => !collection.Collectables[i].Claimed).ToList();
 				for (int count = collection.ProgressHitList(world, gate); count > 0 && open.Count > 0; count--)

@@ -497,6 +497,8 @@ namespace Belrino.Mahjong
             Assert.IsTrue(collectionContainer != null, "collectionContainer != null");
 
             DataFramework.Instance.GoogleBackButtonManager.RegisterListener(this, BackButtonListener.LevelMap);
+            // The collection shows only when asked for.
+            CloseCollection();
         }
 
         private void OnDestroy()

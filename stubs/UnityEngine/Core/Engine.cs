@@ -197,7 +197,9 @@ namespace UnityEngine.StandIn
             bool engine = t.Assembly == typeof(Object).Assembly;
             if (!engine && typeof(Component).IsAssignableFrom(t))
             {
-                Component existing = root.GetComponentInChildren(t, true);
+                // On its own object first: a prefab's reference to itself, or to a sibling component.
+                Component existing = (object)holder != null ? holder.GetComponent(t) : null;
+                if ((object)existing == null) existing = root.GetComponentInChildren(t, true);
                 if ((object)existing != null) return existing;
             }
             if (depth >= MaxFillDepth) return null;

@@ -25,36 +25,9 @@ namespace Belrino.Tests.Game
 			}
 			var save = Path.Combine(Path.GetTempPath(), "belrino-game-" + System.Guid.NewGuid());
 			Startup.Setup(Path.Combine(dir.FullName, "004_Belrino", "Data"), save);
-			// An earlier run of this version left the configuration in the cache.
-			PlayerPrefs.SetString("gameVersion", Application.version);
-			// TEMP H7: prefabs the player will register
-			Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController), "AudioController"));
-			Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager), "PopupManager"));
-			Engine.RegisterPrefab("Popups/Win", () => Engine.BuildRoot(typeof(PopupWinCeremony), "Win"));
-			Engine.RegisterPrefab("Popups/Continue", () => Engine.BuildRoot(typeof(PopupContinue), "Continue"));
-			Engine.RegisterPrefab("Popups/Fail", () => Engine.BuildRoot(typeof(PopupFail), "Fail"));
 			Assert.NotNull(DataFramework.Instance);
 			Startup.Run(1f);
-			var root = Engine.BuildRoot(typeof(MahjongSceneManager), "MahjongScene");
-			// TEMP H7 (stub request): three children for each empty array of engine components, as the scene holds them.
-			foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true))
-			{
-				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
-				{
-					var element = f.FieldType.GetElementType();
-					if (f.FieldType.IsArray && typeof(Component).IsAssignableFrom(element) && element.Assembly == typeof(Component).Assembly && ((System.Array)f.GetValue(c)).Length == 0)
-					{
-						var array = System.Array.CreateInstance(element, 3);
-						for (int i = 0; i < 3; i++)
-						{
-							var go = new GameObject(f.Name + i);
-							go.transform.SetParent(c.transform, false);
-							array.SetValue(go.AddComponent(element), i);
-						}
-						f.SetValue(c, array);
-					}
-				}
-			}
+			Engine.LoadScene("MahjongScene");
 			Startup.Run(0.5f);
 			return MahjongSceneManager.Instance.GameController;
 		}
@@ -68,6 +41,9 @@ namespace Belrino.Tests.Game
 			world.Levels = levels;
 			typeof(WorldData).GetField("acquirableCollectables", BindingFlags.NonPublic | BindingFlags.Instance)
 				.SetValue(world, levels.Select(l => new AquireableCollectibleData { acquirableCollectables = new List<int>() }).ToArray());
+			typeof(WorldData).GetField("collectablesForFirstGate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, new[] { 0 });
+			typeof(WorldData).GetField("barrierCollections", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(world, new[] { new BarrierCollection { hitList = new[] { 1 } } });
 			typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
 		}
 
@@ -97,9 +73,13 @@ namespace Belrino.Tests.Game
 			Assert.Equal(level.GetStarsForScore(controller.Model.GameScore), progress.Worlds[0].Levels[0].StarCount);
 			Assert.True(progress.Worlds[0].Levels[0].StarCount > 0);
 
-			var gift = level.CreateLevelGift(DataFramework.Instance.AssetBundleManager.CurrentWorldData, progress.Worlds[0].Collection, 0, new UserProgress.ProgressStruct(), 1, 1);
-			Assert.Equal(GiftType.LevelWon2, gift.giftType);
-			Assert.True(gift.goods.GetAllGoods().Sum(g => g.count) > 0);
+			var world = DataFramework.Instance.AssetBundleManager.CurrentWorldData;
+			var first = level.CreateLevelGift(world, progress.Worlds[0].Collection, 0, new UserProgress.ProgressStruct { NewLevelUnlocked = true }, 1, 0);
+			Assert.Equal(new[] { 0 }, first.collectables);
+			var second = level.CreateLevelGift(world, progress.Worlds[0].Collection, 0, new UserProgress.ProgressStruct { NewLevelUnlocked = true }, 1, 1);
+			Assert.Equal(GiftType.LevelWon2, second.giftType);
+			Assert.Empty(second.collectables);
+			Assert.True(second.goods.GetAllGoods().Sum(g => g.count) > 0);
 		}
 
 		[Fact]

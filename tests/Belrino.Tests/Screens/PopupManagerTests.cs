@@ -24,10 +24,6 @@ namespace Belrino.Tests.Screens
         public PopupManagerTests()
         {
             Startup.Setup(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-popups-" + Guid.NewGuid().ToString("N")));
-            Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
-            Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
-            Engine.RegisterPrefab("Popups/YesNo", () => Engine.BuildRoot(typeof(PopupYesNo)));
-            Engine.RegisterPrefab("Popups/Message", () => Engine.BuildRoot(typeof(PopupMessage)));
             Engine.RegisterPrefab("Popups/FBLikeUs", () => Engine.BuildRoot(typeof(PopupFbLikeUs)));
             manager = PopupManager.Instance;
         }

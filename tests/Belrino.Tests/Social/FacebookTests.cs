@@ -187,9 +187,9 @@ namespace Belrino.Tests.Social
             var holder = new GameObject("Ranking");
             holder.SetActive(false);
             var ranking = holder.AddComponent<FBFriendsRanking>();
-            Set(ranking, "itemPrefab", Engine.BuildRoot(typeof(InterfaceFBItem)));
-            Set(ranking, "scrollView", Engine.BuildRoot(typeof(Image)).GetComponent<RectTransform>());
-            Set(ranking, "scrollRect", Engine.BuildRoot(typeof(ScrollRectExtended)).GetComponent<ScrollRectExtended>());
+            SocialSetup.Set(ranking, "itemPrefab", Engine.BuildRoot(typeof(InterfaceFBItem)));
+            SocialSetup.Set(ranking, "scrollView", Engine.BuildRoot(typeof(Image)).GetComponent<RectTransform>());
+            SocialSetup.Set(ranking, "scrollRect", Engine.BuildRoot(typeof(ScrollRectExtended)).GetComponent<ScrollRectExtended>());
             holder.SetActive(true);
             // The map's world, as its asset bundle would have loaded it.
             var world = ScriptableObject.CreateInstance<WorldData>();
@@ -212,8 +212,8 @@ namespace Belrino.Tests.Social
             {
                 var popup = Engine.BuildRoot(typeof(FacebookGiftingBehaviour));
                 var row = Engine.BuildRoot(typeof(InterfaceMessageItem));
-                Set(popup.GetComponent<FacebookGiftingBehaviour>(), "unclaimedRequestPrefab", row);
-                Set(popup.GetComponent<FacebookGiftingBehaviour>(), "fbRequestPrefab", row);
+                SocialSetup.Set(popup.GetComponent<FacebookGiftingBehaviour>(), "unclaimedRequestPrefab", row);
+                SocialSetup.Set(popup.GetComponent<FacebookGiftingBehaviour>(), "fbRequestPrefab", row);
                 return popup;
             }));
             Server("GetInbox", "{\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
@@ -229,11 +229,6 @@ namespace Belrino.Tests.Social
             Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + 40));
             Assert.Equal("CODE1", received["RedeemGiftCode"]["giftCode"].ToString());
             Assert.Equal(0, bubble);
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }

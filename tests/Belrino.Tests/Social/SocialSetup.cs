@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Belrino.Mahjong;
 using Belrino.Tests.Data;
 using Facebook.Unity;
@@ -58,6 +59,14 @@ namespace Belrino.Tests.Social
             }
 
             return condition();
+        }
+
+        /// <summary>
+        /// Sets a serialized reference a prefab would hold (a prefab of another root, for one).
+        /// </summary>
+        internal static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
         private static void Popup(PopupType type, Type root)

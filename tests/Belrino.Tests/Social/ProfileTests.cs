@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using Amazon.Lambda;
+using Amazon.Lambda.Model;
+using Belrino.Mahjong;
+using LitJson;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Belrino.Tests.Social
+{
+    /// <summary>
+    /// Profile pictures and frames bought with gold and then used, through ProfileSelectionObject.
+    /// </summary>
+    [Collection("Engine")]
+    public class ProfileTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Data.DataFrameworkSetup.Stop();
+        }
+
+        [Fact]
+        public void APictureIsBoughtWithGoldThenUsedAndSentToTheServer()
+        {
+            // Blank art for the picture and the frame worn now.
+            string resources = Path.Combine(Path.GetTempPath(), "belrino-data-tests", "data", "Resources");
+            Directory.CreateDirectory(Path.Combine(resources, "Avatars"));
+            Directory.CreateDirectory(Path.Combine(resources, "Frames"));
+            File.WriteAllBytes(Path.Combine(resources, "Avatars", "3.png"), new byte[0]);
+            File.WriteAllBytes(Path.Combine(resources, "Frames", "0.png"), new byte[0]);
+            var framework = SocialSetup.Start();
+            JsonData synced = null;
+            AmazonLambdaClient.RegisterHandler("test:SyncUserProfile", r =>
+            {
+                synced = JsonMapper.ToObject(r.Payload);
+                return new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes("{}")) };
+            });
+            framework.UserData.Consumables.Gold = 70;
+            var tile = Engine.BuildRoot(typeof(ProfileSelectionObject)).GetComponent<ProfileSelectionObject>();
+            var button = (Button)typeof(ProfileSelectionObject).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
+            int updates = 0;
+            Assert.True(tile.UpdateWithData(() => updates++, new ProfileSelectionData { ContentType = ProfileSelectionContentType.Picture, ContentValue = 3, GoldPrice = 50 }));
+
+            button.onClick.Invoke();
+
+            Assert.Equal(20, framework.UserData.Consumables.Gold);
+            Assert.Contains("3", framework.UserData.Progress.BoughtPictures);
+            Assert.NotEqual(3, framework.UserData.Settings.ProfilePictureSpriteId);
+
+            button.onClick.Invoke();
+            Engine.Step();
+
+            Assert.Equal(3, framework.UserData.Settings.ProfilePictureSpriteId);
+            Assert.Equal(1, updates);
+            Assert.Equal(3, (int)synced["profile"]["profilePictureSpriteId"]);
+            Assert.Equal(20, framework.UserData.Consumables.Gold);
+        }
+    }
+}
