@@ -34,9 +34,10 @@ namespace Player
             Startup.Setup(data, save);
             Engine.LoadScene(Startup.FirstScene);
             Startup.Run(seconds);
+            Console.WriteLine("screen: " + Startup.Screen());
             foreach (var tap in taps)
             {
-                Console.WriteLine(Startup.TapWhenThere(tap) ? "tapped " + tap : "no " + tap + " to tap");
+                Console.WriteLine(Startup.TapWhenThere(tap) ? "tapped " + tap + ", screen: " + Startup.Screen() : "no " + tap + " to tap");
             }
             Console.WriteLine("screen reached: " + Startup.Screen());
             foreach (var missing in Startup.Missing)

@@ -19,7 +19,7 @@ namespace Player
     public static class Startup
     {
         /// <summary>The first scene of the build.</summary>
-        public const string FirstScene = "LoadingScene";
+        public const string FirstScene = "TitleScene";
 
         static readonly Assembly game = Assembly.Load("Belrino");
 
@@ -53,7 +53,7 @@ namespace Player
             foreach (var popup in Popups)
             {
                 string[] pair = popup.Split('=');
-                Prefab("Popups/" + pair[0], "Belrino.Mahjong." + pair[1]);
+                Prefab("Popups/" + pair[0], "Belrino.Mahjong." + pair[1], PopupButtons);
             }
             Prefab("CitySign_Paris", "Belrino.Mahjong.CitySign");
             Engine.RegisterPrefab("Paris_levels", () => CityMap("Paris_levels", 3));
@@ -71,6 +71,22 @@ namespace Player
             "Settings=PopupSettings", "GiftEffect=GiftEffect", "StampEffect=StampEffect", "TicketEffect=TicketEffect"
         };
 
+        /// <summary>The buttons of the popups on the way through a level, calling the popup's handlers.</summary>
+        static void PopupButtons(GameObject prefab)
+        {
+            var play = prefab.GetComponent(GameType("Belrino.Mahjong.PopupPlay"));
+            if (play != null)
+            {
+                OnClick((GameObject)Field(play, "playButton"), play, "OnPlay");
+            }
+            var win = prefab.GetComponent(GameType("Belrino.Mahjong.PopupWinCeremony"));
+            if (win != null)
+            {
+                var gifts = (Component)Field(win, "giftSection");
+                OnClick(((Component)Field(gifts, "contButton")).gameObject, win, "OnButtonClicked");
+            }
+        }
+
         /// <summary>
         /// The menu scene: the title (tagged "TitleParent", its buttons calling its handlers) and, beside it, the
         /// world map and the city map, which stay when the title goes.
@@ -82,19 +98,26 @@ namespace Player
             {
                 return;
             }
+            MainCamera();
             var title = Engine.BuildRoot(type);
             title.tag = "TitleParent";
             var component = title.GetComponent(type);
-            OnClick(component, "playButtonObject", "OnTitleButton");
-            OnClick(component, "fBButtonObject", "OnFBButton");
-            OnClick(component, "fBHintButtonObject", "OnHFBHintButton");
+            OnClick((GameObject)Field(component, "playButtonObject"), component, "OnTitleButton");
+            OnClick((GameObject)Field(component, "fBButtonObject"), component, "OnFBButton");
+            OnClick((GameObject)Field(component, "fBHintButtonObject"), component, "OnHFBHintButton");
+            Layout(title);
             foreach (var field in new[] { "worldMapMenu", "worldMapCanvas", "worldUI" })
             {
                 var value = Field(component, field);
                 var go = value as GameObject ?? ((Component)value).gameObject;
                 go.transform.SetParent(null, false);
             }
-            Layout(title);
+        }
+
+        /// <summary>The scene's camera, tagged as the main one.</summary>
+        static void MainCamera()
+        {
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         }
 
         /// <summary>
@@ -103,12 +126,6 @@ namespace Player
         /// </summary>
         static void Layout(GameObject root)
         {
-            if (root.scene.IsValid())
-            {
-                var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-                camera.AddComponent<Camera>();
-                camera.transform.SetParent(root.transform, false);
-            }
             foreach (var ranking in root.GetComponentsInChildren(GameType("Belrino.Mahjong.FBFriendsRanking"), true))
             {
                 SetField(ranking, "itemPrefab", Engine.BuildRoot(GameType("Belrino.Mahjong.InterfaceFBItem")));
@@ -162,13 +179,11 @@ namespace Player
             component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
         }
 
-        /// <summary>A button's persistent listener, as the scene holds it: the component's method by name.</summary>
-        static void OnClick(Component target, string buttonField, string method)
+        /// <summary>A button's persistent listener, as the scene or prefab holds it: the component's method by name.</summary>
+        static void OnClick(GameObject go, Component target, string method)
         {
-            var go = (GameObject)Field(target, buttonField);
             var button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
-            var handler = target.GetType().GetMethod(method);
-            button.onClick.AddListener(() => handler.Invoke(target, null));
+            Engine.AddPersistentListener(button.onClick, target, method);
         }
 
         /// <summary>
@@ -228,6 +243,7 @@ namespace Player
         {
             Engine.RegisterScene(name, () =>
             {
+                MainCamera();
                 foreach (var rootType in rootTypes)
                 {
                     var type = GameType(rootType);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using StandIns;
+using UnityEngine.StandIn;
 
 namespace AdColony
 {
@@ -34,6 +35,23 @@ namespace AdColony
         /// <summary>The app id and zone ids Configure was last given.</summary>
         public static string StandInAppId { get; private set; }
         public static string[] StandInZoneIds { get; private set; }
+
+        /// <summary>A reset engine is a fresh process: the static events lose their listeners.</summary>
+        static Ads()
+        {
+            Engine.Resetting += () =>
+            {
+                OnConfigurationCompleted = null;
+                OnRequestInterstitial = null;
+                OnRequestInterstitialFailedWithZone = null;
+                OnOpened = null;
+                OnClosed = null;
+                OnExpiring = null;
+                OnLeftApplication = null;
+                OnRewardGranted = null;
+                OnCustomMessageReceived = null;
+            };
+        }
 
         public static event Action<List<Zone>> OnConfigurationCompleted;
         public static event Action<InterstitialAd> OnRequestInterstitial;

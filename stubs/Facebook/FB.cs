@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using StandIns;
+using UnityEngine.StandIn;
 
 namespace Facebook.Unity
 {
@@ -75,6 +76,16 @@ namespace Facebook.Unity
         public static readonly List<StandInCall> StandInAppRequests = new List<StandInCall>();
 
         static int requestCount;
+
+        /// <summary>A reset engine is a fresh process: not initialized, logged out.</summary>
+        static FB()
+        {
+            Engine.Resetting += () =>
+            {
+                IsInitialized = false;
+                AccessToken.CurrentAccessToken = null;
+            };
+        }
 
         public static bool IsInitialized { get; private set; }
 

@@ -1,6 +1,7 @@
 // Stand-in for GoogleMobileAds.Api.RewardBasedVideoAd / Reward / AdFailedToLoadEventArgs: a load answers on the next frame, a shown ad plays through to its reward.
 using System;
 using StandIns;
+using UnityEngine.StandIn;
 
 namespace GoogleMobileAds.Api
 {
@@ -19,12 +20,18 @@ namespace GoogleMobileAds.Api
     /// (or fails with "No fill" while <see cref="StandInNoFill"/> is set), Show opens, starts, rewards and closes it.</summary>
     public class RewardBasedVideoAd
     {
-        static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
+        static RewardBasedVideoAd instance = new RewardBasedVideoAd();
 
         /// <summary>Test switch: while true, every load fails with "No fill" (no ad available).</summary>
         public static bool StandInNoFill;
 
         bool loaded;
+
+        /// <summary>A reset engine is a fresh process: a new shared ad, nothing loaded, no listeners.</summary>
+        static RewardBasedVideoAd()
+        {
+            Engine.Resetting += () => instance = new RewardBasedVideoAd();
+        }
 
         public static RewardBasedVideoAd Instance { get { return instance; } }
 

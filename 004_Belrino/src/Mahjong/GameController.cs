@@ -274,8 +274,8 @@ namespace Belrino.Mahjong
 			else if (result is MatchTileResult)
 			{
 				var match = ((MatchTileResult)result).MatchResult;
-				ShowMatch(match);
 				StepFTUE(match.TileA is GoldenTileModel ? FTUEGameState.GoldMatch : FTUEGameState.Match);
+				ShowMatch(match);
 			}
 			else if (result is SpecialTileResult)
 			{
@@ -422,7 +422,7 @@ namespace Belrino.Mahjong
 				continueCount = continueCount,
 				specialType = type,
 				tilesLeft = Model.Tiles.Count(),
-				butterflies = context.butterflyCount - Model.ButterfliesCollected,
+				butterflies = Model.ButterfliesCollected,
 				isHard = level.IsHard,
 				isButterflyLevel = context.IsButterlyLevel
 			});

@@ -289,6 +289,12 @@ namespace Belrino.Mahjong
             var queue = new CommandQueue();
             queue.Enqueue(commands.ToArray());
             StartCoroutine(queue.WaitTillFinished());
+
+            // The claimed landmark reaches the server with the next progress sync, started here.
+            if (progress.HasLandmarkProgress)
+            {
+                UserData.SyncProgress();
+            }
         }
 
         /// <summary>
@@ -376,7 +382,6 @@ namespace Belrino.Mahjong
             var worldIndex = UIContext.CurrentWorldIndex;
 
             CurrentWorldProgress.Landmarks[landmarkIndex].Claimed = true;
-            UserData.SyncProgress();
 
             commands.Add(GetLandmark(landmarkIndex).GetShowLandmardEffectCommands());
 

@@ -67,7 +67,7 @@ namespace Belrino.Mahjong
 
         public void OpenTilesetPU()
         {
-            popupManager.ShowPU(PopupType.TileSets, OpenFlags.None, new TileSetsPUData { levelStarter = this.data.levelStarter });
+            PopupManager.ShowPU(PopupType.TileSets, OpenFlags.None, new TileSetsPUData { levelStarter = this.data.levelStarter });
         }
 
         private void OnNameChanged(string newName)
@@ -123,7 +123,7 @@ namespace Belrino.Mahjong
             DataFramework.Instance.FBHandler.Login(null,
                 () =>
                 {
-                    popupManager.ShowErrorPU(ErrorType.NoInternetConnection);
+                    PopupManager.ShowErrorPU(ErrorType.NoInternetConnection);
                     fbButton.SetActive(true);
                 },
                 () =>
@@ -138,7 +138,7 @@ namespace Belrino.Mahjong
             // The name stays locked until the avatar popup's onClose unlocks it.
             nameInput.interactable = false;
 
-            popupManager.ShowPU(
+            PopupManager.ShowPU(
                 PopupType.Avatar,
                 OpenFlags.None,
                 new PopupAvatarsData

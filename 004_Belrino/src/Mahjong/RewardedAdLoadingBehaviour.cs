@@ -39,8 +39,8 @@ namespace Belrino.Mahjong
 
         public bool StartAd(RewardedVideoType rewardedVideoType, System.Action<string> onError = null)
         {
-            // Blocks a second tap while an ad is in flight; the flag clears only in the shown or
-            // skipped handler.
+            // Blocks a second tap while an ad is in flight; the flag clears in the shown or
+            // skipped handler, or when the show is refused.
             if (this.adButtonBlocked)
             {
                 return false;

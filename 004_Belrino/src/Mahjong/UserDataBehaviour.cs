@@ -183,7 +183,12 @@ namespace Belrino.Mahjong
 				BlockingSyncsInProgress++;
 			}
 
-			lambda.SyncUserProgress(dataObject,
+			AWSCognitoLambda.LambdaExceptionHandler onException = exception =>
+			{
+				EndSync(blocking);
+				Logger.Log(Logger.LogCode.ProgressSyncError, "SyncUserProgress failed", exception.Message);
+			};
+			CallServer(() => lambda.SyncUserProgress(dataObject,
 				result =>
 				{
 					EndSync(blocking);
@@ -194,11 +199,23 @@ namespace Belrino.Mahjong
 					EndSync(blocking);
 					OnSyncError(ThirdPartyLoginTypes.None, error);
 				},
-				exception =>
-				{
-					EndSync(blocking);
-					Logger.Log(Logger.LogCode.ProgressSyncError, "SyncUserProgress failed", exception.Message);
-				});
+				onException), onException);
+		}
+
+		/// <summary>
+		/// A call that cannot even be sent (e.g. without the function names of the server) fails
+		/// as a sent one does, through its exception handler, and the caller goes on.
+		/// </summary>
+		private static void CallServer(Action call, AWSCognitoLambda.LambdaExceptionHandler onException)
+		{
+			try
+			{
+				call();
+			}
+			catch (Exception exception)
+			{
+				onException(exception);
+			}
 		}
 
 		public void UploadProgressSpecific(int world, int level)
@@ -251,9 +268,10 @@ namespace Belrino.Mahjong
 				blueStarCount = Progress.RedStarCount(Settings.CurrentTournament)
 			};
 
-			lambda.SyncUserProfile(profile, null,
+			AWSCognitoLambda.LambdaExceptionHandler onException = exception => Logger.Log(Logger.LogCode.ProgressSyncError, "SyncUserProfile failed", exception.Message);
+			CallServer(() => lambda.SyncUserProfile(profile, null,
 				error => Logger.Log(Logger.LogCode.ProgressSyncError, "SyncUserProfile failed", error.ToJson()),
-				exception => Logger.Log(Logger.LogCode.ProgressSyncError, "SyncUserProfile failed", exception.Message));
+				onException), onException);
 		}
 
 		/// <summary>
@@ -569,9 +587,10 @@ namespace Belrino.Mahjong
 
 		private void UploadProgress(Func<string, bool> keyFilter, int? absoluteLevelIndex, int? score)
 		{
-			lambda.UpdateUserProgress(ToJsonData(Progress, keyFilter), absoluteLevelIndex, score, null,
+			AWSCognitoLambda.LambdaExceptionHandler onException = exception => Logger.Log(Logger.LogCode.ProgressSyncError, "UpdateUserProgress failed", exception.Message);
+			CallServer(() => lambda.UpdateUserProgress(ToJsonData(Progress, keyFilter), absoluteLevelIndex, score, null,
 				error => Logger.Log(Logger.LogCode.ProgressSyncError, "UpdateUserProgress failed", error.ToJson()),
-				exception => Logger.Log(Logger.LogCode.ProgressSyncError, "UpdateUserProgress failed", exception.Message));
+				onException), onException);
 		}
 
 		private static Func<string, bool> StartsWith(string identifier)

@@ -133,7 +133,12 @@ namespace UnityEngine
             if (IsEngineType(target.GetType()) || depth >= MaxDepth) return;
             foreach (var f in SerializedFields(target.GetType()))
             {
-                if (f.GetValue(target) != null) continue;
+                object current = f.GetValue(target);
+                if (current != null)
+                {
+                    InitNested(current, depth);
+                    continue;
+                }
                 Type t = f.FieldType;
                 if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
@@ -155,6 +160,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Defaults inside a [Serializable] class instance a field already holds, or inside the elements of an
+        /// array / list of such.</summary>
+        static void InitNested(object value, int depth)
+        {
+            if (IsSerializableClass(value.GetType()))
+            {
+                InitDefaults(value, depth + 1);
+                return;
+            }
+            var list = value as IList;
+            if (list == null) return;
+            foreach (var item in list)
+            {
+                if (item != null && IsSerializableClass(item.GetType())) InitDefaults(item, depth + 1);
+            }
+        }
+
         /// <summary>A plain class Unity serializes inline: [Serializable], concrete, not generic, no engine object, no delegate.</summary>
         internal static bool IsSerializableClass(Type t)
         {
@@ -168,8 +190,17 @@ namespace UnityEngine
             if (receiver != null) receiver.OnBeforeSerialize();
             foreach (var f in SerializedFields(source.GetType()))
             {
-                object value = CopyValue(f.GetValue(source), f.FieldType, map, depth);
+                object original = f.GetValue(source);
+                object value = CopyValue(original, f.FieldType, map, depth);
                 if (value != Keep) f.SetValue(target, value);
+                if (original is Events.UnityEvent)
+                {
+                    StandIn.Engine.CopyPersistentListeners(original, f.GetValue(target), o =>
+                    {
+                        object mapped;
+                        return (object)o != null && map.TryGetValue(o, out mapped) ? (Object)mapped : o;
+                    });
+                }
             }
             receiver = target as ISerializationCallbackReceiver;
             if (receiver != null) receiver.OnAfterDeserialize();

@@ -228,6 +228,54 @@ namespace UnityEngine.StandIn
         }
 
         #endregion
+        #region Persistent listeners
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<KeyValuePair<Object, string>>> persistentCalls
+            = new System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<KeyValuePair<Object, string>>>();
+
+        /// <summary>Adds a listener as a scene or prefab holds it (set in the editor): Invoke calls the target's method
+        /// of that name (no arguments, private too), and Instantiate copies it with the target remapped into the clone.</summary>
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, Object target, string methodName)
+        {
+            persistentCalls.GetOrCreateValue(unityEvent).Add(new KeyValuePair<Object, string>(target, methodName));
+            unityEvent.AddListener(() => CallPersistent(target, methodName));
+        }
+
+        static void CallPersistent(Object target, string methodName)
+        {
+            if (!target) return;
+            System.Reflection.MethodInfo method = null;
+            for (Type t = target.GetType(); t != null && method == null; t = t.BaseType)
+            {
+                method = t.GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            }
+            if (method == null)
+            {
+                Debug.LogError("Persistent listener " + target.GetType().Name + "." + methodName + " was not found.");
+                return;
+            }
+            try
+            {
+                method.Invoke(target, null);
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e, target);
+            }
+        }
+
+        /// <summary>Instantiate: the persistent listeners of a copied event go to the copy, targets remapped.</summary>
+        internal static void CopyPersistentListeners(object source, object copy, Func<Object, Object> remap)
+        {
+            var from = source as UnityEngine.Events.UnityEvent;
+            var to = copy as UnityEngine.Events.UnityEvent;
+            List<KeyValuePair<Object, string>> calls;
+            if (from == null || to == null || ReferenceEquals(from, to) || !persistentCalls.TryGetValue(from, out calls)) return;
+            foreach (var call in calls) AddPersistentListener(to, remap(call.Key), call.Value);
+        }
+
+        #endregion
         #region Device
 
         /// <summary>The device's touch on the active object of that name (or path "A/B"): pointer down / up / click to

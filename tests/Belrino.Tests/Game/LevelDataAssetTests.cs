@@ -45,7 +45,9 @@ namespace Belrino.Tests.Game
 				foreach (var level in levels)
 				{
 					level.CheckAsserts();
-					var model = new GameModel(level, 11, BoostTypes.None);
+					var seed = level.SeedIntervals.GetRandomSeedForWinChance(0.7f);
+					Assert.NotEqual(0, seed.seed);
+					var model = new GameModel(level, seed.seed, BoostTypes.None);
 					model.Begin();
 					var logic = new NotSoDumpSamplerLogic();
 					for (int move = 0; move < 50 && model.State == GameState.Ongoing; move++)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Belrino.Mahjong;
 using I2.Loc;
 using Player;
@@ -17,17 +18,43 @@ namespace Belrino.Tests.Screens
     [Collection("Engine")]
     public class LevelMapTests
     {
-        public LevelMapTests()
+        /// <summary>
+        /// From the title to the city map, as the player taps; cityMap replaces the world bundle's map.
+        /// </summary>
+        private static void EnterCityMap(Func<GameObject> cityMap = null)
         {
-            Startup.Setup(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-levelmap-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-levelmap-" + Guid.NewGuid().ToString("N")));
+            if (cityMap != null)
+            {
+                Engine.RegisterPrefab("Paris_levels", cityMap);
+            }
             Engine.LoadScene(Startup.FirstScene);
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
             Assert.StartsWith("LevelMap", Startup.Screen());
         }
 
-        [Fact]
-        public void TheCityMapShowsLockedLevelsAndStarsAndALevelOpensItsPlayPopup()
+        /// <summary>
+        /// A city map with its three gates, each showing the ticket of its own index.
+        /// </summary>
+        private static GameObject CityMapWithGates()
         {
+            var map = new GameObject("Paris_levels");
+            for (int i = 0; i < 3; i++)
+            {
+                var gate = Engine.BuildRoot(typeof(CityGate), "Gate" + i);
+                gate.transform.SetParent(map.transform, false);
+                var fields = typeof(CityGate).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                fields.First(f => f.Name == "tickets").SetValue(gate.GetComponent<CityGate>(), new[] { new GameObject("t0"), new GameObject("t1"), new GameObject("t2") });
+                fields.First(f => f.Name == "ticketsButtons").SetValue(gate.GetComponent<CityGate>(), new[] { new GameObject("b0"), new GameObject("b1"), new GameObject("b2") });
+                gate.GetComponent<CityGate>().Button.gameObject.AddComponent<ButtonScaleEffect>();
+            }
+            return map;
+        }
+
+        [Fact]
+        public void TheCityMapShowsLockedLevelsAndStarsAndALevelStartsFromItsPlayPopupAndReturns()
+        {
+            EnterCityMap();
             var buttons = UnityEngine.Object.FindObjectsOfType<LevelButton>().OrderBy(b => b.Data.AbsoluteLevelNumber).ToArray();
             Assert.True(buttons[0].Interactable, "level 1 unlocked");
             Assert.False(buttons[1].Interactable, "level 2 locked");
@@ -37,13 +64,24 @@ namespace Belrino.Tests.Screens
 
             Assert.True(Startup.TapWhenThere("Level1/button"), "Level1/button");
             Assert.EndsWith("[PopupPlay]", Startup.Screen());
+            var playPopup = UnityEngine.Object.FindObjectOfType<PopupPlay>();
             var levelText = string.Format(ScriptLocalization.Get("button_level"), 1);
-            Assert.Contains(levelText, UnityEngine.Object.FindObjectOfType<PopupPlay>().GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text));
+            Assert.Contains(levelText, playPopup.GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text));
+
+            playPopup.OnPlay();
+            Startup.Run(2f);
+            Assert.Equal("GameBoard []", Startup.Screen());
+            Assert.Equal(1, DataFramework.Instance.ScreenObserver.CurrentPlayedAbsoluteLevelNumber);
+
+            UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>().LeaveLevel(LeaveLevelType.Lose, new UserProgress.ProgressStruct());
+            Startup.Run(2f);
+            Assert.Equal("LevelMap []", Startup.Screen());
         }
 
         [Fact]
-        public void UnlockingTheWorldAfterTheLastReturnsToTheWorldMapWithTheEndNoticeAndTheSignReopensTheCity()
+        public void UnlockingTheWorldAfterTheLastShowsTheEndOnTheWorldMapAndItsSignReopensTheCity()
         {
+            EnterCityMap();
             var levelMap = UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>();
             levelMap.ApplyProgress(new UserProgress.ProgressStruct { NewWorldUnlocked = true }, LeaveLevelType.Win);
             Startup.Run(4f);
@@ -54,18 +92,27 @@ namespace Belrino.Tests.Screens
 
             PopupManager.Instance.ClosePU(false);
             Assert.True(Startup.TapWhenThere("cityButton"), "cityButton");
-            Startup.Run(2f);
-            Assert.StartsWith("LevelMap", Startup.Screen());
+            Assert.Equal("LevelMap []", Startup.Screen());
+            Assert.False(ButtonBlockManager.ButtonsBlocked, "ButtonBlockManager.ButtonsBlocked");
         }
 
-        private static string DataFolder()
+        [Fact]
+        public void AClaimedGatesTicketFliesInAndTheGateShowsItOnceClosed()
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Belrino.sln")))
-            {
-                dir = dir.Parent;
-            }
-            return Path.Combine(dir.FullName, "004_Belrino", "Data");
+            EnterCityMap(CityMapWithGates);
+            var gateTicket = GameObject.Find("Gate0").transform.Find("ticket").gameObject;
+            Assert.False(gateTicket.activeSelf);
+
+            var progress = DataFramework.Instance.UserData.Progress.Worlds[0].Collection.ClaimGateIndex(0);
+            UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>().ApplyProgress(progress, LeaveLevelType.None);
+            Startup.Run(1.5f);
+            Assert.Equal("LevelMap [TicketEffect]", Startup.Screen());
+            Assert.False(gateTicket.activeSelf);
+
+            UnityEngine.Object.FindObjectOfType<TicketEffect>().ClosePU(false);
+            Startup.Run(0.5f);
+            Assert.Equal("LevelMap []", Startup.Screen());
+            Assert.True(gateTicket.activeSelf);
         }
     }
 }

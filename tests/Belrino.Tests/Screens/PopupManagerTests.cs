@@ -47,7 +47,13 @@ namespace Belrino.Tests.Screens
             Assert.Contains(ScriptLocalization.Get(PopupMessage.ErrorMessages[ErrorType.NoInternetConnection]),
                 message.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
 
-            Assert.Equal(GoogleBackButtonState.Claimed, manager.OnGoogleBackButtonPressed());
+            Engine.Step();
+            Input.KeysDown.Add(KeyCode.Escape);
+            Engine.Step();
+            Input.KeysDown.Clear();
+            // The press blocks the buttons for two frames (a static state that outlives this world).
+            Startup.Run(0.1f);
+
             Assert.Equal("PopupYesNo", manager.GetStackedPopupNames());
             Assert.False(message.gameObject.activeSelf);
             yesNo.OnOption1();
@@ -113,7 +119,7 @@ namespace Belrino.Tests.Screens
             Assert.Equal("PopupYesNo", manager.GetStackedPopupNames());
         }
 
-        private static string DataFolder()
+        internal static string DataFolder()
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "Belrino.sln")))

@@ -55,9 +55,22 @@ namespace Belrino.Tests.Social
         }
 
         [Fact]
+        public void AHighlightVideoOnThePlayPopupGrantsTheHighlightBoost()
+        {
+            var framework = SocialSetup.Start();
+            var button = Engine.BuildRoot(typeof(PlayPUHighlightBoost)).GetComponent<PlayPUHighlightBoost>();
+            var consumables = framework.UserData.Consumables;
+            int highlights = consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles);
+            Assert.True(SocialSetup.StepUntil(() => button.AdAvailable));
+
+            button.OnVideoHighlightPressed();
+
+            Assert.True(SocialSetup.StepUntil(() => consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles) > highlights));
+        }
+
+        [Fact]
         public void WithoutAnAdTheButtonShowsTheNoAdError()
         {
-            RewardBasedVideoAd.StandInNoFill = true;
             var framework = SocialSetup.Start();
             RewardBasedVideoAd.StandInNoFill = true;
             framework.UserData.Consumables.Hearts = 2;
@@ -119,21 +132,54 @@ namespace Belrino.Tests.Social
         }
 
         [Fact]
-        public void TheInterstitialRunsItsCallbackWhenClosedOrAtOnceWithoutAnAd()
+        public void WithoutAnInterstitialItsCallbackRunsAtOnce()
         {
             var framework = SocialSetup.Start();
-            var interstitial = framework.AdMobInterstitial;
-            Assert.True(SocialSetup.StepUntil(() => interstitial.AdState == AdState.Loaded));
+            InterstitialAd.StandInNoFill = true;
+            Assert.True(SocialSetup.StepUntil(() => framework.AdMobInterstitial.AdState == AdState.FailedToLoad));
             bool closed = false;
 
-            interstitial.Show(() => closed = true);
-            Assert.False(closed);
-            Assert.True(SocialSetup.StepUntil(() => closed));
-            Assert.True(AdMobIntegrationInterstitial.HasSeenInterstitial);
+            framework.AdMobInterstitial.Show(() => closed = true);
 
-            bool noAd = false;
-            interstitial.Show(() => noAd = true);
-            Assert.True(noAd);
+            Assert.True(closed);
+            InterstitialAd.StandInNoFill = false;
+        }
+
+        private sealed class LevelStarter : ILevelStartLocation
+        {
+            public LeaveLevelType? Left;
+
+            public void LeaveLevel(LeaveLevelType leaveType, UserProgress.ProgressStruct progress)
+            {
+                Left = leaveType;
+            }
+
+            public void ShowPlayPU(LevelData level, LevelContext context)
+            {
+            }
+        }
+
+        [Fact]
+        public void ClosingTheFailPopupLeavesTheLevelAfterTheInterstitial()
+        {
+            var framework = SocialSetup.Start(p => Engine.RegisterPrefab("Popups/" + PopupType.Fail, () => Engine.BuildRoot(typeof(PopupFail))));
+            Assert.True(SocialSetup.StepUntil(() => framework.AdMobInterstitial.AdState == AdState.Loaded));
+            var starter = new LevelStarter();
+            var fail = PopupManager.Instance.ShowPU(PopupType.Fail, OpenFlags.None, new FailPUData
+            {
+                levelStarter = starter,
+                level = ScriptableObject.CreateInstance<LevelData>(),
+                levelContext = new LevelContext(),
+                levelResult = new LevelResultData()
+            });
+            AdMobIntegrationInterstitial.HasSeenInterstitial = false;
+
+            fail.ClosePU(false);
+
+            Assert.Null(starter.Left);
+            Assert.True(SocialSetup.StepUntil(() => starter.Left != null));
+            Assert.Equal(LeaveLevelType.Lose, starter.Left);
+            Assert.True(AdMobIntegrationInterstitial.HasSeenInterstitial);
         }
     }
 }

@@ -63,5 +63,36 @@ namespace Belrino.Tests.Social
             tournament.endDate = Date(-8);
             Assert.Equal(LeaderboardState.NoConfig, board.ReadState());
         }
+
+        [Fact]
+        public void TheStartPopupShowsOnceAndTheNextTournamentShowsTheEndPopupWithTheRank()
+        {
+            var framework = SocialSetup.Start();
+            var board = framework.Leaderboard;
+            var tournament = framework.GameConfig.GameConfiguration.leaderboard;
+            tournament.startDate = Date(-1);
+            tournament.endDate = Date(1);
+            framework.GameConfig.UI.leaderboards.minLevel = 0;
+            AmazonLambdaClient.RegisterHandler("test:GetLeaderboardRanking", r => new InvokeResponse
+            {
+                Payload = new MemoryStream(Encoding.UTF8.GetBytes("{\"rewards\":[],\"ownRank\":4,\"topRanks\":[]}"))
+            });
+
+            board.AllowUpdate = true;
+            Assert.True(SocialSetup.StepUntil(() => PopupManager.Instance.GetStackedPopupNames() == "PopupTournamentStart"));
+            Assert.Equal(1, framework.UserData.Settings.LastTournementStartedSeen);
+            PopupManager.Instance.ClosePU(false);
+
+            tournament.tournamentInfo.tournament = 2;
+            PopupManager.Instance.EnqueueUiBlockingCommands(board.CheckStatusPuCommands());
+
+            Assert.True(SocialSetup.StepUntil(() => PopupManager.Instance.GetStackedPopupNames() == "PopupTournamentEnd"));
+            var end = UnityEngine.Object.FindObjectOfType<PopupTournamentEnd>();
+            Assert.Contains(end.GetComponentsInChildren<TMPro.TMP_Text>(true), t => t.text == "5");
+            Assert.Equal(2, framework.UserData.Settings.LastTournementEndedSeenFor);
+            PopupManager.Instance.ClosePU(false);
+            Assert.True(SocialSetup.StepUntil(() => PopupManager.Instance.GetStackedPopupNames() == "PopupTournamentStart"));
+            Assert.Equal(2, framework.UserData.Settings.LastTournementStartedSeen);
+        }
     }
 }

@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Amazon.Lambda;
 using Amazon.Lambda.Model;
 using Belrino.Mahjong;
 using LitJson;
 using UnityEngine.Purchasing;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Belrino.Tests.Social
@@ -99,6 +101,46 @@ namespace Belrino.Tests.Social
             Assert.True(SocialSetup.StepUntil(() => failed));
             Assert.Equal(gold, framework.UserData.Consumables.Gold);
             Assert.False(framework.UserData.Settings.IsPayer);
+        }
+
+        [Fact]
+        public void ABoughtTimedOfferGrantsItsGoodsInTheGiftPopup()
+        {
+            IAPHandler store;
+            var framework = StartStore(out store);
+            ServerAnswers("{}");
+            UnityPurchasing.StandInPaid = true;
+            int gold = framework.UserData.Consumables.Gold;
+            var offer = Engine.BuildRoot(typeof(SpecialOffer)).GetComponent<SpecialOffer>();
+            offer.Init(new OffersConfiguration.OfferWrapper { productID = "gold_large" });
+            int offerGold = framework.GameConfig.GameConfiguration.GetProductById("gold_large").goods.gold.count;
+
+            offer.BuyOffer();
+
+            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + offerGold));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GiftEffect>());
+        }
+
+        [Fact]
+        public void TheHeartsShopSellsTheExtraHeartSlotOnlyWhenPaid()
+        {
+            IAPHandler store;
+            var framework = StartStore(out store);
+            ServerAnswers("{}");
+            var shop = Engine.BuildRoot(typeof(HeartItemManager)).GetComponent<HeartItemManager>();
+            shop.CreateHeartPackages(() => { });
+            var extraHeart = shop.GetComponentsInChildren<ShopItem>().Last().Button;
+            int maxHearts = framework.UserData.Consumables.MaxHearts;
+
+            extraHeart.onClick.Invoke();
+            Assert.True(SocialSetup.StepUntil(() => UnityEngine.Object.FindObjectOfType<PopupSaleResult>() != null));
+            Assert.Equal(maxHearts, framework.UserData.Consumables.MaxHearts);
+
+            UnityPurchasing.StandInPaid = true;
+            extraHeart.onClick.Invoke();
+
+            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.HasFirstAdditionalHeart));
+            Assert.Equal(maxHearts + 1, framework.UserData.Consumables.MaxHearts);
         }
     }
 }

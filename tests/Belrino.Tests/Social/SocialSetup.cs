@@ -18,16 +18,10 @@ namespace Belrino.Tests.Social
     {
         internal static DataFramework Start(Action<string> beforeStart = null)
         {
-            FB.LogOut();
             FB.StandInLogin = null;
             FB.StandInGraph.Clear();
             UnityPurchasing.StandInPaid = false;
             RewardBasedVideoAd.StandInNoFill = false;
-            // The shared video outlives the engine reset: an ad an earlier test left loaded is used up.
-            if (RewardBasedVideoAd.Instance.IsLoaded())
-            {
-                RewardBasedVideoAd.Instance.Show();
-            }
 
             InterstitialAd.StandInNoFill = false;
             var framework = DataFrameworkSetup.Start(beforeStart: persistent =>
@@ -40,6 +34,8 @@ namespace Belrino.Tests.Social
                 Popup(PopupType.GiftEffect, typeof(GiftEffect));
                 Popup(PopupType.SaleResult, typeof(PopupSaleResult));
                 Popup(PopupType.MoreAds, typeof(PopupMoreAds));
+                Popup(PopupType.TournamentStart, typeof(PopupTournamentStart));
+                Popup(PopupType.TournamentEnd, typeof(PopupTournamentEnd));
                 if (beforeStart != null)
                 {
                     beforeStart(persistent);

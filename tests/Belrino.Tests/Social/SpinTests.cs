@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Belrino.Mahjong;
+using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Belrino.Tests.Social
@@ -46,6 +49,47 @@ namespace Belrino.Tests.Social
 
             Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold != gold));
             Assert.Equal(gold + prizeGold, framework.UserData.Consumables.Gold);
+        }
+
+        /// <summary>
+        /// The slot machine prefab: three wheels of three slots that show only the given symbol.
+        /// </summary>
+        private static GameObject SlotMachine(PopupSlotMachine.WS symbol)
+        {
+            var root = Engine.BuildRoot(typeof(PopupSlotMachine));
+            var machine = root.GetComponent<PopupSlotMachine>();
+            var provider = new GameObject("WSProvider").AddComponent<WSProvider>();
+            provider.transform.SetParent(root.transform, false);
+            SocialSetup.Set(provider, "wsImages", Enum.GetValues(typeof(PopupSlotMachine.WS)).Cast<PopupSlotMachine.WS>()
+                .Select(ws => new WSProvider.WSImage { ws = ws, image = Engine.BuildRoot(typeof(Image)).GetComponent<Image>() }).ToList());
+            var wheels = Enumerable.Range(0, 3).Select(w =>
+            {
+                var wheel = Engine.BuildRoot(typeof(TileSetWheel)).GetComponent<TileSetWheel>();
+                wheel.transform.SetParent(root.transform, false);
+                SocialSetup.Set(wheel, "slots", Enumerable.Range(0, 3).Select(s => Engine.BuildRoot(typeof(TileSetSlot)).GetComponent<TileSetSlot>()).ToArray());
+                return wheel;
+            }).ToArray();
+            SocialSetup.Set(machine, "wheels", wheels);
+            SocialSetup.Set(machine, "wheelIcons", new List<PopupSlotMachine.WS> { symbol });
+            SocialSetup.Set(machine, "wheelsWSProvider", provider);
+            SocialSetup.Set(machine, "priceBoardsWSProvider", provider);
+            SocialSetup.Set(machine, "hideDuringSpinGOs", new[] { new GameObject("Hidden") });
+            return root;
+        }
+
+        [Fact]
+        public void ASlotMachineTokenSpinsAndThreeGoldSymbolsWinTheirPrize()
+        {
+            var framework = SocialSetup.Start(p => Engine.RegisterPrefab("Popups/" + PopupType.SlotMachine, () => SlotMachine(PopupSlotMachine.WS.Gold)));
+            framework.UserData.Consumables.SpinTokens = 1;
+            int gold = framework.UserData.Consumables.Gold;
+            var machine = (PopupSlotMachine)PopupManager.Instance.ShowPU(PopupType.SlotMachine, OpenFlags.None, new PopupBase.PopupDataBase());
+
+            machine.OnSpin();
+
+            Assert.Equal(0, framework.UserData.Consumables.SpinTokens);
+            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold != gold));
+            Assert.Equal(gold + 150, framework.UserData.Consumables.Gold);
         }
     }
 }
