@@ -68,16 +68,83 @@ namespace Player
         {
             "Play=PopupPlay", "Win=PopupWinCeremony", "Fail=PopupFail", "Continue=PopupContinue", "Pause=PopupPause",
             "NewHearts=PopUpNewHearts", "Message=PopupMessage", "YesNo=PopupYesNo", "ConnectNow=PopupConnectNow",
-            "Settings=PopupSettings", "GiftEffect=GiftEffect", "StampEffect=StampEffect", "TicketEffect=TicketEffect"
+            "Settings=PopupSettings", "Languages=PopupLanguages", "GiftEffect=GiftEffect", "StampEffect=StampEffect",
+            "TicketEffect=TicketEffect", "Shop=PopupShop", "SaleResult=PopupSaleResult", "RateMe=PopupRateMe",
+            "Update=PopupUpdate", "FBLikeUs=PopupFbLikeUs", "AskFriends=PopupAskFriends", "Messages=FacebookGiftingBehaviour",
+            "SpecialOffer=PopupTimedOffers", "DailySpin=PopupDailySpin", "SlotMachine=PopupSlotMachine", "Dog=PopupDog",
+            "GetMoreStars=PopupGetMoreStars", "Selfie=PopupSelfie", "Challenges=PopupChallenge", "Avatar=PopupAvatars",
+            "Frames=PopupFrames", "LeaderboardHelp=PopupLeaderboardHelp", "LeaderboardPrices=PopupLeaderboardPrices",
+            "TournamentStart=PopupTournamentStart", "TournamentEnd=PopupTournamentEnd", "NoAds=PopupNoAds",
+            "MoreAds=PopupMoreAds", "Comeback=PopupComeBack", "StageBanner=PopupStageBanner"
         };
 
-        /// <summary>The buttons of the popups on the way through a level, calling the popup's handlers.</summary>
+        /// <summary>The popups' buttons (their field, else a child of that name) and the handlers they call.</summary>
+        static readonly string[] PopupHandlers =
+        {
+            "PopupPlay:playButton=OnPlay", "PopupFail:againButton=OnRestart", "PopupPause:ResumeButton=OnResume",
+            "PopupPause:QuitButton=OnQuit", "PopupMessage:OkButton=OnOkButtonPressed", "PopupYesNo:Option1Button=OnOption1",
+            "PopupYesNo:Option2Button=OnOption2", "PopUpNewHearts:RefillButton=OnRefill"
+        };
+
+        /// <summary>The popup's object of that field, else its child of that name (made when missing).</summary>
+        static GameObject Child(Component popup, string name)
+        {
+            for (var type = popup.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    var value = field.GetValue(popup);
+                    return value as GameObject ?? ((Component)value).gameObject;
+                }
+            }
+            var child = popup.transform.Find(name);
+            if (child != null)
+            {
+                return child.gameObject;
+            }
+            var go = new GameObject(name);
+            go.transform.SetParent(popup.transform, false);
+            return go;
+        }
+
+        /// <summary>
+        /// The popups' buttons calling their handlers, the Win ceremony's Continue among them, and the rows that the
+        /// settings and the languages list.
+        /// </summary>
         static void PopupButtons(GameObject prefab)
         {
-            var play = prefab.GetComponent(GameType("Belrino.Mahjong.PopupPlay"));
-            if (play != null)
+            var settings = prefab.GetComponent(GameType("Belrino.Mahjong.PopupSettings"));
+            if (settings != null)
             {
-                OnClick((GameObject)Field(play, "playButton"), play, "OnPlay");
+                var row = Engine.BuildRoot(GameType("Belrino.Mahjong.InterfaceSettingsItem"), "item");
+                var item = row.GetComponent(GameType("Belrino.Mahjong.InterfaceSettingsItem"));
+                foreach (var image in new[] { "buttonHolder/BtnGrey", "buttonHolder/BtnBlue", "buttonHolder/BtnGreen", "symbolHolder/Symbol" })
+                {
+                    var parts = image.Split('/');
+                    var go = new GameObject(parts[1]);
+                    go.AddComponent<Image>();
+                    go.transform.SetParent(((GameObject)Field(item, parts[0])).transform, false);
+                }
+                OnClick(row, item, "OnPressed");
+                SetField(settings, "itemPrefab", row);
+            }
+            var languages = prefab.GetComponent(GameType("Belrino.Mahjong.PopupLanguages"));
+            if (languages != null)
+            {
+                var row = new GameObject("item");
+                row.AddComponent<Button>();
+                new GameObject("label").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(row.transform, false);
+                SetField(languages, "itemPrefab", row);
+            }
+            foreach (var handler in PopupHandlers)
+            {
+                string[] parts = handler.Split(':', '=');
+                var popup = prefab.GetComponent(GameType("Belrino.Mahjong." + parts[0]));
+                if (popup != null)
+                {
+                    OnClick(Child(popup, parts[1]), popup, parts[2]);
+                }
             }
             var win = prefab.GetComponent(GameType("Belrino.Mahjong.PopupWinCeremony"));
             if (win != null)
@@ -112,6 +179,78 @@ namespace Player
                 var go = value as GameObject ?? ((Component)value).gameObject;
                 go.transform.SetParent(null, false);
             }
+            var worldMap = (Component)Field(component, "worldMapMenu");
+            var menu = worldMap.GetComponentInChildren(GameType("Belrino.Mahjong.MenuUI"), true);
+            Hud((GameObject)Field(component, "worldUI"), menu);
+            BottomBar(menu, worldMap.GetComponentInChildren(GameType("Belrino.Mahjong.LevelMapBehaviour"), true));
+        }
+
+        /// <summary>
+        /// The menu's counters and buttons, which no field refers to: gold and spin coins, hearts, the spin and slots
+        /// buttons of the store, and the settings button's options.
+        /// </summary>
+        static void Hud(GameObject parent, Component menu)
+        {
+            var store = Field(menu, "pageStore");
+            var gold = Widget(parent, "InterfaceCurrency", "button", "OnCurrencyButtonTriggered");
+            var spin = Widget(parent, "InterfaceCurrency", "button", "OnCurrencyButtonTriggered");
+            SetField(spin, "type", Enum.Parse(Field(gold, "type").GetType(), "Spin"));
+            Widget(parent, "InterfaceHearts", null, "OnBuyHeartsButtonTriggered");
+            SetField(Widget(parent, "InterfaceSpinButton", "spinButton", "OnPressed"), "store", store);
+            SetField(Widget(parent, "InterfaceSlotsButton", "button", "OnClick"), "store", store);
+
+            var settings = (Component)Field(menu, "settingsButton");
+            var options = new[] { "Music", "Sound", "Info", "Quit" };
+            var buttons = Array.CreateInstance(GameType("Belrino.Mahjong.InterfaceOptionButton"), options.Length);
+            for (int i = 0; i < options.Length; i++)
+            {
+                var option = Widget(settings.gameObject, i < 2 ? "InterfaceOptionToggle" : "InterfaceOptionButton", null, "OnPressed");
+                option.name = options[i];
+                SetField(option, "type", Enum.Parse(buttons.GetType().GetElementType().GetNestedType("OptionType"), options[i]));
+                option.gameObject.SetActive(false);
+                buttons.SetValue(option, i);
+            }
+            SetField(settings, "optionButtons", buttons);
+            SetField(settings, "queueRunner", settings);
+            var visibility = settings.GetType().GetMethod("SetSettingsVisibility");
+            settings.GetComponent<Toggle>().onValueChanged.AddListener(on => visibility.Invoke(settings, new object[] { on }));
+        }
+
+        /// <summary>A widget of the game under the parent, its button (the field, else its own) calling the handler.</summary>
+        static Component Widget(GameObject parent, string type, string buttonField, string handler)
+        {
+            var root = Engine.BuildRoot(GameType("Belrino.Mahjong." + type));
+            root.transform.SetParent(parent.transform, false);
+            var widget = root.GetComponent(GameType("Belrino.Mahjong." + type));
+            OnClick(buttonField == null ? root : ((Component)Field(widget, buttonField)).gameObject, widget, handler);
+            return widget;
+        }
+
+        /// <summary>The bottom bar: the city maps, the store, the tournament and the social page, one button each.</summary>
+        static void BottomBar(Component menu, Component levelMap)
+        {
+            var root = new GameObject("BottomUi");
+            root.SetActive(false);
+            var content = new GameObject("pageContent");
+            content.transform.SetParent(root.transform, false);
+            var maps = new GameObject("PageMaps").AddComponent(GameType("Belrino.Mahjong.PageMaps"));
+            SetField(maps, "levelMap", levelMap);
+            var social = Engine.BuildRoot(GameType("Belrino.Mahjong.PageSocial"));
+            var pages = Array.CreateInstance(GameType("Belrino.Mahjong.UIPageBase"), 4);
+            var buttons = new Button[pages.Length];
+            var list = new[] { maps, (Component)Field(menu, "pageStore"), (Component)Field(menu, "pageLeaderBoard"), social.GetComponent(GameType("Belrino.Mahjong.PageSocial")) };
+            for (int i = 0; i < list.Length; i++)
+            {
+                list[i].transform.SetParent(content.transform, false);
+                pages.SetValue(list[i], i);
+                buttons[i] = new GameObject(list[i].name + "Button").AddComponent<Button>();
+                buttons[i].transform.SetParent(root.transform, false);
+            }
+            var bar = root.AddComponent(GameType("Belrino.Mahjong.BottomUi"));
+            SetField(bar, "pageContent", content.transform);
+            SetField(bar, "pages", pages);
+            SetField(bar, "pageButtons", buttons);
+            root.SetActive(true);
         }
 
         /// <summary>The scene's camera, tagged as the main one.</summary>
@@ -122,10 +261,15 @@ namespace Player
 
         /// <summary>
         /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
-        /// move, each souvenir collection its slots, each friends ranking its row prefab.
+        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box the event
+        /// of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
+            foreach (var gift in root.GetComponentsInChildren(GameType("Belrino.Mahjong.GiftBox"), true))
+            {
+                Engine.AddAnimationEvent((Animator)Field(gift, "animator"), "Open", 0.5f, gift, "ShowRewards");
+            }
             foreach (var ranking in root.GetComponentsInChildren(GameType("Belrino.Mahjong.FBFriendsRanking"), true))
             {
                 SetField(ranking, "itemPrefab", Engine.BuildRoot(GameType("Belrino.Mahjong.InterfaceFBItem")));
@@ -171,12 +315,24 @@ namespace Player
         /// <summary>The value of the component's serialized field.</summary>
         static object Field(Component component, string field)
         {
-            return component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component);
+            return FieldInfo(component, field).GetValue(component);
         }
 
         static void SetField(Component component, string field, object value)
         {
-            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+            FieldInfo(component, field).SetValue(component, value);
+        }
+
+        static FieldInfo FieldInfo(Component component, string field)
+        {
+            for (var type = component.GetType(); ; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (info != null)
+                {
+                    return info;
+                }
+            }
         }
 
         /// <summary>A button's persistent listener, as the scene or prefab holds it: the component's method by name.</summary>
@@ -281,12 +437,15 @@ namespace Player
             }
         }
 
-        /// <summary>Runs frames until the named object is there, taps it, and lets the game answer.</summary>
+        /// <summary>
+        /// Runs frames until the named object is there (a button: until it can be pressed), taps it, and lets the
+        /// game answer.
+        /// </summary>
         public static bool TapWhenThere(string name, float waitSeconds = 30f)
         {
             for (float t = 0; t < waitSeconds; t += 1f / 30f)
             {
-                if (Engine.Tap(name))
+                if (Pressable(name) && Engine.Tap(name))
                 {
                     Run(2f);
                     return true;
@@ -294,6 +453,31 @@ namespace Player
                 Engine.Step();
             }
             return false;
+        }
+
+        /// <summary>False while the buttons of that name (or path "A/B") are there but none can be pressed yet.</summary>
+        static bool Pressable(string name)
+        {
+            bool found = false;
+            foreach (var button in UnityEngine.Object.FindObjectsOfType<Selectable>())
+            {
+                Transform t = button.transform;
+                string[] parts = name.Split('/');
+                int i = parts.Length - 1;
+                for (; i >= 0 && t != null && t.name == parts[i]; i--)
+                {
+                    t = t.parent;
+                }
+                if (i < 0)
+                {
+                    if (button.isActiveAndEnabled && button.IsInteractable())
+                    {
+                        return true;
+                    }
+                    found = true;
+                }
+            }
+            return !found;
         }
     }
 }

@@ -228,7 +228,7 @@ namespace UnityEngine.StandIn
         }
 
         #endregion
-        #region Persistent listeners
+        #region Persistent listeners and animation events
 
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<KeyValuePair<Object, string>>> persistentCalls
             = new System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<KeyValuePair<Object, string>>>();
@@ -263,6 +263,14 @@ namespace UnityEngine.StandIn
             {
                 Debug.LogException(e.InnerException ?? e, target);
             }
+        }
+
+        /// <summary>Adds an animation event as a clip holds it: after SetTrigger(trigger) on the animator, at that time
+        /// (scaled game time) the receiver's method (no arguments, private too) is called; Instantiate copies it with
+        /// the receiver remapped.</summary>
+        public static void AddAnimationEvent(Animator animator, string trigger, float time, Component receiver, string methodName)
+        {
+            animator.AddEvent(trigger, time, (MonoBehaviour)receiver, methodName);
         }
 
         /// <summary>Instantiate: the persistent listeners of a copied event go to the copy, targets remapped.</summary>

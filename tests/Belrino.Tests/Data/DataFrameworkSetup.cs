@@ -88,7 +88,7 @@ namespace Belrino.Tests.Data
             target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
-        private static string CredentialsJson()
+        internal static string CredentialsJson()
         {
             var entries = new JsonData();
             foreach (var field in typeof(JsonCredentials).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
