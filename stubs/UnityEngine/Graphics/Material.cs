@@ -16,7 +16,17 @@ namespace UnityEngine
 
         public Shader shader { get; private set; }
         public Color color { get { return Get("_Color", Color.white); } set { _values["_Color"] = value; } }
-        public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { _values["_MainTex"] = value; } }
+        /// <summary>The material stands for art: with no texture set it shows a blank 1x1 one.</summary>
+        public Texture mainTexture
+        {
+            get
+            {
+                Texture texture = Get<Texture>("_MainTex", null);
+                if (texture == null) _values["_MainTex"] = texture = new Texture2D(1, 1) { name = name };
+                return texture;
+            }
+            set { _values["_MainTex"] = value; }
+        }
         public Vector2 mainTextureOffset { get { return Get("_MainTex_offset", Vector2.zero); } set { SetTextureOffset("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return Get("_MainTex_scale", Vector2.one); } set { _values["_MainTex_scale"] = value; } }
 
