@@ -27,6 +27,7 @@ namespace UnityEngine
         Keyframe[] _keys;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        /// <summary>An empty curve (what a serialized field or asset without keys holds).</summary>
         public AnimationCurve() : this(new Keyframe[0]) { }
 
         /// <summary>The keys in time order.</summary>
@@ -38,16 +39,6 @@ namespace UnityEngine
                 _keys = (Keyframe[])(value ?? new Keyframe[0]).Clone();
                 Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
             }
-        }
-        public int length { get { return _keys.Length; } }
-        public Keyframe this[int index] { get { return _keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            var list = new System.Collections.Generic.List<Keyframe>(_keys) { key };
-            keys = list.ToArray();
-            return Array.IndexOf(_keys, key);
         }
 
         /// <summary>The curve's value at the time; before the first key / after the last, that key's value.</summary>
@@ -67,17 +58,6 @@ namespace UnityEngine
             return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
                 + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
     }
 
     /// <summary>A set of layers; NameToLayer knows Unity's built-in layer names.</summary>
@@ -88,22 +68,9 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(builtIn, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < builtIn.Length ? builtIn[layer] : ""; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 }

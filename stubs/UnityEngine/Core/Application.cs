@@ -19,22 +19,13 @@ namespace UnityEngine
 
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.example.belrino";
-        public static string productName { get; set; } = "Belrino";
-        public static string companyName { get; set; } = "Belrino";
-        public static string unityVersion { get { return "2018.4.0f1"; } }
         /// <summary>Off the device the stand-in reports a Linux player unless the player or a test sets another.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isFocused { get; internal set; } = true;
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-        }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static string dataPath { get; internal set; } = "";
         public static string streamingAssetsPath { get; internal set; } = "";
@@ -50,7 +41,6 @@ namespace UnityEngine
             version = "1.0";
             platform = RuntimePlatform.LinuxPlayer;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            systemLanguage = SystemLanguage.English;
             targetFrameRate = -1;
             isFocused = true;
             quitRequested = false;
@@ -62,7 +52,6 @@ namespace UnityEngine
         }
 
         public static void Quit() { quitRequested = true; }
-        public static void Quit(int exitCode) { quitRequested = true; }
 
         public static void OpenURL(string url) { OpenedURLs.Add(url); }
 
@@ -107,14 +96,4 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-    public enum SystemLanguage
-    {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
-        Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
-        Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25,
-        Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33,
-        Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40,
-        ChineseTraditional = 41, Unknown = 42
-    }
 }

@@ -23,23 +23,6 @@ namespace UnityEngine.Assertions
             bool isNull = (object)o != null ? o == null : value == null;
             if (!isNull) Fail("Value was not Null", message);
         }
-        public static void IsNotNull<T>(T value) where T : class { IsNotNull(value, null); }
-        public static void IsNotNull<T>(T value, string message) where T : class
-        {
-            var o = value as Object;
-            bool isNull = (object)o != null ? o == null : value == null;
-            if (isNull) Fail("Value was Null", message);
-        }
-        public static void AreEqual<T>(T expected, T actual) { AreEqual(expected, actual, null); }
-        public static void AreEqual<T>(T expected, T actual, string message)
-        {
-            if (!Equals(expected, actual)) Fail("Values are not equal.\nExpected: " + expected + " == " + actual, message);
-        }
-        public static void AreNotEqual<T>(T expected, T actual) { AreNotEqual(expected, actual, null); }
-        public static void AreNotEqual<T>(T expected, T actual, string message)
-        {
-            if (Equals(expected, actual)) Fail("Values are equal.\nExpected: " + expected + " != " + actual, message);
-        }
     }
 
     public class AssertionException : System.Exception
@@ -50,16 +33,10 @@ namespace UnityEngine.Assertions
 
 namespace UnityEngine.Assertions.Comparers
 {
-    /// <summary>Compares floats within an error margin (the game imports this namespace).</summary>
+    /// <summary>Compares floats within Unity's margin (the game imports this namespace and uses nothing of it).</summary>
     public class FloatComparer : System.Collections.Generic.IEqualityComparer<float>
     {
-        public const float kEpsilon = 1E-05f;
-        readonly float _error;
-
-        public FloatComparer() : this(kEpsilon) { }
-        public FloatComparer(float error) { _error = error; }
-
-        public bool Equals(float a, float b) { return System.Math.Abs(a - b) <= _error; }
+        public bool Equals(float a, float b) { return System.Math.Abs(a - b) <= 1E-05f; }
         public int GetHashCode(float obj) { return obj.GetHashCode(); }
     }
 }

@@ -444,7 +444,8 @@ namespace UnityEngine
     {
         readonly byte[] _bytes;
 
-        public TextAsset() : this("") { }
+        /// <summary>A blank one (for an empty TextAsset field of a built root).</summary>
+        TextAsset() : this("") { }
         public TextAsset(string text) { _bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
@@ -456,7 +457,6 @@ namespace UnityEngine
                 return System.Text.Encoding.UTF8.GetString(_bytes, start, _bytes.Length - start);
             }
         }
-        public byte[] bytes { get { return _bytes; } }
         public override string ToString() { return text; }
     }
 
@@ -470,20 +470,6 @@ namespace UnityEngine
         {
             return AssetLoader.LoadAll(AssetLoader.resources, path, typeof(T), true).Cast<T>().ToArray();
         }
-        public static Object[] LoadAll(string path) { return AssetLoader.LoadAll(AssetLoader.resources, path, typeof(Object), true).ToArray(); }
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            return AssetLoader.LoadAll(AssetLoader.resources, path, systemTypeInstance, true).ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest { asset = Load(path, type) };
-            request.Complete();
-            return request;
-        }
 
         /// <summary>Nothing is held beyond what is referenced, so this only completes.</summary>
         public static AsyncOperation UnloadUnusedAssets()
@@ -492,12 +478,6 @@ namespace UnityEngine
             op.Complete();
             return op;
         }
-        public static void UnloadAsset(Object assetToUnload) { }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -508,14 +488,12 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
     }
 
     /// <summary>A bundle is a folder, or a zip file, of the same plain data files as Resources; its asset names are
     /// the files' relative paths in lower case.</summary>
     public class AssetBundle : Object
     {
-        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
         AssetFiles _files;
 
         public static AssetBundle LoadFromFile(string path)
@@ -558,27 +536,14 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-        {
-            var request = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
-            request.Complete();
-            return request;
-        }
-
         static AssetBundle Open(AssetFiles files, string bundleName)
         {
             var bundle = new AssetBundle { _files = files, name = bundleName };
-            loaded.Add(bundle);
             return bundle;
         }
 
-        public static AssetBundle[] GetAllLoadedAssetBundles() { loaded.RemoveAll(b => !b); return loaded.ToArray(); }
-
         public string[] GetAllAssetNames() { return _files.Names.Select(n => n.ToLowerInvariant()).OrderBy(n => n).ToArray(); }
 
-        public bool Contains(string assetName) { return _files.Find(assetName).Count > 0; }
-
-        public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(Object)); }
         public T LoadAsset<T>(string assetName) where T : Object { return LoadAsset(assetName, typeof(T)) as T; }
         public Object LoadAsset(string assetName, Type type)
         {
@@ -593,18 +558,13 @@ namespace UnityEngine
         }
 
         public AssetBundleRequest LoadAssetAsync(string assetName) { return LoadAssetAsync(assetName, typeof(Object)); }
-        public AssetBundleRequest LoadAssetAsync<T>(string assetName) where T : Object { return LoadAssetAsync(assetName, typeof(T)); }
         public AssetBundleRequest LoadAssetAsync(string assetName, Type type)
         {
             var asset = LoadAsset(assetName, type);
-            var request = new AssetBundleRequest { asset = asset, allAssets = (object)asset != null ? new[] { asset } : new Object[0] };
+            var request = new AssetBundleRequest { asset = asset };
             request.Complete();
             return request;
         }
-
-        public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-        public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-        public Object[] LoadAllAssets(Type type) { return AssetLoader.LoadAll(_files, "", type, false).ToArray(); }
 
         /// <summary>Unload(true) also destroys the assets taken from the bundle.</summary>
         public void Unload(bool unloadAllLoadedObjects)
@@ -613,7 +573,6 @@ namespace UnityEngine
             {
                 foreach (var asset in AssetLoader.LoadedFrom(_files)) DestroyImmediate(asset);
             }
-            loaded.Remove(this);
             _destroyed = true;
         }
     }

@@ -21,7 +21,7 @@ namespace UnityEngine
             public int GetHashCode(object o) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o); }
         }
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, bool worldSpace)
         {
             if ((object)original == null || original._destroyed)
             {
@@ -53,14 +53,12 @@ namespace UnityEngine
                 if ((object)parent != null)
                 {
                     clone.transform.SetParent(parent, false);
-                    if (worldSpace && !position.HasValue)
+                    if (worldSpace)
                     {
                         clone.transform.position = go.transform.position;
                         clone.transform.rotation = go.transform.rotation;
                     }
                 }
-                if (position.HasValue) clone.transform.position = position.Value;
-                if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             }
             finally
             {

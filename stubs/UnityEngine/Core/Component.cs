@@ -16,30 +16,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return _gameObject.TryGetComponent(out component); }
-        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
         public Component GetComponentInChildren(Type type, bool includeInactive) { return _gameObject.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { _gameObject.GetComponentsInChildren(includeInactive, results); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public T GetComponentInParent<T>(bool includeInactive) { return _gameObject.GetComponentInParent<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
 
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { _gameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -66,8 +49,6 @@ namespace UnityEngine
         internal bool _awoken;
         internal bool _enabledState;
         internal bool _started;
-
-        public bool useGUILayout { get; set; } = true;
 
         #region Coroutines
 
@@ -114,13 +95,6 @@ namespace UnityEngine
         {
             if (routine != null && routine.runner != null && routine.runner.owner == (object)this) routine.runner.Finish();
         }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var r in World.coroutines)
-            {
-                if (r.owner == (object)this && r.methodName == methodName) r.Finish();
-            }
-        }
         public void StopAllCoroutines() { World.StopCoroutines(this); }
 
         #endregion
@@ -132,17 +106,12 @@ namespace UnityEngine
         {
             World.invokes.Add(new InvokeEntry { owner = this, methodName = methodName, time = Time.time + time, repeatRate = repeatRate });
         }
-        public void CancelInvoke() { World.invokes.RemoveAll(i => i.owner == (object)this && (i.cancelled = true)); }
         public void CancelInvoke(string methodName)
         {
             World.invokes.RemoveAll(i => i.owner == (object)this && i.methodName == methodName && (i.cancelled = true));
         }
-        public bool IsInvoking() { return World.invokes.Exists(i => i.owner == (object)this); }
-        public bool IsInvoking(string methodName) { return World.invokes.Exists(i => i.owner == (object)this && i.methodName == methodName); }
 
         #endregion
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

@@ -58,13 +58,7 @@ namespace UnityEngine
         Action<AsyncOperation> _completed;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else _completed += value; }
-            remove { _completed -= value; }
-        }
         internal void Complete()
         {
             progress = 1f; isDone = true;

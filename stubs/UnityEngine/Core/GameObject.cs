@@ -32,7 +32,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy
         {
@@ -60,10 +59,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (needed != null && !needed.IsAbstract && GetComponent(needed) == null) AddComponent(needed);
-                }
+                Type needed = req.m_Type0;
+                if (needed != null && !needed.IsAbstract && GetComponent(needed) == null) AddComponent(needed);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = this;
@@ -89,39 +86,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in _components)
-            {
-                if (c.GetType().Name == type && !c._destroyed) return c;
-            }
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            AddOwn(list);
-            return list.ToArray();
-        }
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            AddOwn(results);
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in _components)
-            {
-                if (type.IsInstanceOfType(c) && !c._destroyed) list.Add(c);
-            }
-            return list.ToArray();
-        }
 
         void AddOwn<T>(List<T> list)
         {
@@ -145,7 +109,6 @@ namespace UnityEngine
             AddInChildren(list, includeInactive);
             return list.Count > 0 ? list[0] : default(T);
         }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -159,11 +122,6 @@ namespace UnityEngine
             AddInChildren(list, includeInactive);
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            AddInChildren(results, includeInactive);
-        }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var list = new List<Component>();
@@ -171,39 +129,10 @@ namespace UnityEngine
             return list.FindAll(type.IsInstanceOfType).ToArray();
         }
 
-        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            var list = GetComponentsInParent<T>(includeInactive);
-            return list.Length > 0 ? list[0] : default(T);
-        }
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = transform; (object)t != null; t = t._parent)
-            {
-                if (!t._gameObject.activeInHierarchy) continue;
-                var c = t._gameObject.GetComponent(type);
-                if ((object)c != null) return c;
-            }
-            return null;
-        }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; (object)t != null; t = t._parent)
-            {
-                if (includeInactive || t._gameObject.activeInHierarchy) t._gameObject.AddOwn(list);
-            }
-            return list.ToArray();
-        }
-
         #endregion
         #region Messages
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         /// <summary>Calls the method by name on every MonoBehaviour of the object.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -221,15 +150,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            foreach (var mb in GetComponentsInChildren<MonoBehaviour>(true))
-            {
-                mb.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -266,18 +186,13 @@ namespace UnityEngine
             var all = FindGameObjectsWithTag(tag);
             return all.Length > 0 ? all[0] : null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return World.objects.FindAll(go => !go._destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
-
         #endregion
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 }

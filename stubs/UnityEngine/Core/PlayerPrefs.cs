@@ -35,7 +35,6 @@ namespace UnityEngine
                 JsonData v = data[key];
                 if (v.IsInt) values[key] = (int)v;
                 else if (v.IsLong) values[key] = (int)(long)v;
-                else if (v.IsDouble) values[key] = (float)(double)v;
                 else if (v.IsString) values[key] = (string)v;
             }
         }
@@ -49,7 +48,6 @@ namespace UnityEngine
             {
                 writer.WritePropertyName(pair.Key);
                 if (pair.Value is int) writer.Write((int)pair.Value);
-                else if (pair.Value is float) writer.Write((double)(float)pair.Value);
                 else writer.Write((string)pair.Value);
             }
             writer.WriteObjectEnd();
@@ -62,7 +60,6 @@ namespace UnityEngine
         public static void DeleteAll() { values.Clear(); }
 
         public static void SetInt(string key, int value) { values[key] = value; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value ?? ""; }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
@@ -70,12 +67,6 @@ namespace UnityEngine
         {
             object v;
             return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         static System.Random source = new System.Random();
 
-        public static void InitState(int seed) { source = new System.Random(seed); }
-
         /// <summary>A float in [min, max] (both ends included, as in Unity).</summary>
         public static float Range(float min, float max) { return min + (float)source.NextDouble() * (max - min); }
 
@@ -23,17 +21,5 @@ namespace UnityEngine
                 return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
             }
         }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 v;
-                do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-                return v;
-            }
-        }
-
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 }

@@ -10,15 +10,13 @@ namespace UnityEngine
     {
         static int _nextHandle;
         internal readonly string name;
-        internal readonly int buildIndex;
         internal readonly int handle = ++_nextHandle;
         internal bool loaded;
         internal bool unloaded;
 
-        SceneData(string name, int buildIndex)
+        SceneData(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
 
         #region Registry
@@ -31,7 +29,6 @@ namespace UnityEngine
             internal bool unload;
         }
 
-        static readonly List<string> order = new List<string>();
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static readonly List<Pending> pending = new List<Pending>();
         internal static readonly List<SceneData> scenes = new List<SceneData>();
@@ -41,12 +38,11 @@ namespace UnityEngine
 
         internal static SceneData DontDestroy
         {
-            get { return dontDestroy ?? (dontDestroy = new SceneData("DontDestroyOnLoad", -1) { loaded = true }); }
+            get { return dontDestroy ?? (dontDestroy = new SceneData("DontDestroyOnLoad") { loaded = true }); }
         }
 
         internal static void Reset()
         {
-            order.Clear();
             builders.Clear();
             pending.Clear();
             scenes.Clear();
@@ -55,7 +51,6 @@ namespace UnityEngine
 
         internal static void Register(string sceneName, Action build)
         {
-            if (!builders.ContainsKey(sceneName)) order.Add(sceneName);
             builders[sceneName] = build;
         }
 
@@ -65,7 +60,7 @@ namespace UnityEngine
             if (building != null) return building;
             if (active == null)
             {
-                active = new SceneData("Untitled", -1) { loaded = true };
+                active = new SceneData("Untitled") { loaded = true };
                 scenes.Add(active);
             }
             return active;
@@ -87,7 +82,7 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
                 return null;
             }
-            var scene = new SceneData(sceneName, order.IndexOf(sceneName));
+            var scene = new SceneData(sceneName);
             scenes.Add(scene);
             var op = new AsyncOperation();
             pending.Add(new Pending { operation = op, scene = scene, mode = mode });
@@ -128,7 +123,7 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
-            var scene = new SceneData(sceneName, order.IndexOf(sceneName));
+            var scene = new SceneData(sceneName);
             scenes.Add(scene);
             Build(scene, mode);
         }
@@ -142,7 +137,6 @@ namespace UnityEngine
                     if (other != scene) Unload(other);
                 }
                 active = scene;
-                Time.levelLoadTime = Time.time;
             }
             else if (active == null) active = scene;
             SceneData previous = building;
@@ -194,18 +188,9 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { _data = data; }
 
         public string name { get { return _data != null ? _data.name : null; } }
-        public string path { get { return _data != null ? "Assets/Scenes/" + _data.name + ".unity" : ""; } }
-        public int buildIndex { get { return _data != null ? _data.buildIndex : -1; } }
         public int handle { get { return _data != null ? _data.handle : 0; } }
         public bool isLoaded { get { return _data != null && _data.loaded; } }
         public bool IsValid() { return _data != null && !_data.unloaded; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var data = _data;
-            return World.objects.FindAll(go => (object)go.transform._parent == null && go._scene == data).ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) { return a._data == b._data; }
         public static bool operator !=(Scene a, Scene b) { return a._data != b._data; }
@@ -216,24 +201,9 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static int sceneCount { get { return SceneData.scenes.Count; } }
-        public static Scene GetActiveScene() { return new Scene(SceneData.active); }
-        public static Scene GetSceneAt(int index) { return new Scene(SceneData.scenes[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(SceneData.Find(name)); }
 
-        /// <summary>Loads the scene at the start of the next frame, as Unity does.</summary>
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneData.QueueLoad(sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return SceneData.QueueLoad(sceneName, mode); }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return SceneData.QueueUnload(SceneData.scenes.Find(s => new Scene(s) == scene)); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return SceneData.QueueUnload(SceneData.Find(sceneName)); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            var data = SceneData.scenes.Find(s => new Scene(s) == scene);
-            if (data == null || !data.loaded) return false;
-            SceneData.active = data;
-            return true;
-        }
     }
 }
