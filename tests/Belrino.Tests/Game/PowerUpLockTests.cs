@@ -1,0 +1,76 @@
+using System.IO;
+using System.Linq;
+using Belrino.Mahjong;
+using Player;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Belrino.Tests.Game
+{
+	/// <summary>
+	/// The power-up bar locked until the power-up tutorial's level, which FTUEData names.
+	/// </summary>
+	[Collection("Engine")]
+	public class PowerUpLockTests
+	{
+		/// <summary>
+		/// The game scene over a copy of the shipped data with an FTUEData asset listing the
+		/// power-up tutorial on the third level.
+		/// </summary>
+		static GameController StartScene()
+		{
+			var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
+			while (!Directory.Exists(Path.Combine(dir.FullName, "004_Belrino")))
+			{
+				dir = dir.Parent;
+			}
+			var root = Path.Combine(Path.GetTempPath(), "belrino-lock-" + System.Guid.NewGuid());
+			var source = Path.Combine(dir.FullName, "004_Belrino", "Data");
+			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				var copy = Path.Combine(root, "data", file.Substring(source.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			File.WriteAllText(Path.Combine(root, "data", "Resources", "FTUEData.json"),
+				"{\"$type\":\"Belrino.Mahjong.FTUEData\",\"ftues\":[{\"ftue\":\"Belrino.Mahjong.PowerUpsFTUE\",\"wLIndex\":{\"worldIndex\":0,\"levelIndex\":2}}]}");
+			Startup.Setup(Path.Combine(root, "data"), Path.Combine(root, "save"));
+			Assert.NotNull(DataFramework.Instance);
+			Startup.Run(1f);
+			Engine.LoadScene("MahjongScene");
+			Startup.Run(0.5f);
+			return MahjongSceneManager.Instance.GameController;
+		}
+
+		[Fact]
+		public void BombIsLockedInLevelOneAndUsableOnceProgressReachesItsLevel()
+		{
+			var controller = StartScene();
+			var consumables = DataFramework.Instance.UserData.Consumables;
+			consumables.AddPowerUpAmount(SpecialType.Bomb, 1, true);
+			controller.StartLevel(Resources.Load<LevelData>("Levels/Paris_01"), new LevelContext { testSeed = new Seed { seed = 3 } });
+			var bar = Object.FindObjectOfType<PowerUpManager>();
+
+			Assert.True(bar.Bomb.State.HasFlag(PowerUpState.Locked));
+			Assert.Equal(3, bar.Bomb.GetIntroductionLevel());
+			bar.OnPowerUpButtonPressed(bar.Bomb);
+			Assert.Equal(1, consumables.GetPowerUpAmount(SpecialType.Bomb));
+			Assert.Equal(6, controller.Model.Tiles.Count());
+			Startup.Run(1f);
+			Assert.Contains("Message", Startup.Screen());
+
+			controller = StartScene();
+			consumables = DataFramework.Instance.UserData.Consumables;
+			consumables.AddPowerUpAmount(SpecialType.Bomb, 1, true);
+			DataFramework.Instance.UserData.Progress.MaxLevel = 2;
+			controller.StartLevel(Resources.Load<LevelData>("Levels/Paris_02"), new LevelContext { butterflySeed = new Seed { seed = 5 }, butterflyCount = 1 });
+			bar = Object.FindObjectOfType<PowerUpManager>();
+			int tiles = controller.Model.Tiles.Count();
+			Assert.False(bar.Bomb.State.HasFlag(PowerUpState.Locked));
+			bar.OnPowerUpButtonPressed(bar.Bomb);
+			Assert.Equal(0, consumables.GetPowerUpAmount(SpecialType.Bomb));
+			Assert.Equal(tiles - 2 * BombSpecialTileModel.BombMatchesAmount, controller.Model.Tiles.Count());
+		}
+	}
+}
