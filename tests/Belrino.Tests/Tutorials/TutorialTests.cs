@@ -81,39 +81,6 @@ namespace Belrino.Tests.Tutorials
         }
 
         [Fact]
-        public void TheFirstLevelTutorialFollowsThePlayButtonAndTheLevelToTheWin()
-        {
-            var manager = Start();
-            bool played = false;
-            var playButton = new GameObject("PlayButton").AddComponent<Button>();
-            playButton.onClick.AddListener(() =>
-            {
-                played = true;
-                manager.StepCurrentFTUE<FTUEBase>(new FTUEBaseData { gameState = FTUEGameState.EnterLevel });
-            });
-            manager.StartFTUE<FirstLvlFTUE>(new FirstLevelFTUEData { button = playButton, ftueAnchor = new GameObject("Goals") });
-            Run(2);
-            Assert.True(Engine.Tap("FTUEClickArea"));
-            Assert.True(played);
-
-            // Only the marked tile may be chosen first; a match before a selection is refused.
-            Assert.True(manager.AllowTileClick(new TilePosition(4, 1)));
-            Assert.False(manager.AllowTileClick(new TilePosition(6, 1)));
-            Assert.False(manager.StepCurrentFTUE<FTUEBase>(new FTUEBaseData { gameState = FTUEGameState.Match }));
-            foreach (var state in new[] { FTUEGameState.Selection, FTUEGameState.Match, FTUEGameState.Match })
-            {
-                Assert.True(manager.StepCurrentFTUE<FTUEBase>(new FTUEBaseData { gameState = state }));
-                Run(1.5f);
-            }
-            Assert.False(manager.HasPlayedFTUE<FirstLvlFTUE>());
-            Assert.True(manager.StepCurrentFTUE<FTUEBase>(new FTUEBaseData { gameState = FTUEGameState.Won }));
-            Run(2);
-
-            Assert.True(manager.HasPlayedFTUE<FirstLvlFTUE>());
-            Assert.False(manager.IsRunningFTUE<FirstLvlFTUE>());
-        }
-    
-        [Fact]
         public void ThePowerUpTutorialGrantsItsItemsAndStepsOnEachPowerUpButton()
         {
             var manager = Start();
@@ -140,6 +107,41 @@ namespace Belrino.Tests.Tutorials
 
             Assert.Equal(new[] { "Bomb", "Shuffle", "Hint" }, pressed);
             Assert.False(manager.IsRunningFTUE<PowerUpsFTUE>());
+        }
+
+        [Fact]
+        public void TheFirstLevelTutorialIsSteppedByTheLevelsOwnSelectionMatchesAndWin()
+        {
+            var save = Path.Combine(Path.GetTempPath(), "belrino-ftue-" + System.Guid.NewGuid().ToString("N"));
+            Player.Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
+            Player.Startup.Run(1f);
+            Engine.LoadScene("MahjongScene");
+            Player.Startup.Run(0.5f);
+            var controller = MahjongSceneManager.Instance.GameController;
+            var manager = FTUEManager.Instance;
+            var playButton = new GameObject("PlayButton").AddComponent<Button>();
+            playButton.onClick.AddListener(() =>
+            {
+                manager.StepCurrentFTUE<FTUEBase>(new FTUEBaseData { gameState = FTUEGameState.EnterLevel });
+                controller.StartLevel(Resources.Load<LevelData>("Levels/Paris_01"), new LevelContext { testSeed = new Seed { seed = 3 } });
+            });
+            manager.StartFTUE<FirstLvlFTUE>(new FirstLevelFTUEData { button = playButton, ftueAnchor = new GameObject("Goals") });
+            Player.Startup.Run(2f);
+            Assert.True(Engine.Tap("FTUEClickArea"));
+            Player.Startup.Run(0.5f);
+
+            // Only the marked tiles can be taken while the tutorial leads.
+            Assert.True(Engine.Tap("Tile_8_1_0"));
+            Assert.Equal(0, controller.Model.MatchesDone);
+            foreach (var tile in new[] { "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0" })
+            {
+                Assert.True(Engine.Tap(tile), tile);
+                Player.Startup.Run(1.5f);
+            }
+
+            Assert.Equal(GameState.Won, controller.Model.State);
+            Assert.True(manager.HasPlayedFTUE<FirstLvlFTUE>());
+            Assert.False(manager.IsRunningFTUE<FirstLvlFTUE>());
         }
 }
 }
