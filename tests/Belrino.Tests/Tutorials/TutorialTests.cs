@@ -59,7 +59,7 @@ namespace Belrino.Tests.Tutorials
         }
 
         [Fact]
-        public void TheContinueTutorialStepsOnItsClickAreaAndSavesItsOwnFlag()
+        public void TheContinueAndRewardedVideoTutorialsSaveTheirOwnFlags()
         {
             var manager = Start();
             bool continued = false;
@@ -78,6 +78,15 @@ namespace Belrino.Tests.Tutorials
             Assert.True(progress.GetContinueFTUEPlayedSetting(SpecialType.Bomb));
             Assert.False(progress.GetContinueFTUEPlayedSetting(SpecialType.Shuffle));
             Assert.False(manager.HasPlayedFTUE<ContinueFTUE>());
+
+            // The rewarded-video tutorial, declined on its first bubble, keeps its own flag too.
+            manager.StartFTUE<RewardedVideoFTUE>(new RewardedVideoFTUEData { type = RewardedVideoType.FreeGold, clickTarget = continueButton });
+            Run(2);
+            Assert.True(Engine.Tap("nayButton"));
+            Run(1);
+            Assert.False(manager.IsRunningFTUE<RewardedVideoFTUE>());
+            Assert.True(progress.GetRewardedVideoFTUEPlayedSetting(RewardedVideoType.FreeGold));
+            Assert.False(progress.GetRewardedVideoFTUEPlayedSetting(RewardedVideoType.FreeHeart));
         }
 
         [Fact]
