@@ -16,15 +16,13 @@ namespace Belrino.Tests.Game
 	[Collection("Engine")]
 	public class GameControllerTests
 	{
-		static GameController StartScene()
+		/// <summary>
+		/// The game scene over the shipped data, or over the given data folder.
+		/// </summary>
+		internal static GameController StartScene(string dataFolder = null)
 		{
-			var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-			while (!Directory.Exists(Path.Combine(dir.FullName, "004_Belrino")))
-			{
-				dir = dir.Parent;
-			}
 			var save = Path.Combine(Path.GetTempPath(), "belrino-game-" + System.Guid.NewGuid());
-			Startup.Setup(Path.Combine(dir.FullName, "004_Belrino", "Data"), save);
+			Startup.Setup(dataFolder ?? Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
 			Assert.NotNull(DataFramework.Instance);
 			Startup.Run(1f);
 			Engine.LoadScene("MahjongScene");

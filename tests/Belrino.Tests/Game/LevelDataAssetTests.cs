@@ -18,12 +18,7 @@ namespace Belrino.Tests.Game
 	{
 		static string DataFolder()
 		{
-			var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-			while (!Directory.Exists(Path.Combine(dir.FullName, "004_Belrino")))
-			{
-				dir = dir.Parent;
-			}
-			return Path.Combine(dir.FullName, "004_Belrino", "Data");
+			return Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data");
 		}
 
 		[Fact]

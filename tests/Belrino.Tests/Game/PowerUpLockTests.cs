@@ -20,27 +20,17 @@ namespace Belrino.Tests.Game
 		/// </summary>
 		static GameController StartScene()
 		{
-			var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-			while (!Directory.Exists(Path.Combine(dir.FullName, "004_Belrino")))
-			{
-				dir = dir.Parent;
-			}
-			var root = Path.Combine(Path.GetTempPath(), "belrino-lock-" + System.Guid.NewGuid());
-			var source = Path.Combine(dir.FullName, "004_Belrino", "Data");
+			var data = Path.Combine(Path.GetTempPath(), "belrino-lock-" + System.Guid.NewGuid());
+			var source = Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data");
 			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
 			{
-				var copy = Path.Combine(root, "data", file.Substring(source.Length + 1));
+				var copy = Path.Combine(data, file.Substring(source.Length + 1));
 				Directory.CreateDirectory(Path.GetDirectoryName(copy));
 				File.Copy(file, copy);
 			}
-			File.WriteAllText(Path.Combine(root, "data", "Resources", "FTUEData.json"),
+			File.WriteAllText(Path.Combine(data, "Resources", "FTUEData.json"),
 				"{\"$type\":\"Belrino.Mahjong.FTUEData\",\"ftues\":[{\"ftue\":\"Belrino.Mahjong.PowerUpsFTUE\",\"wLIndex\":{\"worldIndex\":0,\"levelIndex\":2}}]}");
-			Startup.Setup(Path.Combine(root, "data"), Path.Combine(root, "save"));
-			Assert.NotNull(DataFramework.Instance);
-			Startup.Run(1f);
-			Engine.LoadScene("MahjongScene");
-			Startup.Run(0.5f);
-			return MahjongSceneManager.Instance.GameController;
+			return GameControllerTests.StartScene(data);
 		}
 
 		[Fact]

@@ -121,12 +121,7 @@ namespace Belrino.Tests.Screens
 
         internal static string DataFolder()
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Belrino.sln")))
-            {
-                dir = dir.Parent;
-            }
-            return Path.Combine(dir.FullName, "004_Belrino", "Data");
+            return Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data");
         }
     }
 }
