@@ -8,7 +8,7 @@ using UnityEngine.StandIn;
 namespace Player
 {
     /// <summary>
-    /// Usage: dotnet run --project player -- [--data DIR] [--save DIR] [--seconds N] [--tap NAME]...
+    /// Usage: dotnet run --project player -- [--save DIR] [--seconds N] [--tap NAME]...
     /// </summary>
     public static class Program
     {
@@ -23,7 +23,6 @@ namespace Player
             {
                 switch (args[i])
                 {
-                    case "--data": data = args[i + 1]; break;
                     case "--save": save = args[i + 1]; break;
                     case "--seconds": seconds = float.Parse(args[i + 1]); break;
                     case "--tap": taps.Add(args[i + 1]); break;
@@ -40,10 +39,6 @@ namespace Player
                 Console.WriteLine(Startup.TapWhenThere(tap) ? "tapped " + tap + ", screen: " + Startup.Screen() : "no " + tap + " to tap");
             }
             Console.WriteLine("screen reached: " + Startup.Screen());
-            foreach (var missing in Startup.Missing)
-            {
-                Console.WriteLine("could not load: " + missing);
-            }
             Engine.Quit();
             return 0;
         }
