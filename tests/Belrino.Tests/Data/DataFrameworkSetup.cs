@@ -19,7 +19,28 @@ namespace Belrino.Tests.Data
         internal const string GetConfigurationArn = "test:GetConfiguration";
         internal const string OnlineLoggerArn = "test:OnlineLogger";
 
-        private static readonly string Root = Path.Combine(Path.GetTempPath(), "belrino-data-tests");
+        /// <summary>
+        /// The run's own folder under the temp path: every folder a test makes sits in it, and Stop removes it.
+        /// </summary>
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "belrino-tests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// A new folder of the test's own, removed by Stop when the test ends.
+        /// </summary>
+        internal static string NewFolder(string name)
+        {
+            return Path.Combine(Root, name + "-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// Writes a file into the data folder's Resources, before Start lists them.
+        /// </summary>
+        internal static void WriteResource(string path, string text)
+        {
+            string file = Path.Combine(Root, "data", "Resources", path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, text);
+        }
 
         internal static string RepoFile(string relativePath)
         {
@@ -53,7 +74,7 @@ namespace Belrino.Tests.Data
 
             Engine.Reset(data, persistent);
             Logger.Start();
-            Stop();
+            DropLoggers();
             Application.platform = RuntimePlatform.Android;
             Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
             if (!restart)
@@ -76,9 +97,19 @@ namespace Belrino.Tests.Data
         }
 
         /// <summary>
-        /// Drops the loggers the hub added: a later test's app starts with none, as a new process would.
+        /// Ends a test: drops the loggers the hub added (a later test's app starts with none, as a new process
+        /// would) and removes the test's folders.
         /// </summary>
         internal static void Stop()
+        {
+            DropLoggers();
+            if (Directory.Exists(Root))
+            {
+                Directory.Delete(Root, true);
+            }
+        }
+
+        private static void DropLoggers()
         {
             ((List<ILogger>)typeof(Logger).GetField("Loggers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }

@@ -14,15 +14,19 @@ namespace Belrino.Tests.Game
 	/// A level played in the game scene through GameController, as the level map starts it.
 	/// </summary>
 	[Collection("Engine")]
-	public class GameControllerTests
+	public class GameControllerTests : System.IDisposable
 	{
+		public void Dispose()
+		{
+			Belrino.Tests.Data.DataFrameworkSetup.Stop();
+		}
+
 		/// <summary>
 		/// The game scene over the shipped data, or over the given data folder.
 		/// </summary>
 		internal static GameController StartScene(string dataFolder = null)
 		{
-			var save = Path.Combine(Path.GetTempPath(), "belrino-game-" + System.Guid.NewGuid());
-			Startup.Setup(dataFolder ?? Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
+			Startup.Setup(dataFolder ?? Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data"), Belrino.Tests.Data.DataFrameworkSetup.NewFolder("game"));
 			Assert.NotNull(DataFramework.Instance);
 			Startup.Run(1f);
 			Engine.LoadScene("MahjongScene");

@@ -32,7 +32,7 @@ namespace Belrino.Tests.Game
 			Application.logMessageReceived += onLog;
 			try
 			{
-				Engine.Reset(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-leveldata"));
+				Engine.Reset(DataFolder(), Belrino.Tests.Data.DataFrameworkSetup.NewFolder("leveldata"));
 				Resources.Load<TileSetData>("TileSets/TileSetData").CheckAsserts();
 				var levels = Resources.LoadAll<LevelData>("Levels");
 				Assert.Equal(new[] { 1, 2, 3 }, levels.Select(l => l.AbsoluteLevelNumber));
@@ -62,6 +62,7 @@ namespace Belrino.Tests.Game
 			finally
 			{
 				Application.logMessageReceived -= onLog;
+				Belrino.Tests.Data.DataFrameworkSetup.Stop();
 			}
 			Assert.Empty(problems);
 		}

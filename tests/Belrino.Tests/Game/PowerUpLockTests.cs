@@ -12,15 +12,20 @@ namespace Belrino.Tests.Game
 	/// The power-up bar locked until the power-up tutorial's level, which FTUEData names.
 	/// </summary>
 	[Collection("Engine")]
-	public class PowerUpLockTests
+	public class PowerUpLockTests : System.IDisposable
 	{
+		public void Dispose()
+		{
+			Belrino.Tests.Data.DataFrameworkSetup.Stop();
+		}
+
 		/// <summary>
 		/// The game scene over a copy of the shipped data with an FTUEData asset listing the
 		/// power-up tutorial on the third level.
 		/// </summary>
 		static GameController StartScene()
 		{
-			var data = Path.Combine(Path.GetTempPath(), "belrino-lock-" + System.Guid.NewGuid());
+			var data = Belrino.Tests.Data.DataFrameworkSetup.NewFolder("lock");
 			var source = Belrino.Tests.Data.DataFrameworkSetup.RepoFile("004_Belrino/Data");
 			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
 			{

@@ -14,8 +14,13 @@ namespace Belrino.Tests.Library
     /// that every animation rests on.
     /// </summary>
     [Collection("Engine")]
-    public class AnimationTests
+    public class AnimationTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Belrino.Tests.Data.DataFrameworkSetup.Stop();
+        }
+
         private static object Get(object target, string field)
         {
             return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
@@ -24,7 +29,7 @@ namespace Belrino.Tests.Library
         [Fact]
         public void ScoreBarCountsUpToTheScoreAndFillsTheBar()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "belrino-tests-scorebar");
+            var folder = Belrino.Tests.Data.DataFrameworkSetup.NewFolder("scorebar");
             Engine.Reset(folder, Path.Combine(folder, "persistent"));
             var bar = Engine.BuildRoot(typeof(ScoreBar)).GetComponent<ScoreBar>();
             var stars = new Animator[3];

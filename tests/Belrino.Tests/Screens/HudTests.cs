@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Belrino.Mahjong;
 using I2.Loc;
@@ -16,11 +15,16 @@ namespace Belrino.Tests.Screens
     /// the music and sound toggles, which the user's settings keep.
     /// </summary>
     [Collection("Engine")]
-    public class HudTests
+    public class HudTests : IDisposable
     {
+        public void Dispose()
+        {
+            Belrino.Tests.Data.DataFrameworkSetup.Stop();
+        }
+
         public HudTests()
         {
-            Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-hud-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(PopupManagerTests.DataFolder(), Belrino.Tests.Data.DataFrameworkSetup.NewFolder("hud"));
         }
 
         [Fact]

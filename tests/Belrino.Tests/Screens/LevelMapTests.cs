@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Belrino.Mahjong;
@@ -16,14 +15,19 @@ namespace Belrino.Tests.Screens
     /// play popup that starts it.
     /// </summary>
     [Collection("Engine")]
-    public class LevelMapTests
+    public class LevelMapTests : IDisposable
     {
+        public void Dispose()
+        {
+            Belrino.Tests.Data.DataFrameworkSetup.Stop();
+        }
+
         /// <summary>
         /// From the title to the city map, as the player taps; cityMap replaces the world bundle's map.
         /// </summary>
         private static void EnterCityMap(Func<GameObject> cityMap = null)
         {
-            Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-levelmap-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(PopupManagerTests.DataFolder(), Belrino.Tests.Data.DataFrameworkSetup.NewFolder("levelmap"));
             if (cityMap != null)
             {
                 Engine.RegisterPrefab("Paris_levels", cityMap);

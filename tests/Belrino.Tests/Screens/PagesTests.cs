@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Belrino.Mahjong;
 using Player;
@@ -16,8 +15,13 @@ namespace Belrino.Tests.Screens
     /// social page.
     /// </summary>
     [Collection("Engine")]
-    public class PagesTests
+    public class PagesTests : IDisposable
     {
+        public void Dispose()
+        {
+            Belrino.Tests.Data.DataFrameworkSetup.Stop();
+        }
+
         private readonly BottomUi bottomUi;
 
         /// <summary>
@@ -26,7 +30,7 @@ namespace Belrino.Tests.Screens
         /// </summary>
         public PagesTests()
         {
-            Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-pages-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(PopupManagerTests.DataFolder(), Belrino.Tests.Data.DataFrameworkSetup.NewFolder("pages"));
             Engine.LoadScene(Startup.FirstScene);
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
 

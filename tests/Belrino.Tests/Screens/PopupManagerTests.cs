@@ -17,13 +17,18 @@ namespace Belrino.Tests.Screens
     /// Popups opening, stacking, closing, the back button and error popups, through PopupManager.
     /// </summary>
     [Collection("Engine")]
-    public class PopupManagerTests
+    public class PopupManagerTests : IDisposable
     {
+        public void Dispose()
+        {
+            Belrino.Tests.Data.DataFrameworkSetup.Stop();
+        }
+
         private readonly PopupManager manager;
 
         public PopupManagerTests()
         {
-            Startup.Setup(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-popups-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(DataFolder(), Belrino.Tests.Data.DataFrameworkSetup.NewFolder("popups"));
             Engine.RegisterPrefab("Popups/FBLikeUs", () => Engine.BuildRoot(typeof(PopupFbLikeUs)));
             manager = PopupManager.Instance;
         }

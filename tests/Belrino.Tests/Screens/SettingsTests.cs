@@ -26,7 +26,7 @@ namespace Belrino.Tests.Screens
 
         public SettingsTests()
         {
-            Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-settings-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(PopupManagerTests.DataFolder(), DataFrameworkSetup.NewFolder("settings"));
             LocalizationManager.Sources[0].Import_CSV(string.Empty, Csv, eSpreadsheetUpdateMode.Replace, ',');
             // The prefabs' rows: a settings row pressed through its button, a language button with its label.
             Engine.RegisterPrefab("Popups/Settings", () => Popup(typeof(PopupSettings), Row(typeof(InterfaceSettingsItem), "OnPressed")));
@@ -38,6 +38,7 @@ namespace Belrino.Tests.Screens
         {
             LocalizationManager.Sources[0].Import_CSV(string.Empty, "Key,Type,Desc", eSpreadsheetUpdateMode.Replace, ',');
             LocalizationManager.CurrentLanguage = null;
+            DataFrameworkSetup.Stop();
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using Amazon.MobileAnalytics.MobileAnalyticsManager;
 using Amazon.S3;
 using Belrino.Mahjong;
 using Belrino.Mahjong.AnalyticsDataDispatching;
+using Belrino.Tests.Data;
 using LitJson;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -22,7 +23,7 @@ namespace Belrino.Tests.Services
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "belrino-aws-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = DataFrameworkSetup.NewFolder("aws");
 
         public AwsTests()
         {
@@ -32,7 +33,7 @@ namespace Belrino.Tests.Services
         public void Dispose()
         {
             AmazonS3Client.LocalRoot = null;
-            Directory.Delete(folder, true);
+            DataFrameworkSetup.Stop();
         }
 
         /// <summary>Hands the test's own credentials in, where the hidden credentials asset would be read.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Belrino.Mahjong.AnalyticsDataDispatching;
 using Soomla.Traceback;
@@ -10,8 +9,13 @@ using Xunit;
 namespace Belrino.Tests.Services
 {
     [Collection("Engine")]
-    public class SoomlaTracebackTests
+    public class SoomlaTracebackTests : IDisposable
     {
+        public void Dispose()
+        {
+            Belrino.Tests.Data.DataFrameworkSetup.Stop();
+        }
+
         /// <summary>The descriptor Soomla finds by reflection, through its private Instance.</summary>
         private static NativeTracebackIntegration Descriptor(Type type)
         {
@@ -44,7 +48,7 @@ namespace Belrino.Tests.Services
         [Fact]
         public void TheSoomlaDispatcherStartsOneTracebackKeptAcrossScenes()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "belrino-soomla-" + Guid.NewGuid());
+            string folder = Belrino.Tests.Data.DataFrameworkSetup.NewFolder("soomla");
             Engine.Reset(folder, folder);
 
             new AnalyticsDataDispatcherSoomla("us-east-1:player");
@@ -54,7 +58,6 @@ namespace Belrino.Tests.Services
             Assert.Single(instances);
             Assert.Equal("DontDestroyOnLoad", instances[0].gameObject.scene.name);
             Engine.Quit();
-            Directory.Delete(folder, true);
         }
     }
 }

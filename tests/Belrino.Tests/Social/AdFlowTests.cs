@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Belrino.Mahjong;
 using GoogleMobileAds.Api;
 using LitJson;
@@ -25,7 +24,7 @@ namespace Belrino.Tests.Social
         [Fact]
         public void RetryingALostLevelShowsTheInterstitialThenThePlayPopupWhosePlayStartsTheLevelAgain()
         {
-            Startup.Setup(Screens.PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-interstitial-" + Guid.NewGuid().ToString("N")));
+            Startup.Setup(Screens.PopupManagerTests.DataFolder(), Data.DataFrameworkSetup.NewFolder("interstitial"));
             InterstitialAd.StandInNoFill = false;
             PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"interstitial\":\"interstitial\"}}");
             // An ad request reads the hidden credentials: the test hands in its own.

@@ -27,11 +27,8 @@ namespace Belrino.Tests.Social
         public void APictureIsBoughtWithGoldThenUsedAndSentToTheServer()
         {
             // Blank art for the picture and the frame worn now.
-            string resources = Path.Combine(Path.GetTempPath(), "belrino-data-tests", "data", "Resources");
-            Directory.CreateDirectory(Path.Combine(resources, "Avatars"));
-            Directory.CreateDirectory(Path.Combine(resources, "Frames"));
-            File.WriteAllBytes(Path.Combine(resources, "Avatars", "3.png"), new byte[0]);
-            File.WriteAllBytes(Path.Combine(resources, "Frames", "0.png"), new byte[0]);
+            Data.DataFrameworkSetup.WriteResource(Path.Combine("Avatars", "3.png"), string.Empty);
+            Data.DataFrameworkSetup.WriteResource(Path.Combine("Frames", "0.png"), string.Empty);
             var framework = SocialSetup.Start();
             JsonData synced = null;
             AmazonLambdaClient.RegisterHandler("test:SyncUserProfile", r =>

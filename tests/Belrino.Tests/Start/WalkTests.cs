@@ -10,8 +10,18 @@ namespace Belrino.Tests.Start
     /// The player's walk through the start, run as the README runs it: the player program in a process of its
     /// own (the game keeps static state), on the shipped data, with a fresh save folder.
     /// </summary>
-    public class WalkTests
+    public class WalkTests : IDisposable
     {
+        readonly string save = Path.Combine(Path.GetTempPath(), "belrino-walk-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(save))
+            {
+                Directory.Delete(save, true);
+            }
+        }
+
         /// <summary>Runs the built player with the taps and returns what it printed.</summary>
         static string Play(string save, params string[] taps)
         {
@@ -49,8 +59,6 @@ namespace Belrino.Tests.Start
         [Fact]
         public void ThePlayerWinsTheFirstLevelAndBothThisAndTheNextRunHaveTheSecondUnlocked()
         {
-            string save = Path.Combine(Path.GetTempPath(), "belrino-walk-" + Guid.NewGuid().ToString("N"));
-
             string output = Play(save, "playButtonObject", "Level2/button", "Level1/button", "Play/playButton",
                 "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton", "Level2/button");
 
@@ -70,7 +78,6 @@ namespace Belrino.Tests.Start
             output = Play(save, "playButtonObject", "Level2/button");
 
             Assert.Contains("tapped Level2/button, screen: LevelMap [PopupPlay]", output);
-            Directory.Delete(save, true);
         }
     }
 }

@@ -17,11 +17,11 @@ namespace Belrino.Tests.Tutorials
     /// tournament on the bottom bar and the leaderboard page.
     /// </summary>
     [Collection("Engine")]
-    public class ScreenTutorialTests
+    public class ScreenTutorialTests : IDisposable
     {
-        private static string TempFolder(string name)
+        public void Dispose()
         {
-            return Path.Combine(Path.GetTempPath(), "belrino-" + name + "-" + Guid.NewGuid().ToString("N"));
+            DataFrameworkSetup.Stop();
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Belrino.Tests.Tutorials
         private static string TwoWorldsData()
         {
             string source = PopupManagerTests.DataFolder();
-            string data = TempFolder("twoworlds");
+            string data = DataFrameworkSetup.NewFolder("twoworlds");
             foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
             {
                 string relative = Path.GetRelativePath(source, file);
@@ -77,7 +77,7 @@ namespace Belrino.Tests.Tutorials
         [Fact]
         public void TheWorldUnlockTutorialPointsAtTheNextCitysSignWhoseTapSavesItAndOpensThatCity()
         {
-            Startup.Setup(TwoWorldsData(), TempFolder("worldunlock"));
+            Startup.Setup(TwoWorldsData(), DataFrameworkSetup.NewFolder("worldunlock"));
             Engine.RegisterPrefab("CitySign_Rome", () => Engine.BuildRoot(typeof(CitySign), "CitySign_Rome"));
             Engine.RegisterPrefab("Rome_levels", () => new GameObject("Rome_levels"));
             Engine.LoadScene(Startup.FirstScene);
@@ -101,7 +101,7 @@ namespace Belrino.Tests.Tutorials
         [Fact]
         public void TheTournamentTutorialFollowsTheStartPopupToTheLeaderboardAndItsInfoButton()
         {
-            Startup.Setup(PopupManagerTests.DataFolder(), TempFolder("tournament"));
+            Startup.Setup(PopupManagerTests.DataFolder(), DataFrameworkSetup.NewFolder("tournament"));
             // A running tournament open from the first level, as the server delivered it earlier.
             var configuration = JsonMapper.ToObject(PlayerPrefs.GetString("GameConfiguration"));
             configuration["leaderboard"]["startDate"] = DateTime.UtcNow.AddDays(-1).ToString(DataFramework.DateTimeFormat);

@@ -12,15 +12,20 @@ namespace Belrino.Tests.Tutorials
     /// Tutorials run by FTUEManager: started, stepped by taps and game events, saved as played.
     /// </summary>
     [Collection("Engine")]
-    public class TutorialTests
+    public class TutorialTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            DataFrameworkSetup.Stop();
+        }
+
         static readonly WorldLevelIndex TimeLevel = new WorldLevelIndex { worldIndex = 0, levelIndex = 2 };
 
         static FTUEManager Start(bool restart = false)
         {
-            DataFrameworkSetup.Start(restart, persistent => File.WriteAllText(
-                Path.Combine(Path.GetDirectoryName(persistent), "data", "Resources", "FTUEData.json"),
-                "{\"$type\":\"Belrino.Mahjong.FTUEData\",\"ftues\":[{\"ftue\":\"Belrino.Mahjong.TimeFTUE\",\"wLIndex\":{\"worldIndex\":0,\"levelIndex\":2}}]}"));
+            DataFrameworkSetup.WriteResource("FTUEData.json",
+                "{\"$type\":\"Belrino.Mahjong.FTUEData\",\"ftues\":[{\"ftue\":\"Belrino.Mahjong.TimeFTUE\",\"wLIndex\":{\"worldIndex\":0,\"levelIndex\":2}}]}");
+            DataFrameworkSetup.Start(restart);
             Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
             Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
             Engine.RegisterPrefab("FTUEManager", () => Engine.BuildRoot(typeof(FTUEManager), "FTUEManager"));
@@ -121,8 +126,7 @@ namespace Belrino.Tests.Tutorials
         [Fact]
         public void TheFirstLevelTutorialIsSteppedByTheLevelsOwnSelectionMatchesAndWin()
         {
-            var save = Path.Combine(Path.GetTempPath(), "belrino-ftue-" + System.Guid.NewGuid().ToString("N"));
-            Player.Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
+            Player.Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), DataFrameworkSetup.NewFolder("ftue"));
             Player.Startup.Run(1f);
             Engine.LoadScene("MahjongScene");
             Player.Startup.Run(0.5f);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Belrino.Mahjong;
 using Belrino.Tests.Social;
@@ -22,9 +21,7 @@ namespace Belrino.Tests.Versions
         [Fact]
         public void BadWordsAreCutFromTheNameAndANameOfOnlyBadWordsKeepsTheSavedOne()
         {
-            string resources = Path.Combine(Path.GetTempPath(), "belrino-data-tests", "data", "Resources");
-            Directory.CreateDirectory(resources);
-            File.WriteAllText(Path.Combine(resources, "BadWordList.txt"), "bad\r\nugly");
+            Data.DataFrameworkSetup.WriteResource("BadWordList.txt", "bad\r\nugly");
             var framework = SocialSetup.Start();
             var popup = Engine.BuildRoot(typeof(PopupProfile)).GetComponent<PopupProfile>();
             var input = (InputField)typeof(PopupProfile).GetField("nameInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup);
@@ -38,7 +35,6 @@ namespace Belrino.Tests.Versions
 
             Assert.Equal("Max", framework.UserData.Settings.ProfileName);
             Assert.Equal("Max", input.text);
-            File.Delete(Path.Combine(resources, "BadWordList.txt"));
         }
     }
 }
