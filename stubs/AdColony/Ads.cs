@@ -36,11 +36,12 @@ namespace AdColony
         public static string StandInAppId { get; private set; }
         public static string[] StandInZoneIds { get; private set; }
 
-        /// <summary>A reset engine is a fresh process: the static events lose their listeners.</summary>
+        /// <summary>A reset engine is a fresh process: the static events lose their listeners, ads fill again.</summary>
         static Ads()
         {
             Engine.Resetting += () =>
             {
+                StandInNoFill = false;
                 OnConfigurationCompleted = null;
                 OnRequestInterstitial = null;
                 OnRequestInterstitialFailedWithZone = null;

@@ -8,12 +8,19 @@ using System.Text;
 using Amazon.Lambda.Model;
 using Amazon.Runtime;
 using LitJson;
+using UnityEngine.StandIn;
 
 namespace Amazon.Lambda
 {
     public class AmazonLambdaClient
     {
         static readonly Dictionary<string, Func<InvokeRequest, InvokeResponse>> handlers = new Dictionary<string, Func<InvokeRequest, InvokeResponse>>();
+
+        /// <summary>A reset engine is a fresh process: no function is registered.</summary>
+        static AmazonLambdaClient()
+        {
+            Engine.Resetting += ClearHandlers;
+        }
 
         public AmazonLambdaClient(AWSCredentials credentials, RegionEndpoint region)
         {

@@ -77,13 +77,15 @@ namespace Facebook.Unity
 
         static int requestCount;
 
-        /// <summary>A reset engine is a fresh process: not initialized, logged out.</summary>
+        /// <summary>A reset engine is a fresh process: not initialized, logged out, the test switches at their defaults.</summary>
         static FB()
         {
             Engine.Resetting += () =>
             {
                 IsInitialized = false;
                 AccessToken.CurrentAccessToken = null;
+                StandInLogin = null;
+                StandInGraph.Clear();
             };
         }
 

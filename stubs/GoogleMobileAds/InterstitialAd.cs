@@ -1,6 +1,7 @@
 // Stand-in for GoogleMobileAds.Api.InterstitialAd: a load answers on the next frame, a shown ad opens and closes.
 using System;
 using StandIns;
+using UnityEngine.StandIn;
 
 namespace GoogleMobileAds.Api
 {
@@ -10,6 +11,12 @@ namespace GoogleMobileAds.Api
     {
         /// <summary>Test switch: while true, every load fails with "No fill" (no ad available).</summary>
         public static bool StandInNoFill;
+
+        /// <summary>A reset engine is a fresh process: ads fill again.</summary>
+        static InterstitialAd()
+        {
+            Engine.Resetting += () => StandInNoFill = false;
+        }
 
         readonly string adUnitId;
         bool loaded;

@@ -27,10 +27,14 @@ namespace GoogleMobileAds.Api
 
         bool loaded;
 
-        /// <summary>A reset engine is a fresh process: a new shared ad, nothing loaded, no listeners.</summary>
+        /// <summary>A reset engine is a fresh process: a new shared ad, nothing loaded, no listeners, ads fill again.</summary>
         static RewardBasedVideoAd()
         {
-            Engine.Resetting += () => instance = new RewardBasedVideoAd();
+            Engine.Resetting += () =>
+            {
+                instance = new RewardBasedVideoAd();
+                StandInNoFill = false;
+            };
         }
 
         public static RewardBasedVideoAd Instance { get { return instance; } }

@@ -69,6 +69,12 @@ namespace UnityEngine.Purchasing
         /// only a test sets it true, and then purchases go through with a receipt.</summary>
         public static bool StandInPaid;
 
+        /// <summary>A reset engine is a fresh process: unpaid again.</summary>
+        static UnityPurchasing()
+        {
+            StandIn.Engine.Resetting += () => StandInPaid = false;
+        }
+
         /// <summary>Succeeds a frame later with the builder's products (no store texts or prices: blank
         /// metadata); a builder without products fails with NoProductsAvailable.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)

@@ -76,7 +76,6 @@ namespace Belrino.Tests.Data
             Logger.Start();
             DropLoggers();
             Application.platform = RuntimePlatform.Android;
-            Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
             if (!restart)
             {
                 PlayerPrefs.SetString("gameVersion", Application.version);

@@ -1,6 +1,5 @@
 using System;
 using Belrino.Mahjong;
-using GoogleMobileAds.Api;
 using LitJson;
 using Player;
 using UnityEngine;
@@ -25,7 +24,6 @@ namespace Belrino.Tests.Social
         public void RetryingALostLevelShowsTheInterstitialThenThePlayPopupWhosePlayStartsTheLevelAgain()
         {
             Startup.Setup(Screens.PopupManagerTests.DataFolder(), Data.DataFrameworkSetup.NewFolder("interstitial"));
-            InterstitialAd.StandInNoFill = false;
             PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"interstitial\":\"interstitial\"}}");
             // An ad request reads the hidden credentials: the test hands in its own.
             SocialSetup.Set(DataFramework.Instance.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(Data.DataFrameworkSetup.CredentialsJson())));

@@ -84,7 +84,6 @@ namespace Belrino.Tests.Social
 
             Assert.Equal(I2.Loc.ScriptLocalization.Get(PopupMessage.ErrorMessages[ErrorType.NoAdAvailable]), error);
             Assert.Equal(2, framework.UserData.Consumables.Hearts);
-            RewardBasedVideoAd.StandInNoFill = false;
         }
 
         [Fact]
@@ -142,7 +141,6 @@ namespace Belrino.Tests.Social
             framework.AdMobInterstitial.Show(() => closed = true);
 
             Assert.True(closed);
-            InterstitialAd.StandInNoFill = false;
         }
 
         private sealed class LevelStarter : ILevelStartLocation

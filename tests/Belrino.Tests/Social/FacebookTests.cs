@@ -27,7 +27,6 @@ namespace Belrino.Tests.Social
 
         public void Dispose()
         {
-            FB.LogOut();
             Data.DataFrameworkSetup.Stop();
         }
 

@@ -23,7 +23,6 @@ namespace Belrino.Tests.Social
 
         public void Dispose()
         {
-            UnityPurchasing.StandInPaid = false;
             Data.DataFrameworkSetup.Stop();
         }
 

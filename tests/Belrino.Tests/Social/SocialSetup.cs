@@ -2,10 +2,7 @@ using System;
 using System.Reflection;
 using Belrino.Mahjong;
 using Belrino.Tests.Data;
-using Facebook.Unity;
-using GoogleMobileAds.Api;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.StandIn;
 
 namespace Belrino.Tests.Social
@@ -18,12 +15,6 @@ namespace Belrino.Tests.Social
     {
         internal static DataFramework Start(Action<string> beforeStart = null)
         {
-            FB.StandInLogin = null;
-            FB.StandInGraph.Clear();
-            UnityPurchasing.StandInPaid = false;
-            RewardBasedVideoAd.StandInNoFill = false;
-
-            InterstitialAd.StandInNoFill = false;
             var framework = DataFrameworkSetup.Start(beforeStart: persistent =>
             {
                 // The ads configuration the server delivered earlier: one ad unit per placement.

@@ -115,7 +115,6 @@ namespace Belrino.Tests.Tutorials
             var framework = DataFramework.Instance;
             var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             Social.SocialSetup.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
-            Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
 
             // The status box's badges as the page's prefab holds them: one renderer per league, the top one among them.
             var badges = UnityEngine.Object.FindObjectOfType<PageLeaderBoard>().GetComponentInChildren<TournamentBadges>(true);
