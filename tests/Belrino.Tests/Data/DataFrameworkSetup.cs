@@ -113,7 +113,7 @@ namespace Belrino.Tests.Data
             ((List<ILogger>)typeof(Logger).GetField("Loggers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
-        private static void HandIn(object target, string field, object value)
+        internal static void HandIn(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
@@ -134,7 +134,7 @@ namespace Belrino.Tests.Data
             return json.ToJson();
         }
 
-        private static string LambdasJson()
+        internal static string LambdasJson()
         {
             var entries = new JsonData();
             foreach (var field in typeof(Lambdas).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))

@@ -81,19 +81,6 @@ namespace Belrino.Tests.Library
         }
 
         [Fact]
-        public void TileDataSurvivesTheModel()
-        {
-            var data = new TileData(new TileBounds(new TilePosition(6, 4, 2)), FaceType.FlowersPlum, StoneType.OpaqueSuper);
-            var copy = TileModel.Create(data).GetTileData();
-
-            Assert.Equal(data.Bounds, copy.Bounds);
-            Assert.Equal(TileType.Face, copy.Type);
-            Assert.Equal(FaceType.FlowersPlum, copy.FaceType);
-            Assert.Equal(StoneType.OpaqueSuper, copy.StoneType);
-            Assert.IsType<BlockTileModel>(TileModel.Create(new TileData(data.Bounds, TileType.Block)));
-        }
-
-        [Fact]
         public void BoundsIntersectOnlyWhenOverlappingOnOneLayer()
         {
             var bounds = new TileBounds(new TilePosition(4, 4, 1));

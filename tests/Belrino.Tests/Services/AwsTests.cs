@@ -27,7 +27,7 @@ namespace Belrino.Tests.Services
 
         public AwsTests()
         {
-            Player.Startup.Setup(DataFolder(), folder);
+            Player.Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), folder);
         }
 
         public void Dispose()
@@ -39,19 +39,7 @@ namespace Belrino.Tests.Services
         /// <summary>Hands the test's own credentials in, where the hidden credentials asset would be read.</summary>
         private static void HandInCredentials(CredentialsObject credentialsObject)
         {
-            var entries = new JsonData();
-            foreach (var key in new[] { "admobUseTestAds", "cognitoIdentityPoolId", "facebookAppId", "facebookClientToken",
-                "unityProjectId", "unityIOSGameId", "unityAndroidGameId", "mobileAnalyticsAppID", "googleConsoleProjectNumber",
-                "appsFlyerDevKey", "deploymentStage", "googlePlayPublicKey", "s3BucketGameParametersDomainName" })
-            {
-                var entry = new JsonData();
-                entry["CredentialKey"] = key;
-                entry["CredentialValue"] = "test-" + key;
-                entries.Add(entry);
-            }
-            var json = new JsonData();
-            json["Credentials"] = entries;
-            typeof(CredentialsObject).GetField("credentials", Private).SetValue(credentialsObject, JsonCredentials.CreateFromJson(json));
+            DataFrameworkSetup.HandIn(credentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
         }
 
         private static AWSCognitoCredentials BuildCredentials()
@@ -126,16 +114,6 @@ namespace Belrino.Tests.Services
             analytics.FireApplicationFocused(new AnalyticsFocusData { Focus = true });
 
             Assert.Equal(count, recorded.Count);
-        }
-
-        private static string DataFolder()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Belrino.sln")))
-            {
-                dir = dir.Parent;
-            }
-            return Path.Combine(dir.FullName, "004_Belrino", "Data");
         }
     }
 }

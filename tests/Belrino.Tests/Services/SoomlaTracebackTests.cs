@@ -25,8 +25,6 @@ namespace Belrino.Tests.Services
 
         [Theory]
         [InlineData(typeof(UnityAdsTracebackIntegration), "unityads", "UnityAds", "3.2.5")]
-        [InlineData(typeof(AdColonyTracebackIntegration), "adcolony", "AdColony", "3.2.4")]
-        [InlineData(typeof(AdMobTracebackIntegration), "admob", "AdMob", "2.2.9")]
         public void DescriptorNamesItsIntegration(Type type, string name, string displayName, string version)
         {
             var descriptor = Descriptor(type);

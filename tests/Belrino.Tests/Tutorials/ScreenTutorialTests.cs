@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Belrino.Mahjong;
 using Belrino.Tests.Data;
 using Belrino.Tests.Screens;
@@ -113,8 +112,7 @@ namespace Belrino.Tests.Tutorials
 
             // The server's functions, which the game reads from its hidden resource, handed in; none answers.
             var framework = DataFramework.Instance;
-            var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            Social.SocialSetup.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
+            DataFrameworkSetup.HandIn(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.LambdasJson())));
 
             // The status box's badges as the page's prefab holds them: one renderer per league, the top one among them.
             var badges = UnityEngine.Object.FindObjectOfType<PageLeaderBoard>().GetComponentInChildren<TournamentBadges>(true);

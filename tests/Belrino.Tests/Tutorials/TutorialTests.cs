@@ -143,10 +143,12 @@ namespace Belrino.Tests.Tutorials
             Assert.True(Engine.Tap("FTUEClickArea"));
             Player.Startup.Run(0.5f);
 
-            // Only the marked tiles can be taken while the tutorial leads.
-            Assert.True(Engine.Tap("Tile_8_1_0"));
+            // Only the marked tile can be taken while the tutorial leads: the free match of the one it points at is not.
+            Assert.True(Engine.Tap("Tile_12_1_0"));
+            Assert.True(Engine.Tap("Tile_4_1_0"));
             Assert.Equal(0, controller.Model.MatchesDone);
-            foreach (var tile in new[] { "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0" })
+            Player.Startup.Run(1.5f);
+            foreach (var tile in new[] { "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0" })
             {
                 Assert.True(Engine.Tap(tile), tile);
                 Player.Startup.Run(1.5f);
