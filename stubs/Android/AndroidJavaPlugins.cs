@@ -33,7 +33,6 @@ namespace UnityEngine
             classes.Clear();
             NativeStopwatch.Register();
             NotificationScheduler.Register();
-            NotificationHandler.Register();
             UnityAndroidPermissions.Register();
             Sharing.Register();
             AdIdFetcher.Register();

@@ -1,5 +1,6 @@
-// Stand-in for the game's Java plugins com.melvolor.mahjongcity.NotificationScheduler / NotificationHandler: the local
-// notifications the device would show, kept in lists that tests can read.
+// Stand-in for the game's Java plugin com.melvolor.mahjongcity.NotificationScheduler: the local notifications the
+// device would show, kept in lists that tests can read. (NotificationHandler's tray and badge clearing need no
+// replacement: they answer the default.)
 using System.Collections.Generic;
 using System.Text;
 
@@ -51,24 +52,6 @@ namespace UnityEngine.AndroidPlugins
                 Scheduled.RemoveAll(cancelled.SameAs);
                 return null;
             });
-        }
-    }
-
-    public static class NotificationHandler
-    {
-        public const string ClassName = "com.melvolor.mahjongcity.NotificationHandler";
-
-        /// <summary>How often the shown notifications were cleared from the tray.</summary>
-        public static int ShownClearedCount;
-        /// <summary>How often the badge count was cleared.</summary>
-        public static int BadgeClearedCount;
-
-        internal static void Register()
-        {
-            ShownClearedCount = 0;
-            BadgeClearedCount = 0;
-            AndroidJavaPlugins.Register(ClassName, "cancelShownNotifications", args => { ShownClearedCount++; return null; });
-            AndroidJavaPlugins.Register(ClassName, "clearBadgeCount", args => { BadgeClearedCount++; return null; });
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the AppsFlyer plugin (AppsFlyer, AFInAppEvents): no attribution service here; it keeps the settings and records the events it is given.
+// Stand-in for the AppsFlyer plugin (AppsFlyer, AFInAppEvents): no attribution service here; it records the events it is given.
 using System;
 using System.Collections.Generic;
 
@@ -27,23 +27,13 @@ public static class AppsFlyer
     /// <summary>Recorded: the events trackRichEvent was given, in order.</summary>
     public static readonly List<KeyValuePair<string, Dictionary<string, string>>> StandInEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
-    /// <summary>Recorded settings: the dev key, app id, debug flag and the callback object's name given to init.</summary>
-    public static string StandInDevKey { get; private set; }
-    public static string StandInAppId { get; private set; }
-    public static bool StandInIsDebug { get; private set; }
-    public static string StandInCallbackObjectName { get; private set; }
+    public static void setAppsFlyerKey(string key) { }
 
-    public static void setAppsFlyerKey(string key) { StandInDevKey = key; }
+    public static void setIsDebug(bool isDebug) { }
 
-    public static void setIsDebug(bool isDebug) { StandInIsDebug = isDebug; }
+    public static void setAppID(string appId) { }
 
-    public static void setAppID(string appId) { StandInAppId = appId; }
-
-    public static void init(string devKey, string callbackObjectName)
-    {
-        StandInDevKey = devKey;
-        StandInCallbackObjectName = callbackObjectName;
-    }
+    public static void init(string devKey, string callbackObjectName) { }
 
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
     {

@@ -1,4 +1,4 @@
-// Stand-in for Facebook.Unity.FB (+ HttpMethod, OGActionType, AppEventName, the delegates): no Facebook here; it answers as tests set it and records app events.
+// Stand-in for Facebook.Unity.FB (+ HttpMethod, AppEventName, the delegates): no Facebook here; it answers as tests set it and records app events.
 using System;
 using System.Collections.Generic;
 using StandIns;
@@ -14,12 +14,9 @@ namespace Facebook.Unity
 
     public enum HttpMethod { GET, POST, DELETE }
 
-    public enum OGActionType { SEND, ASKFOR, TURN }
-
     public static class AppEventName
     {
         public const string AchievedLevel = "fb_mobile_level_achieved";
-        public const string ActivatedApp = "fb_mobile_activate_app";
         public const string Purchased = "fb_mobile_purchase";
     }
 
@@ -45,20 +42,6 @@ namespace Facebook.Unity
         public Dictionary<string, object> Parameters;
     }
 
-    /// <summary>A Graph call or app request the game made, as it was given.</summary>
-    public sealed class StandInCall
-    {
-        public string Query;
-        public HttpMethod Method;
-        public IDictionary<string, string> FormData;
-        public string Message;
-        public OGActionType? ActionType;
-        public string ObjectId;
-        public List<string> To;
-        public string Data;
-        public string Title;
-    }
-
     /// <summary>Starts logged out. Init, login, Graph calls and app requests answer on the next frame;
     /// the dialogs Facebook would show have no player here.</summary>
     public static class FB
@@ -70,10 +53,8 @@ namespace Facebook.Unity
         /// only while logged in. A query not in here answers with an error.</summary>
         public static readonly Dictionary<string, string> StandInGraph = new Dictionary<string, string>();
 
-        /// <summary>Recorded: app events (LogAppEvent, LogPurchase, ActivateApp), Graph calls and app requests.</summary>
+        /// <summary>Recorded: app events (LogAppEvent, LogPurchase).</summary>
         public static readonly List<StandInAppEvent> StandInAppEvents = new List<StandInAppEvent>();
-        public static readonly List<StandInCall> StandInGraphCalls = new List<StandInCall>();
-        public static readonly List<StandInCall> StandInAppRequests = new List<StandInCall>();
 
         static int requestCount;
 
@@ -105,19 +86,9 @@ namespace Facebook.Unity
             });
         }
 
-        public static void ActivateApp()
-        {
-            StandInAppEvents.Add(new StandInAppEvent { Name = AppEventName.ActivatedApp });
-        }
-
         #region Login
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-        {
-            LogIn(permissions, callback);
-        }
-
-        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             LogIn(permissions, callback);
         }
@@ -161,7 +132,6 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            StandInGraphCalls.Add(new StandInCall { Query = query, Method = method, FormData = formData });
             string json;
             StandInResult result = !IsLoggedIn ? StandInResult.Failed("Not logged in")
                 : StandInGraph.TryGetValue(query, out json) ? StandInResult.Graph(json)
@@ -169,24 +139,14 @@ namespace Facebook.Unity
             NextFrame.Run(() => { if (callback != null) callback(result); });
         }
 
-        public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
-        {
-            SendRequest(new StandInCall { Message = message, ActionType = actionType, ObjectId = objectId, To = to != null ? new List<string>(to) : null, Data = data, Title = title }, callback);
-        }
-
-        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
-        {
-            SendRequest(new StandInCall { Message = message, To = to != null ? new List<string>(to) : null, Data = data, Title = title }, callback);
-        }
-
         /// <summary>Sent to the given friends; without a list Facebook's friend picker would ask the
         /// player, and with no one at it the request is cancelled.</summary>
-        static void SendRequest(StandInCall request, FacebookDelegate<IAppRequestResult> callback)
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            StandInAppRequests.Add(request);
+            var recipients = to != null ? new List<string>(to) : null;
             StandInResult result = !IsLoggedIn ? StandInResult.Failed("Not logged in")
-                : request.To == null || request.To.Count == 0 ? StandInResult.Cancel()
-                : StandInResult.Request("request" + (++requestCount), request.To);
+                : recipients == null || recipients.Count == 0 ? StandInResult.Cancel()
+                : StandInResult.Request("request" + (++requestCount), recipients);
             NextFrame.Run(() => { if (callback != null) callback(result); });
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Firebase.Analytics (FirebaseAnalytics, Parameter): no analytics service here; it records the events and user id it is given.
+// Stand-in for Firebase.Analytics (FirebaseAnalytics, Parameter): no analytics service here; it records the events it is given.
 using System.Collections.Generic;
 
 namespace Firebase.Analytics
@@ -15,15 +15,14 @@ namespace Firebase.Analytics
 
     public static class FirebaseAnalytics
     {
-        /// <summary>Recorded: the events LogEvent was given, in order, and the last user id set.</summary>
+        /// <summary>Recorded: the events LogEvent was given, in order.</summary>
         public static readonly List<KeyValuePair<string, Parameter[]>> StandInEvents = new List<KeyValuePair<string, Parameter[]>>();
-        public static string StandInUserId { get; private set; }
 
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             StandInEvents.Add(new KeyValuePair<string, Parameter[]>(name, parameters));
         }
 
-        public static void SetUserId(string id) { StandInUserId = id; }
+        public static void SetUserId(string id) { }
     }
 }

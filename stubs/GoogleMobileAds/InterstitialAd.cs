@@ -24,8 +24,7 @@ namespace GoogleMobileAds.Api
 
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-        /// <summary>The ad unit id this ad was made for and the last request LoadAd was given.</summary>
-        public string StandInAdUnitId { get { return adUnitId; } }
+        /// <summary>The last request LoadAd was given.</summary>
         public AdRequest StandInLastRequest { get; private set; }
 
         public event EventHandler<EventArgs> OnAdLoaded;

@@ -10,22 +10,17 @@ namespace GoogleMobileAds.Api.Mediation
 
 namespace GoogleMobileAds.Api.Mediation.Vungle
 {
-    /// <summary>Vungle extras: the placements it may serve (the game's subclasses name the builder).</summary>
+    /// <summary>Vungle extras (the game's subclasses name the builder).</summary>
     public abstract class VungleMediationExtras : MediationExtras
     {
-        public string[] AllPlacements { get; private set; }
-
-        public void SetAllPlacements(string[] placements) { AllPlacements = placements; }
     }
 }
 
 namespace GoogleMobileAds.Api.Mediation.AppLovin
 {
-    /// <summary>The AppLovin adapter: no network here, so Initialize only notes that it was called.</summary>
+    /// <summary>The AppLovin adapter: no network here, so Initialize does nothing.</summary>
     public static class AppLovin
     {
-        public static bool StandInInitialized { get; private set; }
-
-        public static void Initialize() { StandInInitialized = true; }
+        public static void Initialize() { }
     }
 }

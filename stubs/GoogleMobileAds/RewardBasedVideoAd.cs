@@ -39,9 +39,8 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance { get { return instance; } }
 
-        /// <summary>The last request and ad unit id LoadAd was given.</summary>
+        /// <summary>The last request LoadAd was given.</summary>
         public AdRequest StandInLastRequest { get; private set; }
-        public string StandInLastAdUnitId { get; private set; }
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -54,7 +53,6 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             StandInLastRequest = request;
-            StandInLastAdUnitId = adUnitId;
             NextFrame.Run(() =>
             {
                 if (StandInNoFill)

@@ -33,10 +33,7 @@ namespace GooglePlayGames
 
         public ILocalUser localUser { get { return user; } }
 
-        /// <summary>Recorded: whether the next sign-in may run without the player's prompt.</summary>
-        public bool StandInSilentAuthentication { get; private set; }
-
-        public void SetSilentAuthentication(bool silent) { StandInSilentAuthentication = silent; }
+        public void SetSilentAuthentication(bool silent) { }
 
         public void SignOut() { }
 

@@ -24,21 +24,17 @@ namespace UnityEngine.Purchasing
         public ProductType type { get; private set; }
     }
 
-    /// <summary>The store's texts and price for a product.</summary>
+    /// <summary>The store's price for a product.</summary>
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string currencyCode, decimal localizedPrice)
         {
             localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
             isoCurrencyCode = currencyCode;
             this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
         public string isoCurrencyCode { get; private set; }
         public decimal localizedPrice { get; private set; }
     }
@@ -57,7 +53,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -65,8 +60,6 @@ namespace UnityEngine.Purchasing
         readonly List<Product> products;
 
         internal ProductCollection(List<Product> products) { this.products = products; }
-
-        public Product[] all { get { return products.ToArray(); } }
 
         /// <summary>Null when no product has this id.</summary>
         public Product WithID(string id) { return products.Find(p => p.definition.id == id); }

@@ -75,13 +75,13 @@ namespace UnityEngine.Purchasing
             StandIn.Engine.Resetting += () => StandInPaid = false;
         }
 
-        /// <summary>Succeeds a frame later with the builder's products (no store texts or prices: blank
+        /// <summary>Succeeds a frame later with the builder's products (no store prices: blank
         /// metadata); a builder without products fails with NoProductsAvailable.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = new List<Product>();
             foreach (var definition in builder.products)
-                products.Add(new Product(definition, new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m)));
+                products.Add(new Product(definition, new ProductMetadata(string.Empty, string.Empty, 0m)));
             NextFrame.Run(() =>
             {
                 if (products.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);

@@ -76,12 +76,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void RaiseLowMemory()
-        {
-            var h = lowMemory;
-            if (h != null) h();
-        }
-
         internal static void RaiseQuitting()
         {
             var h = quitting;

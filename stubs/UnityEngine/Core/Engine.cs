@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine.StandIn
 {
     /// <summary>Plays Unity's part: sets up a world, runs frames, builds prefab and scene roots from their root
-    /// component type, and delivers the device's events (taps, focus, pause, quit).</summary>
+    /// component type, and delivers the device's events (taps, focus, quit).</summary>
     public static class Engine
     {
         const int MaxFillDepth = 8;
@@ -365,18 +365,6 @@ namespace UnityEngine.StandIn
         {
             Application.isFocused = hasFocus;
             World.Broadcast("OnApplicationFocus", hasFocus);
-        }
-
-        /// <summary>The application is paused or resumed: OnApplicationPause(bool) to every active behaviour.</summary>
-        public static void Pause(bool paused)
-        {
-            World.Broadcast("OnApplicationPause", paused);
-        }
-
-        /// <summary>The device reports low memory: Application.lowMemory.</summary>
-        public static void LowMemory()
-        {
-            Application.RaiseLowMemory();
         }
 
         /// <summary>The application quits: OnApplicationQuit to every active behaviour, then every object goes

@@ -10,9 +10,6 @@ namespace UnityEngine
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
         static string file;
 
-        /// <summary>The file the prefs are saved to (under persistentDataPath).</summary>
-        internal static string FilePath { get { return file; } }
-
         /// <summary>Reads the saved prefs of that folder (none when the file is missing).</summary>
         internal static void Load(string persistentDataPath)
         {
