@@ -2,15 +2,15 @@ namespace Belrino.Mahjong
 {
 	using System.IO;
 	using Extension;
-	using JetBrains.Annotations;
-	using static Belrino.Mahjong.GameConfiguration;
-	using static Belrino.Mahjong.GameConfiguration.UI.ShopPopup;
+	using GameConfiguration;
+	using GameConfiguration.UI.ShopPopup;
 	using I2.Loc;
 	using UnityEngine;
 	using UnityEngine.Assertions;
 	using UnityEngine.Events;
 	using UnityEngine.Purchasing;
 	using UnityEngine.UI;
+	using Window;
 
 	// ReSharper disable once ClassNeverInstantiated.Global
 	public class InterfaceShopItem : MonoBehaviour

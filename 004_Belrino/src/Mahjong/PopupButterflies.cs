@@ -5,6 +5,7 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
+using utils;
 
 namespace Belrino.Mahjong
 {

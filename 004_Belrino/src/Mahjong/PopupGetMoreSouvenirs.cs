@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using I2.Loc;
+using Belrino.FTUE;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

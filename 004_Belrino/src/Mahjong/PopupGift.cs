@@ -4,6 +4,7 @@ using System.Linq;
 using I2.Loc;
 using JetBrains.Annotations;
 using Belrino.Extension;
+using Belrino.FTUE;
 using Belrino.Mahjong.AnalyticsDataDispatching;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -155,7 +156,7 @@ public class PopupGift : PopupBase
 
 		if (winPU != null)
 		{
-			if (!grantedCollectables.IsEmpty())
+			if (!grantedCollectables.IsEmpty_NewImplementation())
 			{
 				UserData.UploadCollectablesSpecific(winPU.level.WorldLevelIndex.worldIndex,
 					grantedCollectables.ToArray());

@@ -1,11 +1,12 @@
 namespace Belrino.Mahjong
 {
+	using Common.UI;
 	using Extension;
-	using JetBrains.Annotations;
-	using static Belrino.Mahjong.GameConfiguration;
+	using GameConfiguration;
 	using UnityEngine;
 	using UnityEngine.Assertions;
 	using UnityEngine.UI;
+	using Window;
 
 	[RequireComponent (typeof (Animator))]
 	public class PopupWin : PopupBase
