@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Belrino.Mahjong;
 using UnityEngine;
@@ -21,7 +22,8 @@ namespace Player
             "NewHearts=PopUpNewHearts", "Message=PopupMessage", "YesNo=PopupYesNo", "ConnectNow=PopupConnectNow",
             "Settings=PopupSettings", "Languages=PopupLanguages", "GiftEffect=GiftEffect", "StampEffect=StampEffect",
             "TicketEffect=TicketEffect", "Shop=PopupShop", "SaleResult=PopupSaleResult", "RateMe=PopupRateMe",
-            "Update=PopupUpdate", "FBLikeUs=PopupFbLikeUs", "AskFriends=PopupAskFriends", "Messages=FacebookGiftingBehaviour",
+            "Update=PopupUpdate", "FBLikeUs=PopupFbLikeUs", "AskFriends=PopupAskFriends", "FBInvite=PopupAskFriends",
+            "FBSendHearts=PopupAskFriends", "Messages=FacebookGiftingBehaviour",
             "SpecialOffer=PopupTimedOffers", "DailySpin=PopupDailySpin", "SlotMachine=PopupSlotMachine", "Dog=PopupDog",
             "GetMoreStars=PopupGetMoreStars", "Selfie=PopupSelfie", "Challenges=PopupChallenge", "Avatar=PopupAvatars",
             "Frames=PopupFrames", "LeaderboardHelp=PopupLeaderboardHelp", "LeaderboardPrices=PopupLeaderboardPrices",
@@ -29,39 +31,80 @@ namespace Player
             "MoreAds=PopupMoreAds", "Comeback=PopupComeBack", "StageBanner=PopupStageBanner"
         };
 
-        /// <summary>The popups' buttons (their field, else a child of that name) and the handlers they call.</summary>
+        /// <summary>
+        /// The popups' buttons (a path of fields, else of children by name) and the handlers they call, with the
+        /// argument the listener holds, if any (a bool, else the path of the object handed in). A "CloseButton" or
+        /// "CloseBG" is the one the back key presses too (PopupBase.TryBackButtonTrigger).
+        /// </summary>
         static readonly string[] PopupHandlers =
         {
-            "PopupPlay:playButton=OnPlay", "PopupFail:againButton=OnRestart", "PopupPause:ResumeButton=OnResume",
-            "PopupPause:QuitButton=OnQuit", "PopupMessage:OkButton=OnOkButtonPressed", "PopupYesNo:Option1Button=OnOption1",
-            "PopupYesNo:Option2Button=OnOption2", "PopUpNewHearts:RefillButton=OnRefill"
+            "PopupPlay:playButton=OnPlay", "PopupPlay:CloseButton=ClosePU(true)",
+            "PopupPlay:bombBoost/selection/button=OnBombBoostSelected(bombBoost/selection)",
+            "PopupPlay:scoreBoost/selection/button=OnScoreBoostSelected(scoreBoost/selection)",
+            "PopupPlay:highlightBoost/selection/button=OnHighlightBoostSelected(highlightBoost/selection)",
+            "PopupFail:againButton=OnRestart", "PopupFail:CloseButton=ClosePU(true)",
+            "PopupContinue:continueButton=OnPowerUpButtonPressed", "PopupContinue:declineButton=CloseNoContinue",
+            "PopupPause:ResumeButton=OnResume", "PopupPause:QuitButton=OnQuit",
+            "PopupMessage:OkButton=OnOkButtonPressed", "PopupYesNo:Option1Button=OnOption1",
+            "PopupYesNo:Option2Button=OnOption2", "PopUpNewHearts:RefillButton=OnRefill", "PopUpNewHearts:CloseButton=Close",
+            "PopupConnectNow:ConnectButton=OnConnect", "PopupConnectNow:CloseButton=ClosePU(true)",
+            "PopupSettings:CloseButton=ClosePU(true)", "PopupLanguages:CloseButton=ClosePU(true)",
+            "GiftEffect:CloseBG=ClosePU(true)", "TicketEffect:CloseBG=ClosePU(true)",
+            "PopupShop:CloseButton=ClosePU(true)", "PopupSaleResult:CloseButton=ClosePU(true)",
+            "PopupRateMe:YayButton=Yay", "PopupRateMe:NayButton=Nay", "PopupUpdate:UpdateButton=OnUpdate",
+            "PopupUpdate:CloseButton=ClosePU(true)", "PopupFbLikeUs:LikeButton=Like", "PopupFbLikeUs:CloseButton=ClosePU(true)",
+            "PopupAskFriends:sendButton=OnSendButtonPressed", "PopupAskFriends:CloseButton=ClosePU(true)",
+            "FacebookGiftingBehaviour:FbButton=OnFbButtonPressed", "FacebookGiftingBehaviour:CloseButton=ClosePU(true)",
+            "PopupTimedOffers:BuyButton=OnBuybuttonPressed", "PopupTimedOffers:CloseButton=ClosePU(true)",
+            "PopupDailySpin:spinButton=OnSpin", "PopupDailySpin:CloseButton=CloseNoSpin",
+            "PopupSlotMachine:tokenSpinButton=OnSpin", "PopupSlotMachine:goldSpinButton=OnGoldSpin",
+            "PopupSlotMachine:CloseButton=ClosePU(true)", "PopupDog:CloseButton=ClosePU(true)",
+            "PopupGetMoreStars:FindButton=OnFindButtonPressed", "PopupGetMoreStars:CloseButton=ClosePU(true)",
+            "PopupSelfie:SelfieButton=OnTakeSelfieButtonClicked", "PopupSelfie:CloseButton=OnBackButtonClicked",
+            "PopupChallenge:FindButton=OnFindButtonPressed", "PopupChallenge:CloseButton=ClosePU(true)",
+            "PopupAvatars:CloseButton=ClosePU(true)", "PopupFrames:CloseButton=ClosePU(true)",
+            "PopupLeaderboardHelp:CloseButton=ClosePU(true)", "PopupLeaderboardPrices:CloseButton=ClosePU(true)",
+            "PopupTournamentStart:CloseButton=ClosePU(true)", "PopupTournamentEnd:CloseButton=ClosePU(true)",
+            "PopupNoAds:ShopButton=OnShop", "PopupNoAds:CloseButton=ClosePU(true)",
+            "PopupMoreAds:CollectButton=OnCollect", "PopupMoreAds:IncreaseButton=OnIncrease",
+            "PopupComeBack:ClaimButton=OnClaim", "PopupComeBack:DoubleButton=OnDouble"
         };
 
-        /// <summary>The popup's object of that field, else its child of that name (made when missing).</summary>
-        static GameObject Child(Component popup, string name)
+        /// <summary>
+        /// The popup's object at the path: at each step the field of that name of the component reached (of an object:
+        /// its first behaviour), else its child of that name (made when missing).
+        /// </summary>
+        static GameObject Child(Component popup, string path)
         {
-            for (var type = popup.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            object current = popup;
+            foreach (var name in path.Split('/'))
             {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
+                var go = current as GameObject ?? ((Component)current).gameObject;
+                var component = current as Component ?? go.GetComponent<MonoBehaviour>();
+                current = null;
+                for (var type = component == null ? null : component.GetType(); current == null && type != null && type.Assembly == typeof(PopupBase).Assembly; type = type.BaseType)
                 {
-                    var value = field.GetValue(popup);
-                    return value as GameObject ?? ((Component)value).gameObject;
+                    var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                    current = field == null ? null : field.GetValue(component);
+                }
+                var child = go.transform.Find(name);
+                if (current == null && child != null)
+                {
+                    current = child.gameObject;
+                }
+                else if (current == null)
+                {
+                    var made = new GameObject(name);
+                    made.transform.SetParent(go.transform, false);
+                    current = made;
                 }
             }
-            var child = popup.transform.Find(name);
-            if (child != null)
-            {
-                return child.gameObject;
-            }
-            var go = new GameObject(name);
-            go.transform.SetParent(popup.transform, false);
-            return go;
+            return current as GameObject ?? ((Component)current).gameObject;
         }
 
         /// <summary>
-        /// The popups' buttons calling their handlers, the Win ceremony's Continue among them, and the rows that the
-        /// settings and the languages list.
+        /// The popups' buttons calling their handlers, the Win ceremony's Continue among them, the rows and items that
+        /// the popups list, and the values their code asserts.
         /// </summary>
         static void PopupButtons(GameObject prefab)
         {
@@ -88,13 +131,39 @@ namespace Player
                 new GameObject("label").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(row.transform, false);
                 SetField(languages, "itemPrefab", row);
             }
-            foreach (var handler in PopupHandlers)
+            PopupItems(prefab);
+            foreach (var effect in new[] { typeof(GiftEffect), typeof(TicketEffect) })
             {
-                string[] parts = handler.Split(':', '=');
-                var popup = prefab.GetComponent(GameType(parts[0]));
+                var popup = prefab.GetComponent(effect);
                 if (popup != null)
                 {
-                    OnClick(Child(popup, parts[1]), popup, parts[2]);
+                    var button = (Button)Field(popup, "closeButton");
+                    button.name = "CloseBG";
+                    button.targetGraphic = button.gameObject.AddComponent<Image>();
+                }
+            }
+            foreach (var handler in PopupHandlers)
+            {
+                string[] parts = handler.Split(':', '=', '(', ')');
+                var popup = prefab.GetComponent(GameType(parts[0]));
+                if (popup == null)
+                {
+                    continue;
+                }
+                var go = Child(popup, parts[1]);
+                bool flag;
+                if (parts.Length < 4)
+                {
+                    OnClick(go, popup, parts[2]);
+                }
+                else if (bool.TryParse(parts[3], out flag))
+                {
+                    OnClick(go, popup, parts[2], flag);
+                }
+                else
+                {
+                    var type = popup.GetType().GetMethod(parts[2]).GetParameters()[0].ParameterType;
+                    OnClick(go, popup, parts[2], Child(popup, parts[3]).GetComponent(type));
                 }
             }
             var win = prefab.GetComponent(typeof(PopupWinCeremony));
@@ -103,6 +172,102 @@ namespace Player
                 var gifts = (Component)Field(win, "giftSection");
                 OnClick(((Component)Field(gifts, "contButton")).gameObject, win, "OnButtonClicked");
             }
+        }
+
+        /// <summary>
+        /// The item prefabs the popups instantiate (roots of their own, with what the code reads on them), the
+        /// power-ups the continue popup offers, and the values the popups' code asserts.
+        /// </summary>
+        static void PopupItems(GameObject prefab)
+        {
+            foreach (var store in prefab.GetComponentsInChildren(typeof(IAPItemManager), true))
+            {
+                SetField(store, "itemPrefab", Engine.BuildRoot(typeof(ShopItem)));
+                SetField(store, "isPU", true);
+            }
+            foreach (var store in prefab.GetComponentsInChildren(typeof(HeartItemManager), true))
+            {
+                SetField(store, "itemPrefab", Engine.BuildRoot(typeof(ShopItem)).GetComponent<ShopItem>());
+            }
+            var spin = prefab.GetComponent(typeof(PopupDailySpin));
+            if (spin != null)
+            {
+                SetField(spin, "goodPrefab", Engine.BuildRoot(typeof(InterfaceReward)));
+                SetField(spin, "closePuDelay", 1f);
+            }
+            var friends = prefab.GetComponent(typeof(PopupAskFriends));
+            if (friends != null)
+            {
+                var row = Engine.BuildRoot(typeof(InterfaceFBSelectionItem));
+                OnClick(row, row.GetComponent(typeof(InterfaceFBSelectionItem)), "OnClick");
+                SetField(friends, "friendSelectionPrefab", row);
+            }
+            var inbox = prefab.GetComponent(typeof(FacebookGiftingBehaviour));
+            if (inbox != null)
+            {
+                SetField(inbox, "fbRequestPrefab", Engine.BuildRoot(typeof(InterfaceMessageItem), "fbRequest"));
+                SetField(inbox, "unclaimedRequestPrefab", Engine.BuildRoot(typeof(InterfaceMessageItem), "unclaimedRequest"));
+            }
+            foreach (var boost in prefab.GetComponentsInChildren(typeof(InterfaceBoost), true))
+            {
+                SetField(boost, "helpLocTag", "pu_play_help_" + boost.name);
+            }
+            var machine = prefab.GetComponent(typeof(PopupSlotMachine));
+            if (machine != null)
+            {
+                SlotMachine(machine);
+            }
+            var continuePopup = prefab.GetComponent(typeof(PopupContinue));
+            if (continuePopup != null)
+            {
+                foreach (var powerUp in new[] { "timePowerUp=PowerUpTime", "bombPowerUp=PowerUpBomb", "shufflePowerUp=PowerUpShuffle" })
+                {
+                    var parts = powerUp.Split('=');
+                    var filled = (Component)Field(continuePopup, parts[0]);
+                    if (filled != null)
+                    {
+                        UnityEngine.Object.DestroyImmediate(filled.gameObject);
+                    }
+                    var go = Engine.BuildRoot(GameType(parts[1]), parts[0]);
+                    go.transform.SetParent(continuePopup.transform, false);
+                    SetField(continuePopup, parts[0], go.GetComponent(GameType(parts[1])));
+                }
+            }
+        }
+
+        /// <summary>The slot machine: its symbols' images, three wheels of three slots, and the symbols they show.</summary>
+        static void SlotMachine(Component machine)
+        {
+            var symbols = (PopupSlotMachine.WS[])Enum.GetValues(typeof(PopupSlotMachine.WS));
+            foreach (var field in new[] { "wheelsWSProvider", "priceBoardsWSProvider" })
+            {
+                var provider = (Component)Field(machine, field);
+                var images = new List<WSProvider.WSImage>();
+                foreach (var symbol in symbols)
+                {
+                    var image = new GameObject(symbol.ToString()).AddComponent<Image>();
+                    image.transform.SetParent(provider.transform, false);
+                    images.Add(new WSProvider.WSImage { ws = symbol, image = image });
+                }
+                SetField(provider, "wsImages", images);
+            }
+            var wheels = new TileSetWheel[3];
+            for (int i = 0; i < wheels.Length; i++)
+            {
+                var wheel = Engine.BuildRoot(typeof(TileSetWheel), "wheel" + i);
+                wheel.transform.SetParent(machine.transform, false);
+                wheels[i] = wheel.GetComponent<TileSetWheel>();
+                var slots = new TileSetSlot[3];
+                for (int j = 0; j < slots.Length; j++)
+                {
+                    var slot = Engine.BuildRoot(typeof(TileSetSlot), "slot" + j);
+                    slot.transform.SetParent(((Component)Field(wheels[i], "wheel")).transform, false);
+                    slots[j] = slot.GetComponent<TileSetSlot>();
+                }
+                SetField(wheels[i], "slots", slots);
+            }
+            SetField(machine, "wheels", wheels);
+            SetField(machine, "wheelIcons", new List<PopupSlotMachine.WS>(symbols.Where(symbol => symbol != PopupSlotMachine.WS.Any)));
         }
     }
 }

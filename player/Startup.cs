@@ -76,11 +76,14 @@ namespace Player
             }
         }
 
-        /// <summary>A button's persistent listener, as the scene or prefab holds it: the component's method by name.</summary>
-        static void OnClick(GameObject go, Component target, string method)
+        /// <summary>
+        /// A button's persistent listener, as the scene or prefab holds it: the component's method by name, with the
+        /// argument the listener holds, if any.
+        /// </summary>
+        static void OnClick(GameObject go, Component target, string method, params object[] argument)
         {
             var button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
-            Engine.AddPersistentListener(button.onClick, target, method);
+            Engine.AddPersistentListener(button.onClick, target, method, argument);
         }
 
         /// <summary>

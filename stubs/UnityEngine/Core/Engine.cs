@@ -230,25 +230,26 @@ namespace UnityEngine.StandIn
         #endregion
         #region Persistent listeners and animation events
 
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<KeyValuePair<Object, string>>> persistentCalls
-            = new System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<KeyValuePair<Object, string>>>();
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<Tuple<Object, string, object[]>>> persistentCalls
+            = new System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.Events.UnityEvent, List<Tuple<Object, string, object[]>>>();
 
         /// <summary>Adds a listener as a scene or prefab holds it (set in the editor): Invoke calls the target's method
-        /// of that name (no arguments, private too), and Instantiate copies it with the target remapped into the clone.</summary>
-        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, Object target, string methodName)
+        /// of that name (private too) with the argument given, if any (a bool, int, float, string or Object, as the
+        /// editor offers), and Instantiate copies it with the target and an Object argument remapped into the clone.</summary>
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, Object target, string methodName, params object[] argument)
         {
-            persistentCalls.GetOrCreateValue(unityEvent).Add(new KeyValuePair<Object, string>(target, methodName));
-            unityEvent.AddListener(() => CallPersistent(target, methodName));
+            persistentCalls.GetOrCreateValue(unityEvent).Add(Tuple.Create(target, methodName, argument));
+            unityEvent.AddListener(() => CallPersistent(target, methodName, argument));
         }
 
-        static void CallPersistent(Object target, string methodName)
+        static void CallPersistent(Object target, string methodName, object[] argument)
         {
             if (!target) return;
             System.Reflection.MethodInfo method = null;
             for (Type t = target.GetType(); t != null && method == null; t = t.BaseType)
             {
-                method = t.GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                method = t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic
+                    | System.Reflection.BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == argument.Length);
             }
             if (method == null)
             {
@@ -257,7 +258,7 @@ namespace UnityEngine.StandIn
             }
             try
             {
-                method.Invoke(target, null);
+                method.Invoke(target, argument);
             }
             catch (System.Reflection.TargetInvocationException e)
             {
@@ -278,9 +279,9 @@ namespace UnityEngine.StandIn
         {
             var from = source as UnityEngine.Events.UnityEvent;
             var to = copy as UnityEngine.Events.UnityEvent;
-            List<KeyValuePair<Object, string>> calls;
+            List<Tuple<Object, string, object[]>> calls;
             if (from == null || to == null || ReferenceEquals(from, to) || !persistentCalls.TryGetValue(from, out calls)) return;
-            foreach (var call in calls) AddPersistentListener(to, remap(call.Key), call.Value);
+            foreach (var call in calls) AddPersistentListener(to, remap(call.Item1), call.Item2, call.Item3.Select(a => a is Object ? remap((Object)a) : a).ToArray());
         }
 
         #endregion

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Amazon.Lambda;
+using Amazon.Lambda.Model;
+using Belrino.Mahjong;
+using Belrino.Tests.Data;
+using Facebook.Unity;
+using LitJson;
+using Player;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Belrino.Tests.Screens
+{
+    /// <summary>
+    /// The player's start with the game's server behind it: the test's own credentials and function names handed in
+    /// where the hidden resources would be read, and the Lambda handlers the test registers answering.
+    /// </summary>
+    internal static class PlayerStart
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>A fresh install under the save folder, started up to the title (the "Play" button there).</summary>
+        internal static DataFramework Start(string save)
+        {
+            FB.StandInLogin = null;
+            FB.StandInGraph.Clear();
+            UnityPurchasing.StandInPaid = false;
+            AmazonLambdaClient.ClearHandlers();
+            Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
+            var framework = DataFramework.Instance;
+            typeof(CredentialsObject).GetField("credentials", Private).SetValue(framework.CredentialsObject,
+                JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
+            var lambdas = new JsonData();
+            foreach (var field in typeof(Lambdas).GetFields(Private))
+            {
+                var entry = new JsonData();
+                entry["FunctionName"] = field.Name;
+                entry["FunctionArn"] = "test:" + field.Name.Replace("Arn", string.Empty);
+                lambdas.Add(entry);
+            }
+            var json = new JsonData();
+            json["Lambda"] = lambdas;
+            typeof(AWSCognitoLambda).GetField("lambdas", Private).SetValue(framework.AwsLambda, Lambdas.CreateFromJson(json));
+            Engine.LoadScene(Startup.FirstScene);
+            Startup.Run(10f);
+            return framework;
+        }
+
+        /// <summary>The server function answers the JSON; what it was sent goes to the list.</summary>
+        internal static void Server(string function, string answer, List<JsonData> sent = null)
+        {
+            AmazonLambdaClient.RegisterHandler("test:" + function, r =>
+            {
+                if (sent != null)
+                {
+                    sent.Add(JsonMapper.ToObject(r.Payload));
+                }
+                return new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes(answer)) };
+            });
+        }
+
+        /// <summary>The device's back key, pressed for one frame.</summary>
+        internal static void BackKey()
+        {
+            Input.KeysDown.Add(KeyCode.Escape);
+            Engine.Step();
+            Input.KeysDown.Clear();
+            // The press blocks the buttons for two frames.
+            Startup.Run(0.5f);
+        }
+    }
+
+    /// <summary>
+    /// The popups as their prefabs hold them, from the player's start: close buttons and the back key, each button's
+    /// handler, the rows and items the popups list.
+    /// </summary>
+    [Collection("Engine")]
+    public class PopupPrefabTests : IDisposable
+    {
+        private readonly string save = Path.Combine(Path.GetTempPath(), "belrino-popup-prefabs-" + Guid.NewGuid().ToString("N"));
+        private readonly DataFramework framework;
+
+        public PopupPrefabTests()
+        {
+            framework = PlayerStart.Start(save);
+        }
+
+        public void Dispose()
+        {
+            FB.LogOut();
+            AmazonLambdaClient.ClearHandlers();
+            Engine.Quit();
+            Directory.Delete(save, true);
+        }
+
+        /// <summary>The popup opens, closes by its close button, opens again and closes by the back key.</summary>
+        private static void ClosesByButtonAndBackKey(string closeButton, Action open)
+        {
+            open();
+            Assert.True(Startup.TapWhenThere(closeButton), closeButton);
+            Assert.EndsWith(" []", Startup.Screen());
+            open();
+            Startup.Run(0.5f);
+            Assert.DoesNotContain(" []", Startup.Screen());
+            PlayerStart.BackKey();
+            Assert.EndsWith(" []", Startup.Screen());
+        }
+
+        [Fact]
+        public void PopupsCloseByTheirCloseButtonAndByTheBackKey()
+        {
+            Assert.True(Startup.TapWhenThere("playButtonObject"));
+            ClosesByButtonAndBackKey("Play/CloseButton", () => Assert.True(Startup.TapWhenThere("Level1/button")));
+            framework.UserData.Consumables.Hearts = 0;
+            ClosesByButtonAndBackKey("NewHearts/CloseButton", () => Assert.True(Startup.TapWhenThere("Level1/button")));
+
+            var popups = new Dictionary<PopupType, Func<PopupBase.PopupDataBase>>
+            {
+                { PopupType.Shop, () => new ShopPopupData() },
+                { PopupType.SaleResult, () => new SaleResultData() },
+                { PopupType.TournamentStart, () => null },
+                { PopupType.TournamentEnd, () => new PopupTournamentEndData() },
+            };
+            foreach (var popup in popups)
+            {
+                ClosesByButtonAndBackKey(popup.Key + "/CloseButton", () => Assert.NotNull(PopupManager.Instance.ShowPU(popup.Key, OpenFlags.None, popup.Value())));
+            }
+        }
+    }
+}
