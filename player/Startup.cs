@@ -179,7 +179,7 @@ namespace Player
             return false;
         }
 
-        /// <summary>False while the buttons of that name (or path "A/B") are there but none can be pressed yet.</summary>
+        /// <summary>False while the buttons of that name (or path "A/B") are there but none can be pressed (or hit) yet.</summary>
         static bool Pressable(string name)
         {
             bool found = false;
@@ -194,7 +194,8 @@ namespace Player
                 }
                 if (i < 0)
                 {
-                    if (button.isActiveAndEnabled && button.IsInteractable())
+                    // A button whose graphic takes no raycast (e.g. a close held back until an animation ends) gets no tap.
+                    if (button.isActiveAndEnabled && button.IsInteractable() && (button.targetGraphic == null || button.targetGraphic.raycastTarget))
                     {
                         return true;
                     }

@@ -96,7 +96,6 @@ namespace Belrino.Tests.Screens
         {
             FB.LogOut();
             AmazonLambdaClient.ClearHandlers();
-            Engine.Quit();
             Directory.Delete(save, true);
         }
 
@@ -132,6 +131,23 @@ namespace Belrino.Tests.Screens
             {
                 ClosesByButtonAndBackKey(popup.Key + "/CloseButton", () => Assert.NotNull(PopupManager.Instance.ShowPU(popup.Key, OpenFlags.None, popup.Value())));
             }
+        }
+
+        [Fact]
+        public void TheShopListsItsPacksAndAnUnpaidBuyShowsTheSaleFailure()
+        {
+            Assert.True(Startup.TapWhenThere("playButtonObject"));
+            int gold = framework.UserData.Consumables.Gold;
+            var shop = PopupManager.Instance.ShowPU(PopupType.Shop, OpenFlags.None, new ShopPopupData());
+            Startup.Run(1f);
+
+            var packs = shop.GetComponentsInChildren<ShopItem>().Select(item => item.IconText.text).ToArray();
+            var products = framework.GameConfig.GameConfiguration.ui.shopPopup.products.Where(p => p.id != "storeGoldPack14000-4.0.1").Take(6);
+            Assert.Equal(products.Select(p => framework.GameConfig.GameConfiguration.GetProductById(p.id).goods.gold.count.ToString()), packs);
+            Assert.True(Startup.TapWhenThere("ShopItem(Clone)/button"));
+
+            Assert.Equal("LevelMap [PopupSaleResult]", Startup.Screen());
+            Assert.Equal(gold, framework.UserData.Consumables.Gold);
         }
     }
 }

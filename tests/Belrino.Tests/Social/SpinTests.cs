@@ -1,34 +1,37 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
+using System.IO;
 using Belrino.Mahjong;
-using UnityEngine;
+using Belrino.Tests.Screens;
+using Player;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Belrino.Tests.Social
 {
     /// <summary>
-    /// The daily spin and the slot machine handing out their prizes through the gift popup.
+    /// The daily spin and the slot machine handing out their prizes through the gift popup, as the player's
+    /// set-up holds their prefabs.
     /// </summary>
     [Collection("Engine")]
     public class SpinTests : IDisposable
     {
+        private readonly string save = Path.Combine(Path.GetTempPath(), "belrino-spin-" + Guid.NewGuid().ToString("N"));
+        private readonly DataFramework framework;
+
+        public SpinTests()
+        {
+            framework = PlayerStart.Start(save);
+        }
+
         public void Dispose()
         {
-            Data.DataFrameworkSetup.Stop();
+            Directory.Delete(save, true);
         }
 
         [Fact]
         public void TheDailySpinIsClaimedOnOpeningAndItsPrizeIsGranted()
         {
-            var framework = SocialSetup.Start(p => Engine.RegisterPrefab("Popups/" + PopupType.DailySpin, () =>
-            {
-                var popup = Engine.BuildRoot(typeof(PopupDailySpin));
-                SocialSetup.Set(popup.GetComponent<PopupDailySpin>(), "goodPrefab", Engine.BuildRoot(typeof(InterfaceReward)));
-                return popup;
-            }));
+            Assert.True(Startup.TapWhenThere("playButtonObject"));
             var prices = framework.GameConfig.GameConfiguration.ui.dailySpin.availablePrices;
             string prize = prices[0];
             for (int i = 0; i < prices.Count; i++)
@@ -43,53 +46,35 @@ namespace Belrino.Tests.Social
             framework.UserData.Settings.SpinStarsCollected = framework.GameConfig.UI.dailySpin.minStars;
             Assert.Equal(Challenges.SpinState.Claimable, challenges.SpinAvailableState);
 
-            var spin = (PopupDailySpin)PopupManager.Instance.ShowPU(PopupType.DailySpin, OpenFlags.None, new DailySpinPUData());
+            PopupManager.Instance.ShowPU(PopupType.DailySpin, OpenFlags.None, new DailySpinPUData());
             Assert.Equal(Challenges.SpinState.ClaimedToday, challenges.SpinAvailableState);
-            spin.OnSpin();
+            Assert.True(Startup.TapWhenThere("DailySpin/spinButton"));
 
-            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold != gold));
+            Startup.Run(5f);
             Assert.Equal(gold + prizeGold, framework.UserData.Consumables.Gold);
-        }
-
-        /// <summary>
-        /// The slot machine prefab: three wheels of three slots that show only the given symbol.
-        /// </summary>
-        private static GameObject SlotMachine(PopupSlotMachine.WS symbol)
-        {
-            var root = Engine.BuildRoot(typeof(PopupSlotMachine));
-            var machine = root.GetComponent<PopupSlotMachine>();
-            var provider = new GameObject("WSProvider").AddComponent<WSProvider>();
-            provider.transform.SetParent(root.transform, false);
-            SocialSetup.Set(provider, "wsImages", Enum.GetValues(typeof(PopupSlotMachine.WS)).Cast<PopupSlotMachine.WS>()
-                .Select(ws => new WSProvider.WSImage { ws = ws, image = Engine.BuildRoot(typeof(Image)).GetComponent<Image>() }).ToList());
-            var wheels = Enumerable.Range(0, 3).Select(w =>
-            {
-                var wheel = Engine.BuildRoot(typeof(TileSetWheel)).GetComponent<TileSetWheel>();
-                wheel.transform.SetParent(root.transform, false);
-                SocialSetup.Set(wheel, "slots", Enumerable.Range(0, 3).Select(s => Engine.BuildRoot(typeof(TileSetSlot)).GetComponent<TileSetSlot>()).ToArray());
-                return wheel;
-            }).ToArray();
-            SocialSetup.Set(machine, "wheels", wheels);
-            SocialSetup.Set(machine, "wheelIcons", new List<PopupSlotMachine.WS> { symbol });
-            SocialSetup.Set(machine, "wheelsWSProvider", provider);
-            SocialSetup.Set(machine, "priceBoardsWSProvider", provider);
-            SocialSetup.Set(machine, "hideDuringSpinGOs", new[] { new GameObject("Hidden") });
-            return root;
+            Assert.Equal(Challenges.SpinState.ClaimedToday, challenges.SpinAvailableState);
         }
 
         [Fact]
-        public void ASlotMachineTokenSpinsAndThreeGoldSymbolsWinTheirPrize()
+        public void ASlotMachineTokenSpinsAndPaysAndWithoutTokenOrGoldItSendsToTheShop()
         {
-            var framework = SocialSetup.Start(p => Engine.RegisterPrefab("Popups/" + PopupType.SlotMachine, () => SlotMachine(PopupSlotMachine.WS.Gold)));
-            framework.UserData.Consumables.SpinTokens = 1;
-            int gold = framework.UserData.Consumables.Gold;
-            var machine = (PopupSlotMachine)PopupManager.Instance.ShowPU(PopupType.SlotMachine, OpenFlags.None, new PopupBase.PopupDataBase());
+            Assert.True(Startup.TapWhenThere("playButtonObject"));
+            var consumables = framework.UserData.Consumables;
+            consumables.SpinTokens = 1;
+            Func<int> goods = () => consumables.Gold + consumables.GetPowerUpAmount(SpecialType.Bomb)
+                + consumables.GetPowerUpAmount(SpecialType.Time) + consumables.GetPowerUpAmount(SpecialType.Shuffle);
+            int before = goods();
+            PopupManager.Instance.ShowPU(PopupType.SlotMachine, OpenFlags.None, new PopupBase.PopupDataBase());
 
-            machine.OnSpin();
+            Assert.True(Startup.TapWhenThere("SlotMachine/tokenSpinButton"));
+            Assert.Equal(0, consumables.SpinTokens);
+            Assert.True(Startup.TapWhenThere("GiftEffect/CloseBG"));
+            Assert.True(goods() > before);
 
-            Assert.Equal(0, framework.UserData.Consumables.SpinTokens);
-            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold != gold));
-            Assert.Equal(gold + 150, framework.UserData.Consumables.Gold);
+            consumables.Gold = 0;
+            Assert.True(Startup.TapWhenThere("SlotMachine/goldSpinButton"));
+            Assert.Equal("LevelMap [PopupSlotMachine,PopupShop]", Startup.Screen());
+            Assert.Equal(0, consumables.SpinTokens);
         }
     }
 }
