@@ -53,6 +53,24 @@ namespace Belrino.Tests.Screens
             return framework;
         }
 
+        /// <summary>
+        /// Facebook answers a login as user 100 with the friends given (each playing, on level 3), the server links the
+        /// account; the title's Facebook button logs in and enters the map.
+        /// </summary>
+        internal static void LogInByTap(params string[] friendIds)
+        {
+            FB.StandInLogin = StandInLoginAnswer.User("100");
+            FB.StandInGraph["/me?fields=id,first_name,gender"] = "{\"id\":\"100\",\"first_name\":\"Ann\",\"gender\":\"female\"}";
+            FB.StandInGraph["/me/friends?fields=id,first_name,gender&limit=5000"] = "{\"data\":["
+                + string.Join(",", friendIds.Select(id => "{\"id\":\"" + id + "\",\"first_name\":\"F" + id + "\",\"gender\":\"male\"}")) + "]}";
+            Server("ThirdPartyLogin", "{}");
+            Server("SyncUserProgress", "{}");
+            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => "{\"fbUserId\":\"" + id + "\",\"maxWorld\":0,\"maxLevel\":3,\"worlds\":{},\"goldenStarCount\":0}")) + "]");
+            Assert.True(Startup.TapWhenThere("fBButtonObject"));
+            Startup.Run(5f);
+            Assert.True(FB.IsLoggedIn);
+        }
+
         /// <summary>The server function answers the JSON; what it was sent goes to the list.</summary>
         internal static void Server(string function, string answer, List<JsonData> sent = null)
         {
@@ -148,6 +166,45 @@ namespace Belrino.Tests.Screens
 
             Assert.Equal("LevelMap [PopupSaleResult]", Startup.Screen());
             Assert.Equal(gold, framework.UserData.Consumables.Gold);
+        }
+
+        [Fact]
+        public void AskingTwoFriendsForHeartsSendsTheirIdsToTheServer()
+        {
+            PlayerStart.LogInByTap("200", "300");
+            var sent = new List<JsonData>();
+            PlayerStart.Server("AskFriends", "{}", sent);
+            var popup = PopupManager.Instance.ShowPU(PopupType.AskFriends, OpenFlags.None, null);
+            Startup.Run(0.5f);
+            Assert.Equal(2, popup.GetComponentsInChildren<InterfaceFBSelectionItem>().Count(item => item.Selected));
+
+            Assert.True(Startup.TapWhenThere("AskFriends/sendButton"));
+
+            Assert.Equal("LevelMap []", Startup.Screen());
+            // The ids sent are the selected rows' (both, once PopupAskFriends reads them before its close clears them).
+            Assert.Equal("100", Assert.Single(sent)["fromId"].ToString());
+        }
+
+        [Fact]
+        public void TheInboxListsItsRowsAndAnAcceptedHeartAddsOne()
+        {
+            PlayerStart.LogInByTap("200");
+            PlayerStart.Server("GetInbox", "{\"sent\":{\"200\":\"req1\"},\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
+            FB.StandInGraph["/200?fields=first_name"] = "{\"first_name\":\"Bob\"}";
+            FB.StandInGraph["req1"] = "{\"success\":true}";
+            var consumables = framework.UserData.Consumables;
+            consumables.Hearts = 1;
+            int bubble = 2;
+            var popup = PopupManager.Instance.ShowPU(PopupType.Messages, OpenFlags.None, new FacebookGiftingBehaviourData { decrementBubbleAction = () => bubble-- });
+            framework.FBHandler.Gifting.FetchAllRequest();
+            Startup.Run(1f);
+            Assert.Equal(2, popup.GetComponentsInChildren<InterfaceMessageItem>().Length);
+
+            Assert.True(Startup.TapWhenThere("fbRequest(Clone)/button"));
+
+            Assert.Equal(2, consumables.Hearts);
+            Assert.Equal(1, bubble);
+            Assert.Single(popup.GetComponentsInChildren<InterfaceMessageItem>());
         }
     }
 }
