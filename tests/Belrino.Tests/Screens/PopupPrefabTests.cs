@@ -206,5 +206,47 @@ namespace Belrino.Tests.Screens
             Assert.Equal(1, bubble);
             Assert.Single(popup.GetComponentsInChildren<InterfaceMessageItem>());
         }
+
+        [Fact]
+        public void TheContinuePopupContinuesTheLevelAndDeclinesIntoTheFailPopupWhichCloses()
+        {
+            Engine.LoadScene("MahjongScene");
+            Startup.Run(0.5f);
+            var controller = MahjongSceneManager.Instance.GameController;
+            var level = Resources.Load<LevelData>("Levels/Paris_03");
+            controller.StartLevel(level, new LevelContext { butterflySeed = new Seed { seed = 3 }, butterflyCount = 1 });
+            Startup.Run(level.GoalDefinition.TimedSecondsToClear + 1);
+            Assert.EndsWith(" [PopupContinue]", Startup.Screen());
+
+            Assert.True(Startup.TapWhenThere("Continue/continueButton"));
+            Assert.Equal(GameState.Ongoing, controller.Model.State);
+            Assert.EndsWith(" []", Startup.Screen());
+            Startup.Run(controller.Model.TimePowerUpSeconds + 1);
+            Assert.EndsWith(" [PopupContinue]", Startup.Screen());
+
+            Assert.True(Startup.TapWhenThere("Continue/declineButton"));
+            Assert.EndsWith(" [PopupFail]", Startup.Screen());
+            Assert.True(Startup.TapWhenThere("Fail/CloseButton"));
+            Assert.EndsWith(" []", Startup.Screen());
+        }
+
+        [Fact]
+        public void ThePlayPopupsBombBoostIsBoughtAndChosenByATapAndTheLevelStartsWithIt()
+        {
+            foreach (var tap in new[] { "playButtonObject", "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0",
+                "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton", "Level2/button" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            var consumables = framework.UserData.Consumables;
+            consumables.Gold = 1000;
+            int price = framework.GameConfig.GameConfiguration.GetProductById("boost_bombs").price.gold;
+
+            Assert.True(Startup.TapWhenThere("bombBoost/selection/button"));
+            Assert.True(Startup.TapWhenThere("Play/playButton"));
+
+            Assert.Equal(1000 - price, consumables.Gold);
+            Assert.Equal(2, MahjongSceneManager.Instance.GameController.Model.Tiles.OfType<BombSpecialTileModel>().Count());
+        }
     }
 }

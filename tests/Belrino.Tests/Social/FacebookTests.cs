@@ -208,27 +208,27 @@ namespace Belrino.Tests.Social
         [Fact]
         public void AnUnclaimedGiftInTheInboxIsRedeemedWithItsCode()
         {
-            var framework = SocialSetup.Start(persistent => Engine.RegisterPrefab("Popups/" + PopupType.Messages, () =>
+            string save = Path.Combine(Path.GetTempPath(), "belrino-inbox-" + Guid.NewGuid().ToString("N"));
+            try
             {
-                var popup = Engine.BuildRoot(typeof(FacebookGiftingBehaviour));
-                var row = Engine.BuildRoot(typeof(InterfaceMessageItem));
-                SocialSetup.Set(popup.GetComponent<FacebookGiftingBehaviour>(), "unclaimedRequestPrefab", row);
-                SocialSetup.Set(popup.GetComponent<FacebookGiftingBehaviour>(), "fbRequestPrefab", row);
-                return popup;
-            }));
-            Server("GetInbox", "{\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
-            Server("RedeemGiftCode", "{\"gold\":{\"count\":40}}");
-            int gold = framework.UserData.Consumables.Gold;
-            int bubble = 1;
-            var popupShown = PopupManager.Instance.ShowPU(PopupType.Messages, OpenFlags.None, new FacebookGiftingBehaviourData { decrementBubbleAction = () => bubble-- });
+                var framework = Screens.PlayerStart.Start(save);
+                Server("GetInbox", "{\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
+                Server("RedeemGiftCode", "{\"gold\":{\"count\":40}}");
+                int gold = framework.UserData.Consumables.Gold;
+                int bubble = 1;
+                PopupManager.Instance.ShowPU(PopupType.Messages, OpenFlags.None, new FacebookGiftingBehaviourData { decrementBubbleAction = () => bubble-- });
 
-            framework.FBHandler.Gifting.FetchAllRequest();
-            var item = popupShown.GetComponentsInChildren<InterfaceMessageItem>().Single(i => i.gameObject.activeInHierarchy);
-            ((Button)typeof(InterfaceMessageItem).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item)).onClick.Invoke();
+                framework.FBHandler.Gifting.FetchAllRequest();
+                Assert.True(Player.Startup.TapWhenThere("unclaimedRequest(Clone)/button"));
 
-            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + 40));
-            Assert.Equal("CODE1", received["RedeemGiftCode"]["giftCode"].ToString());
-            Assert.Equal(0, bubble);
+                Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + 40));
+                Assert.Equal("CODE1", received["RedeemGiftCode"]["giftCode"].ToString());
+                Assert.Equal(0, bubble);
+            }
+            finally
+            {
+                Directory.Delete(save, true);
+            }
         }
     }
 }
