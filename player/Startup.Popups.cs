@@ -45,7 +45,7 @@ namespace Player
             "PopupFail:againButton=OnRestart", "PopupFail:CloseButton=ClosePU(true)",
             "PopupContinue:continueButton=OnPowerUpButtonPressed", "PopupContinue:declineButton=CloseNoContinue",
             "PopupPause:ResumeButton=OnResume", "PopupPause:QuitButton=OnQuit",
-            "PopupMessage:OkButton=OnOkButtonPressed", "PopupYesNo:Option1Button=OnOption1",
+            "PopupMessage:OkButton=OnOkButtonPressed", "PopupMessage:CloseButton=OnOkButtonPressed", "PopupYesNo:Option1Button=OnOption1",
             "PopupYesNo:Option2Button=OnOption2", "PopUpNewHearts:RefillButton=OnRefill", "PopUpNewHearts:CloseButton=Close",
             "PopupConnectNow:ConnectButton=OnConnect", "PopupConnectNow:CloseButton=ClosePU(true)",
             "PopupSettings:CloseButton=ClosePU(true)", "PopupLanguages:CloseButton=ClosePU(true)",
@@ -82,7 +82,8 @@ namespace Player
                 var go = current as GameObject ?? ((Component)current).gameObject;
                 var component = current as Component ?? go.GetComponent<MonoBehaviour>();
                 current = null;
-                for (var type = component == null ? null : component.GetType(); current == null && type != null && type.Assembly == typeof(PopupBase).Assembly; type = type.BaseType)
+                var type = component == null ? null : component.GetType();
+                for (; current == null && type != null && type.Assembly == typeof(PopupBase).Assembly; type = type.BaseType)
                 {
                     var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
                     current = field == null ? null : field.GetValue(component);

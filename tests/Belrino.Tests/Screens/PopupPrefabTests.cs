@@ -186,7 +186,7 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void TheInboxListsItsRowsAndAnAcceptedHeartAddsOne()
+        public void TheInboxListsItsRowsAnAcceptedHeartAddsOneAndItsFacebookButtonOpensTheInvite()
         {
             PlayerStart.LogInByTap("200");
             PlayerStart.Server("GetInbox", "{\"sent\":{\"200\":\"req1\"},\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
@@ -205,6 +205,10 @@ namespace Belrino.Tests.Screens
             Assert.Equal(2, consumables.Hearts);
             Assert.Equal(1, bubble);
             Assert.Single(popup.GetComponentsInChildren<InterfaceMessageItem>());
+            Assert.True(Startup.TapWhenThere("Messages/FbButton"));
+            Assert.Equal("LevelMap [FacebookGiftingBehaviour,PopupAskFriends]", Startup.Screen());
+            Assert.True(Startup.TapWhenThere("FBInvite/CloseButton"));
+            Assert.Equal("LevelMap [FacebookGiftingBehaviour]", Startup.Screen());
         }
 
         [Fact]
