@@ -54,7 +54,7 @@ namespace Belrino.Tests.Screens
         }
 
         /// <summary>
-        /// Facebook answers a login as user 100 with the friends given (each playing, on level 3), the server links the
+        /// Facebook answers a login as user 100 with the friends given (each playing, on level 3, 1500 points on level 1), the server links the
         /// account; the title's Facebook button logs in and enters the map.
         /// </summary>
         internal static void LogInByTap(params string[] friendIds)
@@ -65,7 +65,7 @@ namespace Belrino.Tests.Screens
                 + string.Join(",", friendIds.Select(id => "{\"id\":\"" + id + "\",\"first_name\":\"F" + id + "\",\"gender\":\"male\"}")) + "]}";
             Server("ThirdPartyLogin", "{}");
             Server("SyncUserProgress", "{}");
-            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => "{\"fbUserId\":\"" + id + "\",\"maxWorld\":0,\"maxLevel\":3,\"worlds\":{},\"goldenStarCount\":0}")) + "]");
+            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => "{\"fbUserId\":\"" + id + "\",\"maxWorld\":0,\"maxLevel\":3,\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
             Assert.True(Startup.TapWhenThere("fBButtonObject"));
             Startup.Run(5f);
             Assert.True(FB.IsLoggedIn);

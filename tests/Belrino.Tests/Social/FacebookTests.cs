@@ -182,27 +182,31 @@ namespace Belrino.Tests.Social
         [Fact]
         public void TheLevelRankingJoinsTheOwnScoreFriendsAndTheServerRanking()
         {
-            StartLoggedIn();
-            Server("GetLevelRanking", "[{\"score\":2000,\"profileName\":\"Top\",\"userId\":\"u1\"},{\"score\":0,\"profileName\":\"Zero\",\"userId\":\"u2\"}]");
-            var holder = new GameObject("Ranking");
-            holder.SetActive(false);
-            var ranking = holder.AddComponent<FBFriendsRanking>();
-            SocialSetup.Set(ranking, "itemPrefab", Engine.BuildRoot(typeof(InterfaceFBItem)));
-            SocialSetup.Set(ranking, "scrollView", Engine.BuildRoot(typeof(Image)).GetComponent<RectTransform>());
-            SocialSetup.Set(ranking, "scrollRect", Engine.BuildRoot(typeof(ScrollRectExtended)).GetComponent<ScrollRectExtended>());
-            holder.SetActive(true);
-            // The map's world, as its asset bundle would have loaded it.
-            var world = ScriptableObject.CreateInstance<WorldData>();
-            world.Levels = new[] { ScriptableObject.CreateInstance<LevelData>(), ScriptableObject.CreateInstance<LevelData>() };
-            typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
+            string save = Path.Combine(Path.GetTempPath(), "belrino-ranking-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Screens.PlayerStart.Start(save);
+                Screens.PlayerStart.LogInByTap("200");
+                Server("GetLevelRanking", "[{\"score\":2000,\"profileName\":\"Top\",\"userId\":\"u1\"},{\"score\":0,\"profileName\":\"Zero\",\"userId\":\"u2\"}]");
+                var ranking = PopupManager.Instance.FBFriendsRanking;
+                ranking.gameObject.SetActive(true);
+                // The map's world, as its asset bundle would have loaded it.
+                var world = ScriptableObject.CreateInstance<WorldData>();
+                world.Levels = new[] { ScriptableObject.CreateInstance<LevelData>(), ScriptableObject.CreateInstance<LevelData>() };
+                typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
 
-            ranking.Init(new WorldLevelIndex(0, 1), new LevelResultData { score = 1000 });
+                ranking.Init(new WorldLevelIndex(0, 1), new LevelResultData { score = 1000 });
 
-            var list = (List<RankingEntry>)typeof(FBFriendsRanking).GetField("rankList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking);
-            Assert.Equal(new[] { "Top", "Bob", null }, list.Select(e => e.profileName == "Top" || e.profileName == "Bob" ? e.profileName : null));
-            Assert.True(list[2].isOwn);
-            Assert.Equal(new[] { 0, 1, 2 }, list.Select(e => e.rank));
-            Assert.Equal(18, (int)received["GetLevelRanking"]["count"]);
+                var list = (List<RankingEntry>)typeof(FBFriendsRanking).GetField("rankList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking);
+                Assert.Equal(new[] { "Top", "F200", null }, list.Select(e => e.profileName == "Top" || e.profileName == "F200" ? e.profileName : null));
+                Assert.True(list[2].isOwn);
+                Assert.Equal(new[] { 0, 1, 2 }, list.Select(e => e.rank));
+                Assert.Equal(18, (int)received["GetLevelRanking"]["count"]);
+            }
+            finally
+            {
+                Directory.Delete(save, true);
+            }
         }
 
         [Fact]
