@@ -106,19 +106,29 @@ namespace Belrino.Tests.Social
         [Fact]
         public void ABoughtTimedOfferGrantsItsGoodsInTheGiftPopup()
         {
-            IAPHandler store;
-            var framework = StartStore(out store);
-            ServerAnswers("{}");
-            UnityPurchasing.StandInPaid = true;
-            int gold = framework.UserData.Consumables.Gold;
-            var offer = Engine.BuildRoot(typeof(SpecialOffer)).GetComponent<SpecialOffer>();
-            offer.Init(new OffersConfiguration.OfferWrapper { productID = "gold_large" });
-            int offerGold = framework.GameConfig.GameConfiguration.GetProductById("gold_large").goods.gold.count;
+            string save = Path.Combine(Path.GetTempPath(), "belrino-offer-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var framework = Screens.PlayerStart.Start(save);
+                ServerAnswers("{}");
+                UnityPurchasing.StandInPaid = true;
+                int gold = framework.UserData.Consumables.Gold;
+                // The timed offer as the server's offers configuration delivers it.
+                var offers = framework.GameConfig.OffersConfiguration;
+                offers.UpdateContent("{\"timedOffer\":{\"productID\":\"gold_large\"}}");
+                offers.OnServerConfigrationsLoaded(null, EventArgs.Empty);
+                int offerGold = framework.GameConfig.GameConfiguration.GetProductById("gold_large").goods.gold.count;
+                Assert.NotNull(PopupManager.Instance.ShowPU(PopupType.SpecialOffer, OpenFlags.None, new TimedOfferPuData { productId = "gold_large" }));
 
-            offer.BuyOffer();
+                Assert.True(Player.Startup.TapWhenThere("SpecialOffer/BuyButton"));
 
-            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + offerGold));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GiftEffect>());
+                Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + offerGold));
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<GiftEffect>());
+            }
+            finally
+            {
+                Directory.Delete(save, true);
+            }
         }
 
         [Fact]
