@@ -222,12 +222,14 @@ namespace Belrino.Tests.Screens
             Startup.Run(level.GoalDefinition.TimedSecondsToClear + 1);
             Assert.EndsWith(" [PopupContinue]", Startup.Screen());
 
-            Assert.True(Startup.TapWhenThere("Continue/continueButton"));
+            // The first continue is the tutorial's: its click area over the continue button presses it.
+            Assert.True(Startup.TapWhenThere("continueButton/FTUEClickArea"));
             Assert.Equal(GameState.Ongoing, controller.Model.State);
             Assert.EndsWith(" []", Startup.Screen());
             Startup.Run(controller.Model.TimePowerUpSeconds + 1);
             Assert.EndsWith(" [PopupContinue]", Startup.Screen());
 
+            Assert.Equal("None", FTUEManager.Instance.GetCurrentFTUEName());
             Assert.True(Startup.TapWhenThere("Continue/declineButton"));
             Assert.EndsWith(" [PopupFail]", Startup.Screen());
             Assert.True(Startup.TapWhenThere("Fail/CloseButton"));
