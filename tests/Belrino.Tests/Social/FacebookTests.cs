@@ -181,53 +181,57 @@ namespace Belrino.Tests.Social
         [Fact]
         public void TheLevelRankingJoinsTheOwnScoreFriendsAndTheServerRanking()
         {
-            StartLoggedIn();
-            Server("GetLevelRanking", "[{\"score\":2000,\"profileName\":\"Top\",\"userId\":\"u1\"},{\"score\":0,\"profileName\":\"Zero\",\"userId\":\"u2\"}]");
-            var holder = new GameObject("Ranking");
-            holder.SetActive(false);
-            var ranking = holder.AddComponent<FBFriendsRanking>();
-            SocialSetup.Set(ranking, "itemPrefab", Engine.BuildRoot(typeof(InterfaceFBItem)));
-            SocialSetup.Set(ranking, "scrollView", Engine.BuildRoot(typeof(Image)).GetComponent<RectTransform>());
-            SocialSetup.Set(ranking, "scrollRect", Engine.BuildRoot(typeof(ScrollRectExtended)).GetComponent<ScrollRectExtended>());
-            holder.SetActive(true);
-            // The map's world, as its asset bundle would have loaded it.
-            var world = ScriptableObject.CreateInstance<WorldData>();
-            world.Levels = new[] { ScriptableObject.CreateInstance<LevelData>(), ScriptableObject.CreateInstance<LevelData>() };
-            typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
+            string save = Path.Combine(Path.GetTempPath(), "belrino-ranking-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Screens.PlayerStart.Start(save);
+                Screens.PlayerStart.LogInByTap("200");
+                Server("GetLevelRanking", "[{\"score\":2000,\"profileName\":\"Top\",\"userId\":\"u1\"},{\"score\":0,\"profileName\":\"Zero\",\"userId\":\"u2\"}]");
+                var ranking = PopupManager.Instance.FBFriendsRanking;
+                ranking.gameObject.SetActive(true);
+                // The map's world, as its asset bundle would have loaded it.
+                var world = ScriptableObject.CreateInstance<WorldData>();
+                world.Levels = new[] { ScriptableObject.CreateInstance<LevelData>(), ScriptableObject.CreateInstance<LevelData>() };
+                typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
 
-            ranking.Init(new WorldLevelIndex(0, 1), new LevelResultData { score = 1000 });
+                ranking.Init(new WorldLevelIndex(0, 1), new LevelResultData { score = 1000 });
 
-            var list = (List<RankingEntry>)typeof(FBFriendsRanking).GetField("rankList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking);
-            Assert.Equal(new[] { "Top", "Bob", null }, list.Select(e => e.profileName == "Top" || e.profileName == "Bob" ? e.profileName : null));
-            Assert.True(list[2].isOwn);
-            Assert.Equal(new[] { 0, 1, 2 }, list.Select(e => e.rank));
-            Assert.Equal(18, (int)received["GetLevelRanking"]["count"]);
+                var list = (List<RankingEntry>)typeof(FBFriendsRanking).GetField("rankList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking);
+                Assert.Equal(new[] { "Top", "F200", null }, list.Select(e => e.profileName == "Top" || e.profileName == "F200" ? e.profileName : null));
+                Assert.True(list[2].isOwn);
+                Assert.Equal(new[] { 0, 1, 2 }, list.Select(e => e.rank));
+                Assert.Equal(18, (int)received["GetLevelRanking"]["count"]);
+            }
+            finally
+            {
+                Directory.Delete(save, true);
+            }
         }
 
         [Fact]
         public void AnUnclaimedGiftInTheInboxIsRedeemedWithItsCode()
         {
-            var framework = SocialSetup.Start(persistent => Engine.RegisterPrefab("Popups/" + PopupType.Messages, () =>
+            string save = Path.Combine(Path.GetTempPath(), "belrino-inbox-" + Guid.NewGuid().ToString("N"));
+            try
             {
-                var popup = Engine.BuildRoot(typeof(FacebookGiftingBehaviour));
-                var row = Engine.BuildRoot(typeof(InterfaceMessageItem));
-                SocialSetup.Set(popup.GetComponent<FacebookGiftingBehaviour>(), "unclaimedRequestPrefab", row);
-                SocialSetup.Set(popup.GetComponent<FacebookGiftingBehaviour>(), "fbRequestPrefab", row);
-                return popup;
-            }));
-            Server("GetInbox", "{\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
-            Server("RedeemGiftCode", "{\"gold\":{\"count\":40}}");
-            int gold = framework.UserData.Consumables.Gold;
-            int bubble = 1;
-            var popupShown = PopupManager.Instance.ShowPU(PopupType.Messages, OpenFlags.None, new FacebookGiftingBehaviourData { decrementBubbleAction = () => bubble-- });
+                var framework = Screens.PlayerStart.Start(save);
+                Server("GetInbox", "{\"unclaimed\":{\"CODE1\":{\"redeemCode\":\"CODE1\",\"productId\":\"gift\",\"giftId\":\"SimpleBox\"}}}");
+                Server("RedeemGiftCode", "{\"gold\":{\"count\":40}}");
+                int gold = framework.UserData.Consumables.Gold;
+                int bubble = 1;
+                PopupManager.Instance.ShowPU(PopupType.Messages, OpenFlags.None, new FacebookGiftingBehaviourData { decrementBubbleAction = () => bubble-- });
 
-            framework.FBHandler.Gifting.FetchAllRequest();
-            var item = popupShown.GetComponentsInChildren<InterfaceMessageItem>().Single(i => i.gameObject.activeInHierarchy);
-            ((Button)typeof(InterfaceMessageItem).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item)).onClick.Invoke();
+                framework.FBHandler.Gifting.FetchAllRequest();
+                Assert.True(Player.Startup.TapWhenThere("unclaimedRequest(Clone)/button"));
 
-            Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + 40));
-            Assert.Equal("CODE1", received["RedeemGiftCode"]["giftCode"].ToString());
-            Assert.Equal(0, bubble);
+                Assert.True(SocialSetup.StepUntil(() => framework.UserData.Consumables.Gold == gold + 40));
+                Assert.Equal("CODE1", received["RedeemGiftCode"]["giftCode"].ToString());
+                Assert.Equal(0, bubble);
+            }
+            finally
+            {
+                Directory.Delete(save, true);
+            }
         }
     }
 }
