@@ -45,9 +45,16 @@ namespace Player
                 string[] pair = popup.Split('=');
                 Prefab("Popups/" + pair[0], GameType(pair[1]), PopupButtons);
             }
-            Prefab("CitySign_Paris", typeof(CitySign));
-            Engine.RegisterPrefab("Paris_levels", () => CityMap("Paris_levels", 3));
-            Engine.RegisterPrefab("Paris_gamebackground", () => new GameObject("Paris_gamebackground"));
+            // Each world of the Worlds data: its city sign, its bundle's city map with its levels and its game background.
+            var worlds = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(dataFolder, "Resources", "Worlds.json")))["worlds"];
+            for (int i = 0; i < worlds.Count; i++)
+            {
+                string world = (string)worlds[i]["worldName"];
+                int levels = (int)worlds[i]["levelCount"];
+                Prefab("CitySign_" + world, typeof(CitySign));
+                Engine.RegisterPrefab(world + "_levels", () => CityMap(world + "_levels", levels));
+                Engine.RegisterPrefab(world + "_gamebackground", () => new GameObject(world + "_gamebackground"));
+            }
             Scene(FirstScene, typeof(AnalyticsNativeEventCatcher), typeof(GameLoadingBehaviour));
             Engine.RegisterScene("MenuScene", MenuScene);
             Scene("MahjongScene", typeof(MahjongSceneManager));
@@ -84,8 +91,9 @@ namespace Player
         }
 
         /// <summary>
-        /// The game configuration ships as a plain data file and reaches the game as one delivered
-        /// earlier by the server does: through the PlayerPrefs cache, for this client's version.
+        /// The game configuration, the tile-set event and the localization ship as plain data files and reach the game
+        /// as ones delivered earlier by the server do: through the PlayerPrefs cache, for this client's version, and the
+        /// localization file cached in the persistent data.
         /// </summary>
         static void CacheConfiguration(string dataFolder)
         {
@@ -96,7 +104,14 @@ namespace Player
             if (!PlayerPrefs.HasKey("GameConfiguration"))
             {
                 PlayerPrefs.SetString("GameConfiguration", json);
+                PlayerPrefs.SetString("TileSetEventConfiguration", File.ReadAllText(Path.Combine(dataFolder, "TileSetEventConfiguration.json")));
                 PlayerPrefs.SetString("gameVersion", Application.version);
+            }
+            string localization = Path.Combine(Application.persistentDataPath, "Localization.csv");
+            if (!File.Exists(localization))
+            {
+                Directory.CreateDirectory(Application.persistentDataPath);
+                File.Copy(Path.Combine(dataFolder, "Localization.csv"), localization);
             }
         }
 

@@ -35,7 +35,7 @@ namespace Belrino.Tests.Game
 				Engine.Reset(DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-leveldata"));
 				Resources.Load<TileSetData>("TileSets/TileSetData").CheckAsserts();
 				var levels = Resources.LoadAll<LevelData>("Levels");
-				Assert.Equal(new[] { 1, 2, 3 }, levels.Select(l => l.AbsoluteLevelNumber));
+				Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, levels.Select(l => l.AbsoluteLevelNumber));
 
 				foreach (var level in levels)
 				{

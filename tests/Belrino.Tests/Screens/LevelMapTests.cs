@@ -19,11 +19,15 @@ namespace Belrino.Tests.Screens
     public class LevelMapTests
     {
         /// <summary>
-        /// From the title to the city map, as the player taps; cityMap replaces the world bundle's map.
+        /// From the title to the city map, as the player taps; cityMap replaces the world bundle's map, progress the saved one.
         /// </summary>
-        private static void EnterCityMap(Func<GameObject> cityMap = null)
+        private static void EnterCityMap(Func<GameObject> cityMap = null, string progress = null)
         {
             Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-levelmap-" + Guid.NewGuid().ToString("N")));
+            if (progress != null)
+            {
+                PlayerPrefs.SetString("UserProgress", progress);
+            }
             if (cityMap != null)
             {
                 Engine.RegisterPrefab("Paris_levels", cityMap);
@@ -81,7 +85,10 @@ namespace Belrino.Tests.Screens
         [Fact]
         public void UnlockingTheWorldAfterTheLastShowsTheEndOnTheWorldMapAndItsSignReopensTheCity()
         {
-            EnterCityMap();
+            // In the last of the shipped worlds.
+            EnterCityMap(progress: "{\"maxWorld\":\"1\"}");
+            Assert.Equal("LevelMap [PopupRateMe]", Startup.Screen());
+            PopupManager.Instance.ClosePU(false);
             var levelMap = UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>();
             levelMap.ApplyProgress(new UserProgress.ProgressStruct { NewWorldUnlocked = true }, LeaveLevelType.Win);
             Startup.Run(4f);

@@ -20,14 +20,9 @@ namespace Belrino.Tests.Screens
     [Collection("Engine")]
     public class SettingsTests : IDisposable
     {
-        private const string Csv = "Key,Type,Desc,English,German\n" +
-            "pu_languages_english,Text,,English,Englisch\npu_languages_german,Text,,German,Deutsch\n" +
-            "pu_languages_info,Text,,Language changed,Sprache geändert\n";
-
         public SettingsTests()
         {
             Startup.Setup(PopupManagerTests.DataFolder(), Path.Combine(Path.GetTempPath(), "belrino-settings-" + Guid.NewGuid().ToString("N")));
-            LocalizationManager.Sources[0].Import_CSV(string.Empty, Csv, eSpreadsheetUpdateMode.Replace, ',');
             // The prefabs' rows: a settings row pressed through its button, a language button with its label.
             Engine.RegisterPrefab("Popups/Settings", () => Popup(typeof(PopupSettings), Row(typeof(InterfaceSettingsItem), "OnPressed")));
             Engine.RegisterPrefab("Popups/Languages", () => Popup(typeof(PopupLanguages), Row(null, null)));
@@ -64,7 +59,7 @@ namespace Belrino.Tests.Screens
             Assert.Equal("German", LocalizationManager.CurrentLanguage);
             Assert.Equal("German", PlayerPrefs.GetString("selectedLanguage"));
             Assert.Equal("PopupSettings,PopupMessage", PopupManager.Instance.GetStackedPopupNames());
-            Assert.Contains("Sprache geändert", UnityEngine.Object.FindObjectOfType<PopupMessage>().GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
+            Assert.Contains("Die Sprache ist gewechselt.", UnityEngine.Object.FindObjectOfType<PopupMessage>().GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
 
             // The next start applies the stored choice.
             LocalizationManager.CurrentLanguage = "English";

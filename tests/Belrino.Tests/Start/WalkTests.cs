@@ -69,7 +69,9 @@ namespace Belrino.Tests.Start
 
             output = Play(save, "playButtonObject", "Level2/button");
 
-            Assert.Contains("tapped Level2/button, screen: LevelMap [PopupPlay]", output);
+            // Level 2 reached: the rate popup opens by itself at the start.
+            Assert.Contains("tapped playButtonObject, screen: LevelMap [PopupRateMe]", output);
+            Assert.Contains("tapped Level2/button, screen: LevelMap [PopupRateMe,PopupPlay]", output);
             Directory.Delete(save, true);
         }
     }

@@ -24,62 +24,10 @@ namespace Belrino.Tests.Tutorials
             return Path.Combine(Path.GetTempPath(), "belrino-" + name + "-" + Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>
-        /// The shipped data with a second world, Rome: copies of Paris's bundles (its levels), with a map of its own.
-        /// </summary>
-        private static string TwoWorldsData()
-        {
-            string source = PopupManagerTests.DataFolder();
-            string data = TempFolder("twoworlds");
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                string relative = Path.GetRelativePath(source, file);
-                string text = File.ReadAllText(file);
-                Write(Path.Combine(data, relative), text);
-                if (relative.StartsWith("StreamingAssets"))
-                {
-                    Write(Path.Combine(data, relative.Replace("paris", "rome")), text.Replace("\"Paris\"", "\"Rome\"").Replace("Paris_levels", "Rome_levels"));
-                }
-            }
-
-            Action<string, Action<JsonData>> edit = (name, change) =>
-            {
-                string path = Path.Combine(data, "Resources", name);
-                var json = JsonMapper.ToObject(File.ReadAllText(path));
-                change(json);
-                File.WriteAllText(path, json.ToJson());
-            };
-            edit("Worlds.json", json =>
-            {
-                var rome = JsonMapper.ToObject(json["worlds"][0].ToJson());
-                rome["worldName"] = "Rome";
-                json["worlds"].Add(rome);
-            });
-            edit("GameParametersObject.json", json => json["maxWorlds"] = 2);
-            edit("CitySignPrefabs.json", json => json["citySigns"].Add("CitySign_Rome"));
-            edit("assetBundleConfiguration.json", json =>
-            {
-                foreach (var key in new[] { "rome.worlddata", "rome.world" })
-                {
-                    json["hashMap"][key] = "0001";
-                    json["includedKeys"].Add(key);
-                }
-            });
-            return data;
-        }
-
-        private static void Write(string path, string text)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-        }
-
         [Fact]
         public void TheWorldUnlockTutorialPointsAtTheNextCitysSignWhoseTapSavesItAndOpensThatCity()
         {
-            Startup.Setup(TwoWorldsData(), TempFolder("worldunlock"));
-            Engine.RegisterPrefab("CitySign_Rome", () => Engine.BuildRoot(typeof(CitySign), "CitySign_Rome"));
-            Engine.RegisterPrefab("Rome_levels", () => new GameObject("Rome_levels"));
+            Startup.Setup(PopupManagerTests.DataFolder(), TempFolder("worldunlock"));
             Engine.LoadScene(Startup.FirstScene);
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
 

@@ -18,9 +18,11 @@ namespace Belrino.Tests.Tutorials
 
         static FTUEManager Start(bool restart = false)
         {
-            DataFrameworkSetup.Start(restart, persistent => File.WriteAllText(
-                Path.Combine(Path.GetDirectoryName(persistent), "data", "Resources", "FTUEData.json"),
-                "{\"$type\":\"Belrino.Mahjong.FTUEData\",\"ftues\":[{\"ftue\":\"Belrino.Mahjong.TimeFTUE\",\"wLIndex\":{\"worldIndex\":0,\"levelIndex\":2}}]}"));
+            // The shipped tutorial list.
+            string resources = Path.Combine(Path.GetTempPath(), "belrino-data-tests", "data", "Resources");
+            Directory.CreateDirectory(resources);
+            File.Copy(DataFrameworkSetup.RepoFile("004_Belrino/Data/Resources/FTUEData.json"), Path.Combine(resources, "FTUEData.json"), true);
+            DataFrameworkSetup.Start(restart);
             Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
             Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
             Engine.RegisterPrefab("FTUEManager", () => Engine.BuildRoot(typeof(FTUEManager), "FTUEManager"));
