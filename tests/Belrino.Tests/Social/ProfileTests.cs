@@ -26,12 +26,13 @@ namespace Belrino.Tests.Social
         [Fact]
         public void APictureIsBoughtWithGoldThenUsedAndSentToTheServer()
         {
-            // Blank art for the picture and the frame worn now.
+            // The shipped blank art of the picture and of the frame worn now.
             string resources = Path.Combine(Path.GetTempPath(), "belrino-data-tests", "data", "Resources");
-            Directory.CreateDirectory(Path.Combine(resources, "Avatars"));
-            Directory.CreateDirectory(Path.Combine(resources, "Frames"));
-            File.WriteAllBytes(Path.Combine(resources, "Avatars", "3.png"), new byte[0]);
-            File.WriteAllBytes(Path.Combine(resources, "Frames", "0.png"), new byte[0]);
+            foreach (var art in new[] { "Avatars/1.png", "Frames/0.png" })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(resources, art)));
+                File.Copy(Data.DataFrameworkSetup.RepoFile("004_Belrino/Data/Resources/" + art), Path.Combine(resources, art), true);
+            }
             var framework = SocialSetup.Start();
             JsonData synced = null;
             AmazonLambdaClient.RegisterHandler("test:SyncUserProfile", r =>
@@ -43,20 +44,20 @@ namespace Belrino.Tests.Social
             var tile = Engine.BuildRoot(typeof(ProfileSelectionObject)).GetComponent<ProfileSelectionObject>();
             var button = (Button)typeof(ProfileSelectionObject).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
             int updates = 0;
-            Assert.True(tile.UpdateWithData(() => updates++, new ProfileSelectionData { ContentType = ProfileSelectionContentType.Picture, ContentValue = 3, GoldPrice = 50 }));
+            Assert.True(tile.UpdateWithData(() => updates++, new ProfileSelectionData { ContentType = ProfileSelectionContentType.Picture, ContentValue = 1, GoldPrice = 50 }));
 
             button.onClick.Invoke();
 
             Assert.Equal(20, framework.UserData.Consumables.Gold);
-            Assert.Contains("3", framework.UserData.Progress.BoughtPictures);
-            Assert.NotEqual(3, framework.UserData.Settings.ProfilePictureSpriteId);
+            Assert.Contains("1", framework.UserData.Progress.BoughtPictures);
+            Assert.NotEqual(1, framework.UserData.Settings.ProfilePictureSpriteId);
 
             button.onClick.Invoke();
             Engine.Step();
 
-            Assert.Equal(3, framework.UserData.Settings.ProfilePictureSpriteId);
+            Assert.Equal(1, framework.UserData.Settings.ProfilePictureSpriteId);
             Assert.Equal(1, updates);
-            Assert.Equal(3, (int)synced["profile"]["profilePictureSpriteId"]);
+            Assert.Equal(1, (int)synced["profile"]["profilePictureSpriteId"]);
             Assert.Equal(20, framework.UserData.Consumables.Gold);
         }
     }

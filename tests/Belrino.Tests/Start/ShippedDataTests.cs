@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Belrino.Mahjong;
+using Belrino.Tests.Data;
+using I2.Loc;
+using LitJson;
+using Player;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Belrino.Tests.Start
+{
+    /// <summary>
+    /// The jobs that read the shipped data (004_Belrino/Data), from the player's start on a fresh save; server
+    /// calls on the way run from behind, with the function names from the test's own JSON.
+    /// </summary>
+    [Collection("Engine")]
+    public class ShippedDataTests : IDisposable
+    {
+        private readonly string save = Path.Combine(Path.GetTempPath(), "belrino-shipped-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            LocalizationManager.CurrentLanguage = null;
+            if (Directory.Exists(save))
+            {
+                Directory.Delete(save, true);
+            }
+        }
+
+        /// <summary>
+        /// The player's start on the shipped data (with the progress saved earlier, if given), on the city map, with the
+        /// server's function names handed in.
+        /// </summary>
+        private void StartOnTheCityMap(string progress = null)
+        {
+            Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
+            if (progress != null)
+            {
+                UnityEngine.PlayerPrefs.SetString("UserProgress", progress);
+            }
+            Engine.LoadScene(Startup.FirstScene);
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+            var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Social.SocialSetup.Set(DataFramework.Instance.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
+            Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
+        }
+
+        [Fact]
+        public void LevelOnesPlayPopupStartsTheFirstLevelTutorialWhichLeadsToTheWinAndIsNotShownAgain()
+        {
+            StartOnTheCityMap();
+            Assert.True(Startup.TapWhenThere("Level1/button"), "Level1/button");
+            var manager = FTUEManager.Instance;
+            Assert.True(manager.IsRunningFTUE<FirstLvlFTUE>(), "FirstLvlFTUE running");
+
+            Assert.True(Startup.TapWhenThere("FTUEClickArea"), "the play button's click area");
+            Assert.Equal("GameBoard []", Startup.Screen());
+            foreach (var tile in new[] { "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0" })
+            {
+                Assert.True(Startup.TapWhenThere(tile), tile);
+            }
+            Assert.Equal("GameBoard [PopupWinCeremony]", Startup.Screen());
+            Assert.True(manager.HasPlayedFTUE<FirstLvlFTUE>(), "FirstLvlFTUE played");
+            // The app closes with its saves written, and starts again.
+            UnityEngine.PlayerPrefs.Save();
+
+            StartOnTheCityMap();
+            Assert.True(Startup.TapWhenThere("Level1/button"), "Level1/button");
+            Assert.EndsWith("PopupPlay]", Startup.Screen());
+            Assert.False(FTUEManager.Instance.IsRunningFTUE<FirstLvlFTUE>(), "FirstLvlFTUE after the restart");
+        }
+
+        [Fact]
+        public void TheLanguagesPopupListsTheShippedLanguagesAndTheChoiceIsKeptAfterARestart()
+        {
+            StartOnTheCityMap();
+            PopupManager.Instance.ShowPU(PopupType.Languages, OpenFlags.None, null);
+            Startup.Run(0.5f);
+            var buttons = UnityEngine.Object.FindObjectOfType<PopupLanguages>().GetComponentsInChildren<UnityEngine.UI.Button>()
+                .Where(b => b.GetComponentInChildren<TMPro.TMP_Text>() != null).ToArray();
+            Assert.Equal(new[] { "English", "German" }, buttons.Select(b => b.GetComponentInChildren<TMPro.TMP_Text>().text));
+
+            buttons[1].onClick.Invoke();
+            Startup.Run(0.5f);
+            Assert.Equal("Spielen", ScriptLocalization.Get("button_play"));
+            UnityEngine.PlayerPrefs.Save();
+            LocalizationManager.CurrentLanguage = null;
+
+            StartOnTheCityMap();
+            Assert.Equal("German", LocalizationManager.CurrentLanguage);
+            Assert.Equal("Spielen", ScriptLocalization.Get("button_play"));
+        }
+
+        [Fact]
+        public void TheAvatarAndFramePopupsOfferTheShippedArtAndAFreeOneIsWornOnceTapped()
+        {
+            StartOnTheCityMap();
+            var settings = DataFramework.Instance.UserData.Settings;
+            var page = UnityEngine.Object.FindObjectOfType<PageSocial>();
+            foreach (var popup in new[] { PopupType.Avatar, PopupType.Frames })
+            {
+                if (popup == PopupType.Avatar)
+                {
+                    page.OnPictureChangePressed();
+                }
+                else
+                {
+                    page.OnFrameChangePressed();
+                }
+                Startup.Run(0.5f);
+                var open = (UnityEngine.Component)UnityEngine.Object.FindObjectOfType(popup == PopupType.Avatar ? typeof(PopupAvatars) : typeof(PopupFrames));
+                // The entries the popup made (its prefab for them holds no data).
+                var data = typeof(ProfileSelectionObject).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance);
+                var entries = open.GetComponentsInChildren<ProfileSelectionObject>().Where(e => data.GetValue(e) != null).ToArray();
+                Assert.Equal(popup == PopupType.Avatar ? 3 : 2, entries.Length);
+                var button = typeof(ProfileSelectionObject).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance);
+                var free = entries.Single(e => ((ProfileSelectionData)data.GetValue(e)).ContentValue == (popup == PopupType.Avatar ? 2 : 1));
+                ((UnityEngine.UI.Button)button.GetValue(free)).onClick.Invoke();
+                Startup.Run(0.5f);
+                PopupManager.Instance.ClosePU(false);
+                Startup.Run(0.5f);
+            }
+            Assert.Equal(2, settings.ProfilePictureSpriteId);
+            Assert.Equal(1, settings.ProfileBorderSpriteId);
+        }
+
+        [Fact]
+        public void WinningParisLastLevelUnlocksRomeAndItsTutorialLeadsThere()
+        {
+            // Level 3 reached and the ticket to the next city claimed; the level's tutorials played.
+            StartOnTheCityMap("{\"maxLevel\":\"2\",\"world.0.level.0.maxscore\":\"300\",\"world.0.level.1.maxscore\":\"300\"," +
+                "\"world.0.collection.gateClaimed\":\"True\",\"world.0.collection.nextWorldClaimed\":\"True\"," +
+                "\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\",\\\"TeddyFTUE\\\",\\\"GoldFTUE\\\",\\\"TimeFTUE\\\",\\\"StoneFTUE\\\",\\\"SpecialTilesFTUE\\\"]\"}");
+            // Past level 1, the rate popup opens by itself at the start.
+            Assert.Equal("LevelMap [PopupRateMe]", Startup.Screen());
+            PopupManager.Instance.ClosePU(false);
+            Assert.True(Startup.TapWhenThere("Level3/button"), "Level3/button");
+            Assert.True(Startup.TapWhenThere("Play/playButton"), "Play/playButton");
+            Assert.Equal("GameBoard []", Startup.Screen());
+
+            // The tiles tapped are those a player would take: the sampler's choice.
+            var model = MahjongSceneManager.Instance.GameController.Model;
+            var logic = new Belrino.Mahjong.Sampling.NotSoDumpSamplerLogic();
+            Func<TileModel, string> name = tile =>
+            {
+                var position = tile.GetTileData().Bounds.Position;
+                return "Tile_" + position.X + "_" + position.Y + "_" + position.Z;
+            };
+            for (int move = 0; move < 20 && model.State == GameState.Ongoing; move++)
+            {
+                var select = logic.Select(model);
+                var taps = select.specialToTake != null ? new TileModel[] { select.specialToTake } : new TileModel[] { select.pairToTake.Item1, select.pairToTake.Item2 };
+                foreach (var tile in taps)
+                {
+                    Assert.True(Startup.TapWhenThere(name(tile)), name(tile));
+                }
+            }
+            Assert.Equal(GameState.Won, model.State);
+            Assert.True(Startup.TapWhenThere("giftsAnchor/button"), "giftsAnchor/button");
+            Assert.True(Startup.TapWhenThere("giftSection/contButton"), "giftSection/contButton");
+            Startup.Run(6f);
+
+            Assert.Equal(1, DataFramework.Instance.UserData.Progress.MaxWorld);
+            Assert.True(FTUEManager.Instance.IsRunningFTUE<WorldUnlockedFTUE>(), "WorldUnlockedFTUE running");
+            Assert.True(Startup.TapWhenThere("FTUEClickArea"), "FTUEClickArea");
+            Assert.Equal("LevelMap []", Startup.Screen());
+            Assert.Equal("Rome", DataFramework.Instance.AssetBundleManager.CurrentWorldName);
+        }
+
+        [Fact]
+        public void TheTileSetEventsLevelStartsFromTheShippedButterflyDataAndItsWinCountsTheButterflies()
+        {
+            StartOnTheCityMap();
+            // The tile sets page's level starter (the page's prefab holds it), its page showing on the city map.
+            var starter = Engine.BuildRoot(typeof(ButterflyLevelStarter)).GetComponent<ButterflyLevelStarter>();
+            var page = starter.GetComponentInChildren<PageTilesets>(true);
+            Social.SocialSetup.Set(page, "levelMap", UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>());
+            starter.OnPlay();
+            Startup.Run(1f);
+            Assert.Equal("LevelMap [PopupPlay]", Startup.Screen());
+            Assert.True(Startup.TapWhenThere("Play/playButton"), "Play/playButton");
+            Assert.True(DataFramework.Instance.ScreenObserver.CurrentPlayedAbsoluteLevelNumber == 1
+                || DataFramework.Instance.ScreenObserver.CurrentPlayedAbsoluteLevelNumber == 4, "a level of the butterfly data");
+
+            foreach (var tile in new[] { "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0" })
+            {
+                Assert.True(Startup.TapWhenThere(tile), tile);
+            }
+            Assert.Equal("GameBoard [PopupWinCeremony]", Startup.Screen());
+            Startup.Run(3f);
+            Assert.NotEqual(0, DataFramework.Instance.UserData.Progress.TileSetEvent.ButterflyCount);
+        }
+    }
+}
