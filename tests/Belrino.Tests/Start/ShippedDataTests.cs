@@ -193,5 +193,30 @@ namespace Belrino.Tests.Start
             Startup.Run(3f);
             Assert.NotEqual(0, DataFramework.Instance.UserData.Progress.TileSetEvent.ButterflyCount);
         }
+
+        [Fact]
+        public void WinningLevelOneOpensTheChallengesTheTournamentTheTileSetsTheDailySpinAndThePushRequest()
+        {
+            StartOnTheCityMap("{\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\"]\"}");
+            var framework = DataFramework.Instance;
+            var tournament = (UnityEngine.GameObject)typeof(UIPageBase).GetField("blockObject", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<PageLeaderBoard>());
+            Assert.True(tournament.activeSelf, "the tournament page blocked");
+            Assert.Equal(Challenges.SpinState.UnderMinLevel, framework.Challenges.SpinAvailableState);
+
+            foreach (var tap in new[] { "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+
+            Assert.True(framework.Challenges.MinDailyChallengesLevelReached(), "challenges");
+            Assert.False(tournament.activeSelf, "the tournament page blocked");
+            Assert.False(framework.Leaderboard.ShowLock, "the tournament's lock");
+            var tileSets = Engine.BuildRoot(typeof(PageTilesets));
+            Assert.False(((UnityEngine.GameObject)typeof(UIPageBase).GetField("blockObject", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(tileSets.GetComponent<PageTilesets>())).activeSelf, "the tile sets page blocked");
+            Assert.Equal(Challenges.SpinState.Claimable, framework.Challenges.SpinAvailableState);
+            Assert.True(framework.UserData.Settings.PushPermissionLevelReached, "push permission level");
+        }
     }
 }
