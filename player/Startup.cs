@@ -110,7 +110,6 @@ namespace Player
             string localization = Path.Combine(Application.persistentDataPath, "Localization.csv");
             if (!File.Exists(localization))
             {
-                Directory.CreateDirectory(Application.persistentDataPath);
                 File.Copy(Path.Combine(dataFolder, "Localization.csv"), localization);
             }
         }
