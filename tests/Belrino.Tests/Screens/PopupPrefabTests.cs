@@ -134,6 +134,8 @@ namespace Belrino.Tests.Screens
         public void PopupsCloseByTheirCloseButtonAndByTheBackKey()
         {
             Assert.True(Startup.TapWhenThere("playButtonObject"));
+            // Level 1's tutorial, played: it would keep its play popup open.
+            framework.UserData.Progress.PlayedFTUEs = new List<string> { typeof(FirstLvlFTUE).Name };
             ClosesByButtonAndBackKey("Play/CloseButton", () => Assert.True(Startup.TapWhenThere("Level1/button")));
             framework.UserData.Consumables.Hearts = 0;
             ClosesByButtonAndBackKey("NewHearts/CloseButton", () => Assert.True(Startup.TapWhenThere("Level1/button")));

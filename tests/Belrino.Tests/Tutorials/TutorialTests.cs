@@ -23,8 +23,8 @@ namespace Belrino.Tests.Tutorials
 
         static FTUEManager Start(bool restart = false)
         {
-            DataFrameworkSetup.WriteResource("FTUEData.json",
-                "{\"$type\":\"Belrino.Mahjong.FTUEData\",\"ftues\":[{\"ftue\":\"Belrino.Mahjong.TimeFTUE\",\"wLIndex\":{\"worldIndex\":0,\"levelIndex\":2}}]}");
+            // The shipped tutorial list.
+            DataFrameworkSetup.WriteResource("FTUEData.json", File.ReadAllText(DataFrameworkSetup.RepoFile("004_Belrino/Data/Resources/FTUEData.json")));
             DataFrameworkSetup.Start(restart);
             Engine.RegisterPrefab("PopupManager", () => Engine.BuildRoot(typeof(PopupManager)));
             Engine.RegisterPrefab("AudioController", () => Engine.BuildRoot(typeof(AudioController)));
