@@ -37,15 +37,17 @@ namespace Player
             }
             var worldMap = (Component)Field(component, "worldMapMenu");
             var menu = worldMap.GetComponentInChildren(typeof(MenuUI), true);
-            Hud((GameObject)Field(component, "worldUI"), menu);
-            BottomBar(menu, worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true));
+            var levelMap = worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true);
+            Hud((GameObject)Field(component, "worldUI"), menu, levelMap);
+            BottomBar(menu, levelMap);
+            Engine.BuildRoot(typeof(GameConfigValidator));
         }
 
         /// <summary>
         /// The menu's counters and buttons, which no field refers to: gold and spin coins, hearts, the spin and slots
-        /// buttons of the store, and the settings button's options.
+        /// buttons of the store, the inbox, the challenges button's handler and the settings button's options.
         /// </summary>
-        static void Hud(GameObject parent, Component menu)
+        static void Hud(GameObject parent, Component menu, Component levelMap)
         {
             var store = Field(menu, "pageStore");
             var gold = Widget(parent, "InterfaceCurrency", "button", "OnCurrencyButtonTriggered");
@@ -55,16 +57,31 @@ namespace Player
             SetField(Widget(parent, "InterfaceSpinButton", "spinButton", "OnPressed"), "store", store);
             SetField(Widget(parent, "InterfaceSlotsButton", "button", "OnClick"), "store", store);
 
+            Widget(parent, "InterfaceMessageButton", null, "OnMessageButtonTriggered");
+            var challenges = ((Component)Field(menu, "challengesButton")).gameObject;
+            var challengeButton = Widget(parent, "InterfaceChallengeButton", null, "OnButtonPressed");
+            SetField(challengeButton, "container", challenges);
+            SetField(challengeButton, "levelMap", levelMap.gameObject);
+            OnClick(challenges, challengeButton, "OnButtonPressed");
+
+            // The options hold their icons; the menu has no level to quit, its options no game controller.
             var settings = (Component)Field(menu, "settingsButton");
-            var options = new[] { "Music", "Sound", "Info", "Quit" };
-            var buttons = Array.CreateInstance(typeof(InterfaceOptionButton), options.Length);
+            var options = new[] { "Music", "Sound", "Info" };
+            var buttons = new InterfaceOptionButton[options.Length];
             for (int i = 0; i < options.Length; i++)
             {
-                var option = Widget(settings.gameObject, i < 2 ? "InterfaceOptionToggle" : "InterfaceOptionButton", null, "OnPressed");
-                option.name = options[i];
-                SetField(option, "type", Enum.Parse(buttons.GetType().GetElementType().GetNestedType("OptionType"), options[i]));
-                option.gameObject.SetActive(false);
-                buttons.SetValue(option, i);
+                var go = new GameObject(options[i]);
+                go.SetActive(false);
+                go.transform.SetParent(settings.transform, false);
+                buttons[i] = i < 2 ? go.AddComponent<InterfaceOptionToggle>() : go.AddComponent<InterfaceOptionButton>();
+                foreach (var icon in i < 2 ? new[] { "offIcon", "onIcon" } : new string[0])
+                {
+                    var image = new GameObject(icon).AddComponent<Image>();
+                    image.transform.SetParent(go.transform, false);
+                    SetField(buttons[i], icon, image);
+                }
+                SetField(buttons[i], "type", Enum.Parse(typeof(InterfaceOptionButton.OptionType), options[i]));
+                OnClick(go, buttons[i], "OnPressed");
             }
             SetField(settings, "optionButtons", buttons);
             SetField(settings, "queueRunner", settings);

@@ -119,11 +119,18 @@ namespace Player
             });
         }
 
-        /// <summary>The DataFramework prefab's back button manager asks the listeners in the order of their enum.</summary>
+        /// <summary>
+        /// The DataFramework prefab's back button manager asks the listeners in the scenes' order, the top first: the
+        /// ads and popups, the level, the title over the maps, the city map over the world map.
+        /// </summary>
         static void BackButtonOrder(GameObject prefab)
         {
             var manager = prefab.GetComponentInChildren(typeof(GoogleBackButtonManager), true);
-            var listeners = Enum.GetValues(typeof(BackButtonListener));
+            var listeners = new[]
+            {
+                BackButtonListener.AdmobInterstitial, BackButtonListener.AdmobRewarded, BackButtonListener.Popupmanager,
+                BackButtonListener.GameController, BackButtonListener.TitleScreen, BackButtonListener.LevelMap, BackButtonListener.WorldMap
+            };
             SetField(manager, "listeners", listeners);
         }
 
@@ -158,12 +165,23 @@ namespace Player
             }
         }
 
+        /// <summary>The tap name of the device's back key.</summary>
+        public const string BackKey = "BackKey";
+
         /// <summary>
         /// Runs frames until the named object is there (a button: until it can be pressed), taps it, and lets the
         /// game answer.
         /// </summary>
         public static bool TapWhenThere(string name, float waitSeconds = 30f)
         {
+            if (name == BackKey)
+            {
+                Input.KeysDown.Add(KeyCode.Escape);
+                Engine.Step();
+                Input.KeysDown.Clear();
+                Run(2f);
+                return true;
+            }
             for (float t = 0; t < waitSeconds; t += 1f / 30f)
             {
                 if (Pressable(name) && Engine.Tap(name))
