@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Belrino.Mahjong;
@@ -40,6 +41,7 @@ namespace Player
             var levelMap = worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true);
             Hud((GameObject)Field(component, "worldUI"), menu, levelMap);
             BottomBar(menu, levelMap);
+            CityParts(menu, levelMap);
             Engine.BuildRoot(typeof(GameConfigValidator));
         }
 
@@ -126,22 +128,70 @@ namespace Player
             root.SetActive(true);
         }
 
+        /// <summary>
+        /// The game scene: the board with its HUD, each power-up of the bar a button that asks the power-up manager to
+        /// use it, and the highlight boost on the lower HUD with the scene's controller.
+        /// </summary>
+        static void GameScene()
+        {
+            MainCamera();
+            var root = Engine.BuildRoot(typeof(MahjongSceneManager));
+            Layout(root);
+            var manager = root.GetComponentInChildren<PowerUpManager>(true);
+            foreach (PowerUpBase powerUp in (IList)Field(manager, "powerUps"))
+            {
+                var used = powerUp;
+                powerUp.gameObject.AddComponent<Button>().onClick.AddListener(() => manager.OnPowerUpButtonPressed(used));
+            }
+            var boost = Engine.BuildRoot(typeof(GameUIHighlightBoost)).GetComponent<GameUIHighlightBoost>();
+            UnityEngine.Object.DestroyImmediate(((Component)Field(boost, "controller")).gameObject);
+            SetField(boost, "controller", root.GetComponentInChildren<GameController>(true));
+            boost.transform.SetParent((Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI"), false);
+            OnClick(boost.gameObject, boost, "OnClicked");
+        }
+
         /// <summary>The scene's camera, tagged as the main one.</summary>
         static void MainCamera()
         {
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         }
 
+        /// <summary>The serialized values of the scenes' and prefabs' components: "Type:field=value" ({name}: the object's).</summary>
+        static readonly string[] SerializedValues =
+        {
+            "MatchEffect:zMovementDuration=0.1", "MatchEffect:moveApartDuration=0.15", "MatchEffect:waitDuration=0.05",
+            "MatchEffect:moveTogetherDuration=0.2", "ScoreBar:starTimeStartOffset=0.3", "ScoreBar:starTimeOffset=0.4",
+            "InterfaceBoost:helpLocTag=pu_play_{name}_help"
+        };
+
         /// <summary>
-        /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
+        /// What the scenes and prefabs hold beside their references: their serialized values, each ticket panel's
+        /// button under its scale effect, each panel that a transition slides has its
         /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box the event
         /// of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
+            foreach (var entry in SerializedValues)
+            {
+                string[] parts = entry.Split(':', '=');
+                foreach (var component in root.GetComponentsInChildren(GameType(parts[0]), true))
+                {
+                    var info = FieldInfo(component, parts[1]);
+                    info.SetValue(component, Convert.ChangeType(parts[2].Replace("{name}", component.name), info.FieldType, CultureInfo.InvariantCulture));
+                }
+            }
             foreach (var gift in root.GetComponentsInChildren(typeof(GiftBox), true))
             {
                 Engine.AddAnimationEvent((Animator)Field(gift, "animator"), "Open", 0.5f, gift, "ShowRewards");
+            }
+            foreach (var ticketUi in root.GetComponentsInChildren(typeof(InterfaceTicketUi), true))
+            {
+                var button = ((Component)Field(ticketUi, "buttonScaler")).gameObject;
+                if (button.GetComponent<Button>() == null)
+                {
+                    button.AddComponent<Button>();
+                }
             }
             foreach (var ranking in root.GetComponentsInChildren(typeof(FBFriendsRanking), true))
             {
@@ -167,8 +217,43 @@ namespace Player
         }
 
         /// <summary>
+        /// The city map's panels and buttons: the ticket panel's button, the landmark panel on the landmarks button,
+        /// the souvenir collection's close and buy buttons, and the button back to the world map.
+        /// </summary>
+        static void CityParts(Component menu, Component levelMap)
+        {
+            var ticketUi = (Component)Field(levelMap, "ticketUi");
+            OnClick(((Component)Field(ticketUi, "buttonScaler")).gameObject, ticketUi, "OnButtonPressed");
+            var collection = (Component)Field(levelMap, "collectionContainer");
+            OnClick(((Component)Field(collection, "closeButton")).gameObject, levelMap, "CloseCollection");
+            OnClick(Child(collection, "buyButton"), collection, "OnBuyButtonPressed");
+            var worldMapButton = new GameObject("worldMapButton");
+            worldMapButton.transform.SetParent((Transform)Field(levelMap, "content"), false);
+            OnClick(worldMapButton, levelMap, "OnWorldMapButton");
+
+            var landmarks = ((Component)Field(menu, "landmarksButton")).gameObject;
+            var landmarkUi = landmarks.AddComponent<InterfaceLandmarkUi>();
+            SetField(landmarkUi, "levelMap", levelMap);
+            SetField(landmarkUi, "processBar", Part<Image>(landmarks, "processBar"));
+            SetField(landmarkUi, "processText", Part<TMPro.TextMeshProUGUI>(landmarks, "processText"));
+            SetField(landmarkUi, "descriptionText", Part<TMPro.TextMeshProUGUI>(landmarks, "descriptionText"));
+            SetField(landmarkUi, "animator", Part<Animator>(landmarks, "animator"));
+            OnClick(landmarks, landmarkUi, "OnButtonPressed");
+        }
+
+        /// <summary>A new child of the parent holding a component of that type.</summary>
+        static T Part<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
         /// A city map of the world bundle: its level buttons "Level1", "Level2" ..., each with the art that its
-        /// unlock animation fades.
+        /// unlock animation fades; a city gate "Gate1", "Gate2" ... per souvenir collection of the world's data (its
+        /// button scaling when pressed) and a landmark "Landmark1" ... per landmark of the world's data. The world's
+        /// data is loaded before its map.
         /// </summary>
         static GameObject CityMap(string name, int levels)
         {
@@ -181,6 +266,22 @@ namespace Player
                 var component = button.GetComponent(type);
                 ((GameObject)Field(component, "lockedGo")).AddComponent<SpriteRenderer>();
                 ((GameObject)Field(component, "activeGo")).AddComponent<SpriteRenderer>();
+            }
+            var world = DataFramework.Instance.AssetBundleManager.CurrentWorldData;
+            for (int i = 0; i < world.BarrierCollections.Length; i++)
+            {
+                var gate = Engine.BuildRoot(typeof(CityGate), "Gate" + (i + 1));
+                gate.transform.SetParent(map.transform, false);
+                var button = ((Component)Field(gate.GetComponent<CityGate>(), "button")).gameObject;
+                button.SetActive(false);
+                SetField(button.AddComponent<ButtonScaleEffect>(), "effectTransform", Part<Image>(button, "effectTransform").transform);
+                button.SetActive(true);
+            }
+            for (int i = 0; i < world.Landmarks.Length; i++)
+            {
+                var landmark = Engine.BuildRoot(typeof(Landmark), "Landmark" + (i + 1));
+                landmark.transform.SetParent(map.transform, false);
+                SetField(landmark.GetComponent<Landmark>(), "data", world.Landmarks[i]);
             }
             return map;
         }

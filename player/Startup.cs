@@ -50,7 +50,7 @@ namespace Player
             Engine.RegisterPrefab("Paris_gamebackground", () => new GameObject("Paris_gamebackground"));
             Scene(FirstScene, typeof(AnalyticsNativeEventCatcher), typeof(GameLoadingBehaviour));
             Engine.RegisterScene("MenuScene", MenuScene);
-            Scene("MahjongScene", typeof(MahjongSceneManager));
+            Engine.RegisterScene("MahjongScene", GameScene);
         }
 
         /// <summary>The value of the component's serialized field.</summary>
