@@ -255,7 +255,7 @@ namespace Player
         /// button scaling when pressed) and a landmark "Landmark1" ... per landmark of the world's data. The world's
         /// data is loaded before its map.
         /// </summary>
-        static GameObject CityMap(string name, int levels)
+        public static GameObject CityMap(string name, int levels)
         {
             var map = new GameObject(name);
             var type = typeof(LevelButton);

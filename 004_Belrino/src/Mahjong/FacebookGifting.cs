@@ -61,6 +61,9 @@ namespace Belrino.Mahjong
 		public void FetchAllRequest()
 		{
 			var token = FB.IsLoggedIn ? AccessToken.CurrentAccessToken.TokenString : null;
+			// A call that cannot be made (no function name) fails through the error log, not into the caller.
+			try
+			{
 			lambda.GetInbox(token, result =>
 			{
 				sent = ReadRequests(result, SentKey);
@@ -74,6 +77,11 @@ namespace Belrino.Mahjong
 				}
 			},
 			error => Logger.Log(Logger.LogCode.AWSLambdaError, "GetInbox failed", error.ToJson()));
+			}
+			catch (Exception exception)
+			{
+				Logger.Log(Logger.LogCode.AWSLambdaError, "GetInbox failed", exception.Message);
+			}
 		}
 
 		/// <summary>

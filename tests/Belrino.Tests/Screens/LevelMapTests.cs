@@ -33,24 +33,6 @@ namespace Belrino.Tests.Screens
             Assert.StartsWith("LevelMap", Startup.Screen());
         }
 
-        /// <summary>
-        /// A city map with its three gates, each showing the ticket of its own index.
-        /// </summary>
-        private static GameObject CityMapWithGates()
-        {
-            var map = new GameObject("Paris_levels");
-            for (int i = 0; i < 3; i++)
-            {
-                var gate = Engine.BuildRoot(typeof(CityGate), "Gate" + i);
-                gate.transform.SetParent(map.transform, false);
-                var fields = typeof(CityGate).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                fields.First(f => f.Name == "tickets").SetValue(gate.GetComponent<CityGate>(), new[] { new GameObject("t0"), new GameObject("t1"), new GameObject("t2") });
-                fields.First(f => f.Name == "ticketsButtons").SetValue(gate.GetComponent<CityGate>(), new[] { new GameObject("b0"), new GameObject("b1"), new GameObject("b2") });
-                gate.GetComponent<CityGate>().Button.gameObject.AddComponent<ButtonScaleEffect>();
-            }
-            return map;
-        }
-
         [Fact]
         public void TheCityMapShowsLockedLevelsAndStarsAndALevelStartsFromItsPlayPopupAndReturns()
         {
@@ -99,8 +81,8 @@ namespace Belrino.Tests.Screens
         [Fact]
         public void AClaimedGatesTicketFliesInAndTheGateShowsItOnceClosed()
         {
-            EnterCityMap(CityMapWithGates);
-            var gateTicket = GameObject.Find("Gate0").transform.Find("ticket").gameObject;
+            EnterCityMap();
+            var gateTicket = GameObject.Find("Gate1").transform.Find("ticket").gameObject;
             Assert.False(gateTicket.activeSelf);
 
             var progress = DataFramework.Instance.UserData.Progress.Worlds[0].Collection.ClaimGateIndex(0);

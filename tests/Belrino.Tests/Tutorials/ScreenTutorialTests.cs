@@ -79,7 +79,7 @@ namespace Belrino.Tests.Tutorials
         {
             Startup.Setup(TwoWorldsData(), TempFolder("worldunlock"));
             Engine.RegisterPrefab("CitySign_Rome", () => Engine.BuildRoot(typeof(CitySign), "CitySign_Rome"));
-            Engine.RegisterPrefab("Rome_levels", () => new GameObject("Rome_levels"));
+            Engine.RegisterPrefab("Rome_levels", () => Startup.CityMap("Rome_levels", 3));
             Engine.LoadScene(Startup.FirstScene);
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
 
