@@ -130,7 +130,7 @@ namespace Player
 
         /// <summary>
         /// The game scene: the board with its HUD, each power-up of the bar a button that asks the power-up manager to
-        /// use it, and the highlight boost on the lower HUD with the scene's controller.
+        /// use it, and the highlight boost on the lower HUD with the scene's controller (its unusable icon hidden).
         /// </summary>
         static void GameScene()
         {
@@ -147,6 +147,7 @@ namespace Player
             UnityEngine.Object.DestroyImmediate(((Component)Field(boost, "controller")).gameObject);
             SetField(boost, "controller", root.GetComponentInChildren<GameController>(true));
             boost.transform.SetParent((Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI"), false);
+            ((GameObject)Field(boost, "unusableIcon")).SetActive(false);
             OnClick(boost.gameObject, boost, "OnClicked");
         }
 
