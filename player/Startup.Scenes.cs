@@ -121,6 +121,7 @@ namespace Player
                 buttons[i] = new GameObject(list[i].name + "Button").AddComponent<Button>();
                 buttons[i].transform.SetParent(root.transform, false);
             }
+            LeaderboardPage((Component)Field(menu, "pageLeaderBoard"));
             var bar = root.AddComponent(typeof(BottomUi));
             SetField(bar, "pageContent", content.transform);
             SetField(bar, "pages", pages);
@@ -149,6 +150,31 @@ namespace Player
             boost.transform.SetParent((Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI"), false);
             ((GameObject)Field(boost, "unusableIcon")).SetActive(false);
             OnClick(boost.gameObject, boost, "OnClicked");
+        }
+
+        /// <summary>
+        /// The tournament page's rules, prizes and result buttons, and its status box prefab's help and refresh buttons
+        /// and badges: one per league, sorted, the top, relegation and promotion badges among them.
+        /// </summary>
+        static void LeaderboardPage(Component page)
+        {
+            OnClick(Child(page, "rulesButton"), page, "OnRulesClicked");
+            OnClick(Child(page, "pricesButton"), page, "OnPricesClicked");
+            OnClick(((Component)Field(page, "resultButton")).gameObject, page, "OnResultButtonPressed");
+            var status = (Component)Field(page, "statusPrefab");
+            OnClick(((Component)Field(status, "helpButton")).gameObject, status, "OnHelpPressed");
+            OnClick((GameObject)Field(status, "refreshGo"), status, "OnRefreshPressed");
+            var badges = (Component)Field(status, "badges");
+            var sorted = new List<SpriteRenderer>();
+            foreach (var badge in new[] { "relegationBadge", "topBadge", "promotionBadge" })
+            {
+                sorted.Add((SpriteRenderer)Field(badges, badge));
+            }
+            while (sorted.Count < 5)
+            {
+                sorted.Add(Part<SpriteRenderer>(badges.gameObject, "badge" + sorted.Count));
+            }
+            SetField(badges, "sortedBadges", sorted.ToArray());
         }
 
         /// <summary>The scene's camera, tagged as the main one.</summary>

@@ -117,10 +117,6 @@ namespace Belrino.Tests.Tutorials
             Social.SocialSetup.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
             Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
 
-            // The status box's badges as the page's prefab holds them: one renderer per league, the top one among them.
-            var badges = UnityEngine.Object.FindObjectOfType<PageLeaderBoard>().GetComponentInChildren<TournamentBadges>(true);
-            HudTests.Set(badges, "sortedBadges", new[] { (SpriteRenderer)HudTests.Get(badges, "relegationBadge"), (SpriteRenderer)HudTests.Get(badges, "topBadge"),
-                (SpriteRenderer)HudTests.Get(badges, "promotionBadge"), new GameObject().AddComponent<SpriteRenderer>(), new GameObject().AddComponent<SpriteRenderer>() });
             framework.Leaderboard.AllowUpdate = true;
             Startup.Run(2f);
             Assert.Equal("LevelMap [PopupTournamentStart]", Startup.Screen());
