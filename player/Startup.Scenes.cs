@@ -122,6 +122,7 @@ namespace Player
                 buttons[i].transform.SetParent(root.transform, false);
             }
             LeaderboardPage((Component)Field(menu, "pageLeaderBoard"));
+            SocialPage(list[3]);
             var bar = root.AddComponent(typeof(BottomUi));
             SetField(bar, "pageContent", content.transform);
             SetField(bar, "pages", pages);
@@ -150,6 +151,17 @@ namespace Player
             boost.transform.SetParent((Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI"), false);
             ((GameObject)Field(boost, "unusableIcon")).SetActive(false);
             OnClick(boost.gameObject, boost, "OnClicked");
+        }
+
+        /// <summary>The social page's buttons: picture, frame, name, Facebook, ask for and invite.</summary>
+        static void SocialPage(Component page)
+        {
+            OnClick(((Component)Field(page, "avatar")).gameObject, page, "OnPictureChangePressed");
+            OnClick(Child(page, "frameButton"), page, "OnFrameChangePressed");
+            OnClick(((Component)Field(page, "userNameButton")).gameObject, page, "OnInputPressed");
+            OnClick((GameObject)Field(page, "fbButton"), page, "OnFbButtonPressed");
+            OnClick(Child(page, "askForButton"), page, "OmAskForPressed");
+            OnClick(Child(page, "inviteButton"), page, "OnInvitePressed");
         }
 
         /// <summary>

@@ -189,6 +189,31 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
+        public void TheSocialPagesPictureAndFrameButtonsOpenTheirChoices()
+        {
+            Start();
+            Engine.LoadScene(Startup.FirstScene);
+            Tap("playButtonObject", "PageSocialButton", "avatar");
+            Assert.Equal("LevelMap [PopupAvatars]", Startup.Screen());
+            PopupManager.Instance.ClosePU(false);
+            Startup.Run(1f);
+
+            Tap("frameButton");
+            Assert.Equal("LevelMap [PopupFrames]", Startup.Screen());
+        }
+
+        [Fact]
+        public void TheTournamentPagesRulesButtonOpensItsHelp()
+        {
+            Start();
+            Engine.LoadScene(Startup.FirstScene);
+
+            Tap("playButtonObject", "pageLeaderBoardButton", "rulesButton");
+
+            Assert.Equal("LevelMap [PopupLeaderboardHelp]", Startup.Screen());
+        }
+
+        [Fact]
         public void APowerUpAndTheHighlightBoostAreUsedByTapsInALevel()
         {
             Start();
