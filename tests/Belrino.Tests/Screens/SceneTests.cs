@@ -28,7 +28,7 @@ namespace Belrino.Tests.Screens
 
         public void Dispose()
         {
-            Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
+            AmazonLambdaClient.ClearHandlers();
             foreach (var folder in folders.Where(Directory.Exists))
             {
                 Directory.Delete(folder, true);
