@@ -40,6 +40,7 @@ namespace Player
             var menu = worldMap.GetComponentInChildren(typeof(MenuUI), true);
             var levelMap = worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true);
             Hud((GameObject)Field(component, "worldUI"), menu, levelMap);
+            TilesetsPage((Component)Field(menu, "pageTilesets"));
             BottomBar(menu, levelMap);
             CityParts(menu, levelMap);
             Engine.BuildRoot(typeof(GameConfigValidator));
@@ -101,7 +102,10 @@ namespace Player
             return widget;
         }
 
-        /// <summary>The bottom bar: the city maps, the store, the tournament and the social page, one button each.</summary>
+        /// <summary>
+        /// The bottom bar: the city maps, the store, the tournament, the social and the tile sets page, one button each
+        /// (the menu's tile sets button the last).
+        /// </summary>
         static void BottomBar(Component menu, Component levelMap)
         {
             var root = new GameObject("BottomUi");
@@ -111,16 +115,21 @@ namespace Player
             var maps = new GameObject("PageMaps").AddComponent(typeof(PageMaps));
             SetField(maps, "levelMap", levelMap);
             var social = Engine.BuildRoot(typeof(PageSocial));
-            var pages = Array.CreateInstance(typeof(UIPageBase), 4);
+            var pages = Array.CreateInstance(typeof(UIPageBase), 5);
             var buttons = new Button[pages.Length];
-            var list = new[] { maps, (Component)Field(menu, "pageStore"), (Component)Field(menu, "pageLeaderBoard"), social.GetComponent(typeof(PageSocial)) };
+            var list = new[] { maps, (Component)Field(menu, "pageStore"), (Component)Field(menu, "pageLeaderBoard"), social.GetComponent(typeof(PageSocial)),
+                (Component)Field(menu, "pageTilesets") };
             for (int i = 0; i < list.Length; i++)
             {
                 list[i].transform.SetParent(content.transform, false);
                 pages.SetValue(list[i], i);
-                buttons[i] = new GameObject(list[i].name + "Button").AddComponent<Button>();
-                buttons[i].transform.SetParent(root.transform, false);
+                if (i < 4)
+                {
+                    buttons[i] = new GameObject(list[i].name + "Button").AddComponent<Button>();
+                    buttons[i].transform.SetParent(root.transform, false);
+                }
             }
+            buttons[4] = (Button)Field(menu, "tilesetsButton");
             LeaderboardPage((Component)Field(menu, "pageLeaderBoard"));
             SocialPage(list[3]);
             var bar = root.AddComponent(typeof(BottomUi));
@@ -145,12 +154,41 @@ namespace Player
                 var used = powerUp;
                 powerUp.gameObject.AddComponent<Button>().onClick.AddListener(() => manager.OnPowerUpButtonPressed(used));
             }
-            var boost = Engine.BuildRoot(typeof(GameUIHighlightBoost)).GetComponent<GameUIHighlightBoost>();
-            UnityEngine.Object.DestroyImmediate(((Component)Field(boost, "controller")).gameObject);
-            SetField(boost, "controller", root.GetComponentInChildren<GameController>(true));
-            boost.transform.SetParent((Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI"), false);
+            var lowerUI = (Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI");
+            var boost = Placed(lowerUI.gameObject, typeof(GameUIHighlightBoost), "controller", root.GetComponentInChildren<GameController>(true));
             ((GameObject)Field(boost, "unusableIcon")).SetActive(false);
             OnClick(boost.gameObject, boost, "OnClicked");
+        }
+
+        /// <summary>
+        /// The tile sets page's content: the event's tile set item and the butterfly level starter, its play button
+        /// starting the level.
+        /// </summary>
+        static void TilesetsPage(Component page)
+        {
+            var content = ((Component)Field(page, "scrollContent")).gameObject;
+            var item = Engine.BuildRoot(typeof(TileSetItem)).GetComponent<TileSetItem>();
+            item.transform.SetParent(content.transform, false);
+            var starter = (ButterflyLevelStarter)Placed(content, typeof(ButterflyLevelStarter), "page", page);
+            starter.Item = item;
+            OnClick(Child(starter, "playButton"), starter, "OnPlay");
+        }
+
+        /// <summary>
+        /// A component of the game placed under the parent, its references to scene objects (field, object pairs) set
+        /// in place of the blank ones made for them.
+        /// </summary>
+        static Component Placed(GameObject parent, Type type, params object[] references)
+        {
+            var root = Engine.BuildRoot(type);
+            root.transform.SetParent(parent.transform, false);
+            var component = root.GetComponent(type);
+            for (int i = 0; i < references.Length; i += 2)
+            {
+                UnityEngine.Object.DestroyImmediate(((Component)Field(component, (string)references[i])).gameObject);
+                SetField(component, (string)references[i], references[i + 1]);
+            }
+            return component;
         }
 
         /// <summary>The social page's buttons: picture, frame, name, Facebook, ask for and invite.</summary>
