@@ -48,7 +48,8 @@ namespace Player
 
         /// <summary>
         /// The menu's counters and buttons, which no field refers to: gold and spin coins, hearts, the spin and slots
-        /// buttons of the store, the inbox, the challenges button's handler and the settings button's options.
+        /// buttons of the store, the store's free gold item, the timed offers' map button, the inbox, the challenges
+        /// button's handler and the settings button's options.
         /// </summary>
         static void Hud(GameObject parent, Component menu, Component levelMap)
         {
@@ -60,6 +61,9 @@ namespace Player
             SetField(Widget(parent, "InterfaceSpinButton", "spinButton", "OnPressed"), "store", store);
             SetField(Widget(parent, "InterfaceSlotsButton", "button", "OnClick"), "store", store);
 
+            Widget(((Component)Field((Component)store, "goldItems")).gameObject, "FreeGoldAdManager", null, "OnFreeGoldButtonPressed");
+            var offers = Widget(parent, "TimedOffersButtonHelper", null, null);
+            SetField(offers, "buttonPrefabs", new[] { Resources.Load<GameObject>("TimedOffers/TimedOfferButton") });
             Widget(parent, "InterfaceMessageButton", null, "OnMessageButtonTriggered");
             var challenges = ((Component)Field(menu, "challengesButton")).gameObject;
             var challengeButton = Widget(parent, "InterfaceChallengeButton", null, "OnButtonPressed");
@@ -92,19 +96,24 @@ namespace Player
             settings.GetComponent<Toggle>().onValueChanged.AddListener(on => visibility.Invoke(settings, new object[] { on }));
         }
 
-        /// <summary>A widget of the game under the parent, its button (the field, else its own) calling the handler.</summary>
+        /// <summary>
+        /// A widget of the game under the parent, its button (the field, else its own) calling the handler (if any).
+        /// </summary>
         static Component Widget(GameObject parent, string type, string buttonField, string handler)
         {
             var root = Engine.BuildRoot(GameType(type));
             root.transform.SetParent(parent.transform, false);
             var widget = root.GetComponent(GameType(type));
-            OnClick(buttonField == null ? root : ((Component)Field(widget, buttonField)).gameObject, widget, handler);
+            if (handler != null)
+            {
+                OnClick(buttonField == null ? root : ((Component)Field(widget, buttonField)).gameObject, widget, handler);
+            }
             return widget;
         }
 
         /// <summary>
         /// The bottom bar: the city maps, the store, the tournament, the social and the tile sets page, one button each
-        /// (the menu's tile sets button the last).
+        /// (the menu's tile sets button the last), the store's button with the special offer's bubble.
         /// </summary>
         static void BottomBar(Component menu, Component levelMap)
         {
@@ -130,6 +139,7 @@ namespace Player
                 }
             }
             buttons[4] = (Button)Field(menu, "tilesetsButton");
+            Placed(buttons[1].gameObject, typeof(SpecialOfferHandler), "store", list[1]);
             LeaderboardPage((Component)Field(menu, "pageLeaderBoard"));
             SocialPage(list[3]);
             var bar = root.AddComponent(typeof(BottomUi));

@@ -48,6 +48,7 @@ namespace Player
             Prefab("CitySign_Paris", typeof(CitySign));
             Engine.RegisterPrefab("Paris_levels", () => CityMap("Paris_levels", 3));
             Engine.RegisterPrefab("Paris_gamebackground", () => new GameObject("Paris_gamebackground"));
+            Prefab("TimedOffers/TimedOfferButton", typeof(InterfaceSideButton), prefab => prefab.AddComponent<Button>());
             Scene(FirstScene, typeof(AnalyticsNativeEventCatcher), typeof(GameLoadingBehaviour));
             Engine.RegisterScene("MenuScene", MenuScene);
             Engine.RegisterScene("MahjongScene", GameScene);

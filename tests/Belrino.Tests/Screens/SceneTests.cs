@@ -28,6 +28,7 @@ namespace Belrino.Tests.Screens
 
         public void Dispose()
         {
+            DataFrameworkSetup.Stop();
             AmazonLambdaClient.ClearHandlers();
             foreach (var folder in folders.Where(Directory.Exists))
             {
@@ -140,22 +141,44 @@ namespace Belrino.Tests.Screens
         public void AnOutdatedClientSeesTheUpdatePopup()
         {
             Start();
-            // The server's functions, which the game reads from its hidden resources, handed in; the configuration
-            // call answers that this version is outdated.
+            ConfigurationAnswer("{\"errorType\":\"update Version Error\",\"errorMessage\":\"https://store.example/update\"}", "Handled");
+            Engine.LoadScene(Startup.FirstScene);
+
+            Tap("playButtonObject");
+
+            Assert.Contains("PopupUpdate", Startup.Screen());
+        }
+
+        [Fact]
+        public void TheServersTimedOfferGetsItsButtonOnTheMapWhichOpensTheOffer()
+        {
+            Start();
+            var answer = new JsonData();
+            answer["gameConfiguration"] = JsonMapper.ToObject(PlayerPrefs.GetString("GameConfiguration"));
+            answer["offersConfiguration"] = JsonMapper.ToObject("{\"timedOffer\":{\"productID\":\"gold_small\",\"timedButtonPrefabName\":\"TimedOfferButton\"}}");
+            ConfigurationAnswer(answer.ToJson(), null);
+            Engine.LoadScene(Startup.FirstScene);
+
+            Tap("playButtonObject", "TimedOfferButton(Clone)");
+
+            Assert.Equal("LevelMap [PopupTimedOffers]", Startup.Screen());
+        }
+
+        /// <summary>
+        /// The server's functions, which the game reads from its hidden resources, handed in; the configuration call
+        /// answers the JSON.
+        /// </summary>
+        private static void ConfigurationAnswer(string json, string functionError)
+        {
             var framework = DataFramework.Instance;
             var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             HudTests.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
             HudTests.Set(framework.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
             AmazonLambdaClient.RegisterHandler(DataFrameworkSetup.GetConfigurationArn, request => new InvokeResponse
             {
-                Payload = new MemoryStream(Encoding.UTF8.GetBytes("{\"errorType\":\"update Version Error\",\"errorMessage\":\"https://store.example/update\"}")),
-                FunctionError = "Handled"
+                Payload = new MemoryStream(Encoding.UTF8.GetBytes(json)),
+                FunctionError = functionError
             });
-            Engine.LoadScene(Startup.FirstScene);
-
-            Tap("playButtonObject");
-
-            Assert.Contains("PopupUpdate", Startup.Screen());
         }
 
         [Fact]
@@ -230,6 +253,21 @@ namespace Belrino.Tests.Screens
             Assert.Equal("GameBoard []", Startup.Screen());
             var model = UnityEngine.Object.FindObjectOfType<GameController>().Model;
             Assert.Contains(model.Tiles.OfType<MatchableTileModel>(), tile => tile.ButterflyState == ButterflyTileState.Landed);
+        }
+
+        [Fact]
+        public void TheStoresFreeGoldItemPlaysAVideoAndOffersTheNext()
+        {
+            Start();
+            // The rewarded ad unit the server delivered earlier; an ad request reads the hidden credentials: handed in.
+            PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"rewardedVideo\":\"rewarded\"},\"freeGoldAllowed\":true}");
+            HudTests.Set(DataFramework.Instance.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
+            Engine.LoadScene(Startup.FirstScene);
+
+            Tap("playButtonObject", "pageStoreButton", "FreeGoldAdManager");
+            Startup.Run(3f);
+
+            Assert.Equal("LevelMap [PopupMoreAds]", Startup.Screen());
         }
 
         [Fact]
