@@ -171,7 +171,7 @@ namespace Player
 
         /// <summary>
         /// Runs frames until the named object is there (a button: until it can be pressed), taps it, and lets the
-        /// game answer.
+        /// game answer. BackKey presses the device's back key.
         /// </summary>
         public static bool TapWhenThere(string name, float waitSeconds = 30f)
         {
