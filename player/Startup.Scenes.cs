@@ -253,9 +253,8 @@ namespace Player
 
         /// <summary>
         /// What the scenes and prefabs hold beside their references: their serialized values, each ticket panel's
-        /// button under its scale effect, each panel that a transition slides has its
-        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box the event
-        /// of its opening clip.
+        /// button under its scale effect, each panel that a transition slides has its move, each souvenir collection
+        /// its slots, each friends ranking its row prefab, each gift box the event of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
