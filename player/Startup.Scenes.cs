@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Belrino.Mahjong;
@@ -37,15 +38,20 @@ namespace Player
             }
             var worldMap = (Component)Field(component, "worldMapMenu");
             var menu = worldMap.GetComponentInChildren(typeof(MenuUI), true);
-            Hud((GameObject)Field(component, "worldUI"), menu);
-            BottomBar(menu, worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true));
+            var levelMap = worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true);
+            Hud((GameObject)Field(component, "worldUI"), menu, levelMap);
+            TilesetsPage((Component)Field(menu, "pageTilesets"));
+            BottomBar(menu, levelMap);
+            CityParts(menu, levelMap);
+            Engine.BuildRoot(typeof(GameConfigValidator));
         }
 
         /// <summary>
         /// The menu's counters and buttons, which no field refers to: gold and spin coins, hearts, the spin and slots
-        /// buttons of the store, and the settings button's options.
+        /// buttons of the store, the store's free gold item, the timed offers' map button, the inbox, the challenges
+        /// button's handler and the settings button's options.
         /// </summary>
-        static void Hud(GameObject parent, Component menu)
+        static void Hud(GameObject parent, Component menu, Component levelMap)
         {
             var store = Field(menu, "pageStore");
             var gold = Widget(parent, "InterfaceCurrency", "button", "OnCurrencyButtonTriggered");
@@ -55,16 +61,34 @@ namespace Player
             SetField(Widget(parent, "InterfaceSpinButton", "spinButton", "OnPressed"), "store", store);
             SetField(Widget(parent, "InterfaceSlotsButton", "button", "OnClick"), "store", store);
 
+            Widget(((Component)Field((Component)store, "goldItems")).gameObject, "FreeGoldAdManager", null, "OnFreeGoldButtonPressed");
+            var offers = Widget(parent, "TimedOffersButtonHelper", null, null);
+            SetField(offers, "buttonPrefabs", new[] { Resources.Load<GameObject>("TimedOffers/TimedOfferButton") });
+            Widget(parent, "InterfaceMessageButton", null, "OnMessageButtonTriggered");
+            var challenges = ((Component)Field(menu, "challengesButton")).gameObject;
+            var challengeButton = Widget(parent, "InterfaceChallengeButton", null, "OnButtonPressed");
+            SetField(challengeButton, "container", challenges);
+            SetField(challengeButton, "levelMap", levelMap.gameObject);
+            OnClick(challenges, challengeButton, "OnButtonPressed");
+
+            // The options hold their icons; the menu has no level to quit, its options no game controller.
             var settings = (Component)Field(menu, "settingsButton");
-            var options = new[] { "Music", "Sound", "Info", "Quit" };
-            var buttons = Array.CreateInstance(typeof(InterfaceOptionButton), options.Length);
+            var options = new[] { "Music", "Sound", "Info" };
+            var buttons = new InterfaceOptionButton[options.Length];
             for (int i = 0; i < options.Length; i++)
             {
-                var option = Widget(settings.gameObject, i < 2 ? "InterfaceOptionToggle" : "InterfaceOptionButton", null, "OnPressed");
-                option.name = options[i];
-                SetField(option, "type", Enum.Parse(buttons.GetType().GetElementType().GetNestedType("OptionType"), options[i]));
-                option.gameObject.SetActive(false);
-                buttons.SetValue(option, i);
+                var go = new GameObject(options[i]);
+                go.SetActive(false);
+                go.transform.SetParent(settings.transform, false);
+                buttons[i] = i < 2 ? go.AddComponent<InterfaceOptionToggle>() : go.AddComponent<InterfaceOptionButton>();
+                foreach (var icon in i < 2 ? new[] { "offIcon", "onIcon" } : new string[0])
+                {
+                    var image = new GameObject(icon).AddComponent<Image>();
+                    image.transform.SetParent(go.transform, false);
+                    SetField(buttons[i], icon, image);
+                }
+                SetField(buttons[i], "type", Enum.Parse(typeof(InterfaceOptionButton.OptionType), options[i]));
+                OnClick(go, buttons[i], "OnPressed");
             }
             SetField(settings, "optionButtons", buttons);
             SetField(settings, "queueRunner", settings);
@@ -72,17 +96,25 @@ namespace Player
             settings.GetComponent<Toggle>().onValueChanged.AddListener(on => visibility.Invoke(settings, new object[] { on }));
         }
 
-        /// <summary>A widget of the game under the parent, its button (the field, else its own) calling the handler.</summary>
+        /// <summary>
+        /// A widget of the game under the parent, its button (the field, else its own) calling the handler (if any).
+        /// </summary>
         static Component Widget(GameObject parent, string type, string buttonField, string handler)
         {
             var root = Engine.BuildRoot(GameType(type));
             root.transform.SetParent(parent.transform, false);
             var widget = root.GetComponent(GameType(type));
-            OnClick(buttonField == null ? root : ((Component)Field(widget, buttonField)).gameObject, widget, handler);
+            if (handler != null)
+            {
+                OnClick(buttonField == null ? root : ((Component)Field(widget, buttonField)).gameObject, widget, handler);
+            }
             return widget;
         }
 
-        /// <summary>The bottom bar: the city maps, the store, the tournament and the social page, one button each.</summary>
+        /// <summary>
+        /// The bottom bar: the city maps, the store, the tournament, the social and the tile sets page, one button each
+        /// (the menu's tile sets button the last), the store's button with the special offer's bubble.
+        /// </summary>
         static void BottomBar(Component menu, Component levelMap)
         {
             var root = new GameObject("BottomUi");
@@ -92,21 +124,117 @@ namespace Player
             var maps = new GameObject("PageMaps").AddComponent(typeof(PageMaps));
             SetField(maps, "levelMap", levelMap);
             var social = Engine.BuildRoot(typeof(PageSocial));
-            var pages = Array.CreateInstance(typeof(UIPageBase), 4);
+            var pages = Array.CreateInstance(typeof(UIPageBase), 5);
             var buttons = new Button[pages.Length];
-            var list = new[] { maps, (Component)Field(menu, "pageStore"), (Component)Field(menu, "pageLeaderBoard"), social.GetComponent(typeof(PageSocial)) };
+            var list = new[] { maps, (Component)Field(menu, "pageStore"), (Component)Field(menu, "pageLeaderBoard"), social.GetComponent(typeof(PageSocial)),
+                (Component)Field(menu, "pageTilesets") };
             for (int i = 0; i < list.Length; i++)
             {
                 list[i].transform.SetParent(content.transform, false);
                 pages.SetValue(list[i], i);
-                buttons[i] = new GameObject(list[i].name + "Button").AddComponent<Button>();
-                buttons[i].transform.SetParent(root.transform, false);
+                if (i < 4)
+                {
+                    buttons[i] = new GameObject(list[i].name + "Button").AddComponent<Button>();
+                    buttons[i].transform.SetParent(root.transform, false);
+                }
             }
+            buttons[4] = (Button)Field(menu, "tilesetsButton");
+            Placed(buttons[1].gameObject, typeof(SpecialOfferHandler), "store", list[1]);
+            LeaderboardPage((Component)Field(menu, "pageLeaderBoard"));
+            SocialPage(list[3]);
             var bar = root.AddComponent(typeof(BottomUi));
             SetField(bar, "pageContent", content.transform);
             SetField(bar, "pages", pages);
             SetField(bar, "pageButtons", buttons);
             root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The game scene: the board with its HUD, each power-up of the bar a button that asks the power-up manager to
+        /// use it, and the highlight boost on the lower HUD with the scene's controller (its unusable icon hidden).
+        /// </summary>
+        static void GameScene()
+        {
+            MainCamera();
+            var root = Engine.BuildRoot(typeof(MahjongSceneManager));
+            Layout(root);
+            var manager = root.GetComponentInChildren<PowerUpManager>(true);
+            foreach (PowerUpBase powerUp in (IList)Field(manager, "powerUps"))
+            {
+                var used = powerUp;
+                powerUp.gameObject.AddComponent<Button>().onClick.AddListener(() => manager.OnPowerUpButtonPressed(used));
+            }
+            var lowerUI = (Transform)Field(root.GetComponentInChildren<GameUIManager>(true), "lowerUI");
+            var boost = Placed(lowerUI.gameObject, typeof(GameUIHighlightBoost), "controller", root.GetComponentInChildren<GameController>(true));
+            ((GameObject)Field(boost, "unusableIcon")).SetActive(false);
+            OnClick(boost.gameObject, boost, "OnClicked");
+        }
+
+        /// <summary>
+        /// The tile sets page's content: the event's tile set item and the butterfly level starter, its play button
+        /// starting the level.
+        /// </summary>
+        static void TilesetsPage(Component page)
+        {
+            var content = ((Component)Field(page, "scrollContent")).gameObject;
+            var item = Engine.BuildRoot(typeof(TileSetItem)).GetComponent<TileSetItem>();
+            item.transform.SetParent(content.transform, false);
+            var starter = (ButterflyLevelStarter)Placed(content, typeof(ButterflyLevelStarter), "page", page);
+            starter.Item = item;
+            OnClick(Child(starter, "playButton"), starter, "OnPlay");
+        }
+
+        /// <summary>
+        /// A component of the game placed under the parent, its references to scene objects (field, object pairs) set
+        /// in place of the blank ones made for them.
+        /// </summary>
+        static Component Placed(GameObject parent, Type type, params object[] references)
+        {
+            var root = Engine.BuildRoot(type);
+            root.transform.SetParent(parent.transform, false);
+            var component = root.GetComponent(type);
+            for (int i = 0; i < references.Length; i += 2)
+            {
+                UnityEngine.Object.DestroyImmediate(((Component)Field(component, (string)references[i])).gameObject);
+                SetField(component, (string)references[i], references[i + 1]);
+            }
+            return component;
+        }
+
+        /// <summary>The social page's buttons: picture, frame, name, Facebook, ask for and invite.</summary>
+        static void SocialPage(Component page)
+        {
+            OnClick(((Component)Field(page, "avatar")).gameObject, page, "OnPictureChangePressed");
+            OnClick(Child(page, "frameButton"), page, "OnFrameChangePressed");
+            OnClick(((Component)Field(page, "userNameButton")).gameObject, page, "OnInputPressed");
+            OnClick((GameObject)Field(page, "fbButton"), page, "OnFbButtonPressed");
+            OnClick(Child(page, "askForButton"), page, "OmAskForPressed");
+            OnClick(Child(page, "inviteButton"), page, "OnInvitePressed");
+        }
+
+        /// <summary>
+        /// The tournament page's rules, prizes and result buttons, and its status box prefab's help and refresh buttons
+        /// and badges: one per league, sorted, the top, relegation and promotion badges among them.
+        /// </summary>
+        static void LeaderboardPage(Component page)
+        {
+            OnClick(Child(page, "rulesButton"), page, "OnRulesClicked");
+            OnClick(Child(page, "pricesButton"), page, "OnPricesClicked");
+            OnClick(((Component)Field(page, "resultButton")).gameObject, page, "OnResultButtonPressed");
+            var status = (Component)Field(page, "statusPrefab");
+            OnClick(((Component)Field(status, "helpButton")).gameObject, status, "OnHelpPressed");
+            OnClick((GameObject)Field(status, "refreshGo"), status, "OnRefreshPressed");
+            var badges = (Component)Field(status, "badges");
+            var sorted = new List<SpriteRenderer>();
+            foreach (var badge in new[] { "relegationBadge", "topBadge", "promotionBadge" })
+            {
+                sorted.Add((SpriteRenderer)Field(badges, badge));
+            }
+            while (sorted.Count < 5)
+            {
+                sorted.Add(Part<SpriteRenderer>(badges.gameObject, "badge" + sorted.Count));
+            }
+            SetField(badges, "sortedBadges", sorted.ToArray());
         }
 
         /// <summary>The scene's camera, tagged as the main one.</summary>
@@ -115,16 +243,41 @@ namespace Player
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         }
 
+        /// <summary>The serialized values of the scenes' and prefabs' components: "Type:field=value" ({name}: the object's).</summary>
+        static readonly string[] SerializedValues =
+        {
+            "MatchEffect:zMovementDuration=0.1", "MatchEffect:moveApartDuration=0.15", "MatchEffect:waitDuration=0.05",
+            "MatchEffect:moveTogetherDuration=0.2", "ScoreBar:starTimeStartOffset=0.3", "ScoreBar:starTimeOffset=0.4",
+            "InterfaceBoost:helpLocTag=pu_play_{name}_help"
+        };
+
         /// <summary>
-        /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
-        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box the event
-        /// of its opening clip.
+        /// What the scenes and prefabs hold beside their references: their serialized values, each ticket panel's
+        /// button under its scale effect, each panel that a transition slides has its move, each souvenir collection
+        /// its slots, each friends ranking its row prefab, each gift box the event of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
+            foreach (var entry in SerializedValues)
+            {
+                string[] parts = entry.Split(':', '=');
+                foreach (var component in root.GetComponentsInChildren(GameType(parts[0]), true))
+                {
+                    var info = FieldInfo(component, parts[1]);
+                    info.SetValue(component, Convert.ChangeType(parts[2].Replace("{name}", component.name), info.FieldType, CultureInfo.InvariantCulture));
+                }
+            }
             foreach (var gift in root.GetComponentsInChildren(typeof(GiftBox), true))
             {
                 Engine.AddAnimationEvent((Animator)Field(gift, "animator"), "Open", 0.5f, gift, "ShowRewards");
+            }
+            foreach (var ticketUi in root.GetComponentsInChildren(typeof(InterfaceTicketUi), true))
+            {
+                var button = ((Component)Field(ticketUi, "buttonScaler")).gameObject;
+                if (button.GetComponent<Button>() == null)
+                {
+                    button.AddComponent<Button>();
+                }
             }
             foreach (var ranking in root.GetComponentsInChildren(typeof(FBFriendsRanking), true))
             {
@@ -150,10 +303,45 @@ namespace Player
         }
 
         /// <summary>
-        /// A city map of the world bundle: its level buttons "Level1", "Level2" ..., each with the art that its
-        /// unlock animation fades.
+        /// The city map's panels and buttons: the ticket panel's button, the landmark panel on the landmarks button,
+        /// the souvenir collection's close and buy buttons, and the button back to the world map.
         /// </summary>
-        static GameObject CityMap(string name, int levels)
+        static void CityParts(Component menu, Component levelMap)
+        {
+            var ticketUi = (Component)Field(levelMap, "ticketUi");
+            OnClick(((Component)Field(ticketUi, "buttonScaler")).gameObject, ticketUi, "OnButtonPressed");
+            var collection = (Component)Field(levelMap, "collectionContainer");
+            OnClick(((Component)Field(collection, "closeButton")).gameObject, levelMap, "CloseCollection");
+            OnClick(Child(collection, "buyButton"), collection, "OnBuyButtonPressed");
+            var worldMapButton = new GameObject("worldMapButton");
+            worldMapButton.transform.SetParent((Transform)Field(levelMap, "content"), false);
+            OnClick(worldMapButton, levelMap, "OnWorldMapButton");
+
+            var landmarks = ((Component)Field(menu, "landmarksButton")).gameObject;
+            var landmarkUi = landmarks.AddComponent<InterfaceLandmarkUi>();
+            SetField(landmarkUi, "levelMap", levelMap);
+            SetField(landmarkUi, "processBar", Part<Image>(landmarks, "processBar"));
+            SetField(landmarkUi, "processText", Part<TMPro.TextMeshProUGUI>(landmarks, "processText"));
+            SetField(landmarkUi, "descriptionText", Part<TMPro.TextMeshProUGUI>(landmarks, "descriptionText"));
+            SetField(landmarkUi, "animator", Part<Animator>(landmarks, "animator"));
+            OnClick(landmarks, landmarkUi, "OnButtonPressed");
+        }
+
+        /// <summary>A new child of the parent holding a component of that type.</summary>
+        static T Part<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A city map of the world bundle: its level buttons "Level1", "Level2" ..., each with the art that its
+        /// unlock animation fades; a city gate "Gate1", "Gate2" ... per souvenir collection of the world's data (its
+        /// button scaling when pressed) and a landmark "Landmark1" ... per landmark of the world's data. The world's
+        /// data is loaded before its map.
+        /// </summary>
+        public static GameObject CityMap(string name, int levels)
         {
             var map = new GameObject(name);
             var type = typeof(LevelButton);
@@ -164,6 +352,22 @@ namespace Player
                 var component = button.GetComponent(type);
                 ((GameObject)Field(component, "lockedGo")).AddComponent<SpriteRenderer>();
                 ((GameObject)Field(component, "activeGo")).AddComponent<SpriteRenderer>();
+            }
+            var world = DataFramework.Instance.AssetBundleManager.CurrentWorldData;
+            for (int i = 0; i < world.BarrierCollections.Length; i++)
+            {
+                var gate = Engine.BuildRoot(typeof(CityGate), "Gate" + (i + 1));
+                gate.transform.SetParent(map.transform, false);
+                var button = ((Component)Field(gate.GetComponent<CityGate>(), "button")).gameObject;
+                button.SetActive(false);
+                SetField(button.AddComponent<ButtonScaleEffect>(), "effectTransform", Part<Image>(button, "effectTransform").transform);
+                button.SetActive(true);
+            }
+            for (int i = 0; i < world.Landmarks.Length; i++)
+            {
+                var landmark = Engine.BuildRoot(typeof(Landmark), "Landmark" + (i + 1));
+                landmark.transform.SetParent(map.transform, false);
+                SetField(landmark.GetComponent<Landmark>(), "data", world.Landmarks[i]);
             }
             return map;
         }

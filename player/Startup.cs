@@ -55,9 +55,10 @@ namespace Player
                 Engine.RegisterPrefab(world + "_levels", () => CityMap(world + "_levels", levels));
                 Engine.RegisterPrefab(world + "_gamebackground", () => new GameObject(world + "_gamebackground"));
             }
+            Prefab("TimedOffers/TimedOfferButton", typeof(InterfaceSideButton), prefab => prefab.AddComponent<Button>());
             Scene(FirstScene, typeof(AnalyticsNativeEventCatcher), typeof(GameLoadingBehaviour));
             Engine.RegisterScene("MenuScene", MenuScene);
-            Scene("MahjongScene", typeof(MahjongSceneManager));
+            Engine.RegisterScene("MahjongScene", GameScene);
         }
 
         /// <summary>The value of the component's serialized field.</summary>
@@ -136,11 +137,18 @@ namespace Player
             });
         }
 
-        /// <summary>The DataFramework prefab's back button manager asks the listeners in the order of their enum.</summary>
+        /// <summary>
+        /// The DataFramework prefab's back button manager asks the listeners in the scenes' order, the top first: the
+        /// ads and popups, the level, the title over the maps, the city map over the world map.
+        /// </summary>
         static void BackButtonOrder(GameObject prefab)
         {
             var manager = prefab.GetComponentInChildren(typeof(GoogleBackButtonManager), true);
-            var listeners = Enum.GetValues(typeof(BackButtonListener));
+            var listeners = new[]
+            {
+                BackButtonListener.AdmobInterstitial, BackButtonListener.AdmobRewarded, BackButtonListener.Popupmanager,
+                BackButtonListener.GameController, BackButtonListener.TitleScreen, BackButtonListener.LevelMap, BackButtonListener.WorldMap
+            };
             SetField(manager, "listeners", listeners);
         }
 
@@ -175,12 +183,23 @@ namespace Player
             }
         }
 
+        /// <summary>The tap name of the device's back key.</summary>
+        public const string BackKey = "BackKey";
+
         /// <summary>
         /// Runs frames until the named object is there (a button: until it can be pressed), taps it, and lets the
-        /// game answer.
+        /// game answer. BackKey presses the device's back key.
         /// </summary>
         public static bool TapWhenThere(string name, float waitSeconds = 30f)
         {
+            if (name == BackKey)
+            {
+                Input.KeysDown.Add(KeyCode.Escape);
+                Engine.Step();
+                Input.KeysDown.Clear();
+                Run(2f);
+                return true;
+            }
             for (float t = 0; t < waitSeconds; t += 1f / 30f)
             {
                 if (Pressable(name) && Engine.Tap(name))
