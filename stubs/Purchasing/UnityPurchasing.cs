@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Purchasing's store: ConfigurationBuilder, StandardPurchasingModule, UnityPurchasing, IStoreListener, IStoreController, IExtensionProvider and the event / reason types. Answers unpaid.
+// Stand-in for UnityEngine.Purchasing's store: ConfigurationBuilder, IDs, GooglePlay, StandardPurchasingModule, UnityPurchasing, IStoreListener, IStoreController, IExtensionProvider and the event / reason types. Answers unpaid.
 using System;
 using System.Collections.Generic;
 using StandIns;
@@ -61,6 +61,34 @@ namespace UnityEngine.Purchasing
             products.Add(new ProductDefinition(id, type));
             return this;
         }
+
+        /// <summary>The device's store (Google Play) knows the product by its id there.</summary>
+        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+        {
+            string storeId;
+            products.Add(new ProductDefinition(id, storeIDs.ids.TryGetValue(GooglePlay.Name, out storeId) ? storeId : id, type));
+            return this;
+        }
+    }
+
+    /// <summary>A product's ids in the stores, by store name.</summary>
+    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    {
+        internal readonly Dictionary<string, string> ids = new Dictionary<string, string>();
+
+        public void Add(string id, params string[] stores)
+        {
+            foreach (var store in stores) ids[store] = id;
+        }
+
+        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return ids.GetEnumerator(); }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public static class GooglePlay
+    {
+        public const string Name = "GooglePlay";
     }
 
     public static class UnityPurchasing
@@ -132,7 +160,7 @@ namespace UnityEngine.Purchasing
                         return;
                     }
                     product.transactionID = "StandIn." + (++transactionCount);
-                    product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
+                    product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"{\\\"productId\\\":\\\"" + product.definition.storeSpecificId + "\\\"}\"}";
                     if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) pending.Add(product);
                 });
             }

@@ -45,7 +45,7 @@ namespace Belrino.Mahjong
         {
             // Asks the native handler for any pending notification payload; an empty result means
             // there is none.
-            using (AndroidJavaClass notificationHandler = new AndroidJavaClass("com.two31play.mahjongcity.NotificationHandler"))
+            using (AndroidJavaClass notificationHandler = new AndroidJavaClass("com.melvolor.mahjongcity.NotificationHandler"))
             {
                 string notificationString = notificationHandler.CallStatic<string>("getNotificationJsonString");
 

@@ -110,6 +110,13 @@ namespace Belrino.Mahjong
 
         #region Public Methods
         /// <summary>
+        /// Touching Instance creates the controller, which then plays the menu music.
+        /// </summary>
+        public void Spawn()
+        {
+        }
+
+        /// <summary>
         /// Plays the clip of the given index of the sound effect, after the delay in seconds.
         /// </summary>
         public void PlayAudio(SoundEffectType type, float pitch = 1f, int index = 0, float volume = 1f, float delay = 0f)

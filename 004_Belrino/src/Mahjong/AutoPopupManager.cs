@@ -20,6 +20,11 @@ namespace Belrino.Mahjong
             get { return DataFramework.Instance.AutoPopupLogic; }
         }
 
+        private static UserSettings Settings
+        {
+            get { return DataFramework.Instance.UserData.Settings; }
+        }
+
         public AutoPopupManager(PopupManager popupManager)
         {
             this.popupManager = popupManager;
@@ -63,8 +68,11 @@ namespace Belrino.Mahjong
                     continue;
                 }
 
-                // The JSON data of the configuration reaches the popup as PopupDataBase.Data.
-                var popup = popupManager.ShowPU(type, OpenFlags.IsAutoPu, new PopupBase.PopupDataBase { Data = wrapper.data });
+                // Asked first, so a popup that cannot open now is skipped without an error popup.
+                var data = DataFor(type, wrapper.data);
+                var popup = data == null || popupManager.GetPopup(type).CheckOpenConditions(data) != ErrorType.None
+                    ? null
+                    : popupManager.ShowPU(type, OpenFlags.IsAutoPu, data);
                 if (popup == null)
                 {
                     continue;
@@ -90,6 +98,38 @@ namespace Belrino.Mahjong
             }
 
             running = false;
+        }
+
+        /// <summary>
+        /// The data each popup's UpdatePopup reads, the configuration's JSON as its Data; null when the
+        /// comeback of the day was claimed already.
+        /// </summary>
+        private static PopupBase.PopupDataBase DataFor(PopupType type, string data)
+        {
+            switch (type)
+            {
+                case PopupType.ConnectNow:
+                    return new PopupConnectNowData { Data = data };
+                case PopupType.DailySpin:
+                    return new DailySpinPUData { Data = data };
+                case PopupType.Challenges:
+                    return new PopupChallengeData { Data = data, openedInLevelMap = true };
+                case PopupType.Comeback:
+                    // A claim keeps the streak until the next day's end; a day missed lets it lapse.
+                    int today = (int)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerDay);
+                    return Settings.CombebackStreakStartDay == today ? null : new ComebackPopupData
+                    {
+                        Data = data,
+                        finishedAction = () => { },
+                        claimAction = () =>
+                        {
+                            Settings.CombebackStreakStartDay = today;
+                            Settings.ComebackStreakSecondsRemaining = (float)(DateTime.UtcNow.Date.AddDays(2) - DateTime.UtcNow).TotalSeconds;
+                        }
+                    };
+                default:
+                    return new PopupBase.PopupDataBase { Data = data };
+            }
         }
     }
 }

@@ -130,6 +130,8 @@ namespace Belrino.Mahjong
 
             var world = World;
             lockedGO.SetActive(!world.Unlocked);
+            // A locked world's sign does not open its city.
+            cityButton.enabled = world.Unlocked;
             for (int i = 0; i < stamps.Length; i++)
             {
                 stamps[i].SetActive(i < world.Landmarks.Count && world.Landmarks[i].Claimed);

@@ -200,12 +200,19 @@ namespace Belrino.Mahjong
 		}
 
 		/// <summary>
-		/// The continue popup used its power-up: the level goes on with it.
+		/// The continue popup used its power-up: the level goes on with it once the popup has closed,
+		/// so a continue that does not end the loss offers the continue (or the fail) again.
 		/// </summary>
 		public void OnContinueAccepted(SpecialType type)
 		{
 			continueCount++;
 			tracking.IncreaseContinueCount();
+			StartCoroutine(ApplyContinue(type));
+		}
+
+		private IEnumerator ApplyContinue(SpecialType type)
+		{
+			yield return null;
 			levelRunning = true;
 			ApplySpecial(Model.UseSpecial(type));
 			UpdateGoals();

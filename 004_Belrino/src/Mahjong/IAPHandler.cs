@@ -88,7 +88,7 @@ namespace Belrino.Mahjong
 			{
 				if (!string.IsNullOrEmpty(product.price.storeId))
 				{
-					builder.AddProduct(product.id, ProductType.Consumable);
+					builder.AddProduct(product.id, ProductType.Consumable, new IDs { { product.price.storeId, GooglePlay.Name } });
 				}
 			}
 

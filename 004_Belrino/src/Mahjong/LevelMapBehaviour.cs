@@ -152,6 +152,9 @@ namespace Belrino.Mahjong
         public void LevelMapEntered()
         {
             PopupManager.TransitionOut();
+            // The tournament runs, and shows its status popups, once the map is up.
+            DataFramework.Instance.Leaderboard.AllowUpdate = true;
+            DataFramework.Instance.Leaderboard.AllowStatusPu = true;
         }
 
         public void ShowPlayPU(LevelData level, bool isRestarting)

@@ -192,9 +192,10 @@ namespace Belrino.Mahjong
             {
                 if (queue.Count > 0)
                 {
-                    // Saves only what is still unsent; an empty queue clears the key so stale
+                    // Saves only what is still unsent, each log written by itself (the mapper drops the
+                    // commas between loaded and new entries); an empty queue clears the key so stale
                     // entries are not reloaded.
-                    PlayerPrefs.SetString(CachedLogsKey, JsonMapper.ToJson(queue.ToArray()));
+                    PlayerPrefs.SetString(CachedLogsKey, "[" + string.Join(",", queue.Select(log => log.ToJson()).ToArray()) + "]");
                 }
                 else
                 {

@@ -20,8 +20,8 @@ namespace Belrino.Mahjong
         [SerializeField] private SpecialOffer specialOffer;
         [SerializeField] private GameObject toast;
         [SerializeField] private TMP_Text toastText;
-        [SerializeField] private RectTransform goldItems;
-        [SerializeField] private RectTransform heartItems;
+        [SerializeField] private IAPItemManager goldItems;
+        [SerializeField] private HeartItemManager heartItems;
 
         /// <summary>
         /// Shows the text for a while; a new toast replaces the one shown.
@@ -55,11 +55,20 @@ namespace Belrino.Mahjong
         }
 
         /// <summary>
+        /// Shown: the heart items (out of gold, they point at the gold packs) and the gold packs.
+        /// </summary>
+        public override void OnScreenScrolledIn()
+        {
+            heartItems.CreateHeartPackages(FocusGold, ShowToast);
+            goldItems.CreateGoldPackages();
+        }
+
+        /// <summary>
         /// Scrolls the page so the items start at its top.
         /// </summary>
-        private void Focus(RectTransform items)
+        private void Focus(Component items)
         {
-            scrollContent.anchoredPosition = new Vector2(scrollContent.anchoredPosition.x, -items.anchoredPosition.y);
+            scrollContent.anchoredPosition = new Vector2(scrollContent.anchoredPosition.x, -((RectTransform)items.transform).anchoredPosition.y);
         }
 
         private void HideToast()

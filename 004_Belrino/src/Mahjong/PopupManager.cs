@@ -162,6 +162,11 @@ namespace Belrino.Mahjong
             {
                 RemoveFromStack(popup);
             }
+            else if (popup.gameObject.activeSelf)
+            {
+                // Closed this frame: its close ends before it opens again.
+                popup.Hide();
+            }
 
             var previous = Top;
             if (previous != null)
@@ -210,7 +215,8 @@ namespace Belrino.Mahjong
         }
 
         /// <summary>
-        /// Closes the top popup; its OnClose runs as it is hidden, then the after action.
+        /// Closes the top popup; it is hidden at the frame's end (its close animation), so the caller's
+        /// lines after ClosePU still see it open. Its OnClose runs as it is hidden, then the after action.
         /// </summary>
         public void ClosePU(bool playSound, Action after)
         {
@@ -222,7 +228,7 @@ namespace Belrino.Mahjong
                     AudioController.Instance.PlayAudio(SoundEffectType.UIButton);
                 }
 
-                RemoveFromStack(popup);
+                RemoveFromStack(popup, false);
 
                 var top = Top;
                 if (top != null)
@@ -231,6 +237,8 @@ namespace Belrino.Mahjong
                 }
                 UpdateLayers();
                 UpdateBackground();
+                StartCoroutine(HideAtFrameEnd(popup, after));
+                return;
             }
 
             if (after != null)
@@ -366,7 +374,10 @@ namespace Belrino.Mahjong
         #endregion
 
         #region Private Methods
-        private PopupBase GetPopup(PopupType type)
+        /// <summary>
+        /// The popup of the type, instantiated inactive on first use.
+        /// </summary>
+        public PopupBase GetPopup(PopupType type)
         {
             PopupBase popup;
             if (!popups.TryGetValue(type, out popup) || popup == null)
@@ -399,14 +410,30 @@ namespace Belrino.Mahjong
             }
         }
 
-        private void RemoveFromStack(PopupBase popup)
+        private void RemoveFromStack(PopupBase popup, bool hide = true)
         {
             stack.Remove(popup);
             openFlags.Remove(popup);
             SetVisible(popup, true);
             popup.OnCloseAnimationStarted();
-            popup.Hide();
+            if (hide)
+            {
+                popup.Hide();
+            }
             AddCommandBlocker(stack.Count > 0, UiBlocker.Popup);
+        }
+
+        private IEnumerator HideAtFrameEnd(PopupBase popup, Action after)
+        {
+            yield return new WaitForEndOfFrame();
+            if (!stack.Contains(popup))
+            {
+                popup.Hide();
+            }
+            if (after != null)
+            {
+                after();
+            }
         }
 
         /// <summary>

@@ -221,6 +221,7 @@ namespace Belrino.Mahjong
 		{
 			PopupManager.Spawn();
 			FTUEManager.Instance.Spawn();
+			AudioController.Spawn();
 
 			Assert.IsTrue(worldMapMenu != null, "worldMapMenu != null");
 			Assert.IsTrue(worldUI != null, "worldUI != null");
