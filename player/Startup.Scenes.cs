@@ -117,7 +117,8 @@ namespace Player
 
         /// <summary>
         /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
-        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box the event
+        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gold pack list its
+        /// item prefab, each gift box the event
         /// of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
@@ -129,6 +130,10 @@ namespace Player
             foreach (var ranking in root.GetComponentsInChildren(typeof(FBFriendsRanking), true))
             {
                 SetField(ranking, "itemPrefab", Engine.BuildRoot(typeof(InterfaceFBItem)));
+            }
+            foreach (var goldPacks in root.GetComponentsInChildren(typeof(IAPItemManager), true))
+            {
+                SetField(goldPacks, "itemPrefab", Engine.BuildRoot(typeof(ShopItem)));
             }
             foreach (var transition in root.GetComponentsInChildren(typeof(InterfaceTransition), true))
             {

@@ -200,25 +200,19 @@ namespace Belrino.Mahjong
 		}
 
 		/// <summary>
-		/// The continue popup used its power-up: the level goes on with it once the popup has closed,
-		/// so a continue that does not end the loss offers the continue (or the fail) again.
+		/// The continue popup used its power-up: the level goes on with it. A continue that does not
+		/// end the loss offers the continue (or the fail) again once the popup has closed.
 		/// </summary>
 		public void OnContinueAccepted(SpecialType type)
 		{
 			continueCount++;
 			tracking.IncreaseContinueCount();
-			StartCoroutine(ApplyContinue(type));
-		}
-
-		private IEnumerator ApplyContinue(SpecialType type)
-		{
-			yield return null;
-			levelRunning = true;
 			ApplySpecial(Model.UseSpecial(type));
 			UpdateGoals();
-			if (levelRunning && Model.State == GameState.Lost)
+			levelRunning = Model.State == GameState.Ongoing;
+			if (Model.State == GameState.Lost)
 			{
-				OnLost();
+				Invoke("OnLost", 0f);
 			}
 		}
 
@@ -405,7 +399,7 @@ namespace Belrino.Mahjong
 				levelRunning = false;
 				StartCoroutine(Win(update.TilesLeftOnWin));
 			}
-			else if (update.GameState == GameState.Lost)
+			else if (update.GameState == GameState.Lost && levelRunning)
 			{
 				OnLost();
 			}

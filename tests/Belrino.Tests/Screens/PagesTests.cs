@@ -52,7 +52,7 @@ namespace Belrino.Tests.Screens
         {
             var store = UnityEngine.Object.FindObjectOfType<PageStore>();
             var gold = Engine.BuildRoot(typeof(InterfaceCurrency)).GetComponent<InterfaceCurrency>();
-            var goldItems = (RectTransform)HudTests.Get(store, "goldItems");
+            var goldItems = (RectTransform)((Component)HudTests.Get(store, "goldItems")).transform;
             goldItems.anchoredPosition = new Vector2(0f, -400f);
 
             gold.OnCurrencyButtonTriggered();
