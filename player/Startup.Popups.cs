@@ -61,7 +61,7 @@ namespace Player
 
         /// <summary>
         /// The popups' buttons calling their handlers, the Win ceremony's Continue among them, and the rows that the
-        /// settings and the languages list.
+        /// settings, the languages and the friends to ask list.
         /// </summary>
         static void PopupButtons(GameObject prefab)
         {
@@ -87,6 +87,11 @@ namespace Player
                 row.AddComponent<Button>();
                 new GameObject("label").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(row.transform, false);
                 SetField(languages, "itemPrefab", row);
+            }
+            var askFriends = prefab.GetComponent(typeof(PopupAskFriends));
+            if (askFriends != null)
+            {
+                SetField(askFriends, "friendSelectionPrefab", Engine.BuildRoot(typeof(InterfaceFBSelectionItem)));
             }
             foreach (var handler in PopupHandlers)
             {

@@ -143,6 +143,9 @@ namespace Belrino.Mahjong
         public void AfterFirstLoad()
         {
             PopupManager.TransitionOut();
+            // The tournament runs, and shows its status popups, once the map is up.
+            DataFramework.Instance.Leaderboard.AllowUpdate = true;
+            DataFramework.Instance.Leaderboard.AllowStatusPu = true;
             PopupManager.AutoPopupManager.ShowAutoPopups(AutoPopupStartCondition.AfterAppStart);
         }
 
@@ -152,9 +155,6 @@ namespace Belrino.Mahjong
         public void LevelMapEntered()
         {
             PopupManager.TransitionOut();
-            // The tournament runs, and shows its status popups, once the map is up.
-            DataFramework.Instance.Leaderboard.AllowUpdate = true;
-            DataFramework.Instance.Leaderboard.AllowStatusPu = true;
         }
 
         public void ShowPlayPU(LevelData level, bool isRestarting)

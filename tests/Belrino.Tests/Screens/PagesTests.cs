@@ -88,10 +88,10 @@ namespace Belrino.Tests.Screens
             bottomUi.TournamentButton.onClick.Invoke();
             Startup.Run(0.5f);
             Assert.True(PageLeaderBoard.IsActive, "PageLeaderBoard.IsActive");
-            // The shipped configuration holds no tournament dates, and no server brings them.
-            Assert.Equal(LeaderboardState.NoConfig, DataFramework.Instance.Leaderboard.State);
+            // A new player is below the shipped configuration's tournament level.
+            Assert.Equal(LeaderboardState.UnderMinLevel, DataFramework.Instance.Leaderboard.State);
             Assert.True(((GameObject)HudTests.Get(page, "blockObject")).activeSelf, "blockObject shown");
-            Assert.Equal(I2.Loc.ScriptLocalization.Get("tournament_noConfig"), ((TMP_Text)HudTests.Get(page, "blockText")).text);
+            Assert.Equal(string.Format(I2.Loc.ScriptLocalization.Get("pa_tournament_unlock"), 16), ((TMP_Text)HudTests.Get(page, "blockText")).text);
 
             page.OnRulesClicked();
             Assert.Equal("PopupLeaderboardHelp", PopupManager.Instance.GetStackedPopupNames());

@@ -108,21 +108,19 @@ namespace Belrino.Tests.Tutorials
             configuration["leaderboard"]["endDate"] = DateTime.UtcNow.AddDays(1).ToString(DataFramework.DateTimeFormat);
             configuration["ui"]["leaderboards"]["minLevel"] = 0;
             PlayerPrefs.SetString("GameConfiguration", configuration.ToJson());
-            Engine.LoadScene(Startup.FirstScene);
-            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
-
             // The server's functions, which the game reads from its hidden resource, handed in; none answers.
             var framework = DataFramework.Instance;
             var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             Social.SocialSetup.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
             Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
+            Engine.LoadScene(Startup.FirstScene);
+            Startup.Run(5f);
 
             // The status box's badges as the page's prefab holds them: one renderer per league, the top one among them.
             var badges = UnityEngine.Object.FindObjectOfType<PageLeaderBoard>().GetComponentInChildren<TournamentBadges>(true);
             HudTests.Set(badges, "sortedBadges", new[] { (SpriteRenderer)HudTests.Get(badges, "relegationBadge"), (SpriteRenderer)HudTests.Get(badges, "topBadge"),
                 (SpriteRenderer)HudTests.Get(badges, "promotionBadge"), new GameObject().AddComponent<SpriteRenderer>(), new GameObject().AddComponent<SpriteRenderer>() });
-            framework.Leaderboard.AllowUpdate = true;
-            Startup.Run(2f);
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
             Assert.Equal("LevelMap [PopupTournamentStart]", Startup.Screen());
             var manager = FTUEManager.Instance;
             Assert.False(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE before the popup closed");

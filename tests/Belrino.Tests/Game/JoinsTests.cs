@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Amazon.Lambda;
+using Amazon.Lambda.Model;
+using Belrino.Mahjong;
+using Belrino.Tests.Data;
+using Belrino.Tests.Screens;
+using Belrino.Tests.Social;
+using Facebook.Unity;
+using LitJson;
+using Player;
+using UnityEngine;
+using UnityEngine.AndroidPlugins;
+using UnityEngine.Purchasing;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Belrino.Tests.Game
+{
+    /// <summary>
+    /// Jobs that ran into a gap between the game's classes, each from the player's start; the server
+    /// jobs from behind (the function names handed in, the server's answers registered here).
+    /// </summary>
+    [Collection("Engine")]
+    public class JoinsTests : IDisposable
+    {
+        private readonly string save = Path.Combine(Path.GetTempPath(), "belrino-joins-" + Guid.NewGuid().ToString("N"));
+        private readonly Dictionary<string, JsonData> received = new Dictionary<string, JsonData>();
+        private string data;
+
+        public void Dispose()
+        {
+            FB.LogOut();
+            DataFrameworkSetup.Stop();
+            UnityPurchasing.StandInPaid = false;
+            AmazonLambdaClient.ClearHandlers();
+            foreach (var folder in new[] { save, data })
+            {
+                if (folder != null && Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The player's start on the save folder, the cached configuration changed as the server would
+        /// have sent it; runs until the title shows.
+        /// </summary>
+        private void Start(Action<JsonData> configuration = null, Action beforeLoad = null, bool server = false)
+        {
+            Startup.Setup(data ?? PopupManagerTests.DataFolder(), save);
+            if (configuration != null)
+            {
+                var json = JsonMapper.ToObject(PlayerPrefs.GetString("GameConfiguration"));
+                configuration(json);
+                PlayerPrefs.SetString("GameConfiguration", json.ToJson());
+            }
+            if (beforeLoad != null)
+            {
+                beforeLoad();
+            }
+            if (server)
+            {
+                HandInServer();
+            }
+            Engine.LoadScene(Startup.FirstScene);
+            Startup.Run(1f);
+        }
+
+        /// <summary>
+        /// The credentials and function names that the game reads from its hidden resources, handed in to the hub
+        /// before it starts (its own loading of them fails and leaves these).
+        /// </summary>
+        private static void HandInServer()
+        {
+            var framework = DataFramework.Instance;
+            SocialSetup.Set(framework.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
+            var lambdas = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            SocialSetup.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdas)));
+        }
+
+        /// <summary>The server function answers the JSON and keeps what it was sent.</summary>
+        private void Server(string function, string answer)
+        {
+            AmazonLambdaClient.RegisterHandler("test:" + function, r =>
+            {
+                received[function] = JsonMapper.ToObject(r.Payload);
+                return new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes(answer)) };
+            });
+        }
+
+        /// <summary>An auto popup configuration: one group per popup, each shown at start.</summary>
+        private static JsonData AutoPopups(params string[] names)
+        {
+            return JsonMapper.ToObject("{\"groups\":[" + string.Join(",", names.Select(name => "{\"name\":\"" + name + "\",\"popups\":[{\"name\":\"" + name +
+                "\",\"priority\":1,\"minimumLevel\":1,\"showOnStartup\":true,\"fbConnectStatus\":\"Irrelevant\",\"fbFriendsRequired\":\"Irrelevant\"}]}")) + "]}");
+        }
+
+        private static string Date(double days)
+        {
+            return DateTime.UtcNow.AddDays(days).ToString(DataFramework.DateTimeFormat);
+        }
+
+        [Fact]
+        public void AskingFriendsForHeartsSendsTheSelectedFriends()
+        {
+            Start(server: true);
+            FB.StandInLogin = StandInLoginAnswer.User("100");
+            FB.StandInGraph["/me?fields=id,first_name,gender"] = "{\"id\":\"100\",\"first_name\":\"Ann\",\"gender\":\"female\"}";
+            FB.StandInGraph["/me/friends?fields=id,first_name,gender&limit=5000"] = "{\"data\":[{\"id\":\"200\",\"first_name\":\"Bob\",\"gender\":\"male\"}]}";
+            Server("ThirdPartyLogin", "{}");
+            Server("SyncUserProgress", "{}");
+            Server("GetFriendsProgress", "[{\"fbUserId\":\"200\",\"maxWorld\":0,\"maxLevel\":3,\"worlds\":{},\"goldenStarCount\":0}]");
+            Server("AskFriends", "{}");
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+
+            // The social page's ask button and the popup's send button, as they call their handlers.
+            UnityEngine.Object.FindObjectOfType<PageSocial>().OmAskForPressed();
+            Startup.Run(2f);
+            Assert.Equal("LevelMap [PopupAskFriends]", Startup.Screen());
+            UnityEngine.Object.FindObjectOfType<PopupAskFriends>().OnSendButtonPressed();
+            Startup.Run(1f);
+
+            Assert.Equal("[\"200\"]", received["AskFriends"]["userIds"].ToJson());
+        }
+
+        [Fact]
+        public void TheTournamentRunsWithTheServersRankingOnceTheMapIsUp()
+        {
+            Start(c =>
+            {
+                c["leaderboard"]["startDate"] = Date(-1);
+                c["leaderboard"]["endDate"] = Date(1);
+                c["ui"]["leaderboards"]["minLevel"] = 0;
+            }, server: true);
+            Server("GetLeaderboardRanking", "{\"rewards\":[{\"minRank\":0,\"maxRank\":50,\"productId\":\"a\"}],\"ownRank\":1,\"targetSize\":50," +
+                "\"topRanks\":[{\"score\":300,\"profileName\":\"Me\",\"isOwn\":true}]}");
+
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+
+            Assert.Equal(LeaderboardState.RunningWithScore, DataFramework.Instance.Leaderboard.State);
+            Assert.Equal(300, DataFramework.Instance.Leaderboard.CurrentScore);
+        }
+
+        [Fact]
+        public void TheStorePageOffersItsHeartItemsAndGoldPacks()
+        {
+            Start();
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+
+            Assert.True(Startup.TapWhenThere("pageStoreButton"), "pageStoreButton");
+
+            var store = UnityEngine.Object.FindObjectOfType<PageStore>();
+            Assert.NotEmpty(((Component)HudTests.Get(store, "heartItems")).GetComponentsInChildren<ShopItem>());
+            Assert.NotEmpty(((Component)HudTests.Get(store, "goldItems")).GetComponentsInChildren<ShopItem>());
+        }
+
+        [Fact]
+        public void ALockedWorldsSignDoesNotOpenItsCity()
+        {
+            data = (string)typeof(Tutorials.ScreenTutorialTests).GetMethod("TwoWorldsData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Start(beforeLoad: () =>
+            {
+                Engine.RegisterPrefab("CitySign_Rome", () => Engine.BuildRoot(typeof(CitySign), "CitySign_Rome"));
+                Engine.RegisterPrefab("Rome_levels", () => new GameObject("Rome_levels"));
+            });
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+            // The device's back button leaves the city for the world map.
+            Input.KeysDown.Add(KeyCode.Escape);
+            Engine.Step();
+            Input.KeysDown.Clear();
+            Startup.Run(3f);
+            Assert.Equal("WorldMap []", Startup.Screen());
+
+            Assert.False(Startup.TapWhenThere("CitySign_Rome(Clone)/cityButton", 3f), "Rome's sign");
+
+            Assert.Equal("WorldMap []", Startup.Screen());
+        }
+
+        [Fact]
+        public void AutoPopupsSkipAPopupThatCannotOpenAndHandEachItsData()
+        {
+            Start(c => c["popupConfiguration"] = AutoPopups("SpecialOffer", "ConnectNow"));
+
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+
+            Assert.Equal("LevelMap [PopupConnectNow]", Startup.Screen());
+        }
+
+        [Fact]
+        public void TwoDaysAwayTheComebackStartsItsStreakAgainAndAClaimKeepsItToTheNextDay()
+        {
+            Start(c => c["popupConfiguration"] = AutoPopups("Comeback"));
+            var settings = DataFramework.Instance.UserData.Settings;
+            int today = (int)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerDay);
+            settings.CombebackStreakStartDay = today - 2;
+            settings.CombebackStreakDaysClaimed = 3;
+            settings.ComebackStreakSecondsRemaining = -86400f;
+
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+            Assert.Equal("LevelMap [PopupComeBack]", Startup.Screen());
+            Assert.Equal(0, settings.CombebackStreakDaysClaimed);
+            // The popup's claim button, as it calls its handler.
+            UnityEngine.Object.FindObjectOfType<PopupComeBack>().OnClaim();
+            Startup.Run(1f);
+
+            Assert.Equal(1, settings.CombebackStreakDaysClaimed);
+            Assert.Equal(today, settings.CombebackStreakStartDay);
+            Assert.True(settings.ComebackStreakSecondsRemaining > 86400f, "the streak lasts to the next day's end");
+        }
+
+        [Fact]
+        public void AContinueThatDoesNotEndTheLossIsOfferedAgain()
+        {
+            Start();
+            Engine.LoadScene("MahjongScene");
+            Startup.Run(0.5f);
+            var controller = MahjongSceneManager.Instance.GameController;
+            var level = Resources.Load<LevelData>("Levels/Paris_03");
+            controller.StartLevel(level, new LevelContext { butterflySeed = new Seed { seed = 3 }, butterflyCount = 1 });
+            Startup.Run(level.GoalDefinition.TimedSecondsToClear + 1);
+            Assert.Equal("Loading [PopupContinue]", Startup.Screen());
+
+            // A power-up that does not bring the time back, used as the continue popup uses it: accepted, then closed.
+            controller.OnContinueAccepted(SpecialType.Shuffle);
+            PopupManager.Instance.ClosePU(false);
+            Startup.Run(1f);
+
+            Assert.Equal("Loading [PopupContinue]", Startup.Screen());
+        }
+
+        [Fact]
+        public void ALaunchFromANotificationIsReported()
+        {
+            Start(beforeLoad: () => AndroidJavaPlugins.Register(NotificationHandler.ClassName, "getNotificationJsonString",
+                args => "{\"title\":\"Hearts\",\"message\":\"Your hearts are full\",\"isPush\":\"False\"}"));
+            string title = null;
+            DataFramework.Instance.AnalyticsDataDispatcher.StartedFromLocalNotification += e => title = e.NotificationData.Title;
+            Startup.Run(5f);
+
+            // Reported as the app gets the focus back.
+            Engine.Focus(false);
+            Engine.Focus(true);
+            Startup.Run(1f);
+
+            Assert.Equal("Hearts", title);
+        }
+
+        [Fact]
+        public void APurchaseReachesTheStoreUnderItsStoreId()
+        {
+            Start(c => c["products"][0]["price"]["storeId"] = "store.gold_small", server: true);
+            Server("StoreBuyGoods", "{}");
+            UnityPurchasing.StandInPaid = true;
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+            Assert.True(Startup.TapWhenThere("pageStoreButton"), "pageStoreButton");
+
+            // The first gold pack's buy button, as it calls its handler.
+            var store = UnityEngine.Object.FindObjectOfType<PageStore>();
+            ((Component)HudTests.Get(store, "goldItems")).GetComponentsInChildren<ShopItem>()[0].Button.onClick.Invoke();
+            Startup.Run(1f);
+
+            Assert.Contains("store.gold_small", received["StoreBuyGoods"].ToJson());
+        }
+
+        [Fact]
+        public void LogsCachedOverTwoRunsAreSavedReadable()
+        {
+            // Runs of the player, each a process of its own, as the game keeps static state after its quit.
+            for (int run = 0; run < 2; run++)
+            {
+                var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
+                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--save", save, "--seconds", "3" })
+                {
+                    start.ArgumentList.Add(arg);
+                }
+                using (var player = Process.Start(start))
+                {
+                    player.StandardOutput.ReadToEnd();
+                    player.WaitForExit();
+                }
+            }
+
+            var prefs = JsonMapper.ToObject(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json")));
+            var logs = JsonMapper.ToObject((string)prefs["CachedLogs"]);
+
+            Assert.True(logs.Count >= 2, logs.ToJson());
+        }
+
+        [Fact]
+        public void TheMenuMusicPlaysFromTheTitle()
+        {
+            Start();
+            Startup.Run(5f);
+
+            var audio = UnityEngine.Object.FindObjectOfType<AudioController>();
+            Assert.NotNull(audio);
+            Assert.NotNull(HudTests.Get(audio, "menuMusic"));
+            Assert.Same(HudTests.Get(audio, "menuMusic"), ((AudioSource)HudTests.Get(audio, "musicSource")).clip);
+        }
+
+        [Fact]
+        public void TheDebugMenuPlaysTheTestLevel()
+        {
+            Start();
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+
+            // The tester menu of the debug build, its play button as it calls its handler.
+            var menu = Engine.BuildRoot(typeof(DebugMenu)).GetComponent<DebugMenu>();
+            Engine.Step();
+            // A butterfly level: the map's world need not hold the menu's reference level.
+            ((UnityEngine.UI.Text)HudTests.Get(menu, "butterflyInput")).text = "1";
+            menu.OnPlayLevel();
+            Startup.Run(1f);
+
+            Assert.Equal("LevelMap [PopupPlay]", Startup.Screen());
+        }
+    }
+}
