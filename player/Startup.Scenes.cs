@@ -118,8 +118,7 @@ namespace Player
         /// <summary>
         /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
         /// move, each souvenir collection its slots, each friends ranking its row prefab, each gold pack list its
-        /// item prefab, each gift box the event
-        /// of its opening clip.
+        /// item prefab, each gift box the event of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
