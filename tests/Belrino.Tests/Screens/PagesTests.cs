@@ -91,7 +91,7 @@ namespace Belrino.Tests.Screens
             // A new player is below the shipped configuration's tournament level.
             Assert.Equal(LeaderboardState.UnderMinLevel, DataFramework.Instance.Leaderboard.State);
             Assert.True(((GameObject)HudTests.Get(page, "blockObject")).activeSelf, "blockObject shown");
-            Assert.Equal(string.Format(I2.Loc.ScriptLocalization.Get("pa_tournament_unlock"), 16), ((TMP_Text)HudTests.Get(page, "blockText")).text);
+            Assert.Equal(string.Format(I2.Loc.ScriptLocalization.Get("pa_tournament_unlock"), DataFramework.Instance.Leaderboard.MinLevelNumber), ((TMP_Text)HudTests.Get(page, "blockText")).text);
 
             page.OnRulesClicked();
             Assert.Equal("PopupLeaderboardHelp", PopupManager.Instance.GetStackedPopupNames());
