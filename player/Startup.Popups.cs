@@ -183,7 +183,6 @@ namespace Player
         {
             foreach (var store in prefab.GetComponentsInChildren(typeof(IAPItemManager), true))
             {
-                SetField(store, "itemPrefab", Engine.BuildRoot(typeof(ShopItem)));
                 SetField(store, "isPU", true);
             }
             foreach (var store in prefab.GetComponentsInChildren(typeof(HeartItemManager), true))
@@ -208,10 +207,6 @@ namespace Player
             {
                 SetField(inbox, "fbRequestPrefab", Engine.BuildRoot(typeof(InterfaceMessageItem), "fbRequest"));
                 SetField(inbox, "unclaimedRequestPrefab", Engine.BuildRoot(typeof(InterfaceMessageItem), "unclaimedRequest"));
-            }
-            foreach (var boost in prefab.GetComponentsInChildren(typeof(InterfaceBoost), true))
-            {
-                SetField(boost, "helpLocTag", "pu_play_help_" + boost.name);
             }
             var machine = prefab.GetComponent(typeof(PopupSlotMachine));
             if (machine != null)

@@ -61,7 +61,7 @@ namespace Player
             SetField(Widget(parent, "InterfaceSpinButton", "spinButton", "OnPressed"), "store", store);
             SetField(Widget(parent, "InterfaceSlotsButton", "button", "OnClick"), "store", store);
 
-            Widget(((Component)Field((Component)store, "goldItems")).gameObject, "FreeGoldAdManager", null, "OnFreeGoldButtonPressed");
+            Widget(((Component)store).gameObject, "FreeGoldAdManager", null, "OnFreeGoldButtonPressed");
             var offers = Widget(parent, "TimedOffersButtonHelper", null, null);
             SetField(offers, "buttonPrefabs", new[] { Resources.Load<GameObject>("TimedOffers/TimedOfferButton") });
             Widget(parent, "InterfaceMessageButton", null, "OnMessageButtonTriggered");
@@ -282,6 +282,10 @@ namespace Player
             foreach (var ranking in root.GetComponentsInChildren(typeof(FBFriendsRanking), true))
             {
                 SetField(ranking, "itemPrefab", Engine.BuildRoot(typeof(InterfaceFBItem)));
+            }
+            foreach (var goldPacks in root.GetComponentsInChildren(typeof(IAPItemManager), true))
+            {
+                SetField(goldPacks, "itemPrefab", Engine.BuildRoot(typeof(ShopItem)));
             }
             foreach (var transition in root.GetComponentsInChildren(typeof(InterfaceTransition), true))
             {

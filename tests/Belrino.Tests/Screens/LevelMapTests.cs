@@ -71,8 +71,8 @@ namespace Belrino.Tests.Screens
         [Fact]
         public void UnlockingTheWorldAfterTheLastShowsTheEndOnTheWorldMapAndItsSignReopensTheCity()
         {
-            // In the last of the shipped worlds.
-            EnterCityMap(progress: "{\"maxWorld\":\"1\"}");
+            // In the last of the shipped worlds, unlocked by Paris' last level and its ticket to the next city.
+            EnterCityMap(progress: "{\"maxWorld\":\"1\",\"world.0.level.2.maxscore\":\"300\",\"world.0.collection.nextWorldClaimed\":\"True\"}");
             Assert.Equal("LevelMap [PopupRateMe]", Startup.Screen());
             PopupManager.Instance.ClosePU(false);
             var levelMap = UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>();
@@ -84,7 +84,7 @@ namespace Belrino.Tests.Screens
                 UnityEngine.Object.FindObjectOfType<PopupMessage>().GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text));
 
             PopupManager.Instance.ClosePU(false);
-            Assert.True(Startup.TapWhenThere("cityButton"), "cityButton");
+            Assert.True(Startup.TapWhenThere("CitySign_Rome(Clone)/cityButton"), "Rome's cityButton");
             Assert.Equal("LevelMap []", Startup.Screen());
             Assert.False(ButtonBlockManager.ButtonsBlocked, "ButtonBlockManager.ButtonsBlocked");
         }

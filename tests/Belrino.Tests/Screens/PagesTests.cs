@@ -56,7 +56,7 @@ namespace Belrino.Tests.Screens
         {
             var store = UnityEngine.Object.FindObjectOfType<PageStore>();
             var gold = Engine.BuildRoot(typeof(InterfaceCurrency)).GetComponent<InterfaceCurrency>();
-            var goldItems = (RectTransform)HudTests.Get(store, "goldItems");
+            var goldItems = (RectTransform)((Component)HudTests.Get(store, "goldItems")).transform;
             goldItems.anchoredPosition = new Vector2(0f, -400f);
 
             gold.OnCurrencyButtonTriggered();
@@ -92,10 +92,10 @@ namespace Belrino.Tests.Screens
             bottomUi.TournamentButton.onClick.Invoke();
             Startup.Run(0.5f);
             Assert.True(PageLeaderBoard.IsActive, "PageLeaderBoard.IsActive");
-            // The shipped configuration holds no tournament dates, and no server brings them.
-            Assert.Equal(LeaderboardState.NoConfig, DataFramework.Instance.Leaderboard.State);
+            // A new player is below the shipped configuration's tournament level.
+            Assert.Equal(LeaderboardState.UnderMinLevel, DataFramework.Instance.Leaderboard.State);
             Assert.True(((GameObject)HudTests.Get(page, "blockObject")).activeSelf, "blockObject shown");
-            Assert.Equal(I2.Loc.ScriptLocalization.Get("tournament_noConfig"), ((TMP_Text)HudTests.Get(page, "blockText")).text);
+            Assert.Equal(string.Format(I2.Loc.ScriptLocalization.Get("pa_tournament_unlock"), DataFramework.Instance.Leaderboard.MinLevelNumber), ((TMP_Text)HudTests.Get(page, "blockText")).text);
 
             page.OnRulesClicked();
             Assert.Equal("PopupLeaderboardHelp", PopupManager.Instance.GetStackedPopupNames());

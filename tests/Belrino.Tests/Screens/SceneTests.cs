@@ -207,7 +207,7 @@ namespace Belrino.Tests.Screens
             Tap("playButtonObject", "worldMapButton");
             Assert.Equal("WorldMap []", Startup.Screen());
 
-            Tap("cityButton");
+            Tap("CitySign_Paris(Clone)/cityButton");
             Assert.Equal("LevelMap []", Startup.Screen());
         }
 

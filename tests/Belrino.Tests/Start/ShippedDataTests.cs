@@ -166,7 +166,8 @@ namespace Belrino.Tests.Start
             Assert.Equal(1, DataFramework.Instance.UserData.Progress.MaxWorld);
             Assert.True(FTUEManager.Instance.IsRunningFTUE<WorldUnlockedFTUE>(), "WorldUnlockedFTUE running");
             Assert.True(Startup.TapWhenThere("FTUEClickArea"), "FTUEClickArea");
-            Assert.Equal("LevelMap []", Startup.Screen());
+            // The running tournament's start popup may open over the city.
+            Assert.StartsWith("LevelMap [", Startup.Screen());
             Assert.Equal("Rome", DataFramework.Instance.AssetBundleManager.CurrentWorldName);
         }
 

@@ -55,15 +55,11 @@ namespace Belrino.Tests.Tutorials
             configuration["leaderboard"]["endDate"] = DateTime.UtcNow.AddDays(1).ToString(DataFramework.DateTimeFormat);
             configuration["ui"]["leaderboards"]["minLevel"] = 0;
             PlayerPrefs.SetString("GameConfiguration", configuration.ToJson());
-            Engine.LoadScene(Startup.FirstScene);
-            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
-
             // The server's functions, which the game reads from its hidden resource, handed in; none answers.
             var framework = DataFramework.Instance;
             DataFrameworkSetup.HandIn(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.LambdasJson())));
-
-            framework.Leaderboard.AllowUpdate = true;
-            Startup.Run(2f);
+            Engine.LoadScene(Startup.FirstScene);
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
             Assert.Equal("LevelMap [PopupTournamentStart]", Startup.Screen());
             var manager = FTUEManager.Instance;
             Assert.False(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE before the popup closed");
