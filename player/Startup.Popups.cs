@@ -103,6 +103,31 @@ namespace Player
                 var gifts = (Component)Field(win, "giftSection");
                 OnClick(((Component)Field(gifts, "contButton")).gameObject, win, "OnButtonClicked");
             }
+            var play = prefab.GetComponent(typeof(PopupPlay));
+            if (play != null)
+            {
+                // The highlight boost holds the ad behaviour of its free video, which the popup casts to it.
+                var boost = (Component)Field(play, "highlightBoost");
+                var ad = boost.gameObject.AddComponent(typeof(PlayPUHighlightBoost));
+                foreach (var indicator in new[] { "adLoadingSpinner", "adLoadedIndicator", "adNotReachableIndicator" })
+                {
+                    SetField(ad, indicator, Child(boost, indicator));
+                }
+                SetField(ad, "playPU", play);
+                SetField(ad, "boost", boost);
+                SetField(play, "adBehaviour", ad);
+            }
+            var offer = prefab.GetComponent(typeof(PopupContinue));
+            if (offer != null)
+            {
+                // Each kind of continue shows its own power-up.
+                foreach (var kind in new[] { "Time", "Bomb", "Shuffle" })
+                {
+                    var powerUp = Engine.BuildRoot(GameType("PowerUp" + kind), kind.ToLower() + "PowerUp");
+                    powerUp.transform.SetParent(offer.transform, false);
+                    SetField(offer, powerUp.name, powerUp.GetComponent(GameType("PowerUp" + kind)));
+                }
+            }
         }
     }
 }

@@ -117,12 +117,21 @@ namespace Player
 
         /// <summary>
         /// What the scenes and prefabs hold beside their references: each panel that a transition slides has its
-        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box the event
-        /// of its opening clip.
+        /// move, each souvenir collection its slots, each friends ranking its row prefab, each gift box (the gift
+        /// prefabs too) the event of its opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
-            foreach (var gift in root.GetComponentsInChildren(typeof(GiftBox), true))
+            var gifts = new List<Component>(root.GetComponentsInChildren(typeof(GiftBox), true));
+            foreach (var section in root.GetComponentsInChildren(typeof(WinPUGiftSection), true))
+            {
+                gifts.Add((Component)Field(section, "giftPrefab"));
+            }
+            foreach (var effect in root.GetComponentsInChildren(typeof(GiftEffect), true))
+            {
+                gifts.Add((Component)Field(effect, "giftBoxPrefab"));
+            }
+            foreach (var gift in gifts)
             {
                 Engine.AddAnimationEvent((Animator)Field(gift, "animator"), "Open", 0.5f, gift, "ShowRewards");
             }

@@ -1,6 +1,7 @@
 // Stand-in for the AWS SDK's Amazon.Lambda client. The game's server is not here: each call goes to the handler that a
 // test registered for the function name; with none, the call answers a FunctionError as a missing function would.
 // A handler that throws answers the "Unhandled" FunctionError with the error as payload, as a failing function does.
+// The answer comes on a later frame, as the SDK's does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +31,7 @@ namespace Amazon.Lambda
             handlers.Clear();
         }
 
-        /// <summary>Runs the function and answers the callback at once.</summary>
+        /// <summary>Runs the function and answers the callback on a later frame, as the SDK does.</summary>
         public void InvokeAsync(InvokeRequest request, AmazonServiceCallback<InvokeRequest, InvokeResponse> callback, AsyncOptions options = null)
         {
             InvokeResponse response;
@@ -50,7 +51,7 @@ namespace Amazon.Lambda
                     response = ErrorResponse(e.GetType().Name, e.Message);
                 }
             }
-            callback(new AmazonServiceResult<InvokeRequest, InvokeResponse>(request, response, null));
+            StandIns.NextFrame.Run(() => callback(new AmazonServiceResult<InvokeRequest, InvokeResponse>(request, response, null)));
         }
 
         static InvokeResponse ErrorResponse(string errorType, string errorMessage)

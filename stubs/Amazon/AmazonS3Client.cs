@@ -1,6 +1,6 @@
 // Stand-in for the AWS SDK's Amazon.S3 client: GetObject reads <LocalRoot>/<bucket>/<key> from a local folder set by
 // the player or a test. The ETag is the file's MD5 in lowercase hex, in quotes; a missing file answers a NoSuchKey
-// (404) exception.
+// (404) exception. The answer comes on a later frame, as the SDK's does.
 using System;
 using System.IO;
 using System.Net;
@@ -24,14 +24,14 @@ namespace Amazon.S3
             GetObjectAsync(new GetObjectRequest { BucketName = bucketName, Key = key }, callback, options);
         }
 
-        /// <summary>Reads the object and answers the callback at once.</summary>
+        /// <summary>Reads the object and answers the callback on a later frame.</summary>
         public void GetObjectAsync(GetObjectRequest request, AmazonServiceCallback<GetObjectRequest, GetObjectResponse> callback, AsyncOptions options = null)
         {
             string path = LocalRoot == null ? null : Path.Combine(LocalRoot, request.BucketName, request.Key);
             if (path == null || !File.Exists(path))
             {
                 var notFound = new AmazonS3Exception("The specified key does not exist: " + request.BucketName + "/" + request.Key, HttpStatusCode.NotFound);
-                callback(new AmazonServiceResult<GetObjectRequest, GetObjectResponse>(request, null, notFound));
+                StandIns.NextFrame.Run(() => callback(new AmazonServiceResult<GetObjectRequest, GetObjectResponse>(request, null, notFound)));
                 return;
             }
             var response = new GetObjectResponse
@@ -39,7 +39,7 @@ namespace Amazon.S3
                 ETag = "\"" + ETagUtil.ComputeETag(path) + "\"",
                 ResponseStream = new MemoryStream(File.ReadAllBytes(path)),
             };
-            callback(new AmazonServiceResult<GetObjectRequest, GetObjectResponse>(request, response, null));
+            StandIns.NextFrame.Run(() => callback(new AmazonServiceResult<GetObjectRequest, GetObjectResponse>(request, response, null)));
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in helper, no vendor code: runs an outside service's answer on the next frame (used by the ad, billing and Facebook stand-ins).
+// Stand-in helper, no vendor code: runs an outside service's answer on the next frame (used by the ad, billing, Facebook and AWS stand-ins).
 using System;
 using System.Collections;
 using UnityEngine;

@@ -58,7 +58,7 @@ namespace UnityEngine
         [ThreadStatic] static bool raisingLog;
 
         /// <summary>A message logged from inside a log handler reaches the console only, not the handlers again,
-        /// as in Unity (no re-entry).</summary>
+        /// as in Unity (no re-entry). An exception a handler throws is logged the same way and the caller goes on.</summary>
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             if (raisingLog) return;
@@ -69,6 +69,10 @@ namespace UnityEngine
                 if (h != null) h(condition, stackTrace, type);
                 var threaded = logMessageReceivedThreaded;
                 if (threaded != null) threaded(condition, stackTrace, type);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
             finally
             {

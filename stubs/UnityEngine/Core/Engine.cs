@@ -73,13 +73,19 @@ namespace UnityEngine.StandIn
 
         /// <summary>Builds an object holding the component and fills its null serialized references, as a prefab or
         /// scene would have them: engine components -> a new child with that component; art (Sprite, Material ...)
-        /// -> a blank one; the game's components -> the one already in this root, else a new child filled the same
-        /// way; ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty array / list
-        /// of an abstract game component type -> one filled child per concrete subclass, of views or art -> three
-        /// placeholders. The components that RequireComponent adds are filled too. It wakes once filled.</summary>
+        /// -> a blank one; the game's components -> one already in this root that no component of the same type holds
+        /// (a prefab's wiring of its parts, e.g. the DataFramework's services; two fields of one component, or of two
+        /// components of one type, never share one object), else a new child filled the same way; an abstract game type -> none (the set-up adds the subclass its prefab holds); a prefab reference (a
+        /// field named "...Prefab", which the game only instantiates) -> a root of its own outside every scene, as a
+        /// prefab asset; ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty
+        /// array / list of an abstract game component type -> one filled child per concrete subclass, of views or art
+        /// -> three placeholders. The components that RequireComponent adds are filled too, and the [SerializeField]
+        /// references of the engine's own components (Dropdown.itemText). It wakes once filled.</summary>
         public static GameObject BuildRoot(Type rootComponent, string name = null)
         {
             GameObject go;
+            var outer = holdings;
+            holdings = new List<KeyValuePair<Object, object>>();
             World.suspend++;
             try
             {
@@ -90,32 +96,43 @@ namespace UnityEngine.StandIn
             finally
             {
                 World.suspend--;
+                holdings = outer;
             }
             World.Sync(go);
             return go;
         }
 
-        /// <summary>Fills every game component of the object, the ones its RequireComponents added too.</summary>
+        /// <summary>Fills every component of the object, the ones its RequireComponents added too.</summary>
         static void FillObject(GameObject go, GameObject root, int depth)
         {
-            foreach (var c in go._components.ToArray())
-            {
-                if (c.GetType().Assembly != typeof(Object).Assembly) Fill(c, root, depth);
-            }
+            foreach (var c in go._components.ToArray()) Fill(c, root, depth);
         }
+
+        /// <summary>The root's objects held by a field, with the component that holds each: two fields of one component,
+        /// or of two components of one type (the play popup's three boosts), never share one object.</summary>
+        static List<KeyValuePair<Object, object>> holdings = new List<KeyValuePair<Object, object>>();
 
         static void Fill(object target, GameObject root, int depth)
         {
             var holder = target as Component;
+            bool engine = target.GetType().Assembly == typeof(Object).Assembly;
             foreach (var f in Cloner.SerializedFields(target.GetType()))
             {
                 object value = f.GetValue(target);
                 Type t = f.FieldType;
+                if (engine && !f.IsDefined(typeof(SerializeField), false)) continue;
                 if (typeof(Object).IsAssignableFrom(t))
                 {
-                    if ((Object)value) continue;
-                    Object filled = FillReference(t, f.Name, holder, root, depth);
-                    if ((object)filled != null) f.SetValue(target, filled);
+                    Object filled = (Object)value;
+                    if (!filled)
+                    {
+                        // A prefab's reference to itself (FTUEElement.prefab) is that component.
+                        filled = t.Assembly != typeof(Object).Assembly && t.IsInstanceOfType(holder) ? holder : IsPrefabField(f.Name)
+                            ? FillPrefab(t, f.Name, depth) : FillReference(t, f.Name, target, root, depth);
+                        if ((object)filled == null) continue;
+                        f.SetValue(target, filled);
+                    }
+                    holdings.Add(new KeyValuePair<Object, object>(filled, target));
                 }
                 else if (value != null && Cloner.IsSerializableClass(t) && depth < MaxFillDepth && t.Assembly != typeof(Object).Assembly)
                 {
@@ -125,6 +142,35 @@ namespace UnityEngine.StandIn
                 {
                     FillCollection(target, f, holder, root, depth);
                 }
+            }
+        }
+
+        /// <summary>A prefab reference: a field the game only instantiates, named so ("itemPrefab", "prefab", "buttonPrefabs").</summary>
+        static bool IsPrefabField(string fieldName)
+        {
+            return fieldName.EndsWith("prefab", StringComparison.OrdinalIgnoreCase) || fieldName.EndsWith("prefabs", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>A prefab asset for the reference: a root of its own, outside every scene (never awoken, never
+        /// found, not a child of what refers to it), filled as a root.</summary>
+        static Object FillPrefab(Type t, string fieldName, int depth)
+        {
+            if (AssetLoader.IsPlaceholderType(t) || typeof(ScriptableObject).IsAssignableFrom(t)) return FillReference(t, fieldName, null, null, depth);
+            if (depth >= MaxFillDepth || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t) || Concrete(t) == null) return null;
+            var outer = holdings;
+            holdings = new List<KeyValuePair<Object, object>>();
+            World.buildingAsset++;
+            try
+            {
+                var prefab = new GameObject(fieldName);
+                Component c = t == typeof(GameObject) ? null : prefab.AddComponent(Concrete(t));
+                FillObject(prefab, prefab, depth + 1);
+                return (object)c != null ? c : (Object)prefab;
+            }
+            finally
+            {
+                World.buildingAsset--;
+                holdings = outer;
             }
         }
 
@@ -165,7 +211,7 @@ namespace UnityEngine.StandIn
             {
                 for (int i = 0; i < PlaceholderCount; i++)
                 {
-                    Object item = FillReference(element, f.Name + i, holder, root, depth);
+                    Object item = IsPrefabField(f.Name) ? FillPrefab(element, f.Name + i, depth) : FillReference(element, f.Name + i, holder, root, depth);
                     if ((object)item != null) items.Add(item);
                 }
             }
@@ -183,8 +229,9 @@ namespace UnityEngine.StandIn
             }
         }
 
-        static Object FillReference(Type t, string fieldName, Component holder, GameObject root, int depth)
+        static Object FillReference(Type t, string fieldName, object target, GameObject root, int depth)
         {
+            var holder = target as Component;
             if (t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(t))
             {
@@ -197,9 +244,8 @@ namespace UnityEngine.StandIn
             bool engine = t.Assembly == typeof(Object).Assembly;
             if (!engine && typeof(Component).IsAssignableFrom(t))
             {
-                // On its own object first: a prefab's reference to itself, or to a sibling component.
-                Component existing = (object)holder != null ? holder.GetComponent(t) : null;
-                if ((object)existing == null) existing = root.GetComponentInChildren(t, true);
+                Component existing = root.GetComponentsInChildren(t, true)
+                    .FirstOrDefault(x => !holdings.Any(h => ReferenceEquals(h.Key, x) && h.Value.GetType() == target.GetType()));
                 if ((object)existing != null) return existing;
             }
             if (depth >= MaxFillDepth) return null;
@@ -219,10 +265,12 @@ namespace UnityEngine.StandIn
             return c;
         }
 
-        /// <summary>The type itself, or for an abstract one its first concrete subclass (by name) in the same assembly.</summary>
+        /// <summary>The type itself; for an abstract engine one (TMP_Text, Graphic) the stand-in's first concrete view
+        /// (by name); for an abstract game type none: the stand-in guesses no subclass.</summary>
         static Type Concrete(Type t)
         {
             if (!t.IsAbstract) return t;
+            if (t.Assembly != typeof(Object).Assembly) return null;
             return t.Assembly.GetTypes().Where(x => !x.IsAbstract && t.IsAssignableFrom(x) && !x.ContainsGenericParameters)
                 .OrderBy(x => x.Name, StringComparer.Ordinal).FirstOrDefault();
         }

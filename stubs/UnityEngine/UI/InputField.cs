@@ -28,7 +28,10 @@ namespace UnityEngine.UI
 
         int _value;
 
-        public Text itemText { get; set; }
+        [SerializeField] Text m_ItemText;
+
+        /// <summary>The options' label: a serialized reference, as Unity's, so a built dropdown has one.</summary>
+        public Text itemText { get { return m_ItemText; } set { m_ItemText = value; } }
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 

@@ -91,12 +91,14 @@ namespace Belrino.Tests.Services
             Exception failure = null;
 
             s3.DownloadFile(AWSCognitoS3.LocalizationBucket, "en.csv", downloadTo, path => downloaded = path, e => failure = e);
+            Engine.Step();
 
             Assert.Equal(downloadTo, downloaded);
             Assert.Equal("key,English\nhello,Hello", File.ReadAllText(downloadTo));
             Assert.Null(failure);
 
             s3.DownloadFile(AWSCognitoS3.LocalizationBucket, "fr.csv", Path.Combine(folder, "fr.csv"), null, e => failure = e);
+            Engine.Step();
 
             Assert.IsType<AmazonS3Exception>(failure);
             Assert.False(File.Exists(Path.Combine(folder, "fr.csv")));

@@ -138,6 +138,7 @@ namespace Belrino.Tests.Social
             try
             {
                 fb.Gifting.FetchAllRequest();
+                Assert.True(SocialSetup.StepUntil(() => sent != null));
 
                 Assert.Equal("req1", sent["200"]);
                 Assert.Equal("CODE1", unclaimed["CODE1"].redeemCode);
@@ -168,6 +169,7 @@ namespace Belrino.Tests.Social
 
             fb.Gifting.SendHearts(new[] { "200" }, results.Add);
             fb.Gifting.AskFriends(new[] { "200", "300" }, results.Add);
+            Assert.True(SocialSetup.StepUntil(() => results.Count == 2));
 
             Assert.Equal(new[] { ErrorType.None, ErrorType.None }, results);
             Assert.Equal("100", received["SendHeart"]["fromId"].ToString());
@@ -176,6 +178,7 @@ namespace Belrino.Tests.Social
 
             AmazonLambdaClient.ClearHandlers();
             fb.Gifting.SendHearts(new[] { "200" }, results.Add);
+            Assert.True(SocialSetup.StepUntil(() => results.Count == 3));
             Assert.Equal(ErrorType.LambdaError, results[2]);
         }
 
@@ -197,6 +200,8 @@ namespace Belrino.Tests.Social
             typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
 
             ranking.Init(new WorldLevelIndex(0, 1), new LevelResultData { score = 1000 });
+            Assert.True(SocialSetup.StepUntil(() => received.ContainsKey("GetLevelRanking")));
+            Engine.Step();
 
             var list = (List<RankingEntry>)typeof(FBFriendsRanking).GetField("rankList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking);
             Assert.Equal(new[] { "Top", "Bob", null }, list.Select(e => e.profileName == "Top" || e.profileName == "Bob" ? e.profileName : null));
@@ -223,6 +228,7 @@ namespace Belrino.Tests.Social
             var popupShown = PopupManager.Instance.ShowPU(PopupType.Messages, OpenFlags.None, new FacebookGiftingBehaviourData { decrementBubbleAction = () => bubble-- });
 
             framework.FBHandler.Gifting.FetchAllRequest();
+            Engine.Step();
             var item = popupShown.GetComponentsInChildren<InterfaceMessageItem>().Single(i => i.gameObject.activeInHierarchy);
             ((Button)typeof(InterfaceMessageItem).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item)).onClick.Invoke();
 
