@@ -75,12 +75,13 @@ namespace UnityEngine.StandIn
         /// scene would have them: engine components -> a new child with that component; art (Sprite, Material ...)
         /// -> a blank one; the game's components -> one already in this root that no component of the same type holds
         /// (a prefab's wiring of its parts, e.g. the DataFramework's services; two fields of one component, or of two
-        /// components of one type, never share one object), else a new child filled the same way; an abstract game type -> none (the set-up adds the subclass its prefab holds); a prefab reference (a
-        /// field named "...Prefab", which the game only instantiates) -> a root of its own outside every scene, as a
-        /// prefab asset; ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty
-        /// array / list of an abstract game component type -> one filled child per concrete subclass, of views or art
-        /// -> three placeholders. The components that RequireComponent adds are filled too, and the [SerializeField]
-        /// references of the engine's own components (Dropdown.itemText). It wakes once filled.</summary>
+        /// components of one type, never share one object), else a new child filled the same way; an abstract game
+        /// type -> none (the set-up adds the subclass its prefab holds); a prefab reference (a field named "...Prefab",
+        /// which the game only instantiates) -> a root of its own outside every scene, as a prefab asset;
+        /// ScriptableObjects -> the asset of that type under Resources, else a new instance; an empty array / list of
+        /// an abstract game component type -> one filled child per concrete subclass, of views or art -> three
+        /// placeholders. The components that RequireComponent adds are filled too, and the [SerializeField] references
+        /// of the engine's own components (Dropdown.itemText). It wakes once filled.</summary>
         public static GameObject BuildRoot(Type rootComponent, string name = null)
         {
             GameObject go;
