@@ -173,11 +173,36 @@ namespace Player
                 var gifts = (Component)Field(win, "giftSection");
                 OnClick(((Component)Field(gifts, "contButton")).gameObject, win, "OnButtonClicked");
             }
+            var play = prefab.GetComponent(typeof(PopupPlay));
+            if (play != null)
+            {
+                // The highlight boost holds the ad behaviour of its free video, which the popup casts to it.
+                var boost = (Component)Field(play, "highlightBoost");
+                var ad = boost.gameObject.AddComponent(typeof(PlayPUHighlightBoost));
+                foreach (var indicator in new[] { "adLoadingSpinner", "adLoadedIndicator", "adNotReachableIndicator" })
+                {
+                    SetField(ad, indicator, Child(boost, indicator));
+                }
+                SetField(ad, "playPU", play);
+                SetField(ad, "boost", boost);
+                SetField(play, "adBehaviour", ad);
+            }
+            var offer = prefab.GetComponent(typeof(PopupContinue));
+            if (offer != null)
+            {
+                // Each kind of continue shows its own power-up.
+                foreach (var kind in new[] { "Time", "Bomb", "Shuffle" })
+                {
+                    var powerUp = Engine.BuildRoot(GameType("PowerUp" + kind), kind.ToLower() + "PowerUp");
+                    powerUp.transform.SetParent(offer.transform, false);
+                    SetField(offer, powerUp.name, powerUp.GetComponent(GameType("PowerUp" + kind)));
+                }
+            }
         }
 
         /// <summary>
-        /// The item prefabs the popups instantiate (roots of their own, with what the code reads on them), the
-        /// power-ups the continue popup offers, and the values the popups' code asserts.
+        /// The item prefabs the popups instantiate (roots of their own, with what the code reads on them) and the
+        /// values the popups' code asserts.
         /// </summary>
         static void PopupItems(GameObject prefab)
         {
@@ -212,22 +237,6 @@ namespace Player
             if (machine != null)
             {
                 SlotMachine(machine);
-            }
-            var continuePopup = prefab.GetComponent(typeof(PopupContinue));
-            if (continuePopup != null)
-            {
-                foreach (var powerUp in new[] { "timePowerUp=PowerUpTime", "bombPowerUp=PowerUpBomb", "shufflePowerUp=PowerUpShuffle" })
-                {
-                    var parts = powerUp.Split('=');
-                    var filled = (Component)Field(continuePopup, parts[0]);
-                    if (filled != null)
-                    {
-                        UnityEngine.Object.DestroyImmediate(filled.gameObject);
-                    }
-                    var go = Engine.BuildRoot(GameType(parts[1]), parts[0]);
-                    go.transform.SetParent(continuePopup.transform, false);
-                    SetField(continuePopup, parts[0], go.GetComponent(GameType(parts[1])));
-                }
             }
         }
 

@@ -254,7 +254,8 @@ namespace Player
         /// <summary>
         /// What the scenes and prefabs hold beside their references: their serialized values, each ticket panel's
         /// button under its scale effect, each panel that a transition slides has its move, each souvenir collection
-        /// its slots, each friends ranking its row prefab, each gift box the event of its opening clip.
+        /// its slots, each friends ranking its row prefab, each gift box (the gift prefabs too) the event of its
+        /// opening clip.
         /// </summary>
         static void Layout(GameObject root)
         {
@@ -267,7 +268,16 @@ namespace Player
                     info.SetValue(component, Convert.ChangeType(parts[2].Replace("{name}", component.name), info.FieldType, CultureInfo.InvariantCulture));
                 }
             }
-            foreach (var gift in root.GetComponentsInChildren(typeof(GiftBox), true))
+            var gifts = new List<Component>(root.GetComponentsInChildren(typeof(GiftBox), true));
+            foreach (var section in root.GetComponentsInChildren(typeof(WinPUGiftSection), true))
+            {
+                gifts.Add((Component)Field(section, "giftPrefab"));
+            }
+            foreach (var effect in root.GetComponentsInChildren(typeof(GiftEffect), true))
+            {
+                gifts.Add((Component)Field(effect, "giftBoxPrefab"));
+            }
+            foreach (var gift in gifts)
             {
                 Engine.AddAnimationEvent((Animator)Field(gift, "animator"), "Open", 0.5f, gift, "ShowRewards");
             }

@@ -137,6 +137,7 @@ namespace Belrino.Tests.Social
             try
             {
                 fb.Gifting.FetchAllRequest();
+                Assert.True(SocialSetup.StepUntil(() => sent != null));
 
                 Assert.Equal("req1", sent["200"]);
                 Assert.Equal("CODE1", unclaimed["CODE1"].redeemCode);
@@ -167,6 +168,7 @@ namespace Belrino.Tests.Social
 
             fb.Gifting.SendHearts(new[] { "200" }, results.Add);
             fb.Gifting.AskFriends(new[] { "200", "300" }, results.Add);
+            Assert.True(SocialSetup.StepUntil(() => results.Count == 2));
 
             Assert.Equal(new[] { ErrorType.None, ErrorType.None }, results);
             Assert.Equal("100", received["SendHeart"]["fromId"].ToString());
@@ -175,6 +177,7 @@ namespace Belrino.Tests.Social
 
             AmazonLambdaClient.ClearHandlers();
             fb.Gifting.SendHearts(new[] { "200" }, results.Add);
+            Assert.True(SocialSetup.StepUntil(() => results.Count == 3));
             Assert.Equal(ErrorType.LambdaError, results[2]);
         }
 
@@ -195,6 +198,8 @@ namespace Belrino.Tests.Social
                 typeof(AssetBundleManager).GetProperty("CurrentWorldData").SetValue(DataFramework.Instance.AssetBundleManager, world);
 
                 ranking.Init(new WorldLevelIndex(0, 1), new LevelResultData { score = 1000 });
+                Assert.True(SocialSetup.StepUntil(() => received.ContainsKey("GetLevelRanking")));
+                Engine.Step();
 
                 var list = (List<RankingEntry>)typeof(FBFriendsRanking).GetField("rankList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking);
                 Assert.Equal(new[] { "Top", "F200", null }, list.Select(e => e.profileName == "Top" || e.profileName == "F200" ? e.profileName : null));
