@@ -90,9 +90,7 @@ namespace Belrino.Tests.Data
             }
 
             Engine.RegisterPrefab("DataFramework", () => Engine.BuildRoot(typeof(DataFramework), "DataFramework"));
-            var framework = DataFramework.Instance;
-            HandIn(framework.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(CredentialsJson())));
-            HandIn(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(LambdasJson())));
+            var framework = HandInServer();
             Engine.Step();
             return framework;
         }
@@ -113,6 +111,18 @@ namespace Belrino.Tests.Data
         private static void DropLoggers()
         {
             ((List<ILogger>)typeof(Logger).GetField("Loggers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        /// <summary>
+        /// The credentials and function names that the game reads from its hidden resources, handed in to the hub
+        /// (its own loading of them fails and leaves these).
+        /// </summary>
+        internal static DataFramework HandInServer()
+        {
+            var framework = DataFramework.Instance;
+            HandIn(framework.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(CredentialsJson())));
+            HandIn(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(LambdasJson())));
+            return framework;
         }
 
         internal static void HandIn(object target, string field, object value)

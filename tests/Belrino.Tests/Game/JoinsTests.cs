@@ -56,22 +56,10 @@ namespace Belrino.Tests.Game
             }
             if (server)
             {
-                HandInServer();
+                DataFrameworkSetup.HandInServer();
             }
             Engine.LoadScene(Startup.FirstScene);
             Startup.Run(1f);
-        }
-
-        /// <summary>
-        /// The credentials and function names that the game reads from its hidden resources, handed in to the hub
-        /// before it starts (its own loading of them fails and leaves these).
-        /// </summary>
-        private static void HandInServer()
-        {
-            var framework = DataFramework.Instance;
-            SocialSetup.Set(framework.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
-            var lambdas = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            SocialSetup.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdas)));
         }
 
         /// <summary>The server function answers the JSON and keeps what it was sent.</summary>
@@ -97,29 +85,6 @@ namespace Belrino.Tests.Game
         }
 
         [Fact]
-        public void AskingFriendsForHeartsSendsTheSelectedFriends()
-        {
-            Start(server: true);
-            FB.StandInLogin = StandInLoginAnswer.User("100");
-            FB.StandInGraph["/me?fields=id,first_name,gender"] = "{\"id\":\"100\",\"first_name\":\"Ann\",\"gender\":\"female\"}";
-            FB.StandInGraph["/me/friends?fields=id,first_name,gender&limit=5000"] = "{\"data\":[{\"id\":\"200\",\"first_name\":\"Bob\",\"gender\":\"male\"}]}";
-            Server("ThirdPartyLogin", "{}");
-            Server("SyncUserProgress", "{}");
-            Server("GetFriendsProgress", "[{\"fbUserId\":\"200\",\"maxWorld\":0,\"maxLevel\":3,\"worlds\":{},\"goldenStarCount\":0}]");
-            Server("AskFriends", "{}");
-            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
-
-            // The social page's ask button and the popup's send button, as they call their handlers.
-            UnityEngine.Object.FindObjectOfType<PageSocial>().OmAskForPressed();
-            Startup.Run(2f);
-            Assert.Equal("LevelMap [PopupAskFriends]", Startup.Screen());
-            UnityEngine.Object.FindObjectOfType<PopupAskFriends>().OnSendButtonPressed();
-            Startup.Run(1f);
-
-            Assert.Equal("[\"200\"]", received["AskFriends"]["userIds"].ToJson());
-        }
-
-        [Fact]
         public void TheTournamentRunsWithTheServersRankingOnceTheMapIsUp()
         {
             Start(c =>
@@ -135,19 +100,6 @@ namespace Belrino.Tests.Game
 
             Assert.Equal(LeaderboardState.RunningWithScore, DataFramework.Instance.Leaderboard.State);
             Assert.Equal(300, DataFramework.Instance.Leaderboard.CurrentScore);
-        }
-
-        [Fact]
-        public void TheStorePageOffersItsHeartItemsAndGoldPacks()
-        {
-            Start();
-            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
-
-            Assert.True(Startup.TapWhenThere("pageStoreButton"), "pageStoreButton");
-
-            var store = UnityEngine.Object.FindObjectOfType<PageStore>();
-            Assert.NotEmpty(((Component)HudTests.Get(store, "heartItems")).GetComponentsInChildren<ShopItem>());
-            Assert.NotEmpty(((Component)HudTests.Get(store, "goldItems")).GetComponentsInChildren<ShopItem>());
         }
 
         [Fact]

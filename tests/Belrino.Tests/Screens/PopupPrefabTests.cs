@@ -24,30 +24,12 @@ namespace Belrino.Tests.Screens
     /// </summary>
     internal static class PlayerStart
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
         /// <summary>A fresh install under the save folder, started up to the title (the "Play" button there).</summary>
         internal static DataFramework Start(string save)
         {
-            FB.StandInLogin = null;
-            FB.StandInGraph.Clear();
-            UnityPurchasing.StandInPaid = false;
-            AmazonLambdaClient.ClearHandlers();
             Startup.Setup(DataFrameworkSetup.RepoFile("004_Belrino/Data"), save);
-            var framework = DataFramework.Instance;
-            typeof(CredentialsObject).GetField("credentials", Private).SetValue(framework.CredentialsObject,
-                JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
-            var lambdas = new JsonData();
-            foreach (var field in typeof(Lambdas).GetFields(Private))
-            {
-                var entry = new JsonData();
-                entry["FunctionName"] = field.Name;
-                entry["FunctionArn"] = "test:" + field.Name.Replace("Arn", string.Empty);
-                lambdas.Add(entry);
-            }
-            var json = new JsonData();
-            json["Lambda"] = lambdas;
-            typeof(AWSCognitoLambda).GetField("lambdas", Private).SetValue(framework.AwsLambda, Lambdas.CreateFromJson(json));
+            var framework = DataFrameworkSetup.HandInServer();
             Engine.LoadScene(Startup.FirstScene);
             Startup.Run(10f);
             return framework;
@@ -176,15 +158,17 @@ namespace Belrino.Tests.Screens
             PlayerStart.LogInByTap("200", "300");
             var sent = new List<JsonData>();
             PlayerStart.Server("AskFriends", "{}", sent);
-            var popup = PopupManager.Instance.ShowPU(PopupType.AskFriends, OpenFlags.None, null);
-            Startup.Run(0.5f);
+            Assert.True(Startup.TapWhenThere("PageSocialButton"));
+            Assert.True(Startup.TapWhenThere("askForButton"));
+            var popup = PopupManager.Instance.GetComponentInChildren<PopupAskFriends>();
             Assert.Equal(2, popup.GetComponentsInChildren<InterfaceFBSelectionItem>().Count(item => item.Selected));
 
             Assert.True(Startup.TapWhenThere("AskFriends/sendButton"));
 
             Assert.Equal("LevelMap []", Startup.Screen());
-            // The ids sent are the selected rows' (both, once PopupAskFriends reads them before its close clears them).
+            // The ids sent are the selected rows', read before the popup's close clears them.
             Assert.Equal("100", Assert.Single(sent)["fromId"].ToString());
+            Assert.Equal("[\"200\",\"300\"]", sent[0]["userIds"].ToJson());
         }
 
         [Fact]

@@ -170,10 +170,7 @@ namespace Belrino.Tests.Screens
         /// </summary>
         private static void ConfigurationAnswer(string json, string functionError)
         {
-            var framework = DataFramework.Instance;
-            var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            HudTests.Set(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
-            HudTests.Set(framework.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
+            DataFrameworkSetup.HandInServer();
             AmazonLambdaClient.RegisterHandler(DataFrameworkSetup.GetConfigurationArn, request => new InvokeResponse
             {
                 Payload = new MemoryStream(Encoding.UTF8.GetBytes(json)),

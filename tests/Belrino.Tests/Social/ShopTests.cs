@@ -131,14 +131,15 @@ namespace Belrino.Tests.Social
         }
 
         [Fact]
-        public void TheHeartsShopSellsTheExtraHeartSlotOnlyWhenPaid()
+        public void TheStorePageListsItsGoldPacksAndSellsTheExtraHeartSlotOnlyWhenPaid()
         {
-            IAPHandler store;
-            var framework = StartStore(out store);
+            var framework = Screens.PlayerStart.Start(Data.DataFrameworkSetup.NewFolder("store"));
             ServerAnswers("{}");
-            var shop = Engine.BuildRoot(typeof(HeartItemManager)).GetComponent<HeartItemManager>();
-            shop.CreateHeartPackages(() => { });
-            var extraHeart = shop.GetComponentsInChildren<ShopItem>().Last().Button;
+            Assert.True(Player.Startup.TapWhenThere("playButtonObject"));
+            Assert.True(Player.Startup.TapWhenThere("pageStoreButton"));
+            var store = UnityEngine.Object.FindObjectOfType<PageStore>();
+            Assert.NotEmpty(((UnityEngine.Component)Screens.HudTests.Get(store, "goldItems")).GetComponentsInChildren<ShopItem>());
+            var extraHeart = ((UnityEngine.Component)Screens.HudTests.Get(store, "heartItems")).GetComponentsInChildren<ShopItem>().Last().Button;
             int maxHearts = framework.UserData.Consumables.MaxHearts;
 
             extraHeart.onClick.Invoke();

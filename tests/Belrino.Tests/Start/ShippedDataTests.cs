@@ -43,9 +43,7 @@ namespace Belrino.Tests.Start
             }
             Engine.LoadScene(Startup.FirstScene);
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
-            var lambdasJson = (string)typeof(DataFrameworkSetup).GetMethod("LambdasJson", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            Social.SocialSetup.Set(DataFramework.Instance.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(lambdasJson)));
-            Amazon.Lambda.AmazonLambdaClient.ClearHandlers();
+            DataFrameworkSetup.HandIn(DataFramework.Instance.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.LambdasJson())));
         }
 
         [Fact]
