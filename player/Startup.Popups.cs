@@ -112,7 +112,7 @@ namespace Player
             var settings = prefab.GetComponent(typeof(PopupSettings));
             if (settings != null)
             {
-                var row = Engine.BuildRoot(typeof(InterfaceSettingsItem), "item");
+                var row = Engine.BuildRoot(typeof(InterfaceSettingsItem), "setting");
                 var item = row.GetComponent(typeof(InterfaceSettingsItem));
                 foreach (var image in new[] { "buttonHolder/BtnGrey", "buttonHolder/BtnBlue", "buttonHolder/BtnGreen", "symbolHolder/Symbol" })
                 {
@@ -127,7 +127,7 @@ namespace Player
             var languages = prefab.GetComponent(typeof(PopupLanguages));
             if (languages != null)
             {
-                var row = new GameObject("item");
+                var row = new GameObject("language");
                 row.AddComponent<Button>();
                 new GameObject("label").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(row.transform, false);
                 SetField(languages, "itemPrefab", row);

@@ -219,7 +219,7 @@ namespace Player
             foreach (var button in UnityEngine.Object.FindObjectsOfType<Selectable>())
             {
                 Transform t = button.transform;
-                string[] parts = name.Split('/');
+                string[] parts = name.Split('#')[0].Split('/');
                 int i = parts.Length - 1;
                 for (; i >= 0 && t != null && t.name == parts[i]; i--)
                 {

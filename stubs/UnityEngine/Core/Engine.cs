@@ -338,10 +338,15 @@ namespace UnityEngine.StandIn
 
         /// <summary>The device's touch on the active object of that name (or path "A/B"): pointer down / up / click to
         /// its handlers (the nearest object up the hierarchy that has them, as Unity's event system does) and
-        /// OnMouseDown / OnMouseUp / OnMouseUpAsButton to its own components. False when no such active object.</summary>
+        /// OnMouseDown / OnMouseUp / OnMouseUpAsButton to its own components. "NAME#N" is the N-th of several active
+        /// objects of that name, in the order they were made (the rows of a list). False when no such active object.</summary>
         public static bool Tap(string objectName)
         {
-            GameObject target = FindTappable(objectName);
+            int hash = objectName.LastIndexOf('#');
+            int index;
+            GameObject target = hash > 0 && int.TryParse(objectName.Substring(hash + 1), out index)
+                ? World.objects.Where(go => !go._destroyed && go.activeInHierarchy && NameMatches(go, objectName.Substring(0, hash))).ElementAtOrDefault(index - 1)
+                : FindTappable(objectName);
             if ((object)target == null) return false;
             var data = new PointerEventData(null) { pointerPress = target };
             Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));

@@ -75,13 +75,17 @@ namespace Belrino.Tests.Start
         public void TheLanguagesPopupListsTheShippedLanguagesAndTheChoiceIsKeptAfterARestart()
         {
             StartOnTheCityMap();
-            PopupManager.Instance.ShowPU(PopupType.Languages, OpenFlags.None, null);
-            Startup.Run(0.5f);
+            // The settings' first row (Android shows eight) opens the languages.
+            Assert.True(Startup.TapWhenThere("settingsButton"), "settingsButton");
+            Assert.True(Startup.TapWhenThere("Info"), "Info");
+            Assert.Equal(8, UnityEngine.Object.FindObjectOfType<PopupSettings>().GetComponentsInChildren<InterfaceSettingsItem>().Length);
+            Assert.True(Startup.TapWhenThere("setting(Clone)#1"), "the languages row");
             var buttons = UnityEngine.Object.FindObjectOfType<PopupLanguages>().GetComponentsInChildren<UnityEngine.UI.Button>()
                 .Where(b => b.GetComponentInChildren<TMPro.TMP_Text>() != null).ToArray();
             Assert.Equal(new[] { "English", "German" }, buttons.Select(b => b.GetComponentInChildren<TMPro.TMP_Text>().text));
 
-            buttons[1].onClick.Invoke();
+            Assert.True(Startup.TapWhenThere("language(Clone)#2"), "German");
+            Assert.EndsWith("[PopupSettings,PopupMessage]", Startup.Screen());
             Startup.Run(0.5f);
             Assert.Equal("Spielen", ScriptLocalization.Get("button_play"));
             UnityEngine.PlayerPrefs.Save();
