@@ -41,6 +41,7 @@ namespace Player
             var levelMap = worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true);
             Hud((GameObject)Field(component, "worldUI"), menu, levelMap);
             TilesetsPage((Component)Field(menu, "pageTilesets"));
+            Placed((GameObject)Field(component, "worldUI"), typeof(ButterflyUI), "levelMap", levelMap, "worldMap", worldMap);
             BottomBar(menu, levelMap);
             CityParts(menu, levelMap);
             Engine.BuildRoot(typeof(GameConfigValidator));

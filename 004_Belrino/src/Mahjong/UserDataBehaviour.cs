@@ -293,14 +293,19 @@ namespace Belrino.Mahjong
 		}
 
 		/// <summary>
-		/// Ends the butterfly event for the player; the event id stays, so it does not start again.
+		/// Ends the butterfly event for the player; the event id stays, so it does not start again. An event
+		/// already ended changes nothing and is not announced again (ButterflyUI clears from its own handler).
 		/// </summary>
 		public void ClearButterflySettings()
 		{
+			bool changed = Progress.TileSetEvent.ButterflyCount != 0 || Settings.ButterflyEventSecondsLeft > 0f;
 			Progress.TileSetEvent.ButterflyCount = 0;
 			Settings.ButterflyEventSecondsLeft = 0f;
 			Settings.ResetButterflyLevel();
-			FireButterFlyEventChanged();
+			if (changed)
+			{
+				FireButterFlyEventChanged();
+			}
 		}
 
 		/// <summary>
