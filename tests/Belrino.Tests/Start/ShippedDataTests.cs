@@ -101,29 +101,15 @@ namespace Belrino.Tests.Start
         {
             StartOnTheCityMap();
             var settings = DataFramework.Instance.UserData.Settings;
-            var page = UnityEngine.Object.FindObjectOfType<PageSocial>();
-            foreach (var popup in new[] { PopupType.Avatar, PopupType.Frames })
+            Assert.True(Startup.TapWhenThere("PageSocialButton"), "PageSocialButton");
+            // The entries each popup made, of the shipped art; the free ones (picture 2, frame 1) tapped.
+            foreach (var choice in new[] { "avatar=3=Avatar", "frameButton=2=Frames" })
             {
-                if (popup == PopupType.Avatar)
-                {
-                    page.OnPictureChangePressed();
-                }
-                else
-                {
-                    page.OnFrameChangePressed();
-                }
-                Startup.Run(0.5f);
-                var open = (UnityEngine.Component)UnityEngine.Object.FindObjectOfType(popup == PopupType.Avatar ? typeof(PopupAvatars) : typeof(PopupFrames));
-                // The entries the popup made (its prefab for them holds no data).
-                var data = typeof(ProfileSelectionObject).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance);
-                var entries = open.GetComponentsInChildren<ProfileSelectionObject>().Where(e => data.GetValue(e) != null).ToArray();
-                Assert.Equal(popup == PopupType.Avatar ? 3 : 2, entries.Length);
-                var button = typeof(ProfileSelectionObject).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance);
-                var free = entries.Single(e => ((ProfileSelectionData)data.GetValue(e)).ContentValue == (popup == PopupType.Avatar ? 2 : 1));
-                ((UnityEngine.UI.Button)button.GetValue(free)).onClick.Invoke();
-                Startup.Run(0.5f);
-                PopupManager.Instance.ClosePU(false);
-                Startup.Run(0.5f);
+                string[] parts = choice.Split('=');
+                Assert.True(Startup.TapWhenThere(parts[0]), parts[0]);
+                Assert.Equal(int.Parse(parts[1]), PopupManager.Instance.GetComponentsInChildren<ProfileSelectionObject>().Length);
+                Assert.True(Startup.TapWhenThere("selectionPrefab(Clone)/button#" + parts[1]), parts[0] + "'s free entry");
+                Assert.True(Startup.TapWhenThere(parts[2] + "/CloseButton"), parts[2] + "/CloseButton");
             }
             Assert.Equal(2, settings.ProfilePictureSpriteId);
             Assert.Equal(1, settings.ProfileBorderSpriteId);
