@@ -122,6 +122,42 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
+        public void AShuffleContinueOnAStuckBoardMovesItsTilesIntoAMove()
+        {
+            // The shipped data and a board stuck from its start: each face's second tile lies under its first.
+            string source = PopupManagerTests.DataFolder();
+            string data = DataFrameworkSetup.NewFolder("stuck");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(source, file))));
+                File.Copy(file, Path.Combine(data, Path.GetRelativePath(source, file)));
+            }
+            var stuck = JsonMapper.ToObject(File.ReadAllText(Path.Combine(source, "Resources", "Levels", "Paris_01.json")));
+            stuck["tiles"] = JsonMapper.ToObject("[" + string.Join(",", new[] { "4,1,0,Dots1", "4,1,1,Dots1", "8,1,0,Bamboo1", "8,1,1,Bamboo1" }.Select(tile =>
+            {
+                string[] t = tile.Split(',');
+                return "{\"bounds\":{\"position\":{\"x\":" + t[0] + ",\"y\":" + t[1] + ",\"z\":" + t[2] + "},\"size\":{\"width\":2,\"height\":2,\"depth\":0}},\"faceType\":\"" + t[3] + "\"}";
+            })) + "]");
+            File.WriteAllText(Path.Combine(data, "Resources", "Levels", "Stuck.json"), stuck.ToJson());
+            Startup.Setup(data, save);
+            Startup.Run(1f);
+            Engine.LoadScene("MahjongScene");
+            Startup.Run(0.5f);
+            var controller = MahjongSceneManager.Instance.GameController;
+            DataFramework.Instance.UserData.Progress.SetContinueFTUEPlayedSetting(SpecialType.Shuffle, true);
+            controller.StartLevel(Resources.Load<LevelData>("Levels/Stuck"), new LevelContext { butterflySeed = new Seed { seed = 3 }, butterflyCount = 1 });
+            Startup.Run(1f);
+            Assert.Contains("Continue", Startup.Screen());
+            Assert.Null(controller.Model.GetPlayablePair());
+
+            DataFramework.Instance.UserData.Consumables.Gold = 1000;
+            Assert.True(Startup.TapWhenThere("Continue/continueButton"));
+
+            Assert.NotNull(controller.Model.GetPlayablePair());
+            Assert.Equal(4, controller.Model.Tiles.Count());
+        }
+
+        [Fact]
         public void FivePlayPopupsInOneRunShowTheirSouvenirs()
         {
             EnterCityMap();
