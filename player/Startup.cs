@@ -186,12 +186,21 @@ namespace Player
         /// <summary>The tap name of the device's back key.</summary>
         public const string BackKey = "BackKey";
 
+        /// <summary>The tap name's prefix of the device's keyboard: "Keyboard:TEXT" types TEXT into the focused field.</summary>
+        public const string Keyboard = "Keyboard:";
+
         /// <summary>
         /// Runs frames until the named object is there (a button: until it can be pressed), taps it, and lets the
-        /// game answer. BackKey presses the device's back key.
+        /// game answer. BackKey presses the device's back key; Keyboard:TEXT types on its keyboard.
         /// </summary>
         public static bool TapWhenThere(string name, float waitSeconds = 30f)
         {
+            if (name.StartsWith(Keyboard))
+            {
+                bool typed = Engine.Type(name.Substring(Keyboard.Length));
+                Run(2f);
+                return typed;
+            }
             if (name == BackKey)
             {
                 Input.KeysDown.Add(KeyCode.Escape);

@@ -1,4 +1,5 @@
-// Stand-in for TextMesh Pro's TMPro.TMP_InputField: a plain holder of the entered text; no keyboard here.
+// Stand-in for TextMesh Pro's TMPro.TMP_InputField: a plain holder of the entered text; the device's keyboard
+// (Engine.Type) types into the field last activated.
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -11,7 +12,10 @@ namespace TMPro
         public string text { get; set; } = string.Empty;
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
-        /// <summary>Would focus the field and open the keyboard: there is none.</summary>
-        public void ActivateInputField() { }
+        /// <summary>The field the keyboard types into: the one last activated.</summary>
+        internal static TMP_InputField focused;
+
+        /// <summary>Focuses the field: the keyboard types into it.</summary>
+        public void ActivateInputField() { focused = this; }
     }
 }

@@ -28,6 +28,7 @@ namespace UnityEngine.StandIn
         {
             var resetting = Resetting;
             if (resetting != null) resetting();
+            TMPro.TMP_InputField.focused = null;
             World.Reset();
             SceneData.Reset();
             Time.Reset();
@@ -360,6 +361,18 @@ namespace UnityEngine.StandIn
                 World.Send(mb, "OnMouseUp");
                 World.Send(mb, "OnMouseUpAsButton");
             }
+            return true;
+        }
+
+        /// <summary>The device's keyboard: the text typed into the input field last activated, while it can be edited,
+        /// then done (its onEndEdit). False when no field is focused.</summary>
+        public static bool Type(string text)
+        {
+            var field = TMPro.TMP_InputField.focused;
+            if (!field || !field.isActiveAndEnabled || !field.IsInteractable()) return false;
+            TMPro.TMP_InputField.focused = null;
+            field.text = text;
+            field.onEndEdit.Invoke(text);
             return true;
         }
 

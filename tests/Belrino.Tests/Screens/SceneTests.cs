@@ -209,17 +209,13 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void TheSocialPagesPictureAndFrameButtonsOpenTheirChoices()
+        public void TheSocialPagesNameFieldTakesTheNameTypedOnTheKeyboard()
         {
             Start();
             Engine.LoadScene(Startup.FirstScene);
-            Tap("playButtonObject", "PageSocialButton", "avatar");
-            Assert.Equal("LevelMap [PopupAvatars]", Startup.Screen());
-            PopupManager.Instance.ClosePU(false);
-            Startup.Run(1f);
+            Tap("playButtonObject", "PageSocialButton", "userNameButton", Startup.Keyboard + "Mia");
 
-            Tap("frameButton");
-            Assert.Equal("LevelMap [PopupFrames]", Startup.Screen());
+            Assert.Equal("Mia", DataFramework.Instance.UserData.Settings.ProfileName);
         }
 
         [Fact]
