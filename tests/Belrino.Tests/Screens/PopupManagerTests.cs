@@ -44,9 +44,6 @@ namespace Belrino.Tests.Screens
             });
             manager.ShowErrorPU(ErrorType.NoInternetConnection);
             var message = UnityEngine.Object.FindObjectOfType<PopupMessage>();
-            var closeButton = new GameObject("CloseButton").AddComponent<Button>();
-            closeButton.transform.SetParent(message.transform, false);
-            closeButton.onClick.AddListener(message.OnOkButtonPressed);
 
             Assert.Equal("PopupYesNo,PopupMessage", manager.GetStackedPopupNames());
             Assert.Contains(ScriptLocalization.Get(PopupMessage.ErrorMessages[ErrorType.NoInternetConnection]),
