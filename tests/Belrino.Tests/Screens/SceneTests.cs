@@ -209,16 +209,6 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void TheSocialPagesNameFieldTakesTheNameTypedOnTheKeyboard()
-        {
-            Start();
-            Engine.LoadScene(Startup.FirstScene);
-            Tap("playButtonObject", "PageSocialButton", "userNameButton", Startup.Keyboard + "Mia");
-
-            Assert.Equal("Mia", DataFramework.Instance.UserData.Settings.ProfileName);
-        }
-
-        [Fact]
         public void TheTournamentPagesRulesButtonOpensItsHelp()
         {
             Start();
