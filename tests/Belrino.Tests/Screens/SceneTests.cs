@@ -220,25 +220,6 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void TheTileSetsPageStartsAButterflyLevel()
-        {
-            // The page open from the first level, and the butterfly levels to choose from: the first of Paris.
-            string data = DataWith("GameConfiguration.json", json => json["ui"]["minLevelTileSets"] = 0);
-            File.WriteAllText(Path.Combine(data, "Resources", "AllLevelButterflyData.json"),
-                "{\"$type\":\"AllLevelButterflyData\",\"levels\":[{\"worldIndex\":0,\"levelIndex\":0,\"minWinChance\":0,\"maxWinChance\":1}]}");
-            Start(data);
-            Engine.LoadScene(Startup.FirstScene);
-
-            Tap("playButtonObject", "tilesetsButton", "ButterflyLevelStarter/playButton");
-            Assert.Equal("LevelMap [PopupPlay]", Startup.Screen());
-
-            Tap("Play/playButton");
-            Assert.Equal("GameBoard []", Startup.Screen());
-            var model = UnityEngine.Object.FindObjectOfType<GameController>().Model;
-            Assert.Contains(model.Tiles.OfType<MatchableTileModel>(), tile => tile.ButterflyState == ButterflyTileState.Landed);
-        }
-
-        [Fact]
         public void TheStoresFreeGoldItemPlaysAVideoAndOffersTheNext()
         {
             Start();

@@ -162,13 +162,12 @@ namespace Belrino.Tests.Start
         [Fact]
         public void TheTileSetEventsLevelStartsFromTheShippedButterflyDataAndItsWinCountsTheButterflies()
         {
-            StartOnTheCityMap();
-            // The tile sets page's level starter (the page's prefab holds it), its page showing on the city map.
-            var starter = Engine.BuildRoot(typeof(ButterflyLevelStarter)).GetComponent<ButterflyLevelStarter>();
-            var page = starter.GetComponentInChildren<PageTilesets>(true);
-            Social.SocialSetup.Set(page, "levelMap", UnityEngine.Object.FindObjectOfType<LevelMapBehaviour>());
-            starter.OnPlay();
-            Startup.Run(1f);
+            // Level 2 reached: the tile sets page is open (the rate popup opens by itself at the start: no, not later).
+            StartOnTheCityMap("{\"maxLevel\":\"1\",\"world.0.level.0.maxscore\":\"300\"}");
+            foreach (var tap in new[] { "RateMe/NayButton", "RateMe/NayButton", "tilesetsButton", "ButterflyLevelStarter/playButton" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
             Assert.Equal("LevelMap [PopupPlay]", Startup.Screen());
             Assert.True(Startup.TapWhenThere("Play/playButton"), "Play/playButton");
             Assert.True(DataFramework.Instance.ScreenObserver.CurrentPlayedAbsoluteLevelNumber == 1
