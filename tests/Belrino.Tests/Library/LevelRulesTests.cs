@@ -13,18 +13,13 @@ namespace Belrino.Tests.Library
     [Collection("Engine")]
     public class LevelRulesTests
     {
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
-
         private static Worlds MakeWorlds(params int[] levelCounts)
         {
             var parameters = ScriptableObject.CreateInstance<GameParametersObject>();
-            Set(parameters, "maxWorlds", levelCounts.Length);
+            Data.DataFrameworkSetup.HandIn(parameters, "maxWorlds", levelCounts.Length);
             var worlds = ScriptableObject.CreateInstance<Worlds>();
-            Set(worlds, "worlds", levelCounts.Select(c => new Worlds.InternalWorldData { worldName = "w" + c, levelCount = c }).ToArray());
-            Set(worlds, "gameParameters", parameters);
+            Data.DataFrameworkSetup.HandIn(worlds, "worlds", levelCounts.Select(c => new Worlds.InternalWorldData { worldName = "w" + c, levelCount = c }).ToArray());
+            Data.DataFrameworkSetup.HandIn(worlds, "gameParameters", parameters);
             return worlds;
         }
 

@@ -54,11 +54,6 @@ namespace Belrino.Tests.Screens
             return Field(target, field).GetValue(target);
         }
 
-        internal static void Set(object target, string field, object value)
-        {
-            Field(target, field).SetValue(target, value);
-        }
-
         private static FieldInfo Field(object target, string field)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)

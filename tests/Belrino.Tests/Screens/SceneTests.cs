@@ -225,7 +225,7 @@ namespace Belrino.Tests.Screens
             Start();
             // The rewarded ad unit the server delivered earlier; an ad request reads the hidden credentials: handed in.
             PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"rewardedVideo\":\"rewarded\"},\"freeGoldAllowed\":true}");
-            HudTests.Set(DataFramework.Instance.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.CredentialsJson())));
+            DataFrameworkSetup.HandInServer();
             Engine.LoadScene(Startup.FirstScene);
 
             Tap("playButtonObject", "pageStoreButton", "FreeGoldAdManager");

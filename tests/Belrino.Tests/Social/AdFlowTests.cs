@@ -26,7 +26,7 @@ namespace Belrino.Tests.Social
             Startup.Setup(Screens.PopupManagerTests.DataFolder(), Data.DataFrameworkSetup.NewFolder("interstitial"));
             PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"interstitial\":\"interstitial\"}}");
             // An ad request reads the hidden credentials: the test hands in its own.
-            SocialSetup.Set(DataFramework.Instance.CredentialsObject, "credentials", JsonCredentials.CreateFromJson(JsonMapper.ToObject(Data.DataFrameworkSetup.CredentialsJson())));
+            Data.DataFrameworkSetup.HandInServer();
             Engine.LoadScene(Startup.FirstScene);
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
             Assert.True(Startup.TapWhenThere("Level1/button"), "Level1/button");

@@ -48,14 +48,6 @@ namespace Belrino.Tests.Social
             return condition();
         }
 
-        /// <summary>
-        /// Sets a serialized reference a prefab would hold (a prefab of another root, for one).
-        /// </summary>
-        internal static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
-
         private static void Popup(PopupType type, Type root)
         {
             Engine.RegisterPrefab("Popups/" + type, () => Engine.BuildRoot(root));
