@@ -172,14 +172,15 @@ namespace Player
         }
 
         /// <summary>
-        /// The tile sets page's content: the event's tile set item and the butterfly level starter, its play button
-        /// starting the level.
+        /// The tile sets page's content: the event's tile set item, its button choosing the set, and the butterfly level
+        /// starter, its play button starting the level.
         /// </summary>
         static void TilesetsPage(Component page)
         {
             var content = ((Component)Field(page, "scrollContent")).gameObject;
             var item = Engine.BuildRoot(typeof(TileSetItem)).GetComponent<TileSetItem>();
             item.transform.SetParent(content.transform, false);
+            OnClick(Child(item, "button"), item, "OnClicked");
             var starter = (ButterflyLevelStarter)Placed(content, typeof(ButterflyLevelStarter), "page", page);
             starter.Item = item;
             OnClick(Child(starter, "playButton"), starter, "OnPlay");
