@@ -7,7 +7,8 @@ namespace Belrino.Mahjong
     /// <summary>
     /// Offers sent by the server: the current timed offer and extra auto popup groups. Offers are
     /// only valid for the fetch that delivered them: ClearTimedOffers drops them before each
-    /// fetch, and OffersReady fires once the server's configurations are loaded.
+    /// fetch and after a purchase, announcing the change to the offers' buttons, and OffersReady
+    /// fires once the server's configurations are loaded.
     /// </summary>
     public class OffersConfiguration : BaseConfiguration<OffersConfiguration.OffersConfigurationWrapper>
     {
@@ -70,11 +71,11 @@ namespace Belrino.Mahjong
 
         public void ClearTimedOffers()
         {
-            AreOffersReady = false;
             if (configuration != null)
             {
                 configuration.timedOffer = null;
             }
+            FireConfigurationChanged();
         }
 
         protected override void OnLoaded()

@@ -11,6 +11,7 @@ using Belrino.Tests.Data;
 using LitJson;
 using Player;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -150,7 +151,7 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void TheServersTimedOfferGetsItsButtonOnTheMapWhichOpensTheOffer()
+        public void TheServersTimedOfferGetsItsButtonOnTheMapWhichOpensTheOfferUntilItIsBought()
         {
             Start();
             var answer = new JsonData();
@@ -160,8 +161,12 @@ namespace Belrino.Tests.Screens
             Engine.LoadScene(Startup.FirstScene);
 
             Tap("playButtonObject", "TimedOfferButton(Clone)");
-
             Assert.Equal("LevelMap [PopupTimedOffers]", Startup.Screen());
+            UnityPurchasing.StandInPaid = true;
+            AmazonLambdaClient.RegisterHandler("test:StoreBuyGoods", request => new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes("{}")) });
+            Tap("SpecialOffer/BuyButton");
+
+            Assert.False(Startup.TapWhenThere("TimedOfferButton(Clone)"));
         }
 
         /// <summary>
