@@ -159,6 +159,8 @@ namespace Player
             MainCamera();
             var root = Engine.BuildRoot(typeof(MahjongSceneManager));
             Layout(root);
+            // The match effect the controller instantiates is a prefab asset, outside the scene: its timings too.
+            Layout(((Component)Field(root.GetComponentInChildren<GameController>(true), "matchEffectPrefab")).gameObject);
             var manager = root.GetComponentInChildren<PowerUpManager>(true);
             foreach (PowerUpBase powerUp in (IList)Field(manager, "powerUps"))
             {
