@@ -44,7 +44,32 @@ namespace Player
             Placed((GameObject)Field(component, "worldUI"), typeof(ButterflyUI), "levelMap", levelMap, "worldMap", worldMap);
             BottomBar(menu, levelMap);
             CityParts(menu, levelMap);
+            DebugTools((GameObject)Field(component, "worldUI"), levelMap, worldMap);
             Engine.BuildRoot(typeof(GameConfigValidator));
+        }
+
+        /// <summary>
+        /// The debug build's tools over the maps: the tester menu with the scene's level map and world map (the menu's
+        /// button toggling its panel; the panel's buttons and toggles calling its handlers) and the debug console's button.
+        /// </summary>
+        static void DebugTools(GameObject parent, Component levelMap, Component worldMap)
+        {
+            var debug = (DebugMenu)Placed(parent, typeof(DebugMenu), "levelMap", levelMap, "worldMap", worldMap);
+            OnClick(debug.gameObject, debug, "ToogleDebugMenu");
+            var panel = (GameObject)Field(debug, "menuUI");
+            foreach (var handler in new[] { "OnPlayLevel", "OnPlayAdRewarded", "ShowDebugConsole", "Add1000Gold", "RefillHearts",
+                "ActivateUnlimitedHearts", "Add50Butterflies", "IncrementAllCurrentSouveniers", "FinishLevelsUntil", "SetStarsUntil",
+                "SetTimeScale", "ResetAllLevels", "FloodMemory", "UnloadUnusedAssets", "ClearIdentity", "ClearPurchases" })
+            {
+                OnClick(Part<Button>(panel, handler).gameObject, debug, handler);
+            }
+            var playAd = ((Component)Field(debug, "playAdButton")).gameObject;
+            OnClick(playAd, debug, "OnPlayAdInterstitial");
+            ((Toggle)Field(debug, "deCheatProofToggle")).onValueChanged.AddListener(debug.SetDeCheatProofTime);
+            Part<Toggle>(panel, "SetAdvancedMahjongSceneTools").onValueChanged.AddListener(debug.SetAdvancedMahjongSceneTools);
+            Part<Toggle>(panel, "SetAlwaysChacheInterstitials").onValueChanged.AddListener(debug.SetAlwaysChacheInterstitials);
+            panel.SetActive(false);
+            Widget(parent, "DebugConsoleButton", null, "OnDebugConsoleButtonTriggered");
         }
 
         /// <summary>

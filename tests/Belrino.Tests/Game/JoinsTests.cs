@@ -246,13 +246,11 @@ namespace Belrino.Tests.Game
             Start();
             Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
 
-            // The tester menu of the debug build, its play button as it calls its handler.
-            var menu = Engine.BuildRoot(typeof(DebugMenu)).GetComponent<DebugMenu>();
-            Engine.Step();
+            // The tester menu of the debug build in the menu scene: its button opens it, its play button plays.
+            Assert.True(Startup.TapWhenThere("DebugMenu"), "DebugMenu");
             // A butterfly level: the map's world need not hold the menu's reference level.
-            ((UnityEngine.UI.Text)HudTests.Get(menu, "butterflyInput")).text = "1";
-            menu.OnPlayLevel();
-            Startup.Run(1f);
+            ((UnityEngine.UI.Text)HudTests.Get(UnityEngine.Object.FindObjectOfType<DebugMenu>(), "butterflyInput")).text = "1";
+            Assert.True(Startup.TapWhenThere("OnPlayLevel"), "OnPlayLevel");
 
             Assert.Equal("LevelMap [PopupPlay]", Startup.Screen());
         }
