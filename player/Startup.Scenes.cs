@@ -45,7 +45,30 @@ namespace Player
             BottomBar(menu, levelMap);
             CityParts(menu, levelMap);
             DebugTools((GameObject)Field(component, "worldUI"), levelMap, worldMap);
+            FriendsOnMaps((GameObject)Field(component, "worldUI"), levelMap, worldMap);
             Engine.BuildRoot(typeof(GameConfigValidator));
+        }
+
+        /// <summary>
+        /// Friends' pictures on the maps: the container with its friends (FBUsersBehaviour), the scene's level map and
+        /// world map, an anchor on the level map for the groups' pictures there, its top and bottom layouts (each with its
+        /// arrow) and world layout showing up to five pictures, and its group prefab's picture a button.
+        /// </summary>
+        static void FriendsOnMaps(GameObject parent, Component levelMap, Component worldMap)
+        {
+            var anchor = new GameObject("friendsAnchor").transform;
+            anchor.SetParent((Transform)Field(levelMap, "content"), false);
+            var container = Placed(parent, typeof(FBMapContainer), "levelMap", levelMap, "worldMap", worldMap, "levelMapAnchor", anchor);
+            foreach (var layout in new[] { "topLayout", "bottomLayout", "worldLayout" })
+            {
+                var go = ((Component)Field(container, layout)).gameObject;
+                go.AddComponent<MaxFriendsComponent>().MaxCount = 5;
+                if (layout != "worldLayout")
+                {
+                    Part<Image>(go, "Arrow");
+                }
+            }
+            ((Component)Field((Component)Field(container, "collectionPrefab"), "dogTagPrefab")).gameObject.AddComponent<Button>();
         }
 
         /// <summary>

@@ -322,7 +322,8 @@ namespace Belrino.Mahjong
                 this.InstantFoldIn();
             }
 
-            if (DataFramework.Instance.GameConfig.Worlds.GetWorldIndex(DataFramework.Instance.AssetBundleManager.CurrentWorldName) == this.Index.worldIndex)
+            // The level map's buttons are there once it has built its map (friends can come before).
+            if (this.levelMap.IsLevelMapReady && DataFramework.Instance.GameConfig.Worlds.GetWorldIndex(DataFramework.Instance.AssetBundleManager.CurrentWorldName) == this.Index.worldIndex)
             {
                 this.levelLayout.transform.position = this.levelMap.GetButtonPos(this.Index.levelIndex);
                 // Example: a button at anchored x = 100 on Left moves to x = 252 and 7 down, with

@@ -29,6 +29,8 @@ namespace Belrino.Mahjong
         private HorizontalLayoutGroup topLayout;
         [SerializeField]
         private HorizontalLayoutGroup bottomLayout;
+        [SerializeField]
+        private HorizontalLayoutGroup worldLayout;
 
         [SerializeField]
         private Transform levelMapAnchor;
@@ -55,8 +57,27 @@ namespace Belrino.Mahjong
             Assert.IsTrue(worldMap != null, "worldMap != null");
             Assert.IsTrue(topLayout != null, "topLayout != null");
             Assert.IsTrue(bottomLayout != null, "bottomLayout != null");
+            Assert.IsTrue(worldLayout != null, "worldLayout != null");
             Assert.IsTrue(levelMapAnchor != null, "levelMapAnchor != null");
             friendsBehaviour.FriendChanged += OnFriendsChanged;
+            DataFramework.Instance.ScreenObserver.CurrentScreenChanged += OnScreenChanged;
+        }
+
+        private void OnDestroy()
+        {
+            if (!DataFramework.IsNull)
+                DataFramework.Instance.ScreenObserver.CurrentScreenChanged -= OnScreenChanged;
+        }
+
+        /// <summary>
+        /// The game switches between the level map and the world map: the groups move to that map.
+        /// </summary>
+        private void OnScreenChanged(object sender, ScreenChangedEventArgs e)
+        {
+            if (e.Screen == Screens.LevelMap)
+                UpdateLevelMapPositions();
+            else if (e.Screen == Screens.WorldMap)
+                UpdateWorldMapPositions();
         }
 
         public void OnScroll()
@@ -109,11 +130,13 @@ namespace Belrino.Mahjong
                 wc = Instantiate(collectionPrefab);
                 wc.transform.SetParent(transform, false);
                 wc.name = "FriendCollection " + friend.ProgressIndices;
+                wc.Init(topLayout, bottomLayout, levelMapAnchor, levelMap, worldLayout, friend.ProgressIndices);
                 levelContainers.Add(friend.ProgressIndices, wc);
 
-                // Starts at the level button position; the refresh below repositions every group
-                // for the current map.
-                wc.transform.position = levelMap.GetButtonPos(friend.ProgressIndices.levelIndex);
+                // Starts at the level button position (once the level map has its buttons); the
+                // refresh below repositions every group for the current map.
+                if (levelMap.IsLevelMapReady)
+                    wc.transform.position = levelMap.GetButtonPos(friend.ProgressIndices.levelIndex);
 
                 // A new group changes the layout of all groups, so every group is repositioned,
                 // not just this one.

@@ -47,7 +47,7 @@ namespace Belrino.Tests.Screens
                 + string.Join(",", friendIds.Select(id => "{\"id\":\"" + id + "\",\"first_name\":\"F" + id + "\",\"gender\":\"male\"}")) + "]}";
             Server("ThirdPartyLogin", "{}");
             Server("SyncUserProgress", "{}");
-            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => "{\"fbUserId\":\"" + id + "\",\"maxWorld\":0,\"maxLevel\":3,\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
+            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => "{\"fbUserId\":\"" + id + "\",\"maxWorld\":0,\"maxLevel\":2,\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
             Assert.True(Startup.TapWhenThere("fBButtonObject"));
             Startup.Run(5f);
             Assert.True(FB.IsLoggedIn);
