@@ -44,7 +44,55 @@ namespace Player
             Placed((GameObject)Field(component, "worldUI"), typeof(ButterflyUI), "levelMap", levelMap, "worldMap", worldMap);
             BottomBar(menu, levelMap);
             CityParts(menu, levelMap);
+            DebugTools((GameObject)Field(component, "worldUI"), levelMap, worldMap);
+            FriendsOnMaps((GameObject)Field(component, "worldUI"), levelMap, worldMap);
             Engine.BuildRoot(typeof(GameConfigValidator));
+        }
+
+        /// <summary>
+        /// Friends' pictures on the maps: the container with its friends (FBUsersBehaviour), the scene's level map and
+        /// world map, an anchor on the level map for the groups' pictures there, its top and bottom layouts (each with its
+        /// arrow) and world layout showing up to five pictures, and its group prefab's picture a button.
+        /// </summary>
+        static void FriendsOnMaps(GameObject parent, Component levelMap, Component worldMap)
+        {
+            var anchor = new GameObject("friendsAnchor").transform;
+            anchor.SetParent((Transform)Field(levelMap, "content"), false);
+            var container = Placed(parent, typeof(FBMapContainer), "levelMap", levelMap, "worldMap", worldMap, "levelMapAnchor", anchor);
+            foreach (var layout in new[] { "topLayout", "bottomLayout", "worldLayout" })
+            {
+                var go = ((Component)Field(container, layout)).gameObject;
+                go.AddComponent<MaxFriendsComponent>().MaxCount = 5;
+                if (layout != "worldLayout")
+                {
+                    Part<Image>(go, "Arrow");
+                }
+            }
+            ((Component)Field((Component)Field(container, "collectionPrefab"), "dogTagPrefab")).gameObject.AddComponent<Button>();
+        }
+
+        /// <summary>
+        /// The debug build's tools over the maps: the tester menu with the scene's level map and world map (the menu's
+        /// button toggling its panel; the panel's buttons and toggles calling its handlers) and the debug console's button.
+        /// </summary>
+        static void DebugTools(GameObject parent, Component levelMap, Component worldMap)
+        {
+            var debug = (DebugMenu)Placed(parent, typeof(DebugMenu), "levelMap", levelMap, "worldMap", worldMap);
+            OnClick(debug.gameObject, debug, "ToogleDebugMenu");
+            var panel = (GameObject)Field(debug, "menuUI");
+            foreach (var handler in new[] { "OnPlayLevel", "OnPlayAdRewarded", "ShowDebugConsole", "Add1000Gold", "RefillHearts",
+                "ActivateUnlimitedHearts", "Add50Butterflies", "IncrementAllCurrentSouveniers", "FinishLevelsUntil", "SetStarsUntil",
+                "SetTimeScale", "ResetAllLevels", "FloodMemory", "UnloadUnusedAssets", "ClearIdentity", "ClearPurchases" })
+            {
+                OnClick(Part<Button>(panel, handler).gameObject, debug, handler);
+            }
+            var playAd = ((Component)Field(debug, "playAdButton")).gameObject;
+            OnClick(playAd, debug, "OnPlayAdInterstitial");
+            ((Toggle)Field(debug, "deCheatProofToggle")).onValueChanged.AddListener(debug.SetDeCheatProofTime);
+            Part<Toggle>(panel, "SetAdvancedMahjongSceneTools").onValueChanged.AddListener(debug.SetAdvancedMahjongSceneTools);
+            Part<Toggle>(panel, "SetAlwaysChacheInterstitials").onValueChanged.AddListener(debug.SetAlwaysChacheInterstitials);
+            panel.SetActive(false);
+            Widget(parent, "DebugConsoleButton", null, "OnDebugConsoleButtonTriggered");
         }
 
         /// <summary>
@@ -159,6 +207,8 @@ namespace Player
             MainCamera();
             var root = Engine.BuildRoot(typeof(MahjongSceneManager));
             Layout(root);
+            // The match effect the controller instantiates is a prefab asset, outside the scene: its timings too.
+            Layout(((Component)Field(root.GetComponentInChildren<GameController>(true), "matchEffectPrefab")).gameObject);
             var manager = root.GetComponentInChildren<PowerUpManager>(true);
             foreach (PowerUpBase powerUp in (IList)Field(manager, "powerUps"))
             {
