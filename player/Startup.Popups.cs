@@ -172,6 +172,10 @@ namespace Player
             {
                 var gifts = (Component)Field(win, "giftSection");
                 OnClick(((Component)Field(gifts, "contButton")).gameObject, win, "OnButtonClicked");
+                // The gift prefab's button is on the box's own object: the section moves it and destroys it with the box.
+                var box = (Component)Field(gifts, "giftPrefab");
+                UnityEngine.Object.DestroyImmediate(((Component)Field(box, "button")).gameObject);
+                SetField(box, "button", box.gameObject.AddComponent<Button>());
             }
             var play = prefab.GetComponent(typeof(PopupPlay));
             if (play != null)

@@ -226,7 +226,7 @@ namespace Belrino.Tests.Screens
         public void ThePlayPopupsBombBoostIsBoughtAndChosenByATapAndTheLevelStartsWithIt()
         {
             foreach (var tap in new[] { "playButtonObject", "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0",
-                "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton", "Level2/button" })
+                "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton", "Level2/button" })
             {
                 Assert.True(Startup.TapWhenThere(tap), tap);
             }

@@ -78,7 +78,7 @@ namespace Belrino.Tests.Screens
         private static void WinTheFirstLevel()
         {
             Tap("playButtonObject", "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0",
-                "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton");
+                "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton");
             Assert.Equal("LevelMap []", Startup.Screen());
         }
 
@@ -252,6 +252,18 @@ namespace Belrino.Tests.Screens
 
             Tap("GameUIHighlightBoost");
             Assert.Equal(0, consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles));
+        }
+
+        [Fact]
+        public void ASecondWonLevelInOneRunEndsItsWinCeremonyByContinue()
+        {
+            Start();
+            Engine.LoadScene(Startup.FirstScene);
+            WinTheFirstLevel();
+
+            Tap("tilesetsButton", "ButterflyLevelStarter/playButton", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0",
+                "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton");
+            Assert.Equal("LevelMap []", Startup.Screen());
         }
     }
 }

@@ -147,7 +147,7 @@ namespace Belrino.Tests.Start
                 }
             }
             Assert.Equal(GameState.Won, model.State);
-            Assert.True(Startup.TapWhenThere("giftsAnchor/button"), "giftsAnchor/button");
+            Assert.True(Startup.TapWhenThere("giftsAnchor/giftPrefab(Clone)"), "giftsAnchor/giftPrefab(Clone)");
             Assert.True(Startup.TapWhenThere("giftSection/contButton"), "giftSection/contButton");
             Startup.Run(6f);
 
@@ -192,7 +192,7 @@ namespace Belrino.Tests.Start
             Assert.True(tournament.activeSelf, "the tournament page blocked");
             Assert.Equal(Challenges.SpinState.UnderMinLevel, framework.Challenges.SpinAvailableState);
 
-            foreach (var tap in new[] { "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton" })
+            foreach (var tap in new[] { "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton" })
             {
                 Assert.True(Startup.TapWhenThere(tap), tap);
             }

@@ -60,7 +60,7 @@ namespace Belrino.Tests.Start
         public void ThePlayerWinsTheFirstLevelAndBothThisAndTheNextRunHaveTheSecondUnlocked()
         {
             string output = Play(save, "playButtonObject", "Level2/button", "Level1/button", "Play/playButton",
-                "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton", "Level2/button");
+                "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton", "Level2/button");
 
             Assert.Contains("screen: Loading", output);
             Assert.Contains("tapped playButtonObject, screen: LevelMap []", output);
@@ -68,7 +68,7 @@ namespace Belrino.Tests.Start
             Assert.Contains("tapped Level1/button, screen: LevelMap [PopupPlay]", output);
             Assert.Contains("tapped Play/playButton, screen: GameBoard []", output);
             Assert.Contains("tapped Tile_8_5_0, screen: GameBoard [PopupWinCeremony]", output);
-            Assert.Contains("tapped giftsAnchor/button, screen: GameBoard [PopupWinCeremony]", output);
+            Assert.Contains("tapped giftsAnchor/giftPrefab(Clone), screen: GameBoard [PopupWinCeremony]", output);
             Assert.Contains("tapped giftSection/contButton, screen: LevelMap []", output);
             Assert.Contains("tapped Level2/button, screen: LevelMap [PopupPlay]", output);
             var progress = SavedProgress(save);
