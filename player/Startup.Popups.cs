@@ -54,6 +54,7 @@ namespace Player
             "PopupRateMe:YayButton=Yay", "PopupRateMe:NayButton=Nay", "PopupUpdate:UpdateButton=OnUpdate",
             "PopupUpdate:CloseButton=ClosePU(true)", "PopupFbLikeUs:LikeButton=Like", "PopupFbLikeUs:CloseButton=ClosePU(true)",
             "PopupAskFriends:sendButton=OnSendButtonPressed", "PopupAskFriends:CloseButton=ClosePU(true)",
+            "PopupAskFriends:selectAllCheck=OnSelectAllToggle",
             "FacebookGiftingBehaviour:FbButton=OnFbButtonPressed", "FacebookGiftingBehaviour:CloseButton=ClosePU(true)",
             "PopupTimedOffers:BuyButton=OnBuybuttonPressed", "PopupTimedOffers:CloseButton=ClosePU(true)",
             "PopupDailySpin:spinButton=OnSpin", "PopupDailySpin:CloseButton=CloseNoSpin",

@@ -153,7 +153,7 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void AskingTwoFriendsForHeartsSendsTheirIdsToTheServer()
+        public void AskingTwoFriendsForHeartsSendsTheirIdsToTheServerAndTheSelectAllBoxTogglesThem()
         {
             PlayerStart.LogInByTap("200", "300");
             var sent = new List<JsonData>();
@@ -162,6 +162,9 @@ namespace Belrino.Tests.Screens
             Assert.True(Startup.TapWhenThere("askForButton"));
             var popup = PopupManager.Instance.GetComponentInChildren<PopupAskFriends>();
             Assert.Equal(2, popup.GetComponentsInChildren<InterfaceFBSelectionItem>().Count(item => item.Selected));
+            Assert.True(Startup.TapWhenThere("AskFriends/selectAllCheck"));
+            Assert.Equal(0, popup.GetComponentsInChildren<InterfaceFBSelectionItem>().Count(item => item.Selected));
+            Assert.True(Startup.TapWhenThere("AskFriends/selectAllCheck"));
 
             Assert.True(Startup.TapWhenThere("AskFriends/sendButton"));
 
