@@ -42,6 +42,7 @@ namespace Player
             "PopupPlay:bombBoost/selection/button=OnBombBoostSelected(bombBoost/selection)",
             "PopupPlay:scoreBoost/selection/button=OnScoreBoostSelected(scoreBoost/selection)",
             "PopupPlay:highlightBoost/selection/button=OnHighlightBoostSelected(highlightBoost/selection)",
+            "PopupPlay:highlightBuyDialog/adButton=OnAdForHighlightSelected",
             "PopupFail:againButton=OnRestart", "PopupFail:CloseButton=ClosePU(true)",
             "PopupContinue:continueButton=OnPowerUpButtonPressed", "PopupContinue:declineButton=CloseNoContinue",
             "PopupPause:ResumeButton=OnResume", "PopupPause:QuitButton=OnQuit",
@@ -191,6 +192,13 @@ namespace Player
                 SetField(ad, "playPU", play);
                 SetField(ad, "boost", boost);
                 SetField(play, "adBehaviour", ad);
+                // The boosts' buttons deselect by a second tap; the highlight's buy dialog pays with gold.
+                foreach (var selection in prefab.GetComponentsInChildren(typeof(InterfaceSelectButton), true))
+                {
+                    SetField(selection, "deselectByClickAgain", true);
+                }
+                var dialog = (Component)Field(play, "highlightBuyDialog");
+                OnClick(Child(dialog, "payButton"), dialog, "OnPayHighlightPressed");
             }
             var offer = prefab.GetComponent(typeof(PopupContinue));
             if (offer != null)

@@ -152,7 +152,8 @@ namespace Player
 
         /// <summary>
         /// The game scene: the board with its HUD, each power-up of the bar a button that asks the power-up manager to
-        /// use it, and the highlight boost on the lower HUD with the scene's controller (its unusable icon hidden).
+        /// use it, and the highlight boost on the lower HUD with the scene's controller (its unusable icon hidden), its
+        /// buy dialog's pay and ad buttons.
         /// </summary>
         static void GameScene()
         {
@@ -169,6 +170,9 @@ namespace Player
             var boost = Placed(lowerUI.gameObject, typeof(GameUIHighlightBoost), "controller", root.GetComponentInChildren<GameController>(true));
             ((GameObject)Field(boost, "unusableIcon")).SetActive(false);
             OnClick(boost.gameObject, boost, "OnClicked");
+            var dialog = (Component)Field(boost, "buyDialog");
+            OnClick(Child(dialog, "payButton"), dialog, "OnPayHighlightPressed");
+            OnClick(Child(dialog, "adButton"), boost, "OnVideoHighlightPressed");
         }
 
         /// <summary>

@@ -226,7 +226,7 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void ThePlayPopupsBombBoostIsBoughtAndChosenByATapAndTheLevelStartsWithIt()
+        public void ThePlayPopupsBombBoostIsBoughtAndChosenByATapTakenBackByASecondAndTheLevelStartsWithIt()
         {
             foreach (var tap in new[] { "playButtonObject", "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0",
                 "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton", "Level2/button" })
@@ -237,8 +237,11 @@ namespace Belrino.Tests.Screens
             consumables.Gold = 1000;
             int price = framework.GameConfig.GameConfiguration.GetProductById("boost_bombs").price.gold;
 
-            Assert.True(Startup.TapWhenThere("bombBoost/selection/button"));
-            Assert.True(Startup.TapWhenThere("Play/playButton"));
+            // Bought and chosen, taken back, chosen again from the stock.
+            foreach (var tap in new[] { "bombBoost/selection/button", "bombBoost/selection/button", "bombBoost/selection/button", "Play/playButton" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
 
             Assert.Equal(1000 - price, consumables.Gold);
             Assert.Equal(2, MahjongSceneManager.Instance.GameController.Model.Tiles.OfType<BombSpecialTileModel>().Count());

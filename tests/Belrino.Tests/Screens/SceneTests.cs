@@ -255,6 +255,27 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
+        public void TheHighlightBoostsBuyDialogsGiveItForAVideoInThePlayPopupAndForGoldOnTheBoard()
+        {
+            Start();
+            // The rewarded ad unit the server delivered earlier; an ad request reads the hidden credentials: handed in.
+            PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"rewardedVideo\":\"rewarded\"}}");
+            var framework = DataFrameworkSetup.HandInServer();
+            Engine.LoadScene(Startup.FirstScene);
+            Tap("playButtonObject");
+            var consumables = framework.UserData.Consumables;
+            consumables.Gold = 500;
+            framework.UserData.Progress.PlayedFTUEs = new List<string> { typeof(FirstLvlFTUE).Name };
+
+            Tap("Level1/button", "highlightBoost/selection/button", "highlightBuyDialog/adButton");
+            Assert.Equal(1, consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles));
+
+            Tap("Play/playButton", "GameUIHighlightBoost", "buyDialog/payButton");
+            Assert.Equal(440, consumables.Gold);
+            Assert.Equal(0, consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles));
+        }
+
+        [Fact]
         public void ASecondWonLevelInOneRunEndsItsWinCeremonyByContinue()
         {
             Start();
