@@ -42,6 +42,7 @@ namespace Player
             "PopupPlay:bombBoost/selection/button=OnBombBoostSelected(bombBoost/selection)",
             "PopupPlay:scoreBoost/selection/button=OnScoreBoostSelected(scoreBoost/selection)",
             "PopupPlay:highlightBoost/selection/button=OnHighlightBoostSelected(highlightBoost/selection)",
+            "PopupPlay:highlightBuyDialog/adButton=OnAdForHighlightSelected",
             "PopupFail:againButton=OnRestart", "PopupFail:CloseButton=ClosePU(true)",
             "PopupContinue:continueButton=OnPowerUpButtonPressed", "PopupContinue:declineButton=CloseNoContinue",
             "PopupPause:ResumeButton=OnResume", "PopupPause:QuitButton=OnQuit",
@@ -54,6 +55,7 @@ namespace Player
             "PopupRateMe:YayButton=Yay", "PopupRateMe:NayButton=Nay", "PopupUpdate:UpdateButton=OnUpdate",
             "PopupUpdate:CloseButton=ClosePU(true)", "PopupFbLikeUs:LikeButton=Like", "PopupFbLikeUs:CloseButton=ClosePU(true)",
             "PopupAskFriends:sendButton=OnSendButtonPressed", "PopupAskFriends:CloseButton=ClosePU(true)",
+            "PopupAskFriends:selectAllCheck=OnSelectAllToggle",
             "FacebookGiftingBehaviour:FbButton=OnFbButtonPressed", "FacebookGiftingBehaviour:CloseButton=ClosePU(true)",
             "PopupTimedOffers:BuyButton=OnBuybuttonPressed", "PopupTimedOffers:CloseButton=ClosePU(true)",
             "PopupDailySpin:spinButton=OnSpin", "PopupDailySpin:CloseButton=CloseNoSpin",
@@ -172,6 +174,10 @@ namespace Player
             {
                 var gifts = (Component)Field(win, "giftSection");
                 OnClick(((Component)Field(gifts, "contButton")).gameObject, win, "OnButtonClicked");
+                // The gift prefab's button is on the box's own object: the section moves it and destroys it with the box.
+                var box = (Component)Field(gifts, "giftPrefab");
+                UnityEngine.Object.DestroyImmediate(((Component)Field(box, "button")).gameObject);
+                SetField(box, "button", box.gameObject.AddComponent<Button>());
             }
             var play = prefab.GetComponent(typeof(PopupPlay));
             if (play != null)
@@ -186,6 +192,13 @@ namespace Player
                 SetField(ad, "playPU", play);
                 SetField(ad, "boost", boost);
                 SetField(play, "adBehaviour", ad);
+                // The boosts' buttons deselect by a second tap; the highlight's buy dialog pays with gold.
+                foreach (var selection in prefab.GetComponentsInChildren(typeof(InterfaceSelectButton), true))
+                {
+                    SetField(selection, "deselectByClickAgain", true);
+                }
+                var dialog = (Component)Field(play, "highlightBuyDialog");
+                OnClick(Child(dialog, "payButton"), dialog, "OnPayHighlightPressed");
             }
             var offer = prefab.GetComponent(typeof(PopupContinue));
             if (offer != null)

@@ -153,7 +153,7 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void AskingTwoFriendsForHeartsSendsTheirIdsToTheServer()
+        public void AskingTwoFriendsForHeartsSendsTheirIdsToTheServerAndTheSelectAllBoxTogglesThem()
         {
             PlayerStart.LogInByTap("200", "300");
             var sent = new List<JsonData>();
@@ -162,6 +162,9 @@ namespace Belrino.Tests.Screens
             Assert.True(Startup.TapWhenThere("askForButton"));
             var popup = PopupManager.Instance.GetComponentInChildren<PopupAskFriends>();
             Assert.Equal(2, popup.GetComponentsInChildren<InterfaceFBSelectionItem>().Count(item => item.Selected));
+            Assert.True(Startup.TapWhenThere("AskFriends/selectAllCheck"));
+            Assert.Equal(0, popup.GetComponentsInChildren<InterfaceFBSelectionItem>().Count(item => item.Selected));
+            Assert.True(Startup.TapWhenThere("AskFriends/selectAllCheck"));
 
             Assert.True(Startup.TapWhenThere("AskFriends/sendButton"));
 
@@ -223,10 +226,10 @@ namespace Belrino.Tests.Screens
         }
 
         [Fact]
-        public void ThePlayPopupsBombBoostIsBoughtAndChosenByATapAndTheLevelStartsWithIt()
+        public void ThePlayPopupsBombBoostIsBoughtAndChosenByATapTakenBackByASecondAndTheLevelStartsWithIt()
         {
             foreach (var tap in new[] { "playButtonObject", "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0",
-                "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton", "Level2/button" })
+                "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton", "Level2/button" })
             {
                 Assert.True(Startup.TapWhenThere(tap), tap);
             }
@@ -234,8 +237,11 @@ namespace Belrino.Tests.Screens
             consumables.Gold = 1000;
             int price = framework.GameConfig.GameConfiguration.GetProductById("boost_bombs").price.gold;
 
-            Assert.True(Startup.TapWhenThere("bombBoost/selection/button"));
-            Assert.True(Startup.TapWhenThere("Play/playButton"));
+            // Bought and chosen, taken back, chosen again from the stock.
+            foreach (var tap in new[] { "bombBoost/selection/button", "bombBoost/selection/button", "bombBoost/selection/button", "Play/playButton" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
 
             Assert.Equal(1000 - price, consumables.Gold);
             Assert.Equal(2, MahjongSceneManager.Instance.GameController.Model.Tiles.OfType<BombSpecialTileModel>().Count());

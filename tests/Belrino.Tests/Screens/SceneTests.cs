@@ -79,7 +79,7 @@ namespace Belrino.Tests.Screens
         private static void WinTheFirstLevel()
         {
             Tap("playButtonObject", "Level1/button", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0",
-                "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/button", "giftSection/contButton");
+                "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton");
             Assert.Equal("LevelMap []", Startup.Screen());
         }
 
@@ -257,6 +257,39 @@ namespace Belrino.Tests.Screens
 
             Tap("GameUIHighlightBoost");
             Assert.Equal(0, consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles));
+        }
+
+        [Fact]
+        public void TheHighlightBoostsBuyDialogsGiveItForAVideoInThePlayPopupAndForGoldOnTheBoard()
+        {
+            Start();
+            // The rewarded ad unit the server delivered earlier; an ad request reads the hidden credentials: handed in.
+            PlayerPrefs.SetString("AdsConfiguration", "{\"admob\":{\"rewardedVideo\":\"rewarded\"}}");
+            var framework = DataFrameworkSetup.HandInServer();
+            Engine.LoadScene(Startup.FirstScene);
+            Tap("playButtonObject");
+            var consumables = framework.UserData.Consumables;
+            consumables.Gold = 500;
+            framework.UserData.Progress.PlayedFTUEs = new List<string> { typeof(FirstLvlFTUE).Name };
+
+            Tap("Level1/button", "highlightBoost/selection/button", "highlightBuyDialog/adButton");
+            Assert.Equal(1, consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles));
+
+            Tap("Play/playButton", "GameUIHighlightBoost", "buyDialog/payButton");
+            Assert.Equal(440, consumables.Gold);
+            Assert.Equal(0, consumables.GetBoostAmount(BoostTypes.HighlightPlayableTiles));
+        }
+
+        [Fact]
+        public void ASecondWonLevelInOneRunEndsItsWinCeremonyByContinue()
+        {
+            Start();
+            Engine.LoadScene(Startup.FirstScene);
+            WinTheFirstLevel();
+
+            Tap("tilesetsButton", "ButterflyLevelStarter/playButton", "Play/playButton", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0",
+                "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton");
+            Assert.Equal("LevelMap []", Startup.Screen());
         }
     }
 }
