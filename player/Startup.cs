@@ -31,6 +31,7 @@ namespace Player
         /// <summary>A fresh world over the data folder, saving under saveFolder.</summary>
         public static void Setup(string dataFolder, string saveFolder)
         {
+            Engine.Scripts = typeof(DataFramework).Assembly;
             Engine.Reset(dataFolder, saveFolder);
             // The game is built for Android phones; the device stand-in plays one.
             Application.platform = RuntimePlatform.Android;

@@ -21,6 +21,20 @@ namespace UnityEngine.StandIn
         /// from the static constructor of the type that holds it).</summary>
         internal static event Action Resetting;
 
+        static Dictionary<FieldInfo, object> scriptStatics;
+
+        /// <summary>The game's scripts. Each later Reset is a new start of the app: their static fields go back to the
+        /// values they held at the first, as in a new process (Unity's domain reload).</summary>
+        public static Assembly Scripts
+        {
+            set
+            {
+                scriptStatics = scriptStatics ?? value.GetTypes().Where(type => !type.ContainsGenericParameters && !type.Name.Contains("<"))
+                    .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(field => !field.IsLiteral && !field.IsInitOnly).ToDictionary(field => field, field => field.GetValue(null));
+            }
+        }
+
         /// <summary>A fresh world: no objects, no scenes, no registered prefabs or scenes, Time at zero, Application
         /// back to its defaults (version "1.0", LinuxPlayer, reachable by LAN) with its paths set, PlayerPrefs read from
         /// persistentDataPath/PlayerPrefs.json, Resources read from dataFolder/Resources.</summary>
@@ -28,6 +42,7 @@ namespace UnityEngine.StandIn
         {
             var resetting = Resetting;
             if (resetting != null) resetting();
+            foreach (var pair in scriptStatics ?? new Dictionary<FieldInfo, object>()) pair.Key.SetValue(null, pair.Value);
             TMPro.TMP_InputField.focused = null;
             World.Reset();
             SceneData.Reset();

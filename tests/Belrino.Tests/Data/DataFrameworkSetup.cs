@@ -72,8 +72,7 @@ namespace Belrino.Tests.Data
                 "{\"$type\":\"GameParametersObject\",\"maxWorlds\":1,\"pushPermissionRequestLevel\":{\"worldIndex\":0,\"levelIndex\":2}}");
             File.Copy(RepoFile("004_Belrino/Data/Resources/ChallengeGoals.json"), Path.Combine(data, "Resources", "ChallengeGoals.json"), true);
 
-            // No inbox listener of an earlier test's scenes, as in a new process.
-            typeof(FacebookGifting).GetField("OnRequestsReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Engine.Scripts = typeof(DataFramework).Assembly;
             Engine.Reset(data, persistent);
             Logger.Start();
             DropLoggers();
