@@ -80,11 +80,13 @@ namespace Belrino.Mahjong
         }
 
         /// <summary>
-        /// By default only plain and interaction data step a tutorial.
+        /// By default a tutorial takes its screens' own data; an interaction or the entering of the level (the time
+        /// tutorial's play button) steps it only while no click area of its own waits for the tap.
         /// </summary>
         public virtual bool CheckStepData(FTUEBaseData data)
         {
-            return data == null || data.gameState == FTUEGameState.None || data.gameState == FTUEGameState.Interaction;
+            return data == null || data.gameState == FTUEGameState.None
+                || clickArea == null && (data.gameState == FTUEGameState.Interaction || data.gameState == FTUEGameState.EnterLevel);
         }
 
         /// <summary>

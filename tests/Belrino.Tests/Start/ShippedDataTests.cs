@@ -183,6 +183,23 @@ namespace Belrino.Tests.Start
         }
 
         [Fact]
+        public void LevelThreesTimeTutorialEndsPlayedOnPlay()
+        {
+            // Level 3 reached, its gold tutorial played: the time tutorial is the next.
+            StartOnTheCityMap("{\"maxLevel\":\"2\",\"world.0.level.0.maxscore\":\"300\",\"world.0.level.1.maxscore\":\"300\",\"world.0.collection.gateClaimed\":\"True\"," +
+                "\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\",\\\"TeddyFTUE\\\",\\\"GoldFTUE\\\"]\"}");
+            PopupManager.Instance.ClosePU(false);
+            Assert.True(Startup.TapWhenThere("Level3/button"), "Level3/button");
+            var manager = FTUEManager.Instance;
+            Assert.True(manager.IsRunningFTUE<TimeFTUE>(), "TimeFTUE running");
+
+            Assert.True(Startup.TapWhenThere("Play/playButton"), "Play/playButton");
+            Assert.Equal("GameBoard []", Startup.Screen());
+            Assert.True(manager.HasPlayedFTUE<TimeFTUE>(), "TimeFTUE played");
+            Assert.False(manager.IsRunningFTUE<TimeFTUE>(), "TimeFTUE running");
+        }
+
+        [Fact]
         public void WinningLevelOneOpensTheChallengesTheTournamentTheTileSetsTheDailySpinAndThePushRequest()
         {
             StartOnTheCityMap("{\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\"]\"}");
