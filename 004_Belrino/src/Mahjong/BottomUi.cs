@@ -35,6 +35,11 @@ namespace Belrino.Mahjong
             get { return GetButton<PageLeaderBoard>(); }
         }
 
+        public Button SocialButton
+        {
+            get { return GetButton<PageSocial>(); }
+        }
+
         public void ShowStoreWithGoldFocus()
         {
             ShowPage<PageStore>().FocusGold();

@@ -274,6 +274,7 @@ namespace Belrino.Mahjong
                 {
                     commands.Add(button.GetUnlockAnimationCommand());
                 }
+                commands.Add(Commands.Do(StartReachedLevelFTUE));
             }
 
             if (commands.Count == 0)
@@ -374,6 +375,24 @@ namespace Belrino.Mahjong
                 }),
                 Commands.Coroutine(PopupManager.WaitForTransitionOut));
             StartCoroutine(queue.WaitTillFinished());
+        }
+
+        /// <summary>
+        /// Starts the map tutorial bound to the level reached, at the bottom bar's button it leads to: the profile
+        /// tutorial at the social page's, the tile sets tutorial at the tile sets page's.
+        /// </summary>
+        private void StartReachedLevelFTUE()
+        {
+            var ftue = FTUEManager.Instance;
+            var reached = UserData.Progress.Max;
+            if (ftue.HasLevelBoundFTUE<ProfileFTUE>(reached))
+            {
+                ftue.StartFTUE<ProfileFTUE>(new ProfileFTUEData { socialButton = BottomUi.Instance.SocialButton });
+            }
+            else if (ftue.HasLevelBoundFTUE<TilesetsFTUE>(reached))
+            {
+                ftue.StartFTUE<TilesetsFTUE>(new TilesetsFTUEData { tilesetButton = menuUI.TilesetsButton });
+            }
         }
 
         /// <summary>

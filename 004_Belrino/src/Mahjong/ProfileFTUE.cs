@@ -34,12 +34,11 @@ namespace Belrino.Mahjong
             switch (step)
             {
                 case 0:
-                    // This click-area size is given as a scale factor, unlike the pixel size used
-                    // by the selfie tutorial.
-                    CreateClickArea(ftueData.socialButton, Vector2.zero, new Vector2(1.4f, 1.4f));
-
                     Action middleStep = () =>
                     {
+                        // The click area comes with the arrow, once the bubble is shown, as step 1 removes both. Its
+                        // size is given as a scale factor, unlike the pixel size used by the selfie tutorial.
+                        CreateClickArea(ftueData.socialButton, Vector2.zero, new Vector2(1.4f, 1.4f));
                         CreateArrow(new BaseFTUEElementData() { anchor = ftueData.socialButton.transform, anchorPos = FTUEAnchorPos.LowerRight });
                     };
                     CreatePU(new FTUEPUData() { anchor = this.transform, anchorPos = FTUEAnchorPos.UpperCenter, offset = new Vector2() { y = -100 }, text = I2.Loc.ScriptLocalization.Get("ftue_social_1"), characterIndex = 0 }, middleStep);

@@ -37,10 +37,11 @@ namespace Belrino.Mahjong
 			switch (step)
 			{
 				case 0:
-					CreateClickArea(ftueData.tilesetButton, Vector2.zero, new Vector2(1.4f,1.4f));
-				
 					Action	puCreated = delegate()
 					{
+						// The click area comes with the arrow, once the bubble is shown, as step 1
+						// removes both.
+						CreateClickArea(ftueData.tilesetButton, Vector2.zero, new Vector2(1.4f,1.4f));
 						CreateArrow(new BaseFTUEElementData
 						{
 							anchor = ftueData.tilesetButton.transform,

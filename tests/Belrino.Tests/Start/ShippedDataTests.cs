@@ -200,6 +200,32 @@ namespace Belrino.Tests.Start
         }
 
         [Fact]
+        public void LevelThreeReachedLeadsToTheTileSetsPageWhichFillsTheEventsItemAndEndsTheEventAtItsGoal()
+        {
+            // Level 2 won, the gate's souvenir collected; the event's 10 butterflies passed (12) in levels won before.
+            StartOnTheCityMap("{\"maxLevel\":\"1\",\"world.0.level.0.maxscore\":\"300\",\"world.0.level.1.maxscore\":\"300\"," +
+                "\"world.0.collection.collectables.0.amount\":\"1\",\"world.0.collection.collectables.0.claimed\":\"True\"}");
+            PopupManager.Instance.ClosePU(false);
+            var userData = DataFramework.Instance.UserData;
+            userData.Progress.TileSetEvent.ButterflyCount = 12;
+            // The gate's ticket claimed opens level 3, whose tutorial leads to the tile sets page.
+            foreach (var tap in new[] { "Gate1/button", "CloseBG", "tilesetsButton/FTUEClickArea" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TileSetItem>().TileSetId);
+            Assert.Equal("LevelMap [PopupMessage]", Startup.Screen());
+            Assert.Equal(0, userData.Progress.TileSetEvent.ButterflyCount);
+
+            foreach (var tap in new[] { "Message/CloseButton", "puPrefab(Clone)/button", "ButterflyLevelStarter/playButton/FTUEClickArea" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            Assert.True(FTUEManager.Instance.HasPlayedFTUE<TilesetsFTUE>(), "TilesetsFTUE played");
+            Assert.True(userData.Progress.TileSetsLevelReached, "TileSetsLevelReached");
+        }
+
+        [Fact]
         public void WinningLevelOneOpensTheChallengesTheTournamentTheTileSetsTheDailySpinAndThePushRequest()
         {
             StartOnTheCityMap("{\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\"]\"}");
