@@ -183,6 +183,49 @@ namespace Belrino.Tests.Start
         }
 
         [Fact]
+        public void LevelThreesTimeTutorialEndsPlayedOnPlay()
+        {
+            // Level 3 reached, its gold tutorial played: the time tutorial is the next.
+            StartOnTheCityMap("{\"maxLevel\":\"2\",\"world.0.level.0.maxscore\":\"300\",\"world.0.level.1.maxscore\":\"300\",\"world.0.collection.gateClaimed\":\"True\"," +
+                "\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\",\\\"TeddyFTUE\\\",\\\"GoldFTUE\\\"]\"}");
+            PopupManager.Instance.ClosePU(false);
+            Assert.True(Startup.TapWhenThere("Level3/button"), "Level3/button");
+            var manager = FTUEManager.Instance;
+            Assert.True(manager.IsRunningFTUE<TimeFTUE>(), "TimeFTUE running");
+
+            Assert.True(Startup.TapWhenThere("Play/playButton"), "Play/playButton");
+            Assert.Equal("GameBoard []", Startup.Screen());
+            Assert.True(manager.HasPlayedFTUE<TimeFTUE>(), "TimeFTUE played");
+            Assert.False(manager.IsRunningFTUE<TimeFTUE>(), "TimeFTUE running");
+        }
+
+        [Fact]
+        public void LevelThreeReachedLeadsToTheTileSetsPageWhichFillsTheEventsItemAndEndsTheEventAtItsGoal()
+        {
+            // Level 2 won, the gate's souvenir collected; the event's 10 butterflies passed (12) in levels won before.
+            StartOnTheCityMap("{\"maxLevel\":\"1\",\"world.0.level.0.maxscore\":\"300\",\"world.0.level.1.maxscore\":\"300\"," +
+                "\"world.0.collection.collectables.0.amount\":\"1\",\"world.0.collection.collectables.0.claimed\":\"True\"}");
+            PopupManager.Instance.ClosePU(false);
+            var userData = DataFramework.Instance.UserData;
+            userData.Progress.TileSetEvent.ButterflyCount = 12;
+            // The gate's ticket claimed opens level 3, whose tutorial leads to the tile sets page.
+            foreach (var tap in new[] { "Gate1/button", "CloseBG", "tilesetsButton/FTUEClickArea" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TileSetItem>().TileSetId);
+            Assert.Equal("LevelMap [PopupMessage]", Startup.Screen());
+            Assert.Equal(0, userData.Progress.TileSetEvent.ButterflyCount);
+
+            foreach (var tap in new[] { "Message/CloseButton", "puPrefab(Clone)/button", "ButterflyLevelStarter/playButton/FTUEClickArea" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            Assert.True(FTUEManager.Instance.HasPlayedFTUE<TilesetsFTUE>(), "TilesetsFTUE played");
+            Assert.True(userData.Progress.TileSetsLevelReached, "TileSetsLevelReached");
+        }
+
+        [Fact]
         public void WinningLevelOneOpensTheChallengesTheTournamentTheTileSetsTheDailySpinAndThePushRequest()
         {
             StartOnTheCityMap("{\"playedFTUEs\":\"[\\\"FirstLvlFTUE\\\"]\"}");
