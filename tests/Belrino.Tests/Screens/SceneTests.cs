@@ -163,7 +163,7 @@ namespace Belrino.Tests.Screens
             Tap("playButtonObject", "TimedOfferButton(Clone)");
             Assert.Equal("LevelMap [PopupTimedOffers]", Startup.Screen());
             UnityPurchasing.StandInPaid = true;
-            AmazonLambdaClient.RegisterHandler("test:StoreBuyGoods", request => new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes("{}")) });
+            PlayerStart.Server("StoreBuyGoods", "{}");
             Tap("SpecialOffer/BuyButton");
 
             Assert.False(Startup.TapWhenThere("TimedOfferButton(Clone)"));

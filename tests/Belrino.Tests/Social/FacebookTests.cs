@@ -216,21 +216,13 @@ namespace Belrino.Tests.Social
         [Fact]
         public void AFriendsPictureStandsAtHerLevelOnTheCityMapAndOnTheWorldMap()
         {
-            string save = Path.Combine(Path.GetTempPath(), "belrino-friends-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                // Friend 200 is on level 3 of Paris; the login from the title brings her before the city map is built.
-                Screens.PlayerStart.Start(save);
-                Screens.PlayerStart.LogInByTap("200");
-                Assert.Equal("LevelCollection 0_2", GameObject.Find("FBFriend: 200").transform.parent.name);
+            // Friend 200 is on level 3 of Paris; the login from the title brings her before the city map is built.
+            Screens.PlayerStart.Start(Data.DataFrameworkSetup.NewFolder("friends"));
+            Screens.PlayerStart.LogInByTap("200");
+            Assert.Equal("LevelCollection 0_2", GameObject.Find("FBFriend: 200").transform.parent.name);
 
-                Assert.True(Player.Startup.TapWhenThere("worldMapButton"));
-                Assert.Equal("worldLayout", GameObject.Find("FBFriend: 200").transform.parent.name);
-            }
-            finally
-            {
-                Directory.Delete(save, true);
-            }
+            Assert.True(Player.Startup.TapWhenThere("worldMapButton"));
+            Assert.Equal("worldLayout", GameObject.Find("FBFriend: 200").transform.parent.name);
         }
 
         [Fact]
