@@ -511,8 +511,8 @@ namespace Belrino.Mahjong
             this.levelLayout.transform.SetParent(this.levelAnchor, false);
             this.UpdateLevelPosition();
 
-            topArrow = this.topLayout.GetComponentInChildren<Image>();
-            bottomArrow = this.bottomLayout.GetComponentInChildren<Image>();
+            topArrow = this.topLayout.GetComponentInChildren<Image>(true);
+            bottomArrow = this.bottomLayout.GetComponentInChildren<Image>(true);
 
             // Order is level, top, bottom, world; top, bottom and world must carry a
             // MaxFriendsComponent or UpdateVisibilites fails on null.

@@ -274,7 +274,7 @@ namespace Belrino.Mahjong
                 {
                     commands.Add(button.GetUnlockAnimationCommand());
                 }
-                commands.Add(Commands.Do(StartReachedLevelFTUE));
+                commands.Add(Commands.Do(() => PopupManager.EnqueueUiBlockingCommands(StartReachedLevelFTUE())));
             }
 
             if (commands.Count == 0)
@@ -379,9 +379,10 @@ namespace Belrino.Mahjong
 
         /// <summary>
         /// Starts the map tutorial bound to the level reached, at the bottom bar's button it leads to: the profile
-        /// tutorial at the social page's, the tile sets tutorial at the tile sets page's.
+        /// tutorial at the social page's, the tile sets tutorial at the tile sets page's. Queued behind the map's
+        /// open popups and running tutorials.
         /// </summary>
-        private void StartReachedLevelFTUE()
+        private IEnumerator<CommandDelegate> StartReachedLevelFTUE()
         {
             var ftue = FTUEManager.Instance;
             var reached = UserData.Progress.Max;
@@ -393,6 +394,7 @@ namespace Belrino.Mahjong
             {
                 ftue.StartFTUE<TilesetsFTUE>(new TilesetsFTUEData { tilesetButton = menuUI.TilesetsButton });
             }
+            yield break;
         }
 
         /// <summary>

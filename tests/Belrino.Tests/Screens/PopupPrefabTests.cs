@@ -36,18 +36,18 @@ namespace Belrino.Tests.Screens
         }
 
         /// <summary>
-        /// Facebook answers a login as user 100 with the friends given (each playing, on level 3, 1500 points on level 1), the server links the
-        /// account; the title's Facebook button logs in and enters the map.
+        /// Facebook answers a login as user 100 with the friends given (each playing, on level 3 unless "id:maxLevel" says otherwise, 1500 points
+        /// on level 1), the server links the account; the title's Facebook button logs in and enters the map.
         /// </summary>
         internal static void LogInByTap(params string[] friendIds)
         {
             FB.StandInLogin = StandInLoginAnswer.User("100");
             FB.StandInGraph["/me?fields=id,first_name,gender"] = "{\"id\":\"100\",\"first_name\":\"Ann\",\"gender\":\"female\"}";
             FB.StandInGraph["/me/friends?fields=id,first_name,gender&limit=5000"] = "{\"data\":["
-                + string.Join(",", friendIds.Select(id => "{\"id\":\"" + id + "\",\"first_name\":\"F" + id + "\",\"gender\":\"male\"}")) + "]}";
+                + string.Join(",", friendIds.Select(id => "{\"id\":\"" + id.Split(':')[0] + "\",\"first_name\":\"F" + id + "\",\"gender\":\"male\"}")) + "]}";
             Server("ThirdPartyLogin", "{}");
             Server("SyncUserProgress", "{}");
-            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => "{\"fbUserId\":\"" + id + "\",\"maxWorld\":0,\"maxLevel\":2,\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
+            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => id.Split(':')).Select(f => "{\"fbUserId\":\"" + f[0] + "\",\"maxWorld\":0,\"maxLevel\":" + (f.Length > 1 ? f[1] : "2") + ",\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
             Assert.True(Startup.TapWhenThere("fBButtonObject"));
             Startup.Run(5f);
             Assert.True(FB.IsLoggedIn);

@@ -214,15 +214,19 @@ namespace Belrino.Tests.Social
         }
 
         [Fact]
-        public void AFriendsPictureStandsAtHerLevelOnTheCityMapAndOnTheWorldMap()
+        public void FriendsPicturesStandAtTheirLevelsOnTheCityMapAndOnTheWorldMap()
         {
-            // Friend 200 is on level 3 of Paris; the login from the title brings her before the city map is built.
+            // Friend 200 is on level 3 of Paris, 300 on level 2; the login from the title brings them before the city map is built.
             Screens.PlayerStart.Start(Data.DataFrameworkSetup.NewFolder("friends"));
-            Screens.PlayerStart.LogInByTap("200");
+            Screens.PlayerStart.LogInByTap("200", "300:1");
             Assert.Equal("LevelCollection 0_2", GameObject.Find("FBFriend: 200").transform.parent.name);
+            Assert.Equal("LevelCollection 0_1", GameObject.Find("FBFriend: 300").transform.parent.name);
 
             Assert.True(Player.Startup.TapWhenThere("worldMapButton"));
             Assert.Equal("worldLayout", GameObject.Find("FBFriend: 200").transform.parent.name);
+            Assert.Equal("worldLayout", GameObject.Find("FBFriend: 300").transform.parent.name);
+            Assert.True(Player.Startup.TapWhenThere("CitySign_Paris(Clone)/cityButton"));
+            Assert.Equal("LevelCollection 0_1", GameObject.Find("FBFriend: 300").transform.parent.name);
         }
 
         [Fact]

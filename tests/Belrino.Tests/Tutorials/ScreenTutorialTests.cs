@@ -3,7 +3,6 @@ using System.IO;
 using Belrino.Mahjong;
 using Belrino.Tests.Data;
 using Belrino.Tests.Screens;
-using LitJson;
 using Player;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -13,7 +12,7 @@ namespace Belrino.Tests.Tutorials
 {
     /// <summary>
     /// Tutorials that their screens start and step: the world unlock on the world map, the
-    /// tournament on the bottom bar and the leaderboard page.
+    /// tournament on the bottom bar and the leaderboard page, the profile tutorial after it.
     /// </summary>
     [Collection("Engine")]
     public class ScreenTutorialTests : IDisposable
@@ -46,34 +45,35 @@ namespace Belrino.Tests.Tutorials
         }
 
         [Fact]
-        public void TheTournamentTutorialFollowsTheStartPopupToTheLeaderboardAndItsInfoButton()
+        public void LevelTwoReachedInARunningTournamentPlaysItsPopupAndTutorialBeforeTheProfileTutorial()
         {
-            Startup.Setup(PopupManagerTests.DataFolder(), DataFrameworkSetup.NewFolder("tournament"));
-            // A running tournament open from the first level, as the server delivered it earlier.
-            var configuration = JsonMapper.ToObject(PlayerPrefs.GetString("GameConfiguration"));
-            configuration["leaderboard"]["startDate"] = DateTime.UtcNow.AddDays(-1).ToString(DataFramework.DateTimeFormat);
-            configuration["leaderboard"]["endDate"] = DateTime.UtcNow.AddDays(1).ToString(DataFramework.DateTimeFormat);
-            configuration["ui"]["leaderboards"]["minLevel"] = 0;
-            PlayerPrefs.SetString("GameConfiguration", configuration.ToJson());
-            // The server's functions, which the game reads from its hidden resource, handed in; none answers.
-            var framework = DataFramework.Instance;
-            DataFrameworkSetup.HandIn(framework.AwsLambda, "lambdas", Lambdas.CreateFromJson(JsonMapper.ToObject(DataFrameworkSetup.LambdasJson())));
-            Engine.LoadScene(Startup.FirstScene);
-            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
-            Assert.Equal("LevelMap [PopupTournamentStart]", Startup.Screen());
+            // The shipped tournament runs and opens on level 2; the server ranks the player.
+            PlayerStart.Start(DataFrameworkSetup.NewFolder("tournament"));
+            PlayerStart.Server("GetLeaderboardRanking", "{\"rewards\":[{\"minRank\":0,\"maxRank\":50,\"productId\":\"a\"}],\"ownRank\":1,\"targetSize\":50," +
+                "\"topRanks\":[{\"score\":300,\"profileName\":\"Me\",\"isOwn\":true}]}");
+            foreach (var tap in new[] { "playButtonObject", "Level1/button", "FTUEClickArea", "Tile_4_1_0", "Tile_12_1_0", "Tile_6_1_0", "Tile_10_1_0", "Tile_8_1_0", "Tile_8_5_0", "giftsAnchor/giftPrefab(Clone)", "giftSection/contButton" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            Startup.Run(3f);
             var manager = FTUEManager.Instance;
-            Assert.False(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE before the popup closed");
-            PopupManager.Instance.ClosePU(false);
-            Startup.Run(1f);
-            Assert.True(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE running");
+            Assert.Equal("LevelMap [PopupTournamentStart]", Startup.Screen());
+            Assert.False(manager.IsRunningFTUE<ProfileFTUE>(), "ProfileFTUE under the popup");
 
+            Assert.True(Startup.TapWhenThere("TournamentStart/CloseButton"), "TournamentStart/CloseButton");
+            Assert.True(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE running");
             Assert.True(Startup.TapWhenThere("pageLeaderBoardButton/FTUEClickArea"), "tournament button's click area");
             Assert.True(PageLeaderBoard.IsActive, "PageLeaderBoard.IsActive");
-            Assert.False(manager.HasPlayedFTUE<TournamentFTUE>(), "TournamentFTUE played");
-
             Assert.True(Startup.TapWhenThere("helpButton/FTUEClickArea"), "info button's click area");
             Assert.True(manager.HasPlayedFTUE<TournamentFTUE>(), "TournamentFTUE played");
-            Assert.False(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE running");
+            Assert.False(manager.IsRunningFTUE<ProfileFTUE>(), "ProfileFTUE under the info popup");
+
+            foreach (var tap in new[] { "LeaderboardHelp/CloseButton", "PageSocialButton/FTUEClickArea", "puPrefab(Clone)/button", "userNameButton/FTUEClickArea" })
+            {
+                Assert.True(Startup.TapWhenThere(tap), tap);
+            }
+            Assert.True(manager.HasPlayedFTUE<ProfileFTUE>(), "ProfileFTUE played");
+            Assert.True(DataFramework.Instance.UserData.Progress.TileSetsLevelReached, "TileSetsLevelReached");
         }
     }
 }
