@@ -39,13 +39,14 @@ namespace Player
             var worldMap = (Component)Field(component, "worldMapMenu");
             var menu = worldMap.GetComponentInChildren(typeof(MenuUI), true);
             var levelMap = worldMap.GetComponentInChildren(typeof(LevelMapBehaviour), true);
-            Hud((GameObject)Field(component, "worldUI"), menu, levelMap);
+            var worldUI = (GameObject)Field(component, "worldUI");
+            Hud(worldUI, menu, levelMap);
             TilesetsPage((Component)Field(menu, "pageTilesets"));
-            Placed((GameObject)Field(component, "worldUI"), typeof(ButterflyUI), "levelMap", levelMap, "worldMap", worldMap);
+            Placed(worldUI, typeof(ButterflyUI), "levelMap", levelMap, "worldMap", worldMap);
             BottomBar(menu, levelMap);
             CityParts(menu, levelMap);
-            DebugTools((GameObject)Field(component, "worldUI"), levelMap, worldMap);
-            FriendsOnMaps((GameObject)Field(component, "worldUI"), levelMap, worldMap);
+            DebugTools(worldUI, levelMap, worldMap);
+            FriendsOnMaps(worldUI, levelMap, worldMap);
             Engine.BuildRoot(typeof(GameConfigValidator));
         }
 

@@ -41,13 +41,14 @@ namespace Belrino.Tests.Screens
         /// </summary>
         internal static void LogInByTap(params string[] friendIds)
         {
+            var friends = friendIds.Select(id => id.Split(':')).ToArray();
             FB.StandInLogin = StandInLoginAnswer.User("100");
             FB.StandInGraph["/me?fields=id,first_name,gender"] = "{\"id\":\"100\",\"first_name\":\"Ann\",\"gender\":\"female\"}";
             FB.StandInGraph["/me/friends?fields=id,first_name,gender&limit=5000"] = "{\"data\":["
-                + string.Join(",", friendIds.Select(id => "{\"id\":\"" + id.Split(':')[0] + "\",\"first_name\":\"F" + id + "\",\"gender\":\"male\"}")) + "]}";
+                + string.Join(",", friends.Select(f => "{\"id\":\"" + f[0] + "\",\"first_name\":\"F" + f[0] + "\",\"gender\":\"male\"}")) + "]}";
             Server("ThirdPartyLogin", "{}");
             Server("SyncUserProgress", "{}");
-            Server("GetFriendsProgress", "[" + string.Join(",", friendIds.Select(id => id.Split(':')).Select(f => "{\"fbUserId\":\"" + f[0] + "\",\"maxWorld\":0,\"maxLevel\":" + (f.Length > 1 ? f[1] : "2") + ",\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
+            Server("GetFriendsProgress", "[" + string.Join(",", friends.Select(f => "{\"fbUserId\":\"" + f[0] + "\",\"maxWorld\":0,\"maxLevel\":" + (f.Length > 1 ? f[1] : "2") + ",\"worlds\":{\"0_1\":1500},\"goldenStarCount\":0}")) + "]");
             Assert.True(Startup.TapWhenThere("fBButtonObject"));
             Startup.Run(5f);
             Assert.True(FB.IsLoggedIn);

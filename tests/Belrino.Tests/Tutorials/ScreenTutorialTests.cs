@@ -64,6 +64,7 @@ namespace Belrino.Tests.Tutorials
             Assert.True(manager.IsRunningFTUE<TournamentFTUE>(), "TournamentFTUE running");
             Assert.True(Startup.TapWhenThere("pageLeaderBoardButton/FTUEClickArea"), "tournament button's click area");
             Assert.True(PageLeaderBoard.IsActive, "PageLeaderBoard.IsActive");
+            Assert.False(manager.HasPlayedFTUE<TournamentFTUE>(), "TournamentFTUE played");
             Assert.True(Startup.TapWhenThere("helpButton/FTUEClickArea"), "info button's click area");
             Assert.True(manager.HasPlayedFTUE<TournamentFTUE>(), "TournamentFTUE played");
             Assert.False(manager.IsRunningFTUE<ProfileFTUE>(), "ProfileFTUE under the info popup");
