@@ -334,6 +334,12 @@ namespace Belrino
             // Listeners are removed here and re-added in Start, so a disabled component no longer
             // updates request extras.
             DestroyAd();
+            if (AdState == AdState.Showing || AdState == AdState.Opening || AdState == AdState.Started || AdState == AdState.Rewarded)
+            {
+                isShowingAd = false;
+            }
+
+            AdState = AdState.NotLoaded;
             RemoveEventListeners();
         }
 
