@@ -98,16 +98,16 @@ public class BetterOutline : Shadow
 		if (hqOutline) 
 		{
 			start = end;
-			end = verts.Count;
-			ApplyShadowZeroAlloc(verts, effectColor, start, verts.Count, -effectDistance.x, 0f);
+			end = workVerts.Count;
+			ApplyShadowZeroAlloc(workVerts, effectColor, start, workVerts.Count, -effectDistance.x, 0f);
 			start = end;
-			end = verts.Count;
-			ApplyShadowZeroAlloc(verts, effectColor, start, verts.Count, effectDistance.x, 0f);
+			end = workVerts.Count;
+			ApplyShadowZeroAlloc(workVerts, effectColor, start, workVerts.Count, effectDistance.x, 0f);
 			start = end;
-			end = verts.Count;
-			ApplyShadowZeroAlloc(verts, effectColor, start, verts.Count, 0f, -effectDistance.y);
+			end = workVerts.Count;
+			ApplyShadowZeroAlloc(workVerts, effectColor, start, workVerts.Count, 0f, -effectDistance.y);
 			start = end;
-			ApplyShadowZeroAlloc(verts, effectColor, start, verts.Count, 0f, effectDistance.y);
+			ApplyShadowZeroAlloc(workVerts, effectColor, start, workVerts.Count, 0f, effectDistance.y);
 		}
 
 		if (onlyInitialCharactersGenerateDepth) {
