@@ -80,10 +80,11 @@ namespace Belrino
             // Grab the result.
             StringBuilder builder = new StringBuilder();
             // Collects output until git exits so none is lost after the first read.
-            while (!proc.HasExited)
+            do
             {
                 builder.Append(proc.StandardOutput.ReadToEnd());
             }
+            while (!proc.HasExited);
 
             // Exit code 255 is treated as no result and gives an empty string.
             if (proc.ExitCode == 255)
