@@ -78,8 +78,8 @@ namespace Belrino.LNS
             // entry.
             var aln = new AndroidLocalNotification
             {
-                title = Encoding.UTF8.GetBytes(ln.Title),
-                message = Encoding.UTF8.GetBytes(ln.Message),
+                title = Encoding.UTF8.GetBytes(ln.Title ?? string.Empty),
+                message = Encoding.UTF8.GetBytes(ln.Message ?? string.Empty),
                 when = ln.FireDate.ToUnixMS()
             };
 
@@ -92,8 +92,8 @@ namespace Belrino.LNS
 
             var aln = new AndroidLocalNotification
             {
-                title = Encoding.UTF8.GetBytes(ln.Title),
-                message = Encoding.UTF8.GetBytes(ln.Message),
+                title = Encoding.UTF8.GetBytes(ln.Title ?? string.Empty),
+                message = Encoding.UTF8.GetBytes(ln.Message ?? string.Empty),
                 when = ln.FireDate.ToUnixMS()
             };
 
