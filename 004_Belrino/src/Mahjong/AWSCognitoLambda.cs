@@ -51,6 +51,8 @@ namespace Belrino.Mahjong
 
         private static bool DetectedTimeMismatch;
         private static bool AllowTimePu = false;
+        private bool startFinished;
+        private Coroutine reallowTimePuRoutine;
         private Lambdas lambdas;
 
         private AmazonLambdaClient client;
@@ -206,17 +208,20 @@ namespace Belrino.Mahjong
                 cachedClientContextJson = null;
                 HadSeenServerThisSession = false;
             }
-            else
+            else if (startFinished)
             {
                 // Stops any pending re-allow coroutine from an earlier focus change, so only one
                 // 0.3 second delay is ever running.
-                StopAllCoroutines();
+                if (reallowTimePuRoutine != null)
+                {
+                    StopCoroutine(reallowTimePuRoutine);
+                }
                 AllowTimePu = false;
                 DetectedTimeMismatch = false;
                 // Wait a bit before allowing time mismatch popup, so other delayed failures from before
                 // (if the app lost focus because of that) don't immediately trigger showing it after
                 // the app regains focus.
-                StartCoroutine(ReallowTimeMismatchPu());
+                reallowTimePuRoutine = StartCoroutine(ReallowTimeMismatchPu());
             }
         }
 
@@ -249,6 +254,7 @@ namespace Belrino.Mahjong
                 yield return null;
             }
 
+            startFinished = true;
             AllowTimePu = true;
             if (DetectedTimeMismatch)
             {
@@ -370,9 +376,8 @@ namespace Belrino.Mahjong
                 if (responseObject.Exception == null)
                 {
                     var response = responseObject.Response;
-                    // The payload is decoded as ASCII, so any non-ASCII byte in the function's
-                    // reply becomes '?' before JSON parsing.
-                    string returnedString = Encoding.ASCII.GetString(response.Payload.ToArray());
+                    // The payload is decoded as UTF-8 before JSON parsing.
+                    string returnedString = Encoding.UTF8.GetString(response.Payload.ToArray());
                     // An empty body or the literal "null" becomes an empty JsonData, so onResult
                     // and onError never receive a null argument.
                     var results = string.IsNullOrEmpty(returnedString) || returnedString == "null" ? new JsonData() : JsonMapper.ToObject(returnedString);
