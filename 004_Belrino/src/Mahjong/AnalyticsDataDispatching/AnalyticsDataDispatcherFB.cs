@@ -50,9 +50,8 @@ namespace Belrino.Mahjong.AnalyticsDataDispatching
                 };
                 FB.LogAppEvent(AppEventName.AchievedLevel, null, fbParamters);
             }
-            // Reads .Value without a HasValue check, so a won level with no absolute number throws
-            // here.
-            if (e.LevelData.AbsoluteLevelNumber.Value == TutorialLevelNumber)
+            // A won level with no absolute number does not count as the tutorial level.
+            if (e.LevelData.AbsoluteLevelNumber == TutorialLevelNumber)
             {
                 FB.LogAppEvent("fb_mobile_tutorial_completion", null, null);
             }
