@@ -502,7 +502,7 @@ namespace Belrino.Mahjong
             }
             else
             {
-                for (int i = 0; i < gameConfig.Worlds.GetWorldCount() && (i == maxUnlockedWorldIndex || i == maxUnlockedWorldIndex + 1); i++)
+                for (int i = maxUnlockedWorldIndex; i < gameConfig.Worlds.GetWorldCount() && i <= maxUnlockedWorldIndex + 1; i++)
                 {
                     worldNamesToDownload.Add(gameConfig.Worlds[i].worldName.ToLowerInvariant());
                 }
