@@ -46,6 +46,7 @@ namespace Belrino.Mahjong
             this.bubbleText.text = config.bubbleText;
             this.hasTime = config.hasTime;
             this.expiration = config.expiration;
+            StopAllCoroutines();
 
             // Starting a coroutine on an inactive object fails, so the timer starts here only when
             // active; otherwise OnEnable starts it.
