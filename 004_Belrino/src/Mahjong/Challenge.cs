@@ -99,9 +99,8 @@ namespace Belrino.Mahjong
 		}
 
 		public void IncreaseProgress(ChallengeType type, int amount) {
-			// Compares with the cached field, not Type, so progress is ignored until Type has been
-			// read or set.
-			if ((this.type != type) || (Depleted > 0) || Challenges.BlockDailyChallengeProgress)
+			// Compares with Type, so the stored type is loaded if the cached field is still None.
+			if ((Type != type) || (Depleted > 0) || Challenges.BlockDailyChallengeProgress)
 				return;
 			// Clamped at the goal; with a goal of 10, collecting 7 and then 5 stores 10.
 			Collected = Math.Min(Collected + amount, GoalAmount);

@@ -129,8 +129,6 @@ namespace Belrino.Mahjong
 
 		private void Start()
 		{
-			// Reading the type caches it in each challenge, which progress is compared with.
-			Array.ForEach(dailyChallenges, c => { var type = c.Type; });
 			analytics.LevelWon += OnLevelWon;
 			lastSpinState = SpinAvailableState;
 			IsInitialized = true;

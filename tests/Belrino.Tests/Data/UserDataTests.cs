@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Belrino.Mahjong;
 using LitJson;
 using UnityEngine;
@@ -97,6 +98,20 @@ namespace Belrino.Tests.Data
             Assert.Equal(3, challenges.ClaimableDailyChallangeCount());
             challenges.GetDailyChallenges()[0].Claimed = true;
             Assert.Equal(2, challenges.ClaimableDailyChallangeCount());
+        }
+
+        [Fact]
+        public void DailyChallengesStillProgressAfterARestart()
+        {
+            DataFrameworkSetup.Start();
+            UserData.Progress.MaxLevel = 5;
+            Engine.Step();
+            var collected = DataFramework.Instance.Challenges.GetDailyChallenges().Sum(c => c.Collected);
+
+            DataFrameworkSetup.Start(restart: true);
+            DataFramework.Instance.AnalyticsDataDispatcher.FireLevelWon(new Belrino.Mahjong.AnalyticsDataDispatching.AnalyticsLevelData { AbsoluteLevelNumber = 6, Score = 100000, MatchesDone = 500, Starred = 3 });
+
+            Assert.True(DataFramework.Instance.Challenges.GetDailyChallenges().Sum(c => c.Collected) > collected);
         }
     }
 }
