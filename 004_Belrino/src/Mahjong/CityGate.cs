@@ -120,8 +120,8 @@ namespace Belrino.Mahjong
         {
             // A press does nothing when this gate is already claimed or when the previous gate is
             // still unclaimed, so gates open in order.
-            if (UserData.Progress.CurrentWorld.Collection.GateIndexClaimed(gateIndex) || 
-                (gateIndex > 0 && !UserData.Progress.CurrentWorld.Collection.GateIndexClaimed(gateIndex - 1)))
+            if (WorldSetting.Collection.GateIndexClaimed(gateIndex) || 
+                (gateIndex > 0 && !WorldSetting.Collection.GateIndexClaimed(gateIndex - 1)))
             {
                 return;
             }
@@ -189,6 +189,7 @@ namespace Belrino.Mahjong
 
         private void Start()
         {
+            button.onClick.RemoveListener(OnButtonPressed);
             button.onClick.AddListener(OnButtonPressed);
         }
     }
