@@ -304,6 +304,8 @@ namespace Belrino.Mahjong
 			// in between keep the shake that is already running.
 			if (comboFactor == 6)
 			{
+				if (shakeRoutine != null)
+					StopCoroutine(shakeRoutine);
 				shakeRoutine = StartCoroutine(Shake(0.04f));
 			}
 			else if (comboFactor == sizeLimits[sizeLimits.Length - 1])
