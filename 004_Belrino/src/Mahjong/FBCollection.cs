@@ -405,6 +405,10 @@ namespace Belrino.Mahjong
         {
             this.InstantFoldIn();
             this.StopAllCoroutines();
+            if (this.dirty)
+            {
+                this.InstantRepaint();
+            }
             // First throws if no tag has this id, so callers must only remove friends that were
             // added.
             var friend = this.friends.First(f => f.ConnectedUser.FacebookID == id);
