@@ -199,6 +199,7 @@ namespace Belrino.Mahjong
 			{
 				animateFriends = true;
 				var absoluteLevelIndex = DataFramework.Instance.GameConfig.Worlds.GetAbsoluteLevelIndex(level);
+				var requestedLevel = level;
 				// Asks only for as many entries as still fit under the cap of 20; with 5 local
 				// entries, 15 are requested.
 				var amount = MaxLevelRankingEntries - rankList.Count;
@@ -211,7 +212,7 @@ namespace Belrino.Mahjong
 					 // Entries with a score of zero or less are dropped before caching, and an
 					 // empty result is not treated as cached, so the next Init asks the server
 					 // again.
-					 temporaryCachedEntries[level] = list.Where(e => e.score > 0).ToList();
+					 temporaryCachedEntries[requestedLevel] = list.Where(e => e.score > 0).ToList();
 					 handleCachedList();
 				 },
 				 error => callOnCompletion(),
