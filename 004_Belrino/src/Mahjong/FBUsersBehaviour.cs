@@ -62,7 +62,7 @@ namespace Belrino.Mahjong
         {
             // Tags missing from the new list are reported as removed first; ToList avoids changing
             // the dictionary while it is enumerated.
-            friendTags.Where(kvp => friendsData.All(d => d.FacebookID != kvp.Key))
+            friendTags.Where(kvp => friendsData == null || friendsData.All(d => d.FacebookID != kvp.Key))
                 .ToList().ForEach(kvp =>
                 {
                     FireFriendChanged(new FBFriendEventArgs { user = kvp.Value.ConnectedUser, removedUser = true });
