@@ -79,7 +79,10 @@ namespace Belrino.Mahjong
                 // always match.
                 var currentlyLocked = value || !isPossible;
                 locked = currentlyLocked;
-                lockButton.Locked = currentlyLocked;
+                if (lockButton != null)
+                {
+                    lockButton.Locked = currentlyLocked;
+                }
             }
         }
 
@@ -206,7 +209,10 @@ namespace Belrino.Mahjong
             if (UserData.Consumables.FreeHeartCooldownLeft <= 0)
             {
                 // The countdown text from Update is replaced only once the cooldown is over.
-                text.text = ScriptLocalization.Get(WatchAdLocTag);
+                if (text != null)
+                {
+                    text.text = ScriptLocalization.Get(WatchAdLocTag);
+                }
             }
 
             UpdateWatchableState(watchable && UserData.Consumables.FreeHeartCooldownLeft <= 0 && !UserData.Consumables.HasMaxHearts() && !UserData.Consumables.UnlimitedHeartsActive);
