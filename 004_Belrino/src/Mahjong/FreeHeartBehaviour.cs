@@ -163,7 +163,8 @@ namespace Belrino.Mahjong
 				UpdateTimerText();
 				if (UserData.Consumables.FreeHeartCooldownLeft <= 0)
 				{
-					UpdateWatchableState(!UserData.Consumables.HasMaxHearts()
+					UpdateWatchableState(GameConfig.AdsConfiguration.IsFreeHeartAllowed && IsProductAvailable()
+					                     && !UserData.Consumables.HasMaxHearts()
 					                     && !UserData.Consumables.UnlimitedHeartsActive);
 				}
 			}
@@ -209,9 +210,9 @@ namespace Belrino.Mahjong
 					descriptionText.text = ScriptLocalization.Get(FreeHeartAvailableLocTag);
 				}
 
-				// Here the button stays unlocked if either condition holds, which is looser than
-				// the check in LockAction.
-				lockButton.Locked = !adReady && !CurrentlyWatchable;
+				// Here the button stays unlocked only if both conditions hold, matching the check
+				// in LockAction.
+				lockButton.Locked = !CurrentlyWatchable || !adReady;
 			}
 		}
 
