@@ -41,13 +41,16 @@ namespace Belrino.Mahjong
         {
             Assert.IsTrue(fbUser != null, "fbUser != null");
 
-            // Unsubscribing first avoids double handlers when the same user is passed again; a
-            // previously shown different user stays subscribed.
-            fbUser.PictureChanged -= OnPictureChanged;
-            fbUser.FirstNameChanged -= OnFirstNameChanged;
-            fbUser.BlueStarsChanged -= OnBlueStarsChanged;
-            fbUser.GoldenStarsChanged -= OnGoldenStarsChanged;
-            fbUser.ProgressIndicesChanged -= OnProgressIndicesChanged;
+            // Unsubscribing from the previously shown user first avoids double handlers when the
+            // same user is passed again, and stale updates when a different user is passed.
+            if (this.fbUser != null)
+            {
+                this.fbUser.PictureChanged -= OnPictureChanged;
+                this.fbUser.FirstNameChanged -= OnFirstNameChanged;
+                this.fbUser.BlueStarsChanged -= OnBlueStarsChanged;
+                this.fbUser.GoldenStarsChanged -= OnGoldenStarsChanged;
+                this.fbUser.ProgressIndicesChanged -= OnProgressIndicesChanged;
+            }
 
             fbUser.PictureChanged += OnPictureChanged;
             fbUser.FirstNameChanged += OnFirstNameChanged;
