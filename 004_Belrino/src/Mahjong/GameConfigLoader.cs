@@ -210,6 +210,11 @@ namespace Belrino.Mahjong
 
             // Entries from the previous fetch are dropped so that a stale Pending or Invalid state
             // cannot block this batch.
+            foreach (var previousData in neededValidations.Keys)
+            {
+                OnVerificationSucceeded -= previousData.ApplyChange;
+                OnVerificationFailed -= previousData.AbortChange;
+            }
             neededValidations.Clear();
             ValidatableData.OnValidated -= OnValidated;
             ValidatableData.OnValidated += OnValidated;
@@ -467,11 +472,11 @@ namespace Belrino.Mahjong
             // as they are.
             if (other == this || other == null) return;
 
-            // Copies only public instance fields; the private serialized fields above are not
-            // copied by this method.
-            foreach (var otherField in other.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+            // Copies the instance fields declared in this class, including the private serialized
+            // fields above.
+            foreach (var otherField in other.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
             {
-                var field = GetType().GetField(otherField.Name);
+                var field = GetType().GetField(otherField.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
                 field.SetValue(this, otherField.GetValue(other));
             }
         }
@@ -664,6 +669,7 @@ namespace Belrino.Mahjong
             if (assetBundle != null)
             {
                 var worlds = assetBundle.LoadFirstAsset<Worlds>();
+                worlds.gameParameters = gameParameters;
 
                 // Invalid worlds are ignored and the current array is kept.
                 if (worlds.Valid()) UpdateData(worlds);
@@ -675,12 +681,13 @@ namespace Belrino.Mahjong
         protected override void Validate()
         {
             var currentClone = CreateInstance<Worlds>();
+            currentClone.gameParameters = gameParameters;
             currentClone.UpdateData(this);
             try
             {
                 currentClone.UpdateData(TempObj);
-                // Because the clone has no gameParameters, Length here depends on how the clone is
-                // set up rather than on the live parameters.
+                // The clone shares the live gameParameters, so Length here comes from the live
+                // parameters.
                 ValidationState = currentClone.Valid() ? ValidationStates.Valid : ValidationStates.Invalid;
             }
             catch (Exception exception)
