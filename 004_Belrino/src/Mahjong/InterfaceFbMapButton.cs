@@ -47,8 +47,19 @@ namespace Belrino.Mahjong
             // SDK, and later changes come from the handler event.
             this.container.SetActive(!FB.IsLoggedIn);
 
-            // This subscription is never removed by this class.
+            // This subscription is removed again when this instance is destroyed.
             FbHandler.LoggedInChanged += this.OnLoginChanged;
+        }
+
+        /// <summary>
+        /// Called, when this instance is destroyed by unity.
+        /// </summary>
+        private void OnDestroy()
+        {
+            if (!DataFramework.IsNull)
+            {
+                FbHandler.LoggedInChanged -= this.OnLoginChanged;
+            }
         }
         #endregion
 
