@@ -45,5 +45,13 @@ namespace Belrino.Mahjong
             if (!gameObject.activeSelf)
                 DataFramework.Instance.UserData.ProgressChanged += OnProgressChanged;
         }
+
+        private void OnDestroy()
+        {
+            if (!DataFramework.IsNull)
+            {
+                DataFramework.Instance.UserData.ProgressChanged -= OnProgressChanged;
+            }
+        }
     }
 }
