@@ -144,6 +144,7 @@ namespace Belrino.Mahjong
                 Challenges.DailySpinChanged -= UpdateSpinState;
                 GameConfig.ConfigLoader.ConfigurationValueChanged -= UpdateSpinState;
                 UserData.ProgressChanged -= OnProgressChanged;
+                DataFramework.Instance.AwsLambda.ServerSeen -= OnServerSeen;
             }
         }
     }
