@@ -94,7 +94,7 @@ namespace Belrino.Mahjong
 
         private void OnEnable()
         {
-            if ((levelMap != null) && levelMap.IsLevelMapReady)
+            if ((levelMap == null) || levelMap.IsLevelMapReady)
             {
                 UserData.Progress.Changed -= OnProcessChanged;
                 UserData.Progress.Changed += OnProcessChanged;
