@@ -27,6 +27,7 @@ namespace Belrino.Mahjong
         [SerializeField] private List<Vector2> moveVectors;
 
         private List<Vector2> startVectors;
+        private Coroutine outRoutine;
         /// <summary>
         /// Indices of panels taken out individually by name; TransitionAllIn skips them until
         /// TransiteIn by name clears the index.
@@ -37,6 +38,11 @@ namespace Belrino.Mahjong
         {
             // Repeated calls while already in are ignored, so no animation is started twice.
             if (isTransitedIn) return;
+            if (outRoutine != null)
+            {
+                StopCoroutine(outRoutine);
+                outRoutine = null;
+            }
             var queue = new CommandQueue();
 
             if (handleActivation)
@@ -128,7 +134,7 @@ namespace Belrino.Mahjong
             // is hidden.
             queue.Enqueue(Commands.Require(() => handleActivation, Commands.Do(() => { gameObject.SetActive(false); })));
 
-            StartCoroutine(queue.WaitTillFinished());
+            outRoutine = StartCoroutine(queue.WaitTillFinished());
         }
 
         public CommandDelegate TransiteOut(string goName)
@@ -191,15 +197,15 @@ namespace Belrino.Mahjong
 
         private IEnumerator Start()
         {
-            if (handleActivation && !isTransitedIn)
-            {
-                gameObject.SetActive(false);
-            }
             // Waits two frames so layout has placed the RectTransforms before their positions are
             // recorded.
             yield return null;
             yield return null;
             CalculateStartVectors();
+            if (handleActivation && !isTransitedIn)
+            {
+                gameObject.SetActive(false);
+            }
         }
 
         CommandLibrary.Ref<Vector2> GetTransformRef(RectTransform trans)
