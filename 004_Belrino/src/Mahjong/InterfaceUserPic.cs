@@ -75,7 +75,7 @@ namespace Belrino.Mahjong
 			// stays.
 			if(spriteId == UserProfile.FacebookProfilePictureId && FB.IsLoggedIn)
 			{
-				pic.sprite = FBPic;
+				UpdatePic();
 			}
 		}
 
@@ -91,6 +91,10 @@ namespace Belrino.Mahjong
 
 		private void OnEnable()
 		{
+			FBPicChanged -= OnFbPicChanged;
+			FBPicChanged += OnFbPicChanged;
+			DataFramework.Instance.UserData.SettingsChanged -= OnSettingsChanged;
+			DataFramework.Instance.UserData.SettingsChanged += OnSettingsChanged;
 			UpdatePic();
 
 			if(jumpAnimation)
@@ -110,8 +114,7 @@ namespace Belrino.Mahjong
 			this.queue = null;
 			if(!DataFramework.IsNull)
 			{
-				// Awake subscribes, but this unsubscribes on every disable. After re-enabling, the
-				// object gets no updates until a new instance's Awake runs.
+				// Handlers are removed on every disable and added again in OnEnable.
 				FBPicChanged -= OnFbPicChanged;
 				DataFramework.Instance.UserData.SettingsChanged -= OnSettingsChanged;
 			}
