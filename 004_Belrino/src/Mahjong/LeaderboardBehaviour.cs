@@ -551,7 +551,7 @@ namespace Belrino.Mahjong {
 			var gameData = GameConfig.GameConfiguration.leaderboard;
 
 			var oldTournament = UserData.Settings.CurrentTournament;
-			var newTournament = gameData.tournamentInfo.tournament;
+			var newTournament = gameData != null ? gameData.tournamentInfo.tournament : oldTournament;
 
 			data = gameData;
 
