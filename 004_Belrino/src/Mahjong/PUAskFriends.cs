@@ -329,11 +329,15 @@ namespace Belrino.Mahjong
             this.InitEvents();
             this.InitTabs();
             this.InitBGSize();
-            // Invite mode builds no peppy items here, and InitInvitableFriends is never called
-            // from here.
+            // Invite mode builds no peppy items here; it requests the invitable friends
+            // instead.
             if (this.data.state != AskFriendState.Invite)
             {
                 this.InitPeppyFriends();
+            }
+            else
+            {
+                this.InitInvitableFriends();
             }
         }
 

@@ -195,8 +195,11 @@ namespace Belrino.Tests.Screens
             Assert.Equal(2, consumables.Hearts);
             Assert.Equal(1, bubble);
             Assert.Single(popup.GetComponentsInChildren<InterfaceMessageItem>());
+            FB.StandInGraph["/me/invitable_friends?fields=id,first_name,name,picture&limit=50"] = "{\"data\":[{\"id\":\"400\",\"first_name\":\"Ann\",\"name\":\"Ann Lee\"}]}";
             Assert.True(Startup.TapWhenThere("Messages/FbButton"));
             Assert.Equal("LevelMap [FacebookGiftingBehaviour,PopupAskFriends]", Startup.Screen());
+            Startup.Run(0.5f);
+            Assert.Single(GameObject.Find("FBInvite").GetComponentsInChildren<InterfaceFBSelectionItem>());
             Assert.True(Startup.TapWhenThere("FBInvite/CloseButton"));
             Assert.Equal("LevelMap [FacebookGiftingBehaviour]", Startup.Screen());
         }
