@@ -179,9 +179,9 @@ namespace Belrino.Mahjong
 			var starCount = Leaderboard.HasRankingInformation
 				? Leaderboard.CurrentScore
 				: UserData.Progress.RedStarCount(curLevel);
-			// Refetch only when local stars match the score the server last knew; otherwise the
-			// sync has not brought the stars over yet.
-			if (UserData.Progress.RedStarCount(curLevel) == starCount)
+			// Refetch when local stars are at least the score the server last knew, since the
+			// sync has brought them over.
+			if (UserData.Progress.RedStarCount(curLevel) >= starCount)
 			{
 				Leaderboard.UpdateLeaderboard(() => { UpdateLeaderboard(); }, null);
 			}
@@ -200,7 +200,7 @@ namespace Belrino.Mahjong
 				: UserData.Progress.RedStarCount(curLevel);
 			// Local progress holds stars the server lacks, or the player has stars but no ranking
 			// yet, so progress must be pushed before ranks can be right.
-			if ((Leaderboard.HasRankingInformation && UserData.Progress.RedStarCount(curLevel) > starCount)
+			if ((Leaderboard.HasRankingInformation && UserData.Progress.RedStarCount(curLevel) > Leaderboard.CurrentScore)
 			    || (!Leaderboard.HasRankingInformation && starCount > 0))
 			{
 				// Removed before adding so repeated calls leave a single subscription.
