@@ -103,6 +103,16 @@ namespace Belrino.Mahjong
                 FBHandler.FireFriendsUpdated();
         }
 
+        private void OnDestroy()
+        {
+            if (!DataFramework.IsNull)
+            {
+                UserData.SettingsChanged -= OnSettingsChanged;
+                FBHandler.FriendsUpdated -= OnFriendsUpdated;
+                FBHandler.LoggedInChanged -= OnLoginChanged;
+            }
+        }
+
         private void UpdateProfile()
         {
             avatar.UpdatePic();
