@@ -200,14 +200,17 @@ namespace Belrino.Mahjong
 				Assert.IsTrue(worlds.Count > 1, "worlds.Count > 1");
 				while (worlds.Count > 1 && !found)
 				{
-					worldIndex = UnityEngine.Random.Range(1, worlds.Count);
-					var levels = new List<LevelData>(worlds[worldIndex].Levels);
-					worlds.RemoveAt(worldIndex);
+					int worldPick = UnityEngine.Random.Range(1, worlds.Count);
+					var world = worlds[worldPick];
+					var levels = new List<LevelData>(world.Levels);
+					worlds.RemoveAt(worldPick);
+					worldIndex = new List<WorldData>(BundleManager.AllWorldData).IndexOf(world);
 					while (levels.Count > 0 && !found)
 					{
-						levelIndex = UnityEngine.Random.Range(0, levels.Count);
-						currentLevel = levels[levelIndex];
-						levels.RemoveAt(levelIndex);
+						int levelPick = UnityEngine.Random.Range(0, levels.Count);
+						currentLevel = levels[levelPick];
+						levels.RemoveAt(levelPick);
+						levelIndex = new List<LevelData>(world.Levels).IndexOf(currentLevel);
 
 						found = HasLevelWinChanceAndFeatures(currentLevel, targetChance);
 					}
