@@ -108,9 +108,9 @@ namespace Belrino.Mahjong
             this.dailySpinPUData = (DailySpinPUData)newData;
             this.productIds = GameConfig.GameConfiguration.ui.dailySpin.availablePrices;
 
-            // Random.Range with int bounds excludes the max, so the last entry (index 7 of 8) is
-            // never chosen as the winner.
-            this.winningProductId = this.productIds[UnityEngine.Random.Range(0, this.productIds.Count - 1)];
+            // Random.Range with int bounds excludes the max, so passing Count lets every entry,
+            // including the last, be chosen as the winner.
+            this.winningProductId = this.productIds[UnityEngine.Random.Range(0, this.productIds.Count)];
 
             // The spin is claimed when the popup opens, before any spin, so closing with
             // CloseNoSpin still uses it.
