@@ -359,6 +359,7 @@ public class PopupGift : PopupBase
 		// Opening is queued, so it runs after earlier queued animations. The canvas is made
 		// non-interactive while goods are randomized and granted.
 		if (!autoOpen) {
+			canvasGroup.interactable = false;
 			queue.Enqueue(CommandLibrary.Commands.Do(() => {
 				// no interactions allowed from now on
 				canvasGroup.interactable = false;
