@@ -54,6 +54,14 @@ namespace Belrino.Mahjong
             DataFramework.Instance.UserData.SettingsChanged += OnSettingsChanged;
         }
 
+        void OnDestroy()
+        {
+            if (!DataFramework.IsNull)
+            {
+                DataFramework.Instance.UserData.SettingsChanged -= OnSettingsChanged;
+            }
+        }
+
         private void UpdateProfile()
         {
             avatar.UpdatePic();
