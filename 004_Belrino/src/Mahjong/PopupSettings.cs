@@ -388,7 +388,8 @@ namespace Belrino.Mahjong
                 // After signing out, the label is refreshed from the actual authenticated state
                 // rather than assumed to be false.
                 GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
-                UserData.SocialPlatformLoginChangedHelper.OnLoginChanged(true);
+                UserData.Settings.ThirdPartyLoggedIn = false;
+                UserData.SocialPlatformLoginChangedHelper.OnLoginChanged(false);
                 SocialPlatformChange(Social.localUser.authenticated);
             }
             else
