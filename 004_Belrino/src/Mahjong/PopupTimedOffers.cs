@@ -100,9 +100,8 @@ namespace Belrino.Mahjong
         {
             if (currentOffer != null)
             {
-                // Destroys only the SpecialOffer component; the instantiated object stays under
-                // the anchor.
-                Destroy(currentOffer);
+                // Destroys the instantiated offer object under the anchor.
+                Destroy(currentOffer.gameObject);
             }
             base.OnDisable();
         }
