@@ -132,12 +132,12 @@ namespace Belrino.Mahjong
         }
 
         /// <summary>
-        /// This looks up the raw souvenir index, not the offset key built in GetOrCreateItem, so
-        /// the two must match for the lookup to succeed.
+        /// This looks up the same offset key built in GetOrCreateItem for this souvenir index,
+        /// so GetOrCreateItem must be called first for the lookup to succeed.
         /// </summary>
         public void IncreaseAmount(int souvenireIndex, int amount)
         {
-            items[souvenireIndex].Amount += amount;
+            items[Enum.GetNames(typeof(IconType)).Length + souvenireIndex].Amount += amount;
         }
 
         /// <summary>
