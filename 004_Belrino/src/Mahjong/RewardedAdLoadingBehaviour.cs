@@ -168,6 +168,7 @@ namespace Belrino.Mahjong
                 this.StopAllCoroutines();
                 RewardedIntegration.RewardedVideoShown -= this.OnRewardedVideoShown;
                 RewardedIntegration.RewardedVideoSkipped -= this.OnRewardedVideoSkipped;
+                this.adButtonBlocked = false;
                 ReachabilityChecker.NetworkReachabilityChanged -= this.OnReachabilityChanged;
             }
         }
