@@ -103,8 +103,9 @@ namespace Belrino.Mahjong
                 FBHandler.FireFriendsUpdated();
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             if (!DataFramework.IsNull)
             {
                 UserData.SettingsChanged -= OnSettingsChanged;

@@ -141,6 +141,14 @@ namespace Belrino.Mahjong
             }
         }
 
+        protected virtual void OnDestroy()
+        {
+            if (!DataFramework.IsNull)
+            {
+                UserData.ProgressChanged -= OnProgressChanged;
+            }
+        }
+
         protected virtual void OnWidthChanged()
         {
         }
