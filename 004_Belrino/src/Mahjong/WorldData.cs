@@ -231,7 +231,7 @@ namespace Belrino.Mahjong
             var cloneLevels = new LevelData[origin.levels.Length];
             for (int i = 0; i < cloneLevels.Length; i++)
             {
-                var completeLevel = ScriptableObject.CreateInstance<LevelData>();
+                var completeLevel = UnityEngine.Object.Instantiate(origin.levels[i]);
 
                 cloneLevels[i] = completeLevel;
             }
@@ -246,11 +246,11 @@ namespace Belrino.Mahjong
         public bool UnlockLandmark(int oldStarCount, int newStarCount, WorldSetting currentWorld) {
             var nextLandmark = landmarks.FirstOrDefault(l => l.StarsNeeded > newStarCount);
 
-            if (nextLandmark == null || oldStarCount >= newStarCount) {
+            if (oldStarCount >= newStarCount) {
                 return false;
             }
 
-            var index = Array.IndexOf(landmarks, nextLandmark) - 1;
+            var index = (nextLandmark == null ? landmarks.Length : Array.IndexOf(landmarks, nextLandmark)) - 1;
             if (index < 0) {
                 return false;
             }
