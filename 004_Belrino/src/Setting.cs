@@ -1,169 +1,135 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System;
+using System.Linq;
+using UnityEngine;
 using UnityEngine.Assertions;
 
 namespace Belrino
 {
-    /// <summary>
-    /// A named value with a default, kept as strings through LoadFromDictionary and
-    /// SaveToDictionary.
-    /// </summary>
-    public class Setting<T> : Setting
-        where T : IEquatable<T>, IConvertible, IComparable<T>
-    {
-        public Setting(string name, T value)
-        {
-            Assert.IsTrue(name != null, "name != null");
-            Name = name;
-            this.value = value;
-            defaultValue = value;
-        }
+	/// <summary>
+	/// A tree of settings. Each node's key is its parent's key and its own name, joined by ".",
+	/// e.g. "tileSetEvent.butterflyCount". Load, save, reset and Changed all pass through the child
+	/// list.
+	/// </summary>
+	public class Setting {
 
-        // Constrain T to be convertible from string value (for dictionary conversion)
+		#region delegate definitions
+		public delegate void ChangedEventHandler(Setting setting);
+		#endregion
 
-        private readonly T defaultValue;
+		#region members
+		public static readonly string SettingsDelimiter = ".";
+		private string prefix;
+		private string name;
+		private string stringIdentifier;
+		private readonly List<Setting> settings = new List<Setting>();
+		#endregion
 
-        #region Value
+		#region constructors
 
-        private T value;
+		public Setting() {
+		}
 
-        public T Value
-        {
-            get
-            {
-                return value;
-            }
-            set
-            {
-                // Writes from other threads are reported, but the value is still set.
-                if (!Logger.IsMainThread())
-                {
-                    Logger.LogThreadDiscrepancy(new StackTrace(true).ToString());
-                }
+		public event ChangedEventHandler Changed;
+		#endregion
 
-                try
-                {
-                    // Clean exception handling to sort out
-                    //  "System.FormatException: Index (zero based) cannot be negative."
-                    if (Equals(value, this.value))
-                    {
-                        return;
-                    }
-                }
-                catch (Exception exception)
-                {
-                    // Both paths throw: if building the message fails, the inner handler throws
-                    // with that failure; otherwise the finally throws with the first exception.
-                    bool IsNotThrown = false;
-                    var exceptionString = "this.value.Equals(value)";
-                    try
-                    {
-                        exceptionString += " | this: " + this;
-                        exceptionString += " | this.value: " + this.value;
-                        exceptionString += " | value: " + value;
-                        exceptionString += " | object.Equals(value, this.value): " + Equals(value, this.value);
-                    }
-                    catch(Exception e)
-                    {
-                        IsNotThrown = true;
-                        throw new Exception(exceptionString, e);
-                    }
-                    finally
-                    {
-                        if (!IsNotThrown)
-                        {
-                            throw new Exception(exceptionString, exception);
-                        }
-                    }
-                }
+		#region properties
+		protected static Mahjong.GameConfigBehaviour GameConfig {
+			get { return Mahjong.DataFramework.Instance.GameConfig; }
+		}
 
-                try
-                {
-                    this.value = value;
-                }
-                catch (Exception exception)
-                {
-                    var exceptionString = "this.value = value";
-                    try
-                    {
-                        exceptionString += " | this: " + this;
-                        exceptionString += " | this.value: " + this.value;
-                        exceptionString += " | value: " + value;
-                        throw new Exception(exceptionString, exception);
-                    }
-                    catch (Exception e)
-                    {
-                        throw new Exception(exceptionString, e);
-                    }
-                }
+		public string Name {
+			get { return this.name; }
+			set {
+				// Name can be set only once; a second assignment fails the assert.
+				Assert.IsNull(this.name);
+				Assert.IsTrue(value != null, "value != null");
+				this.name = value;
+				this.UpdateStringIdentifier();
+			}
+		}
 
-                try
-                {
-                    OnChanged(this);
-                }
-                catch (Exception exception)
-                {
-                    var exceptionString = "OnChanged(this)";
-                    try
-                    {
-                        exceptionString += " | this: " + this;
-                        throw new Exception(exceptionString, exception);
-                    }
-                    catch (Exception e)
-                    {
-                        throw new Exception(exceptionString, e);
-                    }
-                }
-            }
-        }
+		public string Prefix {
+			get { return this.prefix; }
+			set {
+				Assert.IsTrue(value != null, "value != null");
+				this.prefix = value;
+				this.UpdateStringIdentifier();
+			}
+		}
 
-        #endregion Value
+		public string StringIdentifier {
+			get { return this.stringIdentifier; }
+			private set {
+				Assert.IsTrue(value != null, "value != null");
+				this.stringIdentifier = value;
+			}
+		}
+		#endregion
 
-        public override string ValueString()
-        {
-            return Value.ToString();
-        }
+		#region public methods
+		public virtual string ValueString() {
+			Debug.Assert(false, "Function only not implemented in derived class.");
+			return string.Empty;
+		}
 
-        public override void LoadFromDictionary(IDictionary<string, string> dict, bool merge = false)
-        {
-            Assert.IsTrue(StringIdentifier != null, "StringIdentifier != null");
-            if (!dict.ContainsKey(StringIdentifier))
-            {
-                return;
-            }
+		/// <summary>
+		/// The base class only passes the call on to its children; leaf subclasses hold the values.
+		/// </summary>
+		public virtual void LoadFromDictionary(IDictionary<string, string> dict, bool merge = false) {
+			this.settings.ForEach(s => s.LoadFromDictionary(dict, merge));
+		}
 
-            try
-            {
-                // Parses the stored string with Convert.ChangeType; a bad format is logged and the
-                // current value stays.
-                var loadedValue = (T)Convert.ChangeType(dict[StringIdentifier], typeof(T));
-                if (merge)
-                {
-                    // In merge mode the larger value is kept; for example, 5 held and "3" loaded
-                    // keeps 5.
-                    loadedValue = Value.CompareTo(loadedValue) > 0 ? Value : loadedValue;
-                }
+		public virtual void SaveToDictionary(IDictionary<string, string> dict) {
+			this.settings.ForEach(s => s.SaveToDictionary(dict));
+		}
 
-                Value = loadedValue;
-            }
-            catch (Exception exception)
-            {
-                Logger.Log(Logger.LogCode.SettingCannotBeLoaded, "Exception: " + exception,
-                    GetType().Name + " | " + StringIdentifier);
-            }
-        }
+		public virtual void Reset() {
+			this.settings.ForEach(s => s.Reset());
+		}
+		#endregion
 
-        public override void SaveToDictionary(IDictionary<string, string> dict)
-        {
-            Assert.IsTrue(StringIdentifier != null, "StringIdentifier != null");
-            dict[StringIdentifier] = ValueString();
-        }
+		#region protected methods
+		protected void AddSetting(Setting setting) {
+			Assert.IsTrue(this.settings != null, "settings != null");
+			Assert.IsTrue(setting != null, "setting != null");
+			Debug.Assert(!this.settings.Contains(setting), "Setting already in settings list!");
 
-        public override void Reset()
-        {
-            // Goes through the Value setter, so OnChanged fires when the value actually differs.
-            Value = defaultValue;
-        }
-    }
+			// A child added before the parent has a name gets its prefix later, when the name is
+			// set and UpdateStringIdentifier passes it down.
+			if (this.StringIdentifier != null) {
+				setting.Prefix = this.StringIdentifier;
+			}
+
+			// Passes a child's change up the tree, so a listener on the root hears every change
+			// below it.
+			setting.Changed += (Setting s) => this.OnChanged(s);
+			this.settings.Add(setting);
+		}
+
+		/// <summary>
+		/// Raises the changed event.
+		/// </summary>
+		/// <param name="s">The setting that changed.</param>
+		protected virtual void OnChanged(Setting s) {
+			if (this.Changed != null) {
+				this.Changed(s);
+			}
+		}
+		#endregion
+
+		#region private methods
+		private void UpdateStringIdentifier() {
+			if (string.IsNullOrEmpty(this.Prefix)) {
+				this.StringIdentifier = this.Name;
+			}
+			else {
+				this.StringIdentifier = this.Prefix + SettingsDelimiter + this.Name;
+			}
+
+			// Passes the new key down the tree so that the keys of all descendants follow it.
+			this.settings.ForEach(s => s.Prefix = this.StringIdentifier);
+		}
+		#endregion
+	}
 }
