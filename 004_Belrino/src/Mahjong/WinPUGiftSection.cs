@@ -328,8 +328,8 @@ namespace Belrino.Mahjong
 			// Only the first gift gets the level's real progress; later gifts are created from an
 			// empty progress.
 			ProgressStruct progressStruct = OpenedCount == 0 ? giftData.winPUData.progress : new ProgressStruct();
-			// With 20 levels per world, level index 45 gives 45 / 20 = 2.
-			int world = giftData.winPUData.level.WorldLevelIndex.levelIndex / 20;
+			// Each gate covers 20 levels, e.g. level index 45 is gate 2.
+			int gate = giftData.winPUData.level.WorldLevelIndex.levelIndex / 20;
 			if (giftData.winPUData.progress.PlayedButterFlyLevel)
 			{
 				gift = giftData.winPUData.level.CreateButterflyGift((uint)OpenedCount);
@@ -339,7 +339,7 @@ namespace Belrino.Mahjong
 
 				gift = giftData.winPUData.level.CreateLevelGift(UIContext.CurrentWorldData,
 				UserData.Progress.Worlds[UIContext.CurrentWorldIndex].Collection,
-				world,
+				gate,
 				progressStruct,
 				giftData.winPUData.level.AbsoluteLevelNumber,
 				(uint)OpenedCount);
