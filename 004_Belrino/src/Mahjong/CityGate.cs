@@ -62,14 +62,6 @@ namespace Belrino.Mahjong
         {
             get { return DataFramework.Instance.UiContextManager; }
         }
-        /// <summary>
-        /// Named for asset bundles but returns the UI context manager, whose WorldAssetsChanged
-        /// event is used below.
-        /// </summary>
-        private static UIContextManager AssetBundleManager
-        {
-            get { return DataFramework.Instance.UiContextManager; }
-        }
 
         public Button Button
         {
@@ -99,8 +91,8 @@ namespace Belrino.Mahjong
             UserData.ProgressChanged -= OnProgressChanged;
             UserData.ProgressChanged += OnProgressChanged;
 
-            AssetBundleManager.WorldAssetsChanged -= OnWorldChanged;
-            AssetBundleManager.WorldAssetsChanged += OnWorldChanged;
+            UIContext.WorldAssetsChanged -= OnWorldChanged;
+            UIContext.WorldAssetsChanged += OnWorldChanged;
 
             // Shows only the ticket and ticket button whose index equals gateIndex; relies on both
             // arrays having the same length, as Awake asserts.
@@ -172,7 +164,7 @@ namespace Belrino.Mahjong
             if (!DataFramework.IsNull)
             {
                 UserData.ProgressChanged -= OnProgressChanged;
-                AssetBundleManager.WorldAssetsChanged -= OnWorldChanged;
+                UIContext.WorldAssetsChanged -= OnWorldChanged;
             }
         }
 
