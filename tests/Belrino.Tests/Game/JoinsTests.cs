@@ -103,6 +103,33 @@ namespace Belrino.Tests.Game
         }
 
         [Fact]
+        public void TheTournamentPageSendsStarsTheServerLacksAndThenShowsTheNewRanking()
+        {
+            Start(c =>
+            {
+                c["leaderboard"]["startDate"] = Date(-1);
+                c["leaderboard"]["endDate"] = Date(1);
+                c["ui"]["leaderboards"]["minLevel"] = 0;
+            }, server: true);
+            Server("SyncUserProgress", "{}");
+            AmazonLambdaClient.RegisterHandler("test:GetLeaderboardRanking", r => new InvokeResponse
+            {
+                Payload = new MemoryStream(Encoding.UTF8.GetBytes("{\"rewards\":[{\"minRank\":0,\"maxRank\":50,\"productId\":\"a\"}],\"ownRank\":0,\"targetSize\":50," +
+                    "\"topRanks\":[{\"score\":" + (received.ContainsKey("SyncUserProgress") ? 3 : 2) + ",\"profileName\":\"Me\",\"isOwn\":true}]}"))
+            });
+            Assert.True(Startup.TapWhenThere("playButtonObject"), "playButtonObject");
+            var level = DataFramework.Instance.UserData.Progress.Worlds[0].Levels[0];
+            level.RedStarTournamentId = DataFramework.Instance.Leaderboard.EventId;
+            level.RedStarCount = 3;
+
+            Assert.True(Startup.TapWhenThere("pageLeaderBoardButton"), "pageLeaderBoardButton");
+            Startup.Run(1f);
+
+            Assert.True(received.ContainsKey("SyncUserProgress"), "stars sent");
+            Assert.Equal(3, DataFramework.Instance.Leaderboard.CurrentScore);
+        }
+
+        [Fact]
         public void ALockedWorldsSignDoesNotOpenItsCity()
         {
             // The shipped data: Rome, locked on a fresh save.
