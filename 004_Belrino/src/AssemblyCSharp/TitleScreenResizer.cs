@@ -20,7 +20,7 @@ namespace AssemblyCSharp
       // With a reference resolution of 1080x1920, the target ratio is 0.5625. A screen narrower
       // than that counts as a tablet here.
       var targetAspectRatio = scaler.referenceResolution.x / scaler.referenceResolution.y;
-      var actualAspectRatio = (float)Screen.width / (float)Screen.height;
+      var actualAspectRatio = (float)Screen.width / Screen.height;
 
       var isTablet = (actualAspectRatio < targetAspectRatio);
 

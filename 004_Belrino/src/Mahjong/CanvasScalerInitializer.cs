@@ -24,7 +24,7 @@ namespace Belrino.Mahjong
 
 		void Start()
 		{
-			float referenceRatio = (float)scaler.referenceResolution.x / scaler.referenceResolution.y;
+			float referenceRatio = scaler.referenceResolution.x / scaler.referenceResolution.y;
 			float ratio = (float)Screen.width / Screen.height;
 
 			scaler.matchWidthOrHeight = ratio < referenceRatio ? 0 : 1;

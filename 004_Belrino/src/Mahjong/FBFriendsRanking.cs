@@ -411,7 +411,7 @@ namespace Belrino.Mahjong
 
 		private float GetItemPositionX(int listPos)
 		{
-			return ItemStartOffsetH + DistanceBetweenItems * (float)listPos;
+			return ItemStartOffsetH + DistanceBetweenItems * listPos;
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace Belrino.Mahjong
         protected static UserDataBehaviour UserData { get { return DataFramework.Instance.UserData; } }
         protected static PopupManager PopupManager { get { return PopupManager.Instance; } }
 
-        private static IAPHandler IAPHandler { get { return DataFramework.Instance.IAPHandler as IAPHandler; } }
+        private static IAPHandler IAPHandler { get { return DataFramework.Instance.IAPHandler; } }
 
         public Action OnFinished { get; set; }
 

@@ -265,7 +265,7 @@ namespace Belrino.Mahjong
 
                 // Example: 120 gold over 1.5s gives 15 ticks of 8; 7 gold over 1s gives 10 ticks
                 // below 1, so it becomes 7 ticks of 1.
-                float goldPerTick = (float)changeAmount / (float)repeat;
+                float goldPerTick = (float)changeAmount / repeat;
                 if (goldPerTick < 1.0f)
                 {
                     goldPerTick = 1.0f;

@@ -19,7 +19,7 @@ namespace Belrino.Mahjong
 			// Only one background is kept; the previous instance is destroyed first, and Destroy
 			// on null does nothing.
 			Destroy(currentObj);
-			currentObj = Instantiate(obj) as GameObject;
+			currentObj = Instantiate(obj);
 			// Passing false keeps the prefab's local layout relative to the anchor instead of its
 			// world position.
 			currentObj.transform.SetParent(anchor, false);

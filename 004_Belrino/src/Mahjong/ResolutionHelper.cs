@@ -25,8 +25,8 @@ namespace Belrino.Mahjong
 		 */
 		public static float GetScreenWidth(float height)
 		{
-			float screenX = (float)Screen.width;
-			float screenY = (float)Screen.height;
+			float screenX = Screen.width;
+			float screenY = Screen.height;
 			// Example: on 1080x1920 with height 1334, the result is 1080/1920*1334, about 750.4.
 			return screenX / screenY * height;
 		}
@@ -36,9 +36,9 @@ namespace Belrino.Mahjong
 		 */
 		public static float GetScreenWidth()
 		{
-			float screenX = (float)Screen.width;
-			float screenY = (float)Screen.height;
-			return screenX / screenY * (float)BaseHeight;
+			float screenX = Screen.width;
+			float screenY = Screen.height;
+			return screenX / screenY * BaseHeight;
 		}
 
 		/**
@@ -46,10 +46,10 @@ namespace Belrino.Mahjong
 		 */
 		public static float GetScreenHeight()
 		{
-			float screenX = (float)Screen.width;
-			float screenY = (float)Screen.height;
+			float screenX = Screen.width;
+			float screenY = Screen.height;
 			// Keeps the aspect ratio; 1080x1920 gives 1920/1080*750, about 1333.3.
-			return screenY / screenX * (float)BaseWidth;
+			return screenY / screenX * BaseWidth;
 		}
 
 		/**
@@ -59,7 +59,7 @@ namespace Belrino.Mahjong
 		public static float HeightFactor()
 		{
 			// Example: a 2668 pixel tall screen gives 2.
-			return (float)Screen.height / (float)BaseHeight;
+			return (float)Screen.height / BaseHeight;
 		}
 
 		/**

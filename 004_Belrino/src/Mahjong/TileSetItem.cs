@@ -228,7 +228,7 @@ namespace Belrino.Mahjong {
 
 			var filling = new List<CommandDelegate>();
 			// Fill time is 0.1 s per missing item, between 0.1 and 1 s; 4 missing gives 0.4 s.
-			filling.Add(Commands.ChangeTo(new Ref<float>(() => amountFilling.fillAmount, val => amountFilling.fillAmount = val), (float)increaseToAmount / (float)goal, Mathf.Clamp(missing * 0.1f, min: 0.1f, max: 1f), null));
+			filling.Add(Commands.ChangeTo(new Ref<float>(() => amountFilling.fillAmount, val => amountFilling.fillAmount = val), (float)increaseToAmount / goal, Mathf.Clamp(missing * 0.1f, min: 0.1f, max: 1f), null));
 			// One label update is scheduled per item, 0.1 s apart, so the number counts up
 			// alongside the fill.
 			filling.AddRange(Enumerable.Range(1, System.Math.Max(0, missing)).Select(ind => Commands.Sequence(
@@ -327,7 +327,7 @@ namespace Belrino.Mahjong {
 
 			amountText.text = collected + "/" + goal;
 			// A goal of zero divides by zero here.
-			amountFilling.fillAmount = (float)collected / (float)goal;
+			amountFilling.fillAmount = (float)collected / goal;
 		}
 
 		public void HideProgress() {

@@ -261,7 +261,7 @@ namespace Belrino.Mahjong
                 result += session.Value;
             }
 
-            return (int) (result / sessions.Count);
+            return result / sessions.Count;
         }
 
         public int WonGamesThisSession
