@@ -144,11 +144,11 @@ namespace Belrino.Mahjong
 
         private void OnEnable()
         {
-            // Index 6 is SocialLoginIndex. The list is rebuilt only when the sign-in state changed
-            // while the popup was closed, which avoids recreating every row on each open.
-            if (settings[6].text != (Social.localUser.authenticated ? LoggedIn : LoggedOut))
+            // The list is rebuilt only when the sign-in state changed while the popup was closed,
+            // which avoids recreating every row on each open.
+            if (settings[SocialLoginIndex].text != (Social.localUser.authenticated ? LoggedIn : LoggedOut))
             {
-                settings[6].text = Social.localUser.authenticated ? LoggedIn : LoggedOut;
+                settings[SocialLoginIndex].text = Social.localUser.authenticated ? LoggedIn : LoggedOut;
                 RebuildList();
             }
         }
