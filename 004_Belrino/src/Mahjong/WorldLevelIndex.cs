@@ -102,8 +102,7 @@ namespace Belrino.Mahjong
         public override string ToString()
         {
             // Produces "world_level", the format that Parse reads, e.g. "2_15".
-            string s = "" + worldIndex + WorldLevelIndex.SplitChar + levelIndex;
-            return s;
+            return "" + worldIndex + WorldLevelIndex.SplitChar + levelIndex;
         }
 
         /// <summary>
