@@ -84,8 +84,8 @@ namespace Belrino.Tests.Game
             return DateTime.UtcNow.AddDays(days).ToString(DataFramework.DateTimeFormat);
         }
 
-        [Fact]
-        public void TheTournamentRunsWithTheServersRankingOnceTheMapIsUp()
+        /// <summary>The player's start with the server, a tournament running since yesterday and open from level 1.</summary>
+        private void StartInARunningTournament()
         {
             Start(c =>
             {
@@ -93,6 +93,12 @@ namespace Belrino.Tests.Game
                 c["leaderboard"]["endDate"] = Date(1);
                 c["ui"]["leaderboards"]["minLevel"] = 0;
             }, server: true);
+        }
+
+        [Fact]
+        public void TheTournamentRunsWithTheServersRankingOnceTheMapIsUp()
+        {
+            StartInARunningTournament();
             Server("GetLeaderboardRanking", "{\"rewards\":[{\"minRank\":0,\"maxRank\":50,\"productId\":\"a\"}],\"ownRank\":1,\"targetSize\":50," +
                 "\"topRanks\":[{\"score\":300,\"profileName\":\"Me\",\"isOwn\":true}]}");
 
@@ -105,12 +111,7 @@ namespace Belrino.Tests.Game
         [Fact]
         public void TheTournamentPageSendsStarsTheServerLacksAndThenShowsTheNewRanking()
         {
-            Start(c =>
-            {
-                c["leaderboard"]["startDate"] = Date(-1);
-                c["leaderboard"]["endDate"] = Date(1);
-                c["ui"]["leaderboards"]["minLevel"] = 0;
-            }, server: true);
+            StartInARunningTournament();
             Server("SyncUserProgress", "{}");
             AmazonLambdaClient.RegisterHandler("test:GetLeaderboardRanking", r => new InvokeResponse
             {
