@@ -62,10 +62,6 @@ namespace Belrino.Mahjong
 			}
 
 			Assert.IsTrue(pic != null, "pic != null");
-			// Removing before adding keeps the handler to one subscription if Awake runs again.
-			FBPicChanged -= OnFbPicChanged;
-			FBPicChanged += OnFbPicChanged;
-			DataFramework.Instance.UserData.SettingsChanged += OnSettingsChanged;
 		}
 
 		private void OnFbPicChanged(object sender, System.EventArgs e)
