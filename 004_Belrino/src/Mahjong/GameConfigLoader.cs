@@ -474,9 +474,10 @@ namespace Belrino.Mahjong
 
             // Copies the instance fields declared in this class, including the private serialized
             // fields above.
-            foreach (var otherField in other.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+            foreach (var otherField in other.GetType().GetFields(flags))
             {
-                var field = GetType().GetField(otherField.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                var field = GetType().GetField(otherField.Name, flags);
                 field.SetValue(this, otherField.GetValue(other));
             }
         }
