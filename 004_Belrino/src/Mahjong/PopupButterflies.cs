@@ -210,7 +210,7 @@ namespace Belrino.Mahjong
 						int levelPick = UnityEngine.Random.Range(0, levels.Count);
 						currentLevel = levels[levelPick];
 						levels.RemoveAt(levelPick);
-						levelIndex = new List<LevelData>(world.Levels).IndexOf(currentLevel);
+						levelIndex = Array.IndexOf(world.Levels, currentLevel);
 
 						found = HasLevelWinChanceAndFeatures(currentLevel, targetChance);
 					}
