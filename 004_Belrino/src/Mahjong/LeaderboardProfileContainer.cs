@@ -54,12 +54,12 @@ namespace Belrino.Mahjong
                 Assert.IsTrue(ranks.Count <= 4);
                 // frameNumber counts down once per threshold the zero-based rank is within.
                 // Example: ranks {9,4,1,0} and rank 3 (index 2) passes 9 and 4 and stops at 1,
-                // giving frame 2; a rank beyond every threshold leaves frameNumber equal to the
-                // count and no frame is shown.
+                // giving frame 2; a rank beyond every threshold, or an unranked row, leaves
+                // frameNumber equal to the count and no frame is shown.
                 int frameNumber = ranks.Count;
                 for (int i = 0; i < ranks.Count; i++)
                 {
-                    if (RankNumber - 1 <= ranks[i])
+                    if (RankNumber >= 0 && RankNumber - 1 <= ranks[i])
                         frameNumber--;
                     else
                         break;
