@@ -57,6 +57,7 @@ namespace Belrino.Mahjong
 			defaultLocalScaleY = localScale.y;
 			materialProperties = new MaterialPropertyBlock();
 			color = spriteRenderer.color;
+			defaultColorAlpha = color.a;
 
 			UIContext.WorldAssetsChanged += ThemeChanged;
 			ThemeChanged(this, EventArgs.Empty);
@@ -72,8 +73,9 @@ namespace Belrino.Mahjong
 
 		private void ThemeChanged(object sender, EventArgs e)
 		{
-			// The base alpha is the renderer's colour taken in Start.
-			defaultColorAlpha = color.a;
+			// The base alpha is the renderer's colour taken in Start; LateUpdate fades the colour
+			// field, so a theme change shows the shadow at its base alpha again.
+			color.a = defaultColorAlpha;
 			GetComponent<SpriteRenderer>().color = color;
 		}
 
